@@ -1,0 +1,5 @@
+using LedLib2;
+
+namespace LedLib2.RAMLed
+{
+}

@@ -1,0 +1,3 @@
+namespace Norrano.ULightingEffects.Devices.Patriot.MemoryModule
+{
+}

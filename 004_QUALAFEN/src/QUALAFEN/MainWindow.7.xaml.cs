@@ -1,0 +1,1041 @@
+namespace QUALAFEN
+{
+	/// <summary>
+	/// Interaction logic for MainWindow.xaml
+	/// </summary>
+	public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+	{
+		/// <summary>
+		/// Resets the picture mode selected by Current_Press and reads the result back from the
+		/// monitor. Only values 0 to 6 send anything to the monitor.
+		/// </summary>
+		private void ResetPage_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			// For any value above 6 the warning is shown, and the method then ends without a reset
+			// whichever button is pressed, because no branch below matches.
+			bool flag = this.Current_Press > 6;
+			if (flag)
+			{
+				string text = this.Lang_Obj.Get_Lang_Resource("Cant_reset");
+				string text2 = this.Lang_Obj.Get_Lang_Resource("OK");
+				string text3 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+				bool flag2 = this.CusMsgBox(text, IconType.WARNING, BtnType.BTN_OK, text2, text3, "-1");
+				if (flag2)
+				{
+					return;
+				}
+			}
+			// The first byte stays fixed. Each branch sets the second byte to 44 and the third
+			// byte to the mode value before the array is sent.
+			byte[] array = new byte[]
+			{
+				224,
+				0,
+				0
+			};
+			// sRGB_select is cleared before any reset and is set back to 1 only after mode 6 has
+			// been reset, so every other mode leaves it at 0.
+			this.sRGB_select = 0;
+			int current_Press = this.Current_Press;
+			
+			if (current_Press == 0)
+			{
+				this.PictureReset();
+				// The 300 ms pauses space the reset, the SetOSD write and the read-back apart, so
+				// each step reaches the monitor before the next one starts.
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				// The mode value sent is not the press index: presses 0 to 4 send 1 to 5, press 5
+				// sends 0 and press 6 sends 6.
+				array[2] = 1;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press == 1)
+			{
+				this.PictureReset();
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				array[2] = 2;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press == 2)
+			{
+				this.PictureReset();
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				array[2] = 3;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press == 3)
+			{
+				this.PictureReset();
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				array[2] = 4;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press == 4)
+			{
+				this.PictureReset();
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				array[2] = 5;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press == 5)
+			{
+				this.PictureReset();
+				global::System.Threading.Thread.Sleep(300);
+				array[1] = 44;
+				// Press 5 sends mode value 0, which breaks the press + 1 pattern of the branches
+				// above.
+				array[2] = 0;
+				this.SetOSD(3, array);
+				global::System.Threading.Thread.Sleep(300);
+				this.GetResetPictureMode();
+				return;
+			}
+			
+			if (current_Press != 6)
+			{
+				return;
+			}
+			this.PictureReset();
+			global::System.Threading.Thread.Sleep(300);
+			array[1] = 44;
+			array[2] = 6;
+			this.SetOSD(3, array);
+			global::System.Threading.Thread.Sleep(300);
+			this.GetResetPictureMode();
+			this.sRGB_select = 1;
+		}
+		private void KB0_text_LostFocus(object sender, System.Windows.RoutedEventArgs e)
+		{
+		}
+		/// <summary>
+		/// BitmapCacheOption.OnLoad decodes the whole image before the using block disposes the
+		/// stream, so the returned bitmap still works after the file is closed. FileMode.Open
+		/// throws if the path does not exist.
+		/// </summary>
+		private global::System.Windows.Media.Imaging.BitmapSource LoadImage(string path)
+		{
+			global::System.Windows.Media.Imaging.BitmapImage bitmapImage = new global::System.Windows.Media.Imaging.BitmapImage();
+			using (global::System.IO.FileStream fileStream = new global::System.IO.FileStream(path, global::System.IO.FileMode.Open, global::System.IO.FileAccess.Read, global::System.IO.FileShare.Read))
+			{
+				return global::System.Windows.Media.Imaging.BitmapFrame.Create(fileStream, global::System.Windows.Media.Imaging.BitmapCreateOptions.None, global::System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
+			}
+		}
+		/// <summary>
+		/// Appends one hotkey record to hotkey.xml and does nothing when HotKeyList is empty. The
+		/// element is named after the last list index, so with 5 rows it is "h4".
+		/// </summary>
+		public void HotKeyAddItem2XML(string title, string title2, string left_tag, string have_alt, string have_shift, string have_ctrl, string key_val, uint vk_key)
+		{
+			bool flag = this.HotKeyList.Items.Count <= 0;
+			if (!flag)
+			{
+				int num = this.HotKeyList.Items.Count - 1;
+				global::System.Xml.XmlDataDocument xmlDataDocument = new global::System.Xml.XmlDataDocument();
+				xmlDataDocument.Load(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "hotkey.xml"));
+				global::System.Xml.XmlNode documentElement = xmlDataDocument.DocumentElement;
+				global::System.Xml.XmlElement xmlElement = xmlDataDocument.CreateElement(string.Empty, "h" + num.ToString(), string.Empty);
+				// The child order title, title2, left_tag, alt, shift, ctrl, key, vk_key is the
+				// same one hot_key_del_from_xml writes. DisplayHotKeyNodes_Sub_current reads the
+				// children by name, so it does not depend on this order.
+				global::System.Xml.XmlElement xmlElement2 = xmlDataDocument.CreateElement(string.Empty, "title", string.Empty);
+				global::System.Xml.XmlText newChild = xmlDataDocument.CreateTextNode(title);
+				xmlElement2.AppendChild(newChild);
+				xmlElement.AppendChild(xmlElement2);
+				global::System.Xml.XmlElement xmlElement3 = xmlDataDocument.CreateElement(string.Empty, "title2", string.Empty);
+				global::System.Xml.XmlText newChild2 = xmlDataDocument.CreateTextNode(title2);
+				xmlElement3.AppendChild(newChild2);
+				xmlElement.AppendChild(xmlElement3);
+				global::System.Xml.XmlElement xmlElement4 = xmlDataDocument.CreateElement(string.Empty, "left_tag", string.Empty);
+				global::System.Xml.XmlText newChild3 = xmlDataDocument.CreateTextNode(left_tag);
+				xmlElement4.AppendChild(newChild3);
+				xmlElement.AppendChild(xmlElement4);
+				global::System.Xml.XmlElement xmlElement5 = xmlDataDocument.CreateElement(string.Empty, "alt", string.Empty);
+				global::System.Xml.XmlText newChild4 = xmlDataDocument.CreateTextNode(have_alt);
+				xmlElement5.AppendChild(newChild4);
+				xmlElement.AppendChild(xmlElement5);
+				global::System.Xml.XmlElement xmlElement6 = xmlDataDocument.CreateElement(string.Empty, "shift", string.Empty);
+				global::System.Xml.XmlText newChild5 = xmlDataDocument.CreateTextNode(have_shift);
+				xmlElement6.AppendChild(newChild5);
+				xmlElement.AppendChild(xmlElement6);
+				global::System.Xml.XmlElement xmlElement7 = xmlDataDocument.CreateElement(string.Empty, "ctrl", string.Empty);
+				global::System.Xml.XmlText newChild6 = xmlDataDocument.CreateTextNode(have_ctrl);
+				xmlElement7.AppendChild(newChild6);
+				xmlElement.AppendChild(xmlElement7);
+				global::System.Xml.XmlElement xmlElement8 = xmlDataDocument.CreateElement(string.Empty, "key", string.Empty);
+				global::System.Xml.XmlText newChild7 = xmlDataDocument.CreateTextNode(key_val);
+				xmlElement8.AppendChild(newChild7);
+				xmlElement.AppendChild(xmlElement8);
+				global::System.Xml.XmlElement xmlElement9 = xmlDataDocument.CreateElement(string.Empty, "vk_key", string.Empty);
+				// vk_key is stored as decimal text, and the reader parses it back with
+				// Convert.ToUInt32.
+				global::System.Xml.XmlText newChild8 = xmlDataDocument.CreateTextNode(vk_key.ToString());
+				xmlElement9.AppendChild(newChild8);
+				xmlElement.AppendChild(xmlElement9);
+				documentElement.AppendChild(xmlElement);
+				xmlDataDocument.Save("hotkey.xml");
+			}
+		}
+		/// <summary>
+		/// Builds one HotKeyNote from a single record element. Child elements with other names are
+		/// ignored, and that includes the stored title and title2.
+		/// </summary>
+		private void DisplayHotKeyNodes_Sub_current(global::System.Xml.XmlNode node)
+		{
+			MainWindow.HotKeyNote hotKeyNote = default(MainWindow.HotKeyNote);
+			global::System.Xml.XmlNodeList childNodes = node.ChildNodes;
+			// This is only a placeholder title. When a left_tag child is present, title and title2
+			// are rebuilt from it, so the text saved in the title elements is never used.
+			hotKeyNote.title = node.Name;
+			foreach (global::System.Xml.XmlNode xmlNode in childNodes)
+			{
+				string name = xmlNode.Name;
+				if (name != null)
+				{
+					if (!(name == "left_tag"))
+					{
+						if (!(name == "alt"))
+						{
+							if (!(name == "ctrl"))
+							{
+								if (!(name == "shift"))
+								{
+									if (!(name == "key"))
+									{
+										if (name == "vk_key")
+										{
+											hotKeyNote.vk_key = global::System.Convert.ToUInt32(xmlNode.InnerText);
+										}
+									}
+									else
+									{
+										hotKeyNote.key = xmlNode.InnerText;
+									}
+								}
+								else
+								{
+									hotKeyNote.shift = xmlNode.InnerText;
+								}
+							}
+							else
+							{
+								hotKeyNote.ctrl = xmlNode.InnerText;
+							}
+						}
+						else
+						{
+							hotKeyNote.alt = xmlNode.InnerText;
+						}
+					}
+					else
+					{
+						hotKeyNote.left_tag = xmlNode.InnerText;
+						// left_tag must be integer text. Otherwise Convert.ToInt32 throws and the
+						// whole load falls into the catch in LoadHotKeyXML_current.
+						hotKeyNote.title = this.fill_hotket_title(global::System.Convert.ToInt32(hotKeyNote.left_tag));
+						hotKeyNote.title2 = this.fill_hotket_title2(global::System.Convert.ToInt32(hotKeyNote.left_tag));
+					}
+				}
+			}
+			this.HotKeyProfile_current.Add(hotKeyNote);
+		}
+		/// <summary>
+		/// Writes a console trace of the root element, then turns each child element into one
+		/// HotKeyNote.
+		/// </summary>
+		private void DisplayHotKeyNodes_current(global::System.Xml.XmlNode node)
+		{
+			bool flag = node.NodeType == global::System.Xml.XmlNodeType.Text;
+			if (flag)
+			{
+				global::System.Console.WriteLine("Type = [" + node.NodeType.ToString() + "] Value = " + node.Value);
+			}
+			else
+			{
+				global::System.Console.WriteLine("Type = [" + node.NodeType.ToString() + "] Name = " + node.Name);
+			}
+			bool flag2 = node.Attributes != null;
+			if (flag2)
+			{
+				global::System.Xml.XmlAttributeCollection attributes = node.Attributes;
+				foreach (global::System.Xml.XmlAttribute xmlAttribute in attributes)
+				{
+					global::System.Console.WriteLine("Attribute Name = " + xmlAttribute.Name + "; Attribute Value = " + xmlAttribute.Value);
+				}
+			}
+			global::System.Xml.XmlNodeList childNodes = node.ChildNodes;
+			foreach (global::System.Xml.XmlNode node2 in childNodes)
+			{
+				this.DisplayHotKeyNodes_Sub_current(node2);
+			}
+			// The list view is refreshed only after every record has been parsed, so a record that
+			// fails to parse stops the refresh for all of them.
+			this.HotKeyProfile = this.HotKeyProfile_current;
+			this.LoadHotKeyProfile2ListView();
+		}
+		/// <summary>
+		/// Reloads HotKeyProfile_current from HotKey.xml. The list is cleared first so that a
+		/// reload does not add the same entries twice.
+		/// </summary>
+		public void LoadHotKeyXML_current()
+		{
+			try
+			{
+				this.HotKeyProfile_current.Clear();
+				global::System.Xml.XmlDocument xmlDocument = new global::System.Xml.XmlDocument();
+				xmlDocument.Load(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "HotKey.xml"));
+				global::System.Xml.XmlNode documentElement = xmlDocument.DocumentElement;
+				this.DisplayHotKeyNodes_current(documentElement);
+			}
+			catch (global::System.Exception thrown)
+			{
+				// Any failure while loading, such as a missing file, malformed XML or a
+				// non-numeric value, replaces the file with an empty body element. All stored
+				// hotkeys in that file are lost, and HotKeyProfile_current keeps any notes added
+				// before the failure.
+				using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
+				{
+					xmlWriter.WriteStartElement("body");
+					xmlWriter.WriteEndElement();
+					xmlWriter.Flush();
+				}
+			}
+		}
+		/// <summary>
+		/// Saves and registers the hotkey edited in the selected row. The click counts only when
+		/// the image Tag equals the selected row index.
+		/// </summary>
+		private void hot_key_add(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
+		{
+			this.left_hotk_add_down = 1;
+			int num = 0;
+			int num2 = 0;
+			uint num3 = 0U;
+			uint vk_key = 0U;
+			string have_alt = "0";
+			string have_ctrl = "0";
+			string have_shift = "0";
+			global::System.Windows.Controls.Image image = sender as global::System.Windows.Controls.Image;
+			this.add_down_flag = 1;
+			string select_index = this.HotKeyList_Select.ToString();
+			MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+			hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+			string function_Title = hotKey_item.function_Title;
+			string function_Title2 = hotKey_item.function_Title2;
+			bool flag = select_index == image.Tag.ToString();
+			if (flag)
+			{
+				// A row with no key is rejected before any conflict check or save.
+				bool flag2 = hotKey_item.Hot_key == "";
+				if (flag2)
+				{
+					string text = this.Lang_Obj.Get_Lang_Resource("Data_Error");
+					string text2 = this.Lang_Obj.Get_Lang_Resource("OK");
+					string text3 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+					this.CusMsgBox(text, IconType.WARNING, BtnType.BTN_OK, text2, text3, "-1");
+				}
+				else
+				{
+					// Checks for a conflict: another row with the same key and the same three
+					// modifier brushes. Brushes are compared by reference, so the toggle handlers
+					// must assign exactly Col_Sel.Foreground or Col_Sel.Background.
+					num = 0;
+					while (num < this.HotKeyList.Items.Count)
+					{
+						MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
+						hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
+						bool flag3 = hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && num != this.HotKeyList_Select;
+						if (flag3)
+						{
+							string text4 = this.Lang_Obj.Get_Lang_Resource("Hotkey_conflict");
+							string text5 = this.Lang_Obj.Get_Lang_Resource("OK");
+							string text6 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							this.CusMsgBox(text4, IconType.WARNING, BtnType.BTN_OK, text5, text6, "-1");
+							return;
+						}
+						num++;
+					}
+					num = 0;
+					// Finds the first row whose two titles match the selected row. That row is the
+					// one saved, which need not be the selected row itself.
+					while (num < this.HotKeyList.Items.Count)
+					{
+						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
+						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
+						bool flag5 = !(hotKey_item3.function_Title == function_Title) || !(hotKey_item3.function_Title2 == function_Title2);
+						if (flag5)
+						{
+							num++;
+							continue;
+						}
+						// A row with no modifier flag set, or with an empty key, ends the loop and
+						// nothing is saved.
+						bool flag6 = hotKey_item3.alt == "0" && hotKey_item3.shift == "0" && hotKey_item3.control == "0";
+						if (flag6)
+						{
+							break;
+						}
+						bool flag7 = hotKey_item3.Hot_key == "";
+						if (flag7)
+						{
+							break;
+						}
+						vk_key = hotKey_item3.vk_key;
+						num3 = 0U;
+						// The modifier mask uses alt = 1, ctrl = 2 and shift = 4, the values
+						// RegisterHotKey uses. For example, alt plus shift gives 5.
+						bool flag8 = hotKey_item3.alt_color == this.Col_Sel.Foreground;
+						if (flag8)
+						{
+							num3 = 1U;
+							have_alt = "1";
+						}
+						bool flag9 = hotKey_item3.shift_color == this.Col_Sel.Foreground;
+						if (flag9)
+						{
+							num3 |= 4U;
+							have_shift = "1";
+						}
+						bool flag10 = hotKey_item3.control_color == this.Col_Sel.Foreground;
+						if (flag10)
+						{
+							num3 |= 2U;
+							have_ctrl = "1";
+						}
+						bool flag11 = have_alt == "0" && have_shift == "0" && have_ctrl == "0";
+						if (flag11)
+						{
+							string text7 = this.Lang_Obj.Get_Lang_Resource("Data_Error");
+							string text8 = this.Lang_Obj.Get_Lang_Resource("OK");
+							string text9 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							bool flag12 = this.CusMsgBox(text7, IconType.WARNING, BtnType.BTN_OK, text8, text9, "-1");
+							if (flag12)
+							{
+								base.Close();
+								break;
+							}
+							break;
+						}
+						else
+						{
+							this.create_hotkey = 0;
+							// The file is re-read to decide between two paths. An existing record
+							// with the same titles is updated field by field; otherwise a new
+							// record is appended.
+							this.LoadHotKeyXML_current();
+							int num4 = 0;
+							num2 = 0;
+							while (num2 < this.HotKeyProfile_current.Count)
+							{
+								MainWindow.HotKeyNote hotKeyNote = default(MainWindow.HotKeyNote);
+								hotKeyNote = this.HotKeyProfile_current[num2];
+								bool flag13 = hotKeyNote.title == hotKey_item3.function_Title && hotKeyNote.title2 == hotKey_item3.function_Title2;
+								if (flag13)
+								{
+									num4 = 1;
+									break;
+								}
+								num2++;
+							}
+							bool flag14 = num4 == 1;
+							if (flag14)
+							{
+								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "alt", hotKey_item3.alt);
+								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "shift", hotKey_item3.shift);
+								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "ctrl", hotKey_item3.control);
+								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "key", hotKey_item3.Hot_key);
+								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "vk_key", hotKey_item3.vk_key.ToString());
+							}
+							else
+							{
+								this.HotKeyAddItem2XML(hotKey_item3.function_Title, hotKey_item3.function_Title2, hotKey_item3.left_Hot_key_tag, have_alt, have_shift, have_ctrl, hotKey_item3.Hot_key, hotKey_item3.vk_key);
+							}
+							// Registration happens after the file is written, so the saved record
+							// is already there when the key goes live.
+							this.Register_HotKey_add(hotKey_item3.left_Hot_key_tag, num3, vk_key, 3U);
+							string text10 = this.Lang_Obj.Get_Lang_Resource("Saved");
+							string text11 = this.Lang_Obj.Get_Lang_Resource("OK");
+							string text12 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							// If the "Saved" box returns false, the loop ends without clearing
+							// before_modify_item, the right-side selection or the disabled left
+							// entries.
+							bool flag15 = !this.CusMsgBox(text10, IconType.WARNING, BtnType.BTN_OK, text11, text12, "-1");
+							if (flag15)
+							{
+								break;
+							}
+							this.before_modify_item.function_Title = null;
+							this.before_modify_item.function_Title2 = null;
+							this.ClearRightBoardSelect();
+							this.Enable_Left_ListView();
+							break;
+						}
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Rewrites HotKey.xml from the current HotKeyList rows. It first creates an empty body
+		/// element, then writes one record per row, renamed h0, h1 and so on in list order.
+		/// </summary>
+		public void hot_key_del_from_xml(string remove_tag)
+		{
+			int num = global::System.Convert.ToInt32(remove_tag);
+			bool flag = this.HotKeyList.Items.Count <= 0;
+			if (!flag)
+			{
+				using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
+				{
+					xmlWriter.WriteStartElement("body");
+					xmlWriter.WriteEndElement();
+					xmlWriter.Flush();
+				}
+				global::System.Xml.XmlDocument xmlDocument = new global::System.Xml.XmlDocument();
+				xmlDocument.Load(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "HotKey.xml"));
+				global::System.Xml.XmlNode documentElement = xmlDocument.DocumentElement;
+				// Each record has the same children, in the same order, as HotKeyAddItem2XML
+				// writes.
+				for (int i = 0; i < this.HotKeyList.Items.Count; i++)
+				{
+					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[i];
+					global::System.Xml.XmlElement xmlElement = xmlDocument.CreateElement(string.Empty, "h" + i.ToString(), string.Empty);
+					global::System.Xml.XmlElement xmlElement2 = xmlDocument.CreateElement(string.Empty, "title", string.Empty);
+					global::System.Xml.XmlText newChild = xmlDocument.CreateTextNode(hotKey_item.function_Title);
+					xmlElement2.AppendChild(newChild);
+					xmlElement.AppendChild(xmlElement2);
+					global::System.Xml.XmlElement xmlElement3 = xmlDocument.CreateElement(string.Empty, "title2", string.Empty);
+					global::System.Xml.XmlText newChild2 = xmlDocument.CreateTextNode(hotKey_item.function_Title2);
+					xmlElement3.AppendChild(newChild2);
+					xmlElement.AppendChild(xmlElement3);
+					global::System.Xml.XmlElement xmlElement4 = xmlDocument.CreateElement(string.Empty, "left_tag", string.Empty);
+					global::System.Xml.XmlText newChild3 = xmlDocument.CreateTextNode(hotKey_item.left_Hot_key_tag);
+					xmlElement4.AppendChild(newChild3);
+					xmlElement.AppendChild(xmlElement4);
+					global::System.Xml.XmlElement xmlElement5 = xmlDocument.CreateElement(string.Empty, "alt", string.Empty);
+					global::System.Xml.XmlText newChild4 = xmlDocument.CreateTextNode(hotKey_item.alt);
+					xmlElement5.AppendChild(newChild4);
+					xmlElement.AppendChild(xmlElement5);
+					global::System.Xml.XmlElement xmlElement6 = xmlDocument.CreateElement(string.Empty, "shift", string.Empty);
+					global::System.Xml.XmlText newChild5 = xmlDocument.CreateTextNode(hotKey_item.shift);
+					xmlElement6.AppendChild(newChild5);
+					xmlElement.AppendChild(xmlElement6);
+					global::System.Xml.XmlElement xmlElement7 = xmlDocument.CreateElement(string.Empty, "ctrl", string.Empty);
+					global::System.Xml.XmlText newChild6 = xmlDocument.CreateTextNode(hotKey_item.control);
+					xmlElement7.AppendChild(newChild6);
+					xmlElement.AppendChild(xmlElement7);
+					global::System.Xml.XmlElement xmlElement8 = xmlDocument.CreateElement(string.Empty, "key", string.Empty);
+					global::System.Xml.XmlText newChild7 = xmlDocument.CreateTextNode(hotKey_item.Hot_key);
+					xmlElement8.AppendChild(newChild7);
+					xmlElement.AppendChild(xmlElement8);
+					global::System.Xml.XmlElement xmlElement9 = xmlDocument.CreateElement(string.Empty, "vk_key", string.Empty);
+					global::System.Xml.XmlText newChild8 = xmlDocument.CreateTextNode(hotKey_item.vk_key.ToString());
+					xmlElement9.AppendChild(newChild8);
+					xmlElement.AppendChild(xmlElement9);
+					documentElement.AppendChild(xmlElement);
+				}
+				xmlDocument.Save("Hotkey.xml");
+			}
+			else
+			{
+				// When the list is empty, the file is left holding only an empty body element.
+				using (global::System.Xml.XmlWriter xmlWriter2 = global::System.Xml.XmlWriter.Create("HotKey.xml"))
+				{
+					xmlWriter2.WriteStartElement("body");
+					xmlWriter2.WriteEndElement();
+					xmlWriter2.Flush();
+				}
+			}
+		}
+		/// <summary>
+		/// Makes every left-side entry selectable again. Each item is written back to Items, and
+		/// Refresh redraws the list.
+		/// </summary>
+		private void Enable_Left_ListView()
+		{
+			for (int i = 0; i < this.left_HotKeyListView.Items.Count; i++)
+			{
+				MainWindow.Left_HotKey_item left_HotKey_item = new MainWindow.Left_HotKey_item();
+				left_HotKey_item = (MainWindow.Left_HotKey_item)this.left_HotKeyListView.Items[i];
+				left_HotKey_item.left_fun_title_enable = true;
+				this.left_HotKeyListView.Items[i] = left_HotKey_item;
+			}
+			this.left_HotKeyListView.Items.Refresh();
+		}
+		/// <summary>
+		/// Maps a left-side function index to the id used to register and unregister its hotkey.
+		/// The ids are not in order: for example 7 gives 8033 and 8 gives 8007. Any index not
+		/// listed, including negative ones, falls back to 8000, the same id as index 0.
+		/// </summary>
+		private int tag_map_id(int index)
+		{
+			int result = 8000;
+			int num = index;
+			if (num <= 23)
+			{
+				switch (num)
+				{
+				case 0:
+					result = 8000;
+					break;
+				case 1:
+					result = 8001;
+					break;
+				case 2:
+					result = 8002;
+					break;
+				case 3:
+					result = 8003;
+					break;
+				case 4:
+					result = 8004;
+					break;
+				case 5:
+					result = 8005;
+					break;
+				case 6:
+					result = 8006;
+					break;
+				case 7:
+					result = 8033;
+					break;
+				case 8:
+					result = 8007;
+					break;
+				case 9:
+					result = 8040;
+					break;
+				case 10:
+					result = 8008;
+					break;
+				case 11:
+					result = 8009;
+					break;
+				case 12:
+					result = 8038;
+					break;
+				case 13:
+					result = 8039;
+					break;
+				case 14:
+					result = 8011;
+					break;
+				case 15:
+					result = 8012;
+					break;
+				case 16:
+					result = 8013;
+					break;
+				case 17:
+					result = 8015;
+					break;
+				case 18:
+					result = 8016;
+					break;
+				case 19:
+					result = 8017;
+					break;
+				case 20:
+					result = 8018;
+					break;
+				case 21:
+					result = 8019;
+					break;
+				case 22:
+					result = 8020;
+					break;
+				case 23:
+					result = 8027;
+					break;
+				}
+			}
+			else if (num <= 33)
+			{
+				switch (num)
+				{
+				case 24:
+					result = 8021;
+					break;
+				case 25:
+					result = 8022;
+					break;
+				case 26:
+					result = 8023;
+					break;
+				case 27:
+					result = 8024;
+					break;
+				case 28:
+					result = 8034;
+					break;
+				case 29:
+					result = 8035;
+					break;
+				case 30:
+					result = 8036;
+					break;
+				case 31:
+					result = 8037;
+					break;
+				case 32:
+					result = 8025;
+					break;
+				case 33:
+					result = 8026;
+					break;
+				}
+			}
+			else if (num != 37)
+			{
+				switch (num)
+				{
+				case 34:
+					result = 8030;
+					break;
+				case 35:
+					result = 8031;
+					break;
+				case 36:
+					result = 8032;
+					break;
+				case 38:
+					result = 8041;
+					break;
+				}
+			}
+			else
+			{
+				result = 8029;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Deletes the selected hotkey row. The click counts only when the image Tag matches the
+		/// selected row index.
+		/// </summary>
+		private void hot_key_del(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
+		{
+			this.right_hotk_del_down = 1;
+			global::System.Windows.Controls.Image image = sender as global::System.Windows.Controls.Image;
+			string text = this.HotKeyList_Select.ToString();
+			int num = global::System.Convert.ToInt32(text);
+			int num2 = 0;
+			bool flag = text == image.Tag.ToString();
+			if (flag)
+			{
+				this.Enable_Left_ListView();
+				this.create_hotkey = 0;
+				MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+				int tag = global::System.Convert.ToInt32(image.Tag);
+				hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[tag];
+				num2 = 0;
+				while (num2 < this.Left_HotKey_item_org.Count)
+				{
+					MainWindow.Left_HotKey_item left_HotKey_item = new MainWindow.Left_HotKey_item();
+					left_HotKey_item = this.Left_HotKey_item_org[num2];
+					bool flag2 = left_HotKey_item.left_function_Title == hotKey_item.function_Title && left_HotKey_item.left_function_Title2 == hotKey_item.function_Title2;
+					if (flag2)
+					{
+						int index = global::System.Convert.ToInt32(hotKey_item.left_Hot_key_tag);
+						// The hotkey is unregistered using the stored left tag before that tag is
+						// overwritten with the left list index just below. The order matters:
+						// doing it the other way round would unregister the wrong id.
+						MainWindow.UnregisterHotKey(this._windowHandle, this.tag_map_id(index));
+						hotKey_item.left_Hot_key_tag = num2.ToString();
+						left_HotKey_item.left_function_Title_color = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
+						left_HotKey_item.left_border_color = null;
+						left_HotKey_item.left_fun_title_enable = true;
+						this.HotKeyList_Select = -1;
+					}
+					num2++;
+				}
+				// The left list is rebuilt from Left_HotKey_item_org, keeping only entries that
+				// are enabled.
+				this.left_HotKeyListView.Items.Clear();
+				for (int i = 0; i < this.Left_HotKey_item_org.Count; i++)
+				{
+					MainWindow.Left_HotKey_item left_HotKey_item2 = new MainWindow.Left_HotKey_item();
+					left_HotKey_item2 = this.Left_HotKey_item_org[i];
+					bool left_fun_title_enable = left_HotKey_item2.left_fun_title_enable;
+					if (left_fun_title_enable)
+					{
+						this.left_HotKeyListView.Items.Add(left_HotKey_item2);
+					}
+				}
+				this.left_HotKeyListView.Items.Refresh();
+				MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
+				hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
+				uint vk_key = 0U;
+				uint have_cmd = 0U;
+				// Both zero values are passed here together with the final argument 1.
+				this.Register_HotKey_add(hotKey_item2.left_Hot_key_tag, vk_key, have_cmd, 1U);
+				// Rows after the deleted one move up one place and their Hot_key_tag goes down by
+				// one. The last row is then removed. For example, deleting row 2 of 5 moves rows 3
+				// and 4 into slots 2 and 3 with tags 2 and 3.
+				for (int j = 0; j < this.HotKeyList.Items.Count; j++)
+				{
+					bool flag3 = j > num;
+					if (flag3)
+					{
+						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
+						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[j];
+						int num3 = global::System.Convert.ToInt32(hotKey_item3.Hot_key_tag);
+						num3--;
+						hotKey_item3.Hot_key_tag = num3.ToString();
+						this.HotKeyList.Items[j - 1] = hotKey_item3;
+					}
+				}
+				this.HotKeyList.Items.Remove(this.HotKeyList.Items[this.HotKeyList.Items.Count - 1]);
+				this.HotKeyList.Items.Refresh();
+				// The file is rewritten only after the list has been renumbered, so the record
+				// names match the new row order.
+				this.hot_key_del_from_xml(text);
+				this.ClearRightBoardSelect();
+			}
+		}
+		/// <summary>
+		/// Toggles Alt for the selected row. The label background set to Col_Sel.Foreground is the
+		/// "on" marker that hot_key_add checks.
+		/// </summary>
+		private void alt_MouseLeftButtonDown(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
+		{
+			this.left_alt_down = 1;
+			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
+			string strB = this.HotKeyList_Select.ToString();
+			bool flag = strB == label.Tag.ToString();
+			if (flag)
+			{
+				bool flag2 = label.Background != this.Col_Sel.Foreground;
+				if (flag2)
+				{
+					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					// The same brush instance goes to both the label and the item, keeping the
+					// reference comparisons in hot_key_add valid.
+					hotKey_item.alt_color = label.Background = this.Col_Sel.Foreground;
+					global::System.Windows.Controls.Label label2 = label;
+					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
+					global::System.Windows.Media.Brush brush = white;
+					label2.Foreground = white;
+					hotKey_item.alt_color_fore = brush;
+					hotKey_item.alt = "1";
+					bool flag3 = !hotKey_item.hot_key_add_enable;
+					if (flag3)
+					{
+						hotKey_item.hot_key_add_enable = true;
+					}
+					bool flag4 = hotKey_item.hot_key_add_enable;
+					if (flag4)
+					{
+						// Marks the row as changed by showing the confirm image. The item is
+						// written back into Items and refreshed so that the list view shows it.
+						hotKey_item.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+					this.HotKeyList.Items.Refresh();
+				}
+				else
+				{
+					MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
+					hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					// Turning Alt off stores Col_Sel.Background and the grey foreground, and sets
+					// the flag to "0".
+					hotKey_item2.alt_color = label.Background = this.Col_Sel.Background;
+					global::System.Windows.Controls.Label label3 = label;
+					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
+					global::System.Windows.Media.Brush brush2 = solidColorBrush;
+					label3.Foreground = solidColorBrush;
+					hotKey_item2.alt_color_fore = brush2;
+					hotKey_item2.alt = "0";
+					bool flag5 = !hotKey_item2.hot_key_add_enable;
+					if (flag5)
+					{
+						hotKey_item2.hot_key_add_enable = true;
+					}
+					bool flag6 = hotKey_item2.hot_key_add_enable;
+					if (flag6)
+					{
+						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+					this.HotKeyList.Items.Refresh();
+				}
+			}
+		}
+		/// <summary>
+		/// Toggles Shift for the selected row, in the same way as the Alt handler. The brush
+		/// reference is what hot_key_add compares.
+		/// </summary>
+		private void shift_MouseLeftButtonDown(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
+		{
+			this.left_shift_down = 1;
+			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
+			string strB = this.HotKeyList_Select.ToString();
+			bool flag = strB == label.Tag.ToString();
+			if (flag)
+			{
+				bool flag2 = label.Background != this.Col_Sel.Foreground;
+				if (flag2)
+				{
+					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					hotKey_item.shift_color = label.Background = this.Col_Sel.Foreground;
+					global::System.Windows.Controls.Label label2 = label;
+					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
+					global::System.Windows.Media.Brush brush = white;
+					label2.Foreground = white;
+					hotKey_item.shift_color_fore = brush;
+					hotKey_item.shift = "1";
+					bool flag3 = !hotKey_item.hot_key_add_enable;
+					if (flag3)
+					{
+						hotKey_item.hot_key_add_enable = true;
+					}
+					bool flag4 = hotKey_item.hot_key_add_enable;
+					if (flag4)
+					{
+						hotKey_item.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+					this.HotKeyList.Items.Refresh();
+				}
+				else
+				{
+					MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
+					hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					hotKey_item2.shift_color = label.Background = this.Col_Sel.Background;
+					global::System.Windows.Controls.Label label3 = label;
+					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
+					global::System.Windows.Media.Brush brush2 = solidColorBrush;
+					label3.Foreground = solidColorBrush;
+					hotKey_item2.shift_color_fore = brush2;
+					hotKey_item2.shift = "0";
+					bool flag5 = !hotKey_item2.hot_key_add_enable;
+					if (flag5)
+					{
+						hotKey_item2.hot_key_add_enable = true;
+					}
+					bool flag6 = hotKey_item2.hot_key_add_enable;
+					if (flag6)
+					{
+						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+					this.HotKeyList.Items.Refresh();
+				}
+			}
+		}
+		/// <summary>
+		/// Toggles Ctrl for the selected row, in the same way as the Alt handler. The brush
+		/// reference is what hot_key_add compares.
+		/// </summary>
+		private void ctrl_MouseLeftButtonDown(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
+		{
+			this.left_ctrl_down = 1;
+			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
+			string strB = this.HotKeyList_Select.ToString();
+			bool flag = strB == label.Tag.ToString();
+			if (flag)
+			{
+				bool flag2 = label.Background != this.Col_Sel.Foreground;
+				if (flag2)
+				{
+					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
+					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					hotKey_item.control_color = label.Background = this.Col_Sel.Foreground;
+					global::System.Windows.Controls.Label label2 = label;
+					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
+					global::System.Windows.Media.Brush brush = white;
+					label2.Foreground = white;
+					hotKey_item.control_color_fore = brush;
+					hotKey_item.control = "1";
+					bool flag3 = !hotKey_item.hot_key_add_enable;
+					if (flag3)
+					{
+						hotKey_item.hot_key_add_enable = true;
+					}
+					bool flag4 = hotKey_item.hot_key_add_enable;
+					if (flag4)
+					{
+						hotKey_item.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
+					this.HotKeyList.Items.Refresh();
+				}
+				else
+				{
+					MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
+					hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
+					hotKey_item2.control_color = label.Background = this.Col_Sel.Background;
+					global::System.Windows.Controls.Label label3 = label;
+					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
+					global::System.Windows.Media.Brush brush2 = solidColorBrush;
+					label3.Foreground = solidColorBrush;
+					hotKey_item2.control_color_fore = brush2;
+					hotKey_item2.control = "0";
+					bool flag5 = !hotKey_item2.hot_key_add_enable;
+					if (flag5)
+					{
+						hotKey_item2.hot_key_add_enable = true;
+					}
+					bool flag6 = hotKey_item2.hot_key_add_enable;
+					if (flag6)
+					{
+						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
+						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+						this.HotKeyList.Items.Refresh();
+					}
+					this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
+					this.HotKeyList.Items.Refresh();
+				}
+			}
+		}
+		/// <summary>
+		/// Shows the hand cursor only over modifier labels in the selected row.
+		/// </summary>
+		private void alt_ctrl_shift_MouseEnter(object sender, global::System.Windows.Input.MouseEventArgs e)
+		{
+			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
+			string strB = this.HotKeyList_Select.ToString();
+			bool flag = strB == label.Tag.ToString();
+			if (flag)
+			{
+				this.Cursor = global::System.Windows.Input.Cursors.Hand;
+			}
+		}
+	}
+}
