@@ -88,8 +88,8 @@ namespace LedLib2
             {
                 // The device is looked up on every tick, so a change of default output is picked
                 // up without restarting; a failure just leaves the peak at 0.
-                GVolume.CoreAudioApi.MMDeviceEnumerator ADEnumerator = new GVolume.CoreAudioApi.MMDeviceEnumerator();
-                GVolume.CoreAudioApi.MMDevice m_ADevice = ADEnumerator.GetDefaultAudioEndpoint(GVolume.CoreAudioApi.DataFlow.Render, GVolume.CoreAudioApi.Role.Multimedia);
+                NAudio.CoreAudioApi.MMDeviceEnumerator ADEnumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
+                NAudio.CoreAudioApi.MMDevice m_ADevice = ADEnumerator.GetDefaultAudioEndpoint(NAudio.CoreAudioApi.DataFlow.Render, NAudio.CoreAudioApi.Role.Multimedia);
                 if (m_ADevice != null)
                 {
                     fPeakResult = m_ADevice.AudioMeterInformation.MasterPeakValue;

@@ -1,6 +1,5 @@
 using System;
 
-using Environment;
 
 namespace LedLib2
 {
@@ -27,6 +26,7 @@ namespace LedLib2
         IT8688 = 3,
         IT8295 = 4,
         IT8297 = 5,
+        UNKNOWN = Unknown,
     }
 
     // 燈光速度類型: 快速 / 正常 / 減速 / 未知
@@ -76,6 +76,7 @@ namespace LedLib2
         Mcu_IT7236 = 1,
         Mcu_IT8295 = 2,
         Mcu_IT8297 = 3,
+        DDR4_AFTER = Mcu_Unknown,
     }
 
 
@@ -105,6 +106,7 @@ namespace LedLib2
         A_B450 = 105,           //  [1.0.0.149] add for B450
         A_X570 = 106,           //  [1.0.2.18] add for X570
         A_X599 = 107,
+        UNKONWN_RIPLEY = UnknownMB,
     }
 
     //  [1.0.2.8] Current Monochrome platform
@@ -124,6 +126,7 @@ namespace LedLib2
         I_Z390_Mono_PCH = 7,    
         I_Z390_Mono_IT8688 = 8, 
         I_B365_Mono = 9,        
+        UNKNOW = Unknow,
     }
 
     public enum LedArrayMode
@@ -466,5 +469,86 @@ namespace LedLib2
         Monitor_Mode1 = 46,
         Monitor_Mode2 = 47,
         VGA_RADIATE = 48,
+    }
+}
+
+namespace LedLib2
+{
+    // Effect codes that PeripheralDeviceManagement.SetLEDEffect2 reads as UleLightingEffectModes.
+    public enum UleDeviceEffects
+    {
+        Static = 1,
+        Breathing = 2,
+        Flash = 3,
+        DFlash = 4,
+        ColorCycle = 5,
+        ColorStrip = 6,
+    }
+
+    public enum EM_PDM_Ctrl_Effect
+    {
+        Off = 0,
+        Static = 1,
+        Breath = 2,
+        Flash = 3,
+        DFlash = 4,
+        Cycle = 5,
+        Wave = 6,
+    }
+
+    public enum LedDev_DRam : uint
+    {
+        MASTER_MODE_FIX = 1,
+        MASTER_MODE_BREATH = 2,
+        MASTER_MODE_FLASH = 3,
+        MASTER_MODE_DF_FLASH = 4,
+        MASTER_MODE_CCYCLE = 5,
+    }
+
+    public enum LedDev_HDD : uint
+    {
+        STILL_MODE = 1,
+    }
+
+    // siv pid of the first board with an IT8295.
+    public enum EM_PID : uint
+    {
+        I_B360_GAMING_X = 2,
+    }
+
+    // column of LEDTiming.PluseTiming
+    public enum PluseTimeKind
+    {
+        Pluse = 0,
+    }
+
+    // columns of LEDTiming.FlashTiming: on time, one flash period, pause
+    public enum FlashTimeKind
+    {
+        Flash = 0,
+        Period = 1,
+        Stop = 2,
+    }
+
+    // columns of LEDTiming.DFlashTiming
+    public enum DFlashTimeKind
+    {
+        Flash = 0,
+        Period = 1,
+        Stop = 2,
+    }
+
+    // LED function types of the IT7236 boards (LedFuncType)
+    public enum MonocFuncType : uint
+    {
+        LED_V4_BASIC = 5,
+        LED_V4_ADVANCED = 9,
+        LED_V4_OC = 9,
+    }
+
+    public enum LED_FUNC_TYPE : uint
+    {
+        TYPE_HEADER2_ONLY = 5,
+        TYPE_FOUR_PHD1 = 8,
     }
 }

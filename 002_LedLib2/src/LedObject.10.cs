@@ -9,25 +9,12 @@ using System.Windows;
 #endregion
 #region local using directive
 using System.Drawing;
-using Norrano.EasyTune.Library;
-using Norrano.EnvironmentControl.Library;
-using Norrano.Engine;
-using Norrano.Engine.EasyTune;
-using Norrano.Engine.EnvironmentControl;
-using Norrano.EasyTune.Common;
-using Norrano.EnvironmentControl.Common;
-using GBTraySrv;
 using System.Management.Instrumentation;
 using System.Timers;
 using Norrano;
-using EnvironmentMonitor;
-using EnvironmentMonitor.Engine;
-using Norrano.ULightingEffects.Framework;
-using Norrano.ULightingEffects.Types;
 using Norrano.ULightingEffects;
 using Norrano.ULightingEffects.Devices;
 using LedUsbDongle;
-using LedLib2.CM;
 #endregion
 namespace LedLib2
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using LedUsbDongle;
 using System.Timers;
 using System.Management;
-using LogFileLib;
 using LedLib2.LED_V4;
 using MODAPI;
 using System.Drawing.Drawing2D;

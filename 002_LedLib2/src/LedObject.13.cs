@@ -2,7 +2,6 @@ using System.Threading;
 using Norrano;
 using Norrano.ULightingEffects.Devices;
 using Norrano.ULightingEffects;
-using Norrano.ULightingEffects.Enums;
 using LedUsbDongle;
 
 using LedLib2.IT8297;

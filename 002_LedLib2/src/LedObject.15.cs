@@ -11,14 +11,11 @@ using Norrano.ULightingEffects.Devices;
 using LedLib2.IT8295;
 using LedLib2.IT8297;
 using LedLib2.LED_V4;
-using MODX;
-using ENEServ;
 using LedLib2.TalmeLin;
 using LedLib2.GBPeripheralsLedAPI;
 using LedLib2.ZalleRaLedDevice;
 using LedLib2.GarleLixLedDevice;
 using LedLib2.BrinoNo;
-using GvFunLib;
 using LedUsbDongle;
 
 namespace LedLib2

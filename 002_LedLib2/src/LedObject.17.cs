@@ -7,67 +7,6 @@ namespace LedLib2
 {
     public partial class LedObject
     {
-        internal const uint ERROR_INVALID_OPERATION = 4317u;
-
-        /// <summary>
-        /// The number of pin headers, 1 or 2. It selects the MCU index and the pinHeader_/defPH_
-        /// fields used for calibration. Any other value makes calibration and restore do nothing.
-        /// </summary>
-        private int NumOfPH = 0;
-
-        /// <summary>
-        /// The colour the load timer last applied, compared with sGreen, sBlue and sRed to detect a
-        /// band change.
-        /// </summary>
-        private uint hwmColorNow;
-        private bool bSetHalfAuto = false;
-
-        private LedLib2.IT8295.MCU_8295 mcu8295;
-
-        private LedLib2.IT8297.MCU_8297 mcu8297;
-
-        private LedLib2.condition.ConditionClass condiObj;
-
-        private LedLib2.ZalleRaLedDevice.FENROTORLedDevCtrlObject fenrotor_ldev_obj;
-
-        private LedLib2.GarleLixLedDevice.CMLedDevCtrlObject cm_ldev_obj;
-
-        private LedLib2.BrinoNo.CRLedDevCtrlObject cr_ldev_obj;
-
-        private LedLib2.GBPeripheralsLedAPI.GBLedPeripherals gb_led_periphs;
-
-        private LedLib2.IT8297.LEDBox_8297 fanboxObj;
-
-        private uint sRed;
-
-        private uint sBlue;
-
-        private uint sGreen;
-
-        private List<LedLib2.LED_V4.MCU> lstMcu;
-
-        private DivisState EasyState;
-
-        public bool bSyncFenrotorLedDevs { get; set; }
-        public bool bSyncCMLedDevs { get; set; }
-        public bool bSyncCRLedDevs { get; set; }
-
-        private LedLib2.LED_V4.PinHeader pinHeader_50_D1;
-
-        private LedLib2.LED_V4.PinHeader pinHeader_58_D0;
-
-        private LedLib2.LED_V4.PinHeader pinHeader_58_D1;
-
-        /// <summary>
-        /// Default calibration values, restored by RestorePinHeaderDefault. The pinHeader_* fields
-        /// above hold the values applied by RGB_Calibration.
-        /// </summary>
-        private LED_V4.PinHeader defPH_50_D1;
-
-        private LED_V4.PinHeader defPH_58_D0;
-
-        private LED_V4.PinHeader defPH_58_D1;
-
         /// <summary>
         /// Mirrors a mode and colour to G.Skill KM780 and MX780 devices. LedMode.Unknown means
         /// colour only, with no mode change. If bSetColor is false, the current DivColor is sent

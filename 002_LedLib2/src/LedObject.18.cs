@@ -33,7 +33,7 @@ namespace LedLib2
         protected virtual void OnScanPeripheralNotify(ScanPeripheralEventArgs e)
         {
             EventHandler<ScanPeripheralEventArgs> handler =
-                this.ax;
+                this.ScanPeripheralNotify;
 
             // Event will be null if there are no subscribers
             if (handler != null)

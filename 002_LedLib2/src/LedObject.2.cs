@@ -4,32 +4,17 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.ServiceProcess;
 
-using Norrano.Engine;
-using Norrano.Engine.EasyTune;
-using Norrano.Engine.EnvironmentControl;
-using Norrano.EasyTune.Common;
-using Norrano.EnvironmentControl.Common;
 using LedLib2;
 using Norrano;
-using System.Windows.Threading;
 using Norrano.ULightingEffects;
-using Norrano.ULightingEffects.AUSE;
 using Norrano.ULightingEffects.Devices;
-using Norrano.ULightingEffects.DeviceManager;
 using LedLib2.IT8295;
-using LedLib2.IT8295.MB;
-using MONOCDLL;
 using LedLib2.IT8297;
 using LedUsbDongle;
-using System.Windows.Controls.Primitives;
-using MODAPI.Devices.CPU;
-using AACDDR;
-using GVolume;
 using System.Windows;
 using System.Management;
 using Microsoft.Win32;
 using System.Runtime.Hosting;
-using LedLib2.IT8295.MB.H310M_H_2;
 
 namespace LedLib2
 {
@@ -598,7 +583,7 @@ namespace LedLib2
                                 // from single flash: six flash times minus five stop times. With a
                                 // flash time of 500 and a stop time of 100 this gives 3000 - 500 =
                                 // 2500 ms.
-                                _iTimerInterval = LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Flash] * 6 - LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Stop] * 5;
+                                _iTimerInterval = LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Stop] * 6 - LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Flash] * 5;
                                 if (!SyncTimer2.Enabled)
                                 {
                                     SyncTimer2.Interval = _iTimerInterval;

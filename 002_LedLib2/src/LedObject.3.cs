@@ -10,20 +10,12 @@ using LedLib2.IT8295;
 using LedLib2.IT8297;
 using System.Threading;
 using System.Drawing;
-using AACDDR;
-using Norrano.EnvironmentControl.Common.CommonUtiilites;
-using Norrano.EnvironmentControl.Common.Event;
-using Norrano.Engine;
-using System.Windows.Media;
 using System.Windows;
 using System.Management;
 using System.IO.MemoryMappedFiles;
 using System.CodeDom;
-using Norrano.EasyTune.Common;
 using static LedLib2.IT8297.MCU_8297;
 using System.Timers;
-using Norrano.Engine.EnvironmentControl.Common.CommonUtiilites.MemeoryMappedFileSystem;
-using GVolume;
 using LedLib2.LED_V4;
 
 namespace LedLib2

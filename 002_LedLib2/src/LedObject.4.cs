@@ -20,9 +20,6 @@ namespace LedLib2
     using Norrano.ULightingEffects.Devices;
     using monocled;
 
-    using EasyTune = Norrano.Engine.EasyTune;
-    using ENVCtrl = Norrano.Engine.EnvironmentControl;
-    using Update = Norrano.Update;
     #endregion 
 
     public partial class LedObject

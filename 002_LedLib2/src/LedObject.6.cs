@@ -1,10 +1,6 @@
 using System;
 using System.Threading;
 using System.IO;
-using Norrano.Engine;
-using Norrano.EasyTune.Common;
-using Norrano.EnvironmentControl.Common;
-using Monoc;
 using Norrano;
 using Norrano.ULightingEffects;
 
@@ -80,7 +76,7 @@ namespace LedLib2
             if (this.bSyncRAM)
             {
                 bool bAddRam = true;
-                switch (this.ram_led_obj.Manufacturer)
+                switch ((RAMLed.RAM_Manufacturer)this.ram_led_obj.Manufacturer)
                 {
                     case RAMLed.RAM_Manufacturer.Kingston:
                         lstExtLedDev.Add(
@@ -930,7 +926,7 @@ namespace LedLib2
         private void SaveDefault()
         {
             uint iRtnCode = 0;
-            McuGetInfo McuInfo;
+            LED_V4.MCU McuInfo;
             int BSPValue = -1;
             int FSPValue = -1;
             int AutoValue = -1;

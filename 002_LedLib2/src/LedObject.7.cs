@@ -9,20 +9,13 @@ using System.Windows;
 using System.Xml;
 using System.Diagnostics.Eventing.Reader;
 using System.Drawing;
-using Norrano.OverDriveNTCommon;
 using Norrano.ULightingEffects.Devices;
-using Norrano.ULightingEffects.Services;
-using Norrano.ULightingEffects.LplCtrlUnit.Model;
-using Norrano.ULightingEffects.LplCtrlUnit.Utilities;
-using Norrano.ULightingEffects.LplCtrlUnit.Region;
-using Norrano.ULightingEffects.Common.Common;
 using LedUsbDongle;
 using LedLib2.IT8295;
 using LedLib2.IT8297;
 using LedLib2.LED_V4;
 using LedLib2.H2Ram;
 using LedLib2.GBPeripheralsLedAPI;
-using Norrano.ULightingEffects.AppCtrlUnit.Boxes;
 
 namespace LedLib2
 {
@@ -181,8 +174,8 @@ namespace LedLib2
                 LogFile.wrLog("[msg_348]: Initial ram_led_obj start.", false);
                 ram_led_obj = new PeripheralDeviceManagement();
 
-                LedConverter.To(lstRamInfo, out ldataRamInfo);
-                ram_led_obj.RAM_LED_Object(CurrentPath, spddumpXml, ldataRamInfo, mcuType, uIT8295_FwVer, MB_Id, bIsX299_SKX);
+                LedConverter.To(lstRamInfo, ref ldataRamInfo);
+                ram_led_obj.RAM_LED_Object(CurrentPath, spddumpXml, ldataRamInfo, (UleMcuTypes)mcuType, uIT8295_FwVer, (UleMBIdentifyNumber)MB_Id, bIsX299_SKX);
                 if (ram_led_obj.IsSupported)
                 {
                     this.DDR_Manufacturer = ram_led_obj.szManufacturer;
@@ -219,7 +212,7 @@ namespace LedLib2
 
                         List<UleRamModuleInformation> lstRamUaseInfo = new List<UleRamModuleInformation>();
 
-                        LedConverter.To(lstRamInfo, out lstRamUaseInfo);
+                        LedConverter.To(lstRamInfo, ref lstRamUaseInfo);
 
                         McuOnMB mcuType = McuOnMB.Mcu_Unknown;
 
@@ -235,7 +228,7 @@ namespace LedLib2
                         LogFile.wrLog("[msg_348]: Initial ram_led_obj start.", false);
                         ram_led_obj = new PeripheralDeviceManagement();
 
-                        ram_led_obj.RAM_LED_Object(CurrentPath, spddumpXml, lstRamUaseInfo, mcuType, uIT8295_FwVer, MB_Id, bIsX299_SKX);
+                        ram_led_obj.RAM_LED_Object(CurrentPath, spddumpXml, lstRamUaseInfo, (UleMcuTypes)mcuType, uIT8295_FwVer, (UleMBIdentifyNumber)MB_Id, bIsX299_SKX);
 
                         if (ram_led_obj.IsSupported)
                         {

@@ -739,7 +739,7 @@ namespace LedLib2
 
                             if ((pcie_md2_card_ldev_obj != null) && (pcie_md2_card_ldev_obj.bCanControl))
                             {
-                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Norrano.ULightingEffects.Devices.Peripheral_LedMode.Static, -1, -1, -1, -1, -1, true);
+                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Peripheral_LedMode.Static, -1, -1, -1, -1, -1, true);
                             }
                         }
                         break;
@@ -776,7 +776,7 @@ namespace LedLib2
 
                             if ((pcie_md2_card_ldev_obj != null) && (pcie_md2_card_ldev_obj.bCanControl))
                             {
-                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Norrano.ULightingEffects.Devices.Peripheral_LedMode.Pulse, -1, -1, -1, -1, -1, true);
+                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Peripheral_LedMode.Pulse, -1, -1, -1, -1, -1, true);
                             }
                         }
                         break;
@@ -833,7 +833,7 @@ namespace LedLib2
 
                             if ((pcie_md2_card_ldev_obj != null) && (pcie_md2_card_ldev_obj.bCanControl))
                             {
-                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Norrano.ULightingEffects.Devices.Peripheral_LedMode.ColorCycle, -1, -1, -1, -1, -1, true);
+                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Peripheral_LedMode.ColorCycle, -1, -1, -1, -1, -1, true);
                             }
                         }
                         break;
@@ -862,7 +862,7 @@ namespace LedLib2
 
                             if ((pcie_md2_card_ldev_obj != null) && (pcie_md2_card_ldev_obj.bCanControl))
                             {
-                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Norrano.ULightingEffects.Devices.Peripheral_LedMode.Flash, -1, -1, -1, -1, -1, true);
+                                uRes = pcie_md2_card_ldev_obj.SetLedEffect(Peripheral_LedMode.Flash, -1, -1, -1, -1, -1, true);
                             }
                         }
                         break;
@@ -891,7 +891,7 @@ namespace LedLib2
 
                         if ((pcie_md2_card_ldev_obj != null) && (pcie_md2_card_ldev_obj.bCanControl))
                         {
-                            uRes = pcie_md2_card_ldev_obj.SetLedEffect(Norrano.ULightingEffects.Devices.Peripheral_LedMode.Static, -1, -1, -1, -1, -1, true);
+                            uRes = pcie_md2_card_ldev_obj.SetLedEffect(Peripheral_LedMode.Static, -1, -1, -1, -1, -1, true);
                         }
                         break;
 

@@ -3,30 +3,9 @@ using System.Management;
 using System.Threading;
 
 using Microsoft.Win32;
-using Norrano.Engine;
-using Norrano.Engine.CommonLib;
-using Norrano.Engine.EasyTune;
-using Norrano.Engine.EasyTune.Model;
-using Norrano.Engine.EnvironmentControl;
-using Norrano.Engine.Service.EasyTuneService;
-using Norrano.Engine.Service.EnvironmentControlService;
-using Norrano.Environment.Common.Enumeration;
-using Norrano.Environment.Common.DataModule;
 
-using EasyTune = Norrano.Engine.EasyTune.Model;
-using EnvironmentControl = Norrano.Engine.EnvironmentControl.Model;
 using Norrano.ULightingEffects;
-using Norrano.ULightingEffects.Profiles;
 using Norrano.ULightingEffects.Devices;
-using Norrano.ULightingEffects.Effects;
-using Norrano.ULightingEffects.Effects.Audio;
-using Norrano.ULightingEffects.Effects.Common;
-using Norrano.ULightingEffects.Effects.Monitor;
-using Norrano.ULightingEffects.Effects.Screen;
-using Norrano.ULightingEffects.Effects.Simple;
-using Norrano.ULightingEffects.Effects.Wave;
-using Norrano.ULightingEffects.Effects.Music;
-using Norrano.ULightingEffects.Effects.Color;
 
 namespace LedLib2
 {
@@ -184,7 +163,7 @@ namespace LedLib2
                                     // uResult from memory is overwritten by the controller result
                                     // below. Only the motherboard controller's status reaches the
                                     // caller.
-                                    uResult = this.ram_led_obj.SetLEDEffect2((uint)LedDev_DRam.MASTER_MODE_FIX, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
+                                    uResult = this.ram_led_obj.SetLEDEffect2((int)LedDev_DRam.MASTER_MODE_FIX, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
                                 }
 
                                 if (this.aor_md2_ssd != null && this.aor_md2_ssd.bDevExist == true)
@@ -199,7 +178,7 @@ namespace LedLib2
 
                                 if (this.pdmDisk != null && this.pdmDisk.IsSupported)
                                 {
-                                    this.pdmDisk.SetLEDEffect2((uint)LedDev_HDD.STILL_MODE, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
+                                    this.pdmDisk.SetLEDEffect2((int)LedDev_HDD.STILL_MODE, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
                                 }
 
                                 uResult = mcu8297.SetLedEffect(IT8297.LMode_8297.Static, _LedColor, -1, _iBrightness, -1, true);
@@ -217,7 +196,7 @@ namespace LedLib2
                                         if (this.ram_led_obj.IsRealTimeControl == false)
                                         {
                                             uResult = this.ram_led_obj.SetLEDEffect2(
-                                                (uint)LedDev_DRam.MASTER_MODE_BREATH,
+                                                (int)LedDev_DRam.MASTER_MODE_BREATH,
                                                 _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                         }
                                     }
@@ -242,7 +221,7 @@ namespace LedLib2
                                         if (this.ram_led_obj.IsRealTimeControl == false)
                                         {
                                             uResult = this.ram_led_obj.SetLEDEffect2(
-                                                (uint)LedDev_DRam.MASTER_MODE_FLASH,
+                                                (int)LedDev_DRam.MASTER_MODE_FLASH,
                                                 _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                         }
                                     }
@@ -265,7 +244,7 @@ namespace LedLib2
                                         if (this.ram_led_obj.IsRealTimeControl == false)
                                         {
                                             uResult = this.ram_led_obj.SetLEDEffect2(
-                                                (uint)LedDev_DRam.MASTER_MODE_DF_FLASH,
+                                                (int)LedDev_DRam.MASTER_MODE_DF_FLASH,
                                                 _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                         }
                                     }
@@ -286,7 +265,7 @@ namespace LedLib2
                                         if (this.ram_led_obj.IsRealTimeControl == false)
                                         {
                                             uResult = this.ram_led_obj.SetLEDEffect2(
-                                                (uint)LedDev_DRam.MASTER_MODE_CCYCLE,
+                                                (int)LedDev_DRam.MASTER_MODE_CCYCLE,
                                                 _LedColor, _iSpeed_Lv, _iBrightness, true, true);
                                         }
                                     }
@@ -608,7 +587,7 @@ namespace LedLib2
 
                         if (this.ram_led_obj != null)
                         {
-                            uResult = this.ram_led_obj.SetLEDEffect2((uint)LedDev_DRam.MASTER_MODE_FIX, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
+                            uResult = this.ram_led_obj.SetLEDEffect2((int)LedDev_DRam.MASTER_MODE_FIX, _LedColor, _iSpeed_Lv, _iBrightness, true, true);
                         }
                         
                         if (this.aor_md2_ssd != null && this.aor_md2_ssd.bDevExist == true)
@@ -631,7 +610,7 @@ namespace LedLib2
                                 if (this.ram_led_obj.IsRealTimeControl == false)
                                 {
                                     uResult = this.ram_led_obj.SetLEDEffect2(
-                                        (uint)LedDev_DRam.MASTER_MODE_BREATH,
+                                        (int)LedDev_DRam.MASTER_MODE_BREATH,
                                         _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                 }
                             }
@@ -652,7 +631,7 @@ namespace LedLib2
                                 if (this.ram_led_obj.IsRealTimeControl == false)
                                 {
                                     uResult = this.ram_led_obj.SetLEDEffect2(
-                                        (uint)LedDev_DRam.MASTER_MODE_FLASH,
+                                        (int)LedDev_DRam.MASTER_MODE_FLASH,
                                         _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                 }
                             }
@@ -673,7 +652,7 @@ namespace LedLib2
                                 if (this.ram_led_obj.IsRealTimeControl == false)
                                 {
                                     uResult = this.ram_led_obj.SetLEDEffect2(
-                                        (uint)LedDev_DRam.MASTER_MODE_DF_FLASH,
+                                        (int)LedDev_DRam.MASTER_MODE_DF_FLASH,
                                         _LedColor, _iSpeed_Lv, _iBrightness, false, true);
                                 }
                             }
@@ -694,7 +673,7 @@ namespace LedLib2
                                 if (this.ram_led_obj.IsRealTimeControl == false)
                                 {
                                     uResult = this.ram_led_obj.SetLEDEffect2(
-                                        (uint)LedDev_DRam.MASTER_MODE_CCYCLE,
+                                        (int)LedDev_DRam.MASTER_MODE_CCYCLE,
                                         _LedColor, _iSpeed_Lv, _iBrightness, true, true);
                                 }
                             }

@@ -23,8 +23,6 @@ using System.ServiceProcess;
 using LedLib2.condition;
 using monocled;
 using System.Management;
-using LedUsbController;
-using LedLib2.Terrans;
 using System.Drawing;
 using System.Timers;
 
@@ -372,9 +370,9 @@ namespace LedLib2
             // Cuts the assembly path back to its folder, keeping the trailing backslash, so the
             // log, spddump, sp.xml, vdt.xml and SceneTest.xml paths below resolve next to this
             // assembly and not against the process working directory. If the path held no
-            // backslash, LastIndexOf gives -1 and Substring(0, 0) leaves an empty prefix, so the
-            // files would be looked up relative to the working directory.
-            int i = CurrentPath.LastIndexOf('\\');
+            // separator ('\\' or '/'), LastIndexOfAny gives -1 and Substring(0, 0) leaves an empty
+            // prefix, so the files would be looked up relative to the working directory.
+            int i = CurrentPath.LastIndexOfAny(new char[] { '\\', '/' });
             CurrentPath = CurrentPath.Substring(0, i + 1);
             // The log path has to be set before the first wrLog call; otherwise the constructor's
             // early messages would go to whatever file LogFile held before.

@@ -42,7 +42,8 @@ namespace LedLib2
         NotSupported = 0,
         SevenColors = 1,
         TrueColor_V1 = 2,
-        TrueColor_V2 = 3
+        TrueColor_V2 = 3,
+        VLED_DUAL_COLOR = 4
     }
 
     /// <summary>

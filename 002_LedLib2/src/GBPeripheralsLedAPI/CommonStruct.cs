@@ -28,6 +28,7 @@ namespace LedLib2.GBPeripheralsLedAPI
 	    DEVICE_K_XK700_105K	= 0x2002,
         DEVICE_K_XK700_106K = 0x2003,
         DEVICE_K_XK700_109K = 0x2004,
+        DEVICE_K_XK700_104K2 = 0x2005,
 	    /// <summary>
 	    /// Keyboard layouts step by 0x10 per model (XK700 0x200x, K7 0x201x, K9 0x202x) and the low
 	    /// digit picks the key count.
@@ -89,7 +90,9 @@ namespace LedLib2.GBPeripheralsLedAPI
         TYPE_ATC800_WAVE                =   8,
         TYPE_ATC800_RADIATE             =   9,
         TYPE_ATC800_RAINBOW_LOOP        =   10,
-        TYPE_ATC800_3_COLOR_CYCLINGS    =   11
+        TYPE_ATC800_3_COLOR_CYCLINGS    =   11,
+        TYPE_ATC800_3_HYBRID_CYCLINGS   =   12,
+        PER_FAN_CYCLINGS                =   13
     }
 
     /// <summary>
@@ -134,6 +137,7 @@ namespace LedLib2.GBPeripheralsLedAPI
         RUNNING 			= 0x0009,  // The LED will refresh color return to source every one second.
         MUSIC 				= 0x000a,
         REAL_TIME			= 0x0014, // mouse only
+        CONSISTENT_CLR      = STATIC,
     }
 
     /// <summary>

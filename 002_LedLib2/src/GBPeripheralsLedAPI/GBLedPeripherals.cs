@@ -549,7 +549,7 @@ namespace LedLib2.GBPeripheralsLedAPI
         /// The timings come from GetSpeedTiming, which reads curSetting.nType, so nType must be
         /// assigned first, as it is on the next line.
         /// </summary>
-        public GVLED_RESULT SetPphsEffect(GB_LED_PERIPHERALS pph, PERIPHERAL_LED_MODE mode, UInt32 color, int sp, int bright, bool bPatchPulseTiming=true)
+        public GVLED_RESULT SetPphsEffect(GB_LED_PERIPHERALS pph, PERIPHERAL_LED_MODE mode, UInt32 color, int sp = -1, int bright = -1, bool bPatchPulseTiming=true)
         {
             GVLED_RESULT rVal = GVLED_RESULT.GV_LED_API_OK;
             UInt32 t1 = 0, t2 = 0, t3 = 0;
@@ -1447,7 +1447,7 @@ namespace LedLib2.GBPeripheralsLedAPI
         /// Sets every LED to black. curSetting is replaced before the init check, so the shared
         /// setting is reset even when the method then returns FAIL.
         /// </summary>
-        public GVLED_RESULT DarkOff(GB_LED_PERIPHERALS pph)
+        public GVLED_RESULT DarkOff(GB_LED_PERIPHERALS pph = GB_LED_PERIPHERALS.DEVICE_ALL)
         {
             GVLED_RESULT rVal = GVLED_RESULT.GV_LED_API_OK;
             GVLED_VCFG_N20 cfgN20 = new GVLED_VCFG_N20();

@@ -36,6 +36,7 @@ namespace LedLib2.IT8295
         Transition                     = 8,
         Demo                           = 9,
         Wave                           = 10,
+        TimerWave                      = Wave,
         StarSlide                      = 11,
         Meteor                         = 12,
         Shaking                        = 13,

@@ -11,13 +11,10 @@ using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Timers;
-using Norrano.LedControl.EasyTune;
 using LedLib2.LED_V4;
 
-using ELMON_INT_GUI;
 using MODAPI;
 
-using _MCU_NVRAM_LIB_;
 
 #pragma warning disable IDE1006 // 命名樣式
 

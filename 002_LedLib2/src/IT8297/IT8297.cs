@@ -123,33 +123,34 @@ namespace LedLib2.IT8297
     }
     
     /// <summary>
-    /// Pack=1 with explicit offsets gives a fixed 64-byte report: ProductString takes 28 bytes from
+    /// Pack=1 in field order gives a fixed 64-byte report (sequential, since a 64-bit runtime refuses the
+    /// array reference at the unaligned explicit offset 12): ProductString takes 28 bytes from
     /// 12 to 39 and Reserve1 ends at 63.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit, Pack=1)]  
+    [StructLayout(LayoutKind.Sequential, Pack=1)]  
     public struct IT8297_Info
     {
-        [FieldOffset(0)]   public byte ReportId;
-        [FieldOffset(1)]   public byte Product;                       // MB:1 / LB:2
-        [FieldOffset(2)]   public byte DeviceNum;
-        [FieldOffset(3)]   public byte TotalLED;	                  // T values for MB,    Led count for LEDBox
-        [FieldOffset(4)]   public uint FW_Ver;	                      // 4 byte Value
-        [FieldOffset(8)]   public ushort Strip_Ctrl_Length0;          // T will Set I2C Burst Read/write length 1-14
-        [FieldOffset(10)]  public ushort Reserve0;                    // T: Channel 2 = Reserved
+        /* 0 */   public byte ReportId;
+        /* 1 */   public byte Product;                       // MB:1 / LB:2
+        /* 2 */   public byte DeviceNum;
+        /* 3 */   public byte TotalLED;	                  // T values for MB,    Led count for LEDBox
+        /* 4 */   public uint FW_Ver;	                      // 4 byte Value
+        /* 8 */   public ushort Strip_Ctrl_Length0;          // T will Set I2C Burst Read/write length 1-14
+        /* 10 */  public ushort Reserve0;                    // T: Channel 2 = Reserved
         /// <summary>
         /// ByValArray needs exactly 28 bytes; a shorter array passed in will not marshal.
         /// </summary>
-        [FieldOffset(12)]  [MarshalAs(UnmanagedType.ByValArray, SizeConst = 28)] public byte[] ProductString;
+        /* 12 */  [MarshalAs(UnmanagedType.ByValArray, SizeConst = 28)] public byte[] ProductString;
         /// <summary>
         /// Offsets run CalStrip3 at 40 and then strips 0, 1, 2, so the field order here is not
         /// numeric.
         /// </summary>
-        [FieldOffset(40)]  public uint CalStrip3;          // T!!!
-        [FieldOffset(44)]  public uint CalStrip0;          // base on my machine
-        [FieldOffset(48)]  public uint CalStrip1;
-        [FieldOffset(52)]  public uint CalStrip2;
-        [FieldOffset(56)]  public uint ChipId;
-        [FieldOffset(60)]  public uint Reserve1;
+        /* 40 */  public uint CalStrip3;          // T!!!
+        /* 44 */  public uint CalStrip0;          // base on my machine
+        /* 48 */  public uint CalStrip1;
+        /* 52 */  public uint CalStrip2;
+        /* 56 */  public uint ChipId;
+        /* 60 */  public uint Reserve1;
     }
 
     /// <summary>

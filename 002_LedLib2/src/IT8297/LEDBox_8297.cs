@@ -127,8 +127,8 @@ namespace LedLib2.IT8297
         private Thread UpdateFrameThd_1;
 
         //== Duplicated resolve for error 0x1d.
-        private ModeParam paramStrip0 = null;
-        private ModeParam paramStrip1 = null;
+        private ModeParam paramStrip0 = default(ModeParam);
+        private ModeParam paramStrip1 = default(ModeParam);
         private DLEDObject digit_strip0 = null;
         private DLEDObject digit_strip1 = null;
 
@@ -496,7 +496,7 @@ namespace LedLib2.IT8297
             return _return;
         }
 
-        public uint SetLedEffect(LMode_8297 mode, int iColor, int speed_Lv, int Brightness_Lv, bool bApplyNow = false)
+        public uint SetLedEffect(LMode_8297 mode, int iColor, int speed_Lv = -1, int Brightness_Lv = -1, bool bApplyNow = false)
         {
             uint _return = 0;
 

@@ -646,7 +646,7 @@ namespace LedLib2.LED_V4
         {
             return def_LEDDT3R_LB;
         }
-        public void Start(bool bStart)
+        public void Start(bool bStart = true)
         {
 
             if (bStart)
@@ -1823,7 +1823,7 @@ namespace LedLib2.LED_V4
         /// <param name="cEnd"></param>
         /// <param name="iTime"></param>
         /// <returns></returns>
-        public UInt32 Set_Mcu_HalfAutoMix(bool bSetMode, Color cStart, Color cEnd, int iTime)
+        public UInt32 Set_Mcu_HalfAutoMix(bool bSetMode, Color cStart, Color cEnd, int iTime = 1)
         {
 
             UInt32 iStatus = 0;
@@ -1898,7 +1898,7 @@ namespace LedLib2.LED_V4
         /// <param name="cEnd"></param>
         /// <param name="iTime">100ms</param>
         /// <returns></returns>
-        public UInt32 Set_Mcu_HalfAutoMix2(Color cStart, Color cEnd, int iTime)
+        public UInt32 Set_Mcu_HalfAutoMix2(Color cStart, Color cEnd, int iTime = 1)
         {
             UInt32 iStatus = 0;
 

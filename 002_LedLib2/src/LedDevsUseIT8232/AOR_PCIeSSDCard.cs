@@ -1,4 +1,3 @@
-using Norrano.ULightingEffects.SSD;
 
 namespace LedLib2.LedDevsUseIT8232
 {

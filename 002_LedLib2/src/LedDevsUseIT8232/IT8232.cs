@@ -1,4 +1,3 @@
-using Norrano.ULightingEffects.SSD;
 using LedLib2.LED_V4;
 using System;
 using System.Runtime.InteropServices;

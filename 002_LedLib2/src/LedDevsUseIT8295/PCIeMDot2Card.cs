@@ -1,10 +1,6 @@
 using System;
-using Norrano.MagicMonitor;
-using AACDDR;
 using System.Management;
-using Norrano.Engine.EasyTune;
-using Norrano.Common;
-using Norrano.Engine.EasyTune.AlgorithmHelper;
+using Norrano.ULightingEffects.Devices;
 
 namespace LedLib2.LedDevsUseIT8295
 {
@@ -41,8 +37,8 @@ namespace LedLib2.LedDevsUseIT8295
             // The device kind and manufacturer are fixed here, so _manufacturer only feeds
             // sManafacturer and never selects the controller.
             pphIteObj2 = new Peripherals_UseIT8295(
-                Peripheral_Device.PCIe_SSD_Card,
-                Peripheral_Manufacturer.LiteOn,
+                (Norrano.ULightingEffects.Devices.Peripheral_Device)Peripheral_Device.PCIe_SSD_Card,
+                (Norrano.ULightingEffects.Devices.Peripheral_Manufacturer)Peripheral_Manufacturer.LiteOn,
                 5,
                 false,
                 _cur_path);
@@ -65,7 +61,7 @@ namespace LedLib2.LedDevsUseIT8295
 
         public UInt32 SetLedEffect(Peripheral_LedMode LMode,
                                 int R, int G, int B,
-                                int Brig, int Speed,
+                                int Brig = -1, int Speed = -1,
                                 bool _bApply = false)
         {
             UInt32 uiRet = 0;
@@ -73,7 +69,7 @@ namespace LedLib2.LedDevsUseIT8295
             {
                 return ERROR_INVALID_OPERATION;
             }
-            uiRet = pphIteObj2.SetLedEffect(LMode, R, G, B, Brig, Speed, _bApply);
+            uiRet = pphIteObj2.SetLedEffect((Norrano.ULightingEffects.Devices.Peripheral_LedMode)LMode, R, G, B, Brig, Speed, _bApply);
             return uiRet;
         }
 

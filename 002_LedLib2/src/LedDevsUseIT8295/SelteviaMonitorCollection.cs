@@ -85,7 +85,7 @@ namespace LedLib2.LedDevsUseIT8295
 				foreach (MonitorLED item in lstMonitor)
 				{
 					// Only the last monitor's status is returned.
-					num = item.SetLedEffect(mode, iColor, speed, Brightness, -1, fApply: true);
+					num = item.SetLedEffect(mode, iColor, speed, Brightness, -1, bApplyNow: true);
 				}
 				return num;
 			}

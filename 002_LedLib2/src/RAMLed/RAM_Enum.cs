@@ -156,5 +156,12 @@ namespace LedLib2.RAMLed
         Unspecified  = 255
     };
 
+    // columns of MCU_8297.CycleTiming: period and per-step time
+    public enum en_Timing
+    {
+        Rainbow_t0 = 0,
+        Rainbow_t1 = 1,
+    }
+
     
 }

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Management;
 using System.Timers;
 
-using LedLib.Common;
-using ZalleRaLedEffects;
 
 namespace LedLib2.ZalleRaLedDevice
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Norrano.ULightingEffects.Utilities;
-using UtilityLibrary;
-using Norrano.ULightingEffects.Devices.TLVM;
+using LedLib2;
 using System.Drawing;
 using Norrano.ULightingEffects.Devices.ENE;
 using Norrano.ULightingEffects.Devices.Kingston;
@@ -669,7 +667,7 @@ namespace Norrano.ULightingEffects.Devices
             IsSupported = false;
             IsRealTimeControl = false;
             //--- Check ENE
-            this.eneDiskObj = new Norrano.ULightingEffects.Devices.ENE.DiskModule.EneDiskDevice();
+            this.eneDiskObj = new global::Norrano.ULightingEffects.Devices.ENE.DiskModule.EneDiskDevice();
             if (this.eneDiskObj.IsSupported)
             {
                 IsSupported = true;
@@ -743,7 +741,7 @@ namespace Norrano.ULightingEffects.Devices
             }
 
             //--- Check ENE
-            this.eneDeviceObj = new Norrano.ULightingEffects.Devices.ENE.MemoryModule.EneMemoryDevice(spdXml);
+            this.eneDeviceObj = new global::Norrano.ULightingEffects.Devices.ENE.MemoryModule.EneMemoryDevice(spdXml);
             if (this.eneDeviceObj.IsSupported)
             {
                 IsSupported = true;
@@ -758,7 +756,7 @@ namespace Norrano.ULightingEffects.Devices
 
 
                 //--- Check Kingston
-                this.kingstonDeviceObj = new Norrano.ULightingEffects.Devices.Kingston.MemoryModule.KingstonMemoryDevice(lstRamInfos, mon, uMcuOnMBFwVer, _bIsSkx);
+                this.kingstonDeviceObj = new global::Norrano.ULightingEffects.Devices.Kingston.MemoryModule.KingstonMemoryDevice(lstRamInfos, mon, uMcuOnMBFwVer, _bIsSkx);
                 if (this.kingstonDeviceObj.IsSupported)
                 {
                     IsSupported = true;
@@ -771,7 +769,7 @@ namespace Norrano.ULightingEffects.Devices
                     this.kingstonDeviceObj = null;
 
                     //--- Check Corsair V1.
-                    this.corsairDeviceObj = new Norrano.ULightingEffects.Devices.Corsair.MemoryModule.CorsairMemoryDevice(lstRamInfos, mon, mb_id, _bIsSkx);
+                    this.corsairDeviceObj = new global::Norrano.ULightingEffects.Devices.Corsair.MemoryModule.CorsairMemoryDevice(lstRamInfos, mon, mb_id, _bIsSkx);
                     if (this.corsairDeviceObj.IsSupported)
                     {
                         IsSupported = true;
@@ -784,7 +782,7 @@ namespace Norrano.ULightingEffects.Devices
                         this.corsairDeviceObj = null;
 
                         //--- Check Corsair V2.
-                        this.corsairDeviceObjV2 = new Norrano.ULightingEffects.Devices.Corsair.MemoryModule.CorsairMemoryDeviceV2(lstRamInfos, mon, mb_id, _bIsSkx);
+                        this.corsairDeviceObjV2 = new global::Norrano.ULightingEffects.Devices.Corsair.MemoryModule.CorsairMemoryDeviceV2(lstRamInfos, mon, mb_id, _bIsSkx);
                         if (this.corsairDeviceObjV2.IsSupported)
                         {
                             IsSupported = true;
@@ -797,7 +795,7 @@ namespace Norrano.ULightingEffects.Devices
                             this.corsairDeviceObjV2 = null;
 
                             //--- Check Galax.
-                            this.galaxDeviceObj = new Norrano.ULightingEffects.Devices.Galax.MemoryModule.GalaxMemoryDevice(lstRamInfos);
+                            this.galaxDeviceObj = new global::Norrano.ULightingEffects.Devices.Galax.MemoryModule.GalaxMemoryDevice(lstRamInfos);
                             if (this.galaxDeviceObj.IsSupported)
                             {
                                 IsSupported = true;
@@ -810,7 +808,7 @@ namespace Norrano.ULightingEffects.Devices
                                 this.galaxDeviceObj = null;
 
                                 //--- Check Ballistix.
-                                this.ballistixDeviceObj = new Norrano.ULightingEffects.Devices.Ballistix.MemoryModule.BallistixMemoryDevice();
+                                this.ballistixDeviceObj = new global::Norrano.ULightingEffects.Devices.Ballistix.MemoryModule.BallistixMemoryDevice();
                                 if (this.ballistixDeviceObj.IsSupported)
                                 {
                                     IsSupported = true;
@@ -823,7 +821,7 @@ namespace Norrano.ULightingEffects.Devices
                                     this.ballistixDeviceObj = null;
 
                                     //--- Check Patriot.
-                                    this.patriotDeviceObj = new Norrano.ULightingEffects.Devices.Patriot.MemoryModule.PatriotMemoryDevice(lstRamInfos);
+                                    this.patriotDeviceObj = new global::Norrano.ULightingEffects.Devices.Patriot.MemoryModule.PatriotMemoryDevice(lstRamInfos);
                                     if (this.patriotDeviceObj.IsSupported)
                                     {
                                         IsSupported = true;
@@ -836,7 +834,7 @@ namespace Norrano.ULightingEffects.Devices
                                         this.patriotDeviceObj = null;
 
                                         //--- Check Apacer.
-                                        this.apacerDeviceObj = new Norrano.ULightingEffects.Devices.Apacer.MemoryModule.ApacerMemoryDevice(lstRamInfos, _bIsSkx);
+                                        this.apacerDeviceObj = new global::Norrano.ULightingEffects.Devices.Apacer.MemoryModule.ApacerMemoryDevice(lstRamInfos, _bIsSkx);
                                         // IsSupported is forced false right after construction, so
                                         // this branch always ends with nothing supported.
                                         this.apacerDeviceObj.IsSupported = false;
@@ -960,7 +958,7 @@ namespace Norrano.ULightingEffects.Devices
                     {
 
                         case (int)UleLightingEffectModes.Flash:
-                        case (int)UleLightingEffectModes.Color_Cycle:
+                        case (int)UleLightingEffectModes.Cycle:
 
                             corsairDeviceObjV2.SetLedEffect(PatternMode, iColor, 0, 0);
                             break;
@@ -1105,7 +1103,7 @@ namespace Norrano.ULightingEffects.Devices
         /// <returns></returns>
         public UInt32 SetLEDEffect2(int Pattern, int iColor,
                                     int Speed, int Brightness,
-                                    Boolean bSync, Boolean bApplyNow = true)
+                                    Boolean bSync = false, Boolean bApplyNow = true)
         {
             uint iRet = 0x00;
 

@@ -1,4 +1,4 @@
-using Norrano.ULightingEffects.Utilities;
+using LedLib2;
 using System;
 using System.Collections.Generic;
 using System.Security;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MODAPI;
 using System.Drawing;
-using Norrano.ULightingEffects.Utilities;
+using LedLib2;
 
 namespace Norrano.ULightingEffects.Devices.Ballistix.MemoryModule
 {

@@ -25,3 +25,19 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
         UNKNOWN_DDR = 0xFF
     };
 }
+
+namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
+{
+    // the mode byte AACDDR_SetMode sends
+    enum EneLedMode
+    {
+        OFF = 0,
+        Still = 1,
+        Breath = 2,
+        Flash = 3,
+        Auto = 4,
+        Wave = 5,
+        DoubleFlash = 6,
+        Unspecified = 0xff
+    }
+}

@@ -342,7 +342,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             {
                 ddrType = EneDDRType.UNKNOWN_DDR;
 
-                Utilities.LogFile.wrLog("Ene.ChkSpdCondition4ID get exception:" + ex.Message, true);
+                LedLib2.LogFile.wrLog("Ene.ChkSpdCondition4ID get exception:" + ex.Message, true);
             }
             return ddrType;
         }
@@ -407,7 +407,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             catch (Exception ex)
             {
                 ddrType = EneDDRType.UNKNOWN_DDR;
-                Utilities.LogFile.wrLog("Ene.ChkSpdCondition4Name get exception:" + ex.Message, true);
+                LedLib2.LogFile.wrLog("Ene.ChkSpdCondition4Name get exception:" + ex.Message, true);
             }
             return ddrType;
         }
@@ -457,7 +457,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             // The base colour's hue and saturation are kept. Only lightness is animated, and it
             // starts at 0.5 rather than at the colour's own lightness.
             cLed = System.Drawing.Color.FromArgb((int)Convert.ToUInt32(newLedEffectConfig.LedColor));
-            Utilities.ColorUtil.RGB2HSL(cLed, out hsl_h, out hsl_s, out hsl_l);
+            LedLib2.ColorUtil.RGB2HSL(cLed, out hsl_h, out hsl_s, out hsl_l);
 
             // the delay time is balanced by a reference table 
             UInt16[] refTbl = {300, 300, 300, 300, 300, 300};
@@ -489,7 +489,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                     for (i = orgStep - 1; i > -1; i--)
                     {
                         minimumLightness -= stepRatio;
-                        cLed = Utilities.ColorUtil.HSL2RGB(hsl_h, hsl_s, minimumLightness);
+                        cLed = LedLib2.ColorUtil.HSL2RGB(hsl_h, hsl_s, minimumLightness);
 
                         EneNativeMethods.AACDDR_SetMode(1, cLed.R, cLed.G, cLed.B, 0, newLedEffectConfig.Brightness);
 
@@ -514,7 +514,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                         CancellationToken t = ts.Token;
 
                         minimumLightness += stepRatio;
-                        cLed = Utilities.ColorUtil.HSL2RGB(hsl_h, hsl_s, minimumLightness);
+                        cLed = LedLib2.ColorUtil.HSL2RGB(hsl_h, hsl_s, minimumLightness);
 
                         EneNativeMethods.AACDDR_SetMode(1, cLed.R, cLed.G, cLed.B, 0, newLedEffectConfig.Brightness);
 
@@ -552,17 +552,17 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                 // Rows of the timing tables are indexed by sp_level. SetLedEffect clamps Speed to
                 // 0–9 but stores the raw newSpeed in sp_level, so the index relies on the caller's
                 // range.
-                tmFlashBright = LEDTiming.DDR_FlashTiming[this.sp_level, 0];
-                tmFlashTotal = LEDTiming.DDR_FlashTiming[this.sp_level, 1];
-                tmFlashBreakInterval = LEDTiming.DDR_FlashTiming[this.sp_level, 2];
+                tmFlashBright = LedLib2.LEDTiming.DDR_FlashTiming[this.sp_level, 0];
+                tmFlashTotal = LedLib2.LEDTiming.DDR_FlashTiming[this.sp_level, 1];
+                tmFlashBreakInterval = LedLib2.LEDTiming.DDR_FlashTiming[this.sp_level, 2];
             }
             else
             {
                 lightCount = 2;
 
-                tmFlashBright = LEDTiming.DDR_DFlashTiming[this.sp_level, 0];
-                tmFlashTotal = LEDTiming.DDR_DFlashTiming[this.sp_level, 1];
-                tmFlashBreakInterval = LEDTiming.DDR_DFlashTiming[this.sp_level, 2];
+                tmFlashBright = LedLib2.LEDTiming.DDR_DFlashTiming[this.sp_level, 0];
+                tmFlashTotal = LedLib2.LEDTiming.DDR_DFlashTiming[this.sp_level, 1];
+                tmFlashBreakInterval = LedLib2.LEDTiming.DDR_DFlashTiming[this.sp_level, 2];
             }
 
             // This is the dark time inside one flash period: the total period minus the lit part.
@@ -619,10 +619,10 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             double out_value = 30 / tmHueOnce;
             // Only the two clamps set speed_level. Any Speed from 1 to 8 leaves it at 0, so this
             // variant uses timing row 0 or row 9 only.
-            tmSleepTime = IT8297.MCU_8297.CycleTiming[speed_level, 1] / (int)out_value;
-            tmDelayPoint = IT8297.MCU_8297.CycleTiming[speed_level, 0] - IT8297.MCU_8297.CycleTiming[speed_level, 1];
+            tmSleepTime = LedLib2.IT8297.MCU_8297.CycleTiming[speed_level, 1] / (int)out_value;
+            tmDelayPoint = LedLib2.IT8297.MCU_8297.CycleTiming[speed_level, 0] - LedLib2.IT8297.MCU_8297.CycleTiming[speed_level, 1];
 
-            Drawing.HSLObject m_hslColor = new Drawing.HSLObject();
+            LedLib2.HSLObject m_hslColor = new LedLib2.HSLObject();
             m_hslColor.Init_Obj(0, 9, tmHueOnce);
             while (true)
             {
@@ -697,10 +697,10 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             // With integer division, steps of 1, 3 and 5 give 30, 10 and 6. Each group of 30
             // degrees therefore takes about one CycleTiming period.
             double out_value = 30 / tmHueOnce;
-            tmSleepTime = IT8297.MCU_8297.CycleTiming[speed_level, 0] / (int)out_value;
+            tmSleepTime = LedLib2.IT8297.MCU_8297.CycleTiming[speed_level, 0] / (int)out_value;
             tmDelayPoint = 0;
 
-            Drawing.HSLObject m_hslColor = new Drawing.HSLObject();
+            LedLib2.HSLObject m_hslColor = new LedLib2.HSLObject();
             m_hslColor.Init_Obj(0, (uint)newLedEffectConfig.Brightness, tmHueOnce);
             while (true)
             {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Globalization;
 using System.Drawing;
 using Norrano.ULightingEffects.Metadata.SPD;
-using Norrano.ULightingEffects.Utilities;
+using LedLib2;
 
 namespace Norrano.ULightingEffects.Devices.Patriot.MemoryModule
 {

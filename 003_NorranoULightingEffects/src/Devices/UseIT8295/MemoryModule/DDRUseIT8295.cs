@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Norrano.ULightingEffects.Metadata.SPD;
-using Norrano.ULightingEffects.Utilities;
+using LedLib2;
 using System.Globalization;
 
 namespace Norrano.ULightingEffects.Devices.UseIT8295.MemoryModule
@@ -78,7 +78,7 @@ namespace Norrano.ULightingEffects.Devices.UseIT8295.MemoryModule
             return devRtnCode;
         }
 
-        public uint SetLedEffectEx(UleLightingEffectModes effectMode, int newColor, int newBrightness, int newSpeed, bool bSync,bool bApplyNow = true)
+        public uint SetLedEffectEx(UleLightingEffectModes effectMode, int newColor, int newBrightness, int newSpeed = -1, bool bSync = false,bool bApplyNow = true)
         {
             int tmpColorR = 0;
             int tmpColorG = 0;
