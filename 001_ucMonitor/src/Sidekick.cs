@@ -168,7 +168,7 @@ namespace ucMonitor
                     var mm = JsonFunc.Deserialize<MonitorModel>(classifyJson);
 
                     // Base monitors get the HDMI page and every other type the USB page; each page
-                    // is built once and reused on later switches.
+                    // is built once and refreshed when reused on later switches.
                     switch (mm.Type)
                     {
                         case MonitorType.Base:
@@ -176,6 +176,10 @@ namespace ucMonitor
                                 if (_hdmi == null)
                                 {
                                     _hdmi = new(szFolderPath, osd);
+                                }
+                                else
+                                {
+                                    _hdmi.UpdateUI(-1);
                                 }
                                 uc = _hdmi;
                                 break;
@@ -185,6 +189,10 @@ namespace ucMonitor
                                 if (_usb == null)
                                 {
                                     _usb = new(szFolderPath, osd);
+                                }
+                                else
+                                {
+                                    _usb.UpdateUI(-1);
                                 }
                                 uc = _usb;
                                 break;
@@ -271,6 +279,11 @@ namespace ucMonitor
         {
             LOGGER.LogData($"Call Register_Hotkey!!");
             HotkeyHandle = ipteHandle;
+            // A handle that comes after InitOSDThread has created the OSD is forwarded here.
+            if (osd != null && osd.IsSupport())
+            {
+                _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(178, (int)ipteHandle), out _);
+            }
         }
         public Page? Get_Setting_Page()
         {
@@ -319,8 +332,8 @@ namespace ucMonitor
                     }
                 }
 
-                // Register_Hotkey only stores the handle; it reaches the monitor here, so a handle
-                // set after this thread has run is not forwarded.
+                // A handle stored by Register_Hotkey before the OSD existed reaches the monitor
+                // here; a later one is forwarded by Register_Hotkey itself.
                 if (s.HotkeyHandle != IntPtr.Zero)
                 {
                     if (s.osd.IsSupport())

@@ -106,7 +106,7 @@ namespace ucMonitor.Helper
             return value;
         }
 
-        static public string GetCmdString(int id, int value, CMD_Order order, CMD_Action action)
+        static public string GetCmdString(int id, int value, CMD_Order order = CMD_Order.Set, CMD_Action action = CMD_Action.Normal)
         {
             return new MonitorCmd()
             {
@@ -122,7 +122,7 @@ namespace ucMonitor.Helper
         /// The combo values come from com1ID and com2ID, which only the constructor sets, not from
         /// the current ComboSelect_1 and ComboSelect_2.
         /// </summary>
-        static public string GetHotKeyCmdString(int id, LIST_ITEMS value, CMD_Order order, CMD_Action act)
+        static public string GetHotKeyCmdString(int id, LIST_ITEMS value, CMD_Order order = CMD_Order.Set, CMD_Action act = CMD_Action.Normal)
         {
             HotKeyItem item = new HotKeyItem()
             {

@@ -121,9 +121,10 @@ namespace ucMonitor.UserControls
 
             //  APP Name must be .exe type!!
             string appName = Path.GetFileName(MonitorExe.Text);
-            if (Path.GetExtension(appName) != ".exe")
+            if (!Path.GetExtension(appName).Equals(".exe", StringComparison.OrdinalIgnoreCase))
             {
                 MyMsg MsgWnd = new MyMsg(2);
+                MsgWnd.ShowDialog();
                 return;
             }
             //  check repeatly

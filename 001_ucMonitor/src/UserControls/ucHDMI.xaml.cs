@@ -109,6 +109,8 @@ namespace ucMonitor.UserControls
 
             SortStringList();
 
+            // Loaded runs on every page switch; removing first keeps a single Tick handler.
+            NoteTimer.Tick -= NoteTimer_Tick;
             NoteTimer.Tick += NoteTimer_Tick;
             NoteTimer.Interval = new TimeSpan(0, 0, 0, 5);
             NoteTimer.Start();
@@ -122,7 +124,7 @@ namespace ucMonitor.UserControls
             }
         }
 
-        private void UpdateUI(int id)
+        internal void UpdateUI(int id)
         {
             if (osd.IsSupport())
             {

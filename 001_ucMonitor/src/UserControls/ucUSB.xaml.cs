@@ -85,12 +85,14 @@ namespace ucMonitor.UserControls
             LOGGER.LogData("ucUSB Loaded!!", MethodBase.GetCurrentMethod().Name);
             CreateButton(72, 72);
             SortStringList();
+            // Loaded runs on every page switch; removing first keeps a single Tick handler.
+            NoteTimer.Tick -= NoteTimer_Tick;
             NoteTimer.Tick += NoteTimer_Tick;
             NoteTimer.Interval = new TimeSpan(0, 0, 0, 5);
             NoteTimer.Start();
         }
 
-        private void UpdateUI(int id)
+        internal void UpdateUI(int id)
         {
             if (osd.IsSupport())
             {
@@ -1039,12 +1041,12 @@ namespace ucMonitor.UserControls
         }
 
         /// <summary>
-        /// The six-axis panel is hidden for the mode whose Combo1Select is 0, but only once
-        /// six-axis data exists. All other modes show it.
+        /// The six-axis panel is hidden for the mode whose Combo1Select is 0, and whenever the
+        /// monitor sent no six-axis data. All other modes show it.
         /// </summary>
         private void SetPictureModeState(HotKeyItem item)
         {
-            if (item.Combo1Select == 0 && _AIXS != null)
+            if (item.Combo1Select == 0 || _AIXS == null)
             {
                 AXIS_BORDER.Visibility = Visibility.Collapsed;
             }

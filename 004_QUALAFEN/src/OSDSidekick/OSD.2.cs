@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GBT_Comm_Fun;
-using OSD_Interface;
 using Monitor_Comm_Lib;
 using Newtonsoft.Json;
 using JsonFunc = Monitor_Comm_Lib.JsonFunc;
@@ -11,7 +10,7 @@ using System.ServiceProcess;
 using System.Management;
 using System.IO;
 using System.Runtime.InteropServices;
-using GBT_Command;
+using Norrano_DDC;
 using System.ComponentModel;
 using System.Threading;
 using System.Xml.Serialization;
@@ -272,15 +271,17 @@ namespace OSDSidekick
                         item = Items[index3];
                         if (item.ItemType == UpdateType.Driver && item.Product == Category_ID_Enum.CATEGORY_MONITOR && item.isSelected == true)
                         {
-                            if ((OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].Soc_model == item.Name) && (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].update_flag == 1))
+                            // The list from UPDATE_INFORMATION shows the model and versions in display form; the
+                            // model and the new version travel in ItemDescription.
+                            if ((OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].Soc_model == item.ItemDescription.Descriptions) && (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].update_flag == 1))
                             {
                                 for (int x2 = 0; x2 < OSD_DDCCI.MonitorDev.Count; x2++)
                                 {
-                                    if ((OSD_DDCCI.MonitorDev[x2].Soc_model == item.Name) && (OSD_DDCCI.MonitorDev[x2].fw_version == item.Version))
+                                    if ((OSD_DDCCI.MonitorDev[x2].Soc_model == item.ItemDescription.Descriptions) && ("F" + OSD_DDCCI.MonitorDev[x2].fw_version.PadLeft(2, '0') == item.Version))
                                     {
                                         for (int i2 = 0; i2 < OSD_DDCCI.WebFW_Info.Count; i2++)
                                         {
-                                            if ((OSD_DDCCI.WebFW_Info[i2].FW_Ver == item.NewVersion) && OSD_DDCCI.WebFW_Info[i2].Model == item.Name)
+                                            if ((OSD_DDCCI.WebFW_Info[i2].FW_Ver == item.ItemDescription.Version) && OSD_DDCCI.WebFW_Info[i2].Model == item.ItemDescription.Descriptions)
                                             {
                                                 string basefilepath = "http://driverupdate.vendor.example/base3/GCCDB/monitor";
                                                 string newfile = "model+ver+date";
@@ -394,7 +395,7 @@ namespace OSDSidekick
                         if ((PIDSet.ToUpper() == "8883") || (PIDSet.ToUpper() == "8886"))
                         {
                             monitor_support = OSD_DDCCI.GetMonitorAllInfo();
-                            OSD_DDCCI.Monitor_act_Index = 0;
+                            OSD_DDCCI.Monitor_act_Index = Monitor_Index = 0;
                             OSD_DDCCI.Crosshair_Index = 0;
                             OSD_DDCCI.SaveCrosshairIndex(OSD_DDCCI.Crosshair_Index);
                             retStr = "OK";
@@ -403,7 +404,7 @@ namespace OSDSidekick
                     else if ((VIDSet.ToUpper() == "0BDA") && (PIDSet.ToUpper() == "1100"))
                     {
                         monitor_support = OSD_DDCCI.GetMonitorAllInfo();
-                        OSD_DDCCI.Monitor_act_Index = 0;
+                        OSD_DDCCI.Monitor_act_Index = Monitor_Index = 0;
                         OSD_DDCCI.Crosshair_Index = 0;
                         OSD_DDCCI.SaveCrosshairIndex(OSD_DDCCI.Crosshair_Index);
                         retStr = "OK";

@@ -429,6 +429,7 @@ namespace OSDSidekick
                 },
                 GroupName = UpdateGroup.CurrentItem
             };
+            list2.Add(item1);
             string bb = JsonConvert.SerializeObject(list2);
             device_upgrade.Ext_Desp.Add("Update_List_UpToDate", bb);
             desp.Add(device_upgrade);
@@ -533,6 +534,7 @@ namespace OSDSidekick
                 },
                 GroupName = UpdateGroup.CurrentItem
             };
+            list2.Add(item1);
             string bb = JsonConvert.SerializeObject(list2);
             device_upgrade.Ext_Desp.Add("Update_List_UpToDate", bb);
             if (null != device_upgrade)

@@ -1,4 +1,4 @@
-using IXTELIO_Comm_Fun;
+using GBT_Comm_Fun;
 using System.Collections.Generic;
 
 namespace OSDSidekick

@@ -22,7 +22,7 @@ namespace OSDSidekick
 
         public int lastCrosshair = 1;
 
-        public DispatcherTimer Update_timer = new DispatcherTimer();
+        public DispatcherTimer Update_timer = new DispatcherTimer(DispatcherPriority.Normal, timer_dispatcher);
 
         //Aim lab Hot Key
         private List<HotKeyItem> Picture_X = new List<HotKeyItem>();

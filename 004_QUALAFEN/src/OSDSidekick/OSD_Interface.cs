@@ -152,9 +152,15 @@ namespace OSDSidekick
                     mm.monitor_ddc[i] = Ddc_item_act;
                 }
             }
-            // Which monitor_ddc[55] value calls Fill6Axi depends on AOR_GBT_flag: 7 when the flag
-            // is 0, and 6 when it is 1. Any other flag value never fills it.
-            if (mm.AOR_GBT_flag == 0)
+            // Which monitor_ddc[55] value calls Fill6Axi depends on the model, as in FillDDCBase:
+            // 8 for this family, else 7 when AOR_GBT_flag is 0 and 6 when it is 1.
+            if ((mm.Soc_model == "CO49DQ") || (mm.Soc_model == "MO34WQC") || (mm.Soc_model == "MO34WQC2") ||
+                (mm.Soc_model == "FO32U2") || (mm.Soc_model == "FO32U2P") || (mm.Soc_model == "FO27Q3"))
+            {
+                if (mm.monitor_ddc[55].current == 8)
+                    Fill6Axi(ref mm);
+            }
+            else if (mm.AOR_GBT_flag == 0)
             {
                 if (mm.monitor_ddc[55].current == 7)
                     Fill6Axi(ref mm);
@@ -269,8 +275,9 @@ namespace OSDSidekick
                 }
             }
             
-            // The key tables are appended to VK_ALL and CTRL_ALL without clearing them first, so
-            // each call adds the same keys again.
+            // The key tables are rebuilt into VK_ALL and CTRL_ALL on every call.
+            VK_ALL.Clear();
+            CTRL_ALL.Clear();
             int i3 = vk_key.Length;
             x = 0;
             for (; x < i3; x++)
@@ -409,8 +416,8 @@ namespace OSDSidekick
             }
             catch { }
             // Only USB-attached entries go through the per-model lookups. An entry whose hub type
-            // comes back as -1 is removed without stepping x back, so the entry moved into slot x
-            // is not visited in this pass.
+            // comes back as -1 is removed and x stepped back, so the entry moved into slot x is
+            // still visited in this pass.
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
@@ -429,7 +436,10 @@ namespace OSDSidekick
                     mmm.Quick_SW_Type = QuickSWType(mmm.Soc_model);
                     mmm.quick_sw = FillQuickSW(ref mmm);
                     if (mmm.via_or_realtek == -1)
+                    {
                         MonitorDev.Remove(MonitorDev[x]);
+                        x--;
+                    }
                     else
                     {
                         FillDDCBase(ref mmm);

@@ -1,4 +1,3 @@
-using QUALAFEN.Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,13 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using System.Diagnostics;
 using Microsoft.Win32;
 
-namespace QUALAFEN.Helper
+namespace HTTP_LIB
 {
-    internal class HTTP_DL_LIB
+    public class HTTP_DL_LIB
     {
         private const int DISPLAY_DEVICE_ACTIVE = 1; 
         private const int DISPLAY_DEVICE_MIRRORING_DRIVER = 8; 
@@ -93,7 +91,7 @@ namespace QUALAFEN.Helper
         public bool initOK = false;
         
 
-        public HTTP_DL_LIB(DLProgressChange DLProgressCallBack, DLCompleted DLCompletedCallBack, int AP_FW)
+        public HTTP_DL_LIB(DLProgressChange DLProgressCallBack, DLCompleted DLCompletedCallBack, int AP_FW = 0)
         {
             UI_DLProgressChange = DLProgressCallBack;
             UI_DLCompleted = DLCompletedCallBack;
@@ -143,7 +141,7 @@ namespace QUALAFEN.Helper
             }
             catch (Exception ex)
             {
-                App.log.wrLog("HTTP_DL_LIB :" + ex.Message, EventLogLevel.Error);
+                Trace.WriteLine("HTTP_DL_LIB :" + ex.Message, "Error");
                 rst = false;
             }
             finally
@@ -282,6 +280,60 @@ namespace QUALAFEN.Helper
 		     else 
             {
                 return String.Concat(bytes, " Bps");
+            }
+        }
+
+        public string Get_DL_Server_Addr()
+        {
+            return Default_Server_Addr;
+        }
+
+        /// <summary>
+        /// Starts downloading url into localPath; UI_DLProgressChange and UI_DLCompleted report it.
+        /// </summary>
+        public bool Get_File_By_HTTP_Request(string url, string localPath)
+        {
+            try
+            {
+                string dir = Path.GetDirectoryName(localPath);
+                if ((dir != "") && (Directory.Exists(dir) == false))
+                {
+                    Directory.CreateDirectory(dir);
+                }
+                if (File.Exists(localPath) == true)
+                {
+                    File.Delete(localPath);
+                }
+                measurements = 0;
+                lastBytesDownloaded = 0;
+                speedtimer.Restart();
+                Web_Obj.DownloadFileAsync(new Uri(url), localPath);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("HTTP_DL_LIB :" + ex.Message, "Error");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Downloads url into file and waits until it is there: 1 when done, 0 on failure.
+        /// </summary>
+        public static int Get_File_By_HTTP_Request_2(string url, string file)
+        {
+            try
+            {
+                using (WebClient wc = new WebClient())
+                {
+                    wc.DownloadFile(url, file);
+                }
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("HTTP_DL_LIB :" + ex.Message, "Error");
+                return 0;
             }
         }
 

@@ -1,0 +1,368 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MonitorControl;
+using Monitor_Comm_Lib;
+using OSDSidekick;
+using Xunit;
+
+namespace Tests.OSDSidekick
+{
+    /// <summary>The simulated monitors are one machine: the classes that attach them run one at a time.</summary>
+    [CollectionDefinition("SimMonitors", DisableParallelization = true)]
+    public class SimMonitorsCollection
+    {
+    }
+
+    /// <summary>One OSD on one FO27Q3 that Windows lists (GBT2723), built once: discovery reads each setting.</summary>
+    public sealed class OneMonitorFixture : IDisposable
+    {
+        public readonly SimMonitor Monitor;
+        public readonly OSD Osd;
+
+        public OneMonitorFixture()
+        {
+            SimMonitor.DetachAll();
+            Monitor = SimMonitor.Attach(SimBus.Windows, "GBT2723");
+            Monitor.Values[160] = 40;
+            Monitor.Values[45] = 2;
+            Monitor.Values[200] = 5;
+            for (int id = 115; id <= 126; id++)
+            {
+                Monitor.Values[id] = id - 100;
+            }
+            Osd = new OSD();
+        }
+
+        public void Dispose()
+        {
+            SimMonitor.DetachAll();
+        }
+    }
+
+    [Collection("SimMonitors")]
+    public partial class OsdCommandTests : IClassFixture<OneMonitorFixture>
+    {
+        private readonly OSD osd;
+        private readonly SimMonitor mon;
+
+        public OsdCommandTests(OneMonitorFixture f)
+        {
+            osd = f.Osd;
+            mon = f.Monitor;
+        }
+
+        [Fact]
+        public void Discovery_CountsMonitor_TypeAndPictureModes_ReadsSettings()
+        {
+            Assert.True(osd.IsSupport());
+            Assert.Equal(1, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
+            MonitorModel model = JsonFunc.Deserialize<MonitorModel>(osd.Get(196, 0));
+            Assert.Equal("FO27Q3", model.ModelName);
+            Assert.Equal(MonitorType.Base, model.Type);
+            Assert.Equal(10, model.PictureModeList.Count);
+            Assert.Equal("Custom", model.PictureModeList[8].Name);
+            osd.Set(1, 0);
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(mon.Get(45), all.Item(45).ItemValue); // other tests of this class may have set it since
+            Assert.Equal("FO27Q3", all.Item(94).ItemName);
+        }
+
+        [Theory]
+        [InlineData(160, 70, true)]   // brightness
+        [InlineData(161, 55, true)]   // contrast
+        [InlineData(162, 7, true)]    // sharpness
+        [InlineData(2, 12, true)]     // black equalizer
+        [InlineData(3, 2, true)]      // colour temperature
+        [InlineData(7, 3, true)]      // gamma
+        [InlineData(8, 9, true)]      // vibrance
+        [InlineData(9, 2, true)]      // overdrive
+        [InlineData(10, 1, true)]     // aim stabilizer
+        [InlineData(12, 1, true)]     // adaptive sync
+        [InlineData(11, 5, false)]    // low blue light: this model's list always shows it off
+        [InlineData(13, 2, true)]     // super resolution
+        [InlineData(110, 1, false)]   // local dimming: likewise
+        public void PictureSetting_ReachesMonitor_AndList(int id, int value, bool listed)
+        {
+            osd.Set(id, value);
+            Assert.Equal(value, mon.Get(id));
+            if (listed)
+            {
+                Assert.Equal(value, osd.All().Item(id).ItemValue);
+            }
+        }
+
+        [Fact]
+        public void PictureMode_Custom_LoadsSixAxisColour_AndRaisesEvent()
+        {
+            List<MonitorItem> raised = null;
+            OSD.DDC_EventPrototype handler = l => raised = l;
+            osd.DDC_Event += handler;
+            try
+            {
+                List<MonitorItem> reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(44, 8));
+                Assert.Equal(8, mon.Get(44));
+                Assert.Equal(15, reply.Item(115).ItemValue);
+                Assert.Equal(26, reply.Item(126).ItemValue);
+                Assert.Equal(reply.Count, raised.Count);
+
+                reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(44, 0));
+                Assert.DoesNotContain(reply, i => i.ItemID == 115);
+                Assert.Equal(0, osd.All().Item(44).ItemValue);
+            }
+            finally
+            {
+                osd.DDC_Event -= handler;
+            }
+        }
+
+        [Fact]
+        public void SixAxisColour_ReachesMonitor_AndList()
+        {
+            osd.Set(44, 8);
+            osd.Set(117, 33);
+            osd.Set(126, 4);
+            Assert.Equal(33, mon.Get(117));
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(33, all.Item(117).ItemValue);
+            Assert.Equal(4, all.Item(126).ItemValue);
+            osd.Set(44, 0);
+        }
+
+        [Fact]
+        public void PipPbp_EnablesPipItems_SetsSourceSizeLocation_SwapsAudio()
+        {
+            List<MonitorItem> reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(14, 1));
+            Assert.Equal(1, mon.Get(14));
+            Assert.Equal(1, reply.Item(20).ItemEnabled);
+            osd.Set(15, 1);
+            osd.Set(20, 2);
+            osd.Set(21, 3);
+            osd.Set(16, 1);
+            Assert.Equal(new[] { 1, 2, 3, 1 }, new[] { mon.Get(15), mon.Get(20), mon.Get(21), mon.Get(16) });
+            osd.Set(17, 0);
+            int swapped = mon.Get(17);
+            Assert.Equal(swapped, mon.Get(19));
+            osd.Set(17, 0);
+            Assert.Equal(1 - swapped, mon.Get(17));
+            osd.Set(14, 0);
+        }
+
+        [Fact]
+        public void InputAudioSourceAndKvm_ReachMonitor_AndList()
+        {
+            osd.Set(45, 1);
+            osd.Set(46, 2);
+            osd.Set(105, 1);
+            osd.Set(107, 2);
+            osd.Set(108, 3);
+            Assert.Equal(new[] { 1, 2, 1, 2, 3 }, new[] { mon.Get(45), mon.Get(46), mon.Get(105), mon.Get(107), mon.Get(108) });
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(new[] { 1, 1, 2, 3 }, new[] { all.Item(45).ItemValue, all.Item(105).ItemValue, all.Item(107).ItemValue, all.Item(108).ItemValue });
+        }
+
+        [Fact]
+        public void Crosshair_ChooseAndRead_UploadDrawnImage()
+        {
+            osd.Set(55, 3);
+            Assert.Equal(3, mon.Get(55));
+            Assert.Equal(3, JsonFunc.Deserialize<MonitorItem>(osd.Get(55)).ItemValue);
+
+            byte[] cells = new byte[72 * 72];
+            cells[72 * 36 + 36] = 1;
+            osd.Set(55, 2, CMD_Action.Change, JsonFunc.Serialize(new CrossFile { color = 12, bArray = cells }));
+            Assert.Equal(12, mon.Crosshairs[2].Color);
+            Assert.Equal(cells, mon.Crosshairs[2].Cells);
+        }
+
+        [Fact]
+        public void GameAssist_ReachesMonitor_AndList()
+        {
+            int timer = (5 << 8) | 30;
+            osd.Set(34, 1);
+            osd.Set(35, 2);
+            osd.Set(38, timer);
+            osd.Set(40, 1);
+            osd.Set(43, 3);
+            Assert.Equal(timer, mon.Get(38));
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(new[] { 1, 2, timer, 1, 3 },
+                new[] { all.Item(34).ItemValue, all.Item(35).ItemValue, all.Item(38).ItemValue, all.Item(40).ItemValue, all.Item(43).ItemValue });
+        }
+
+        [Fact]
+        public void Dashboard_ReachesMonitor_AndList()
+        {
+            osd.Set(24, 1);
+            osd.Set(25, 1);
+            for (int id = 64; id <= 72; id++)
+            {
+                osd.Set(id, 1);
+            }
+            Assert.True(new[] { 24, 25, 64, 68, 72 }.All(id => mon.Get(id) == 1));
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(1, all.Item(24).ItemValue);
+            Assert.Equal(1, all.Item(65).ItemValue);
+            osd.Set(24, 0);
+        }
+
+        [Fact]
+        public void OsdMenu_ReachesMonitor_AndList_PivotOnlyOnM28U()
+        {
+            osd.Set(47, 2);
+            osd.Set(48, 3);
+            osd.Set(49, 1);
+            osd.Set(50, 4);
+            osd.Set(53, 6);
+            osd.Set(132, 1);
+            Assert.Equal(new[] { 2, 3, 1, 4, 6, 1 }, new[] { mon.Get(47), mon.Get(48), mon.Get(49), mon.Get(50), mon.Get(53), mon.Get(132) });
+            List<MonitorItem> all = osd.All();
+            Assert.Equal(new[] { 2, 3, 4, 6 }, new[] { all.Item(47).ItemValue, all.Item(48).ItemValue, all.Item(50).ItemValue, all.Item(53).ItemValue });
+            Assert.Equal(99, JsonFunc.Deserialize<MonitorItem>(osd.Get(132)).ItemValue);
+        }
+
+        [Fact]
+        public void Anc_ReachesMonitor_AndList()
+        {
+            osd.Set(133, 1);
+            osd.Set(134, 2);
+            osd.Set(135, 1);
+            Assert.Equal(new[] { 1, 2, 1 }, new[] { mon.Get(133), mon.Get(134), mon.Get(135) });
+            Assert.Equal(1, osd.All().Item(133).ItemValue);
+            osd.Set(133, 0);
+        }
+
+        [Fact]
+        public void Hotkey_AddEditPressDelete()
+        {
+            HotKeyItem brightnessUp = new HotKeyItem { Id = 0, Name = "Brightness +", Combo1Select = 1, Combo2Select = 2 };
+            osd.Hotkey(145, CMD_Action.Add, brightnessUp);
+            HotKeyItem bound = JsonFunc.Deserialize<List<HotKeyItem>>(osd.All().Item(145).ItemDateOrTemplate).Single();
+            Assert.Equal(new[] { 0, 1, 2 }, new[] { bound.Id, bound.Combo1Select, bound.Combo2Select });
+            Assert.Contains("Brightness +", File.ReadAllText(Path.Combine(Directory.GetCurrentDirectory(), "HOTKEY_4.xml")));
+
+            brightnessUp.Combo2Select = 3;
+            osd.Hotkey(145, CMD_Action.Edit, brightnessUp);
+            Assert.Equal(3, JsonFunc.Deserialize<List<HotKeyItem>>(osd.All().Item(145).ItemDateOrTemplate).Single().Combo2Select);
+
+            // The host forwards WM_HOTKEY with the registered id (0x3000 + list position) in wParam.
+            osd.Set(160, 50);
+            HotKeyItem pressed = JsonFunc.Deserialize<HotKeyItem>(osd.Hotkey(179, CMD_Action.Normal, new HotKeyItem { Id = 0x0312, Combo1Select = 0x3000 }));
+            Assert.Equal(160, pressed.Id);
+            Assert.Equal(51, pressed.Combo1Select);
+            Assert.Equal(51, mon.Get(160));
+
+            osd.Hotkey(145, CMD_Action.DelRead, brightnessUp);
+            Assert.Equal("[]", osd.All().Item(145).ItemDateOrTemplate);
+        }
+
+        [Fact]
+        public void AppLink_SetsPictureModeOfMatchingModelOnly()
+        {
+            osd.Set(44, 0);
+            osd.Set(197, 0, CMD_Action.Set, JsonFunc.Serialize(new APLinkNotify { ModelName = "M27Q", PictureModeID = 3 }));
+            Assert.Equal(0, mon.Get(44));
+            string reply = osd.Set(197, 0, CMD_Action.Set, JsonFunc.Serialize(new APLinkNotify { ModelName = "FO27Q3", PictureModeID = 3 }));
+            Assert.Equal(3, mon.Get(44));
+            Assert.Equal(3, osd.All().Item(44).ItemValue);
+            Assert.NotEmpty(JsonFunc.Deserialize<List<MonitorItem>>(reply));
+            osd.Set(44, 0);
+        }
+
+        [Fact]
+        public void Language_ChangesListText()
+        {
+            osd.Set(194, 0, CMD_Action.Execute, "de-DE");
+            Assert.Contains("\"An\"", osd.All().Item(49).ItemDateOrTemplate);
+            osd.Set(194, 0, CMD_Action.Execute, "en-US");
+            Assert.Contains("\"ON\"", osd.All().Item(49).ItemDateOrTemplate);
+        }
+
+        [Fact]
+        public void WindowHandle_IsUsedForHotkeyRegistration()
+        {
+            osd.Set(178, 0x1234);
+            try
+            {
+                // user32 is not on this machine: reaching it shows the hotkeys are (un)registered with the window.
+                Assert.ThrowsAny<TypeLoadException>(() => osd.All());
+            }
+            finally
+            {
+                osd.Set(178, 0);
+            }
+            Assert.NotEmpty(osd.All());
+        }
+
+        [Fact]
+        public void Rescan_KeepsOneMonitor_AndKeyListsDoNotGrow()
+        {
+            int keys = JsonFunc.Deserialize<List<GBT_Item_Name>>(osd.All().Item(148).ItemDateOrTemplate).Count;
+            Assert.Equal("OK", osd.Set(0xB1, 0, CMD_Action.Normal, "USB\\VID_0BDA&PID_1100"));
+            Assert.Equal(1, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
+            Assert.Equal(keys, JsonFunc.Deserialize<List<GBT_Item_Name>>(osd.All().Item(148).ItemDateOrTemplate).Count);
+            Assert.Equal(6, JsonFunc.Deserialize<List<GBT_Item_Name>>(osd.All().Item(147).ItemDateOrTemplate).Count);
+        }
+
+        [Fact]
+        public void Branches_BadCommand_IndexOutOfRange_UnknownItem()
+        {
+            Assert.False(osd.Get_SetCapability_wpf("not a command", out _));
+            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 1, 1), out _));
+            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Get, 196, 1), out _));
+            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 192, -1), out _));
+            Assert.Equal(string.Empty, osd.Get(999));
+        }
+    }
+
+    [Collection("SimMonitors")]
+    public class OsdNoMonitorTests
+    {
+        [Fact]
+        public void EmptyMachine_NoMonitor_SelectAndUpdateRefused()
+        {
+            SimMonitor.DetachAll();
+            OSD osd = new OSD();
+            Assert.False(osd.IsSupport());
+            Assert.Equal(0, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
+            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 1, 0), out _));
+            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 193, 0, CMD_Action.Execute, "[]"), out _));
+        }
+    }
+
+    [Collection("SimMonitors")]
+    public class OsdUsbMonitorTests
+    {
+        [Fact]
+        public void UsbHub_SkipsUnknownDevice_FindsModel_KvmAndAncRead()
+        {
+            SimMonitor.DetachAll();
+            SimMonitor.Attach(SimBus.Realtek, "XX99");          // answers on the hub, but no model of ours
+            SimMonitor fi32u = SimMonitor.Attach(SimBus.Realtek, "FI32U");
+            fi32u.HasAnc = true;
+            fi32u.Values[134] = 2;
+            fi32u.Values[105] = 1;
+            fi32u.Values[200] = 5;
+            try
+            {
+                OSD osd = new OSD();
+                Assert.Equal(1, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
+                MonitorModel model = JsonFunc.Deserialize<MonitorModel>(osd.Get(196, 0));
+                Assert.Equal("FI32U", model.ModelName);
+                Assert.Equal(MonitorType.gaming, model.Type);
+
+                osd.Set(1, 0);
+                Assert.Equal(1, Norrano_DDC.RTK_HUB.Opened);
+                List<MonitorItem> all = osd.All();
+                Assert.Equal(1, all.Item(176).ItemValue);
+                Assert.Equal(1, all.Item(105).ItemValue);
+                Assert.Equal(2, all.Item(134).ItemValue);
+            }
+            finally
+            {
+                SimMonitor.DetachAll();
+            }
+        }
+    }
+}
