@@ -146,6 +146,14 @@ namespace LedLib2
 
                 DiffColor diffColor = new DiffColor(diffR, diffG, diffB, (ushort)lstColorScene[iRGB_Cnt + 1].Showtime);
             }
+
+            // the mix from colour 0 to colour 1 goes to the division over uTime
+            if (iRGB_Cnt > 0)
+            {
+                mcu.Set_Div_HalfAutoMix(iDivis, Color.FromArgb((int)lstColorScene[0].Color), Color.FromArgb((int)lstColorScene[1].Color), (int)uTime);
+                mcu.ReloadSetting();
+                mcu.Start(true);
+            }
         }
 
         #region Step1, Step2, Step3 for calibration
@@ -1135,7 +1143,10 @@ namespace LedLib2
                         level = 9;
                         break;
                 }
-                gb_led_periphs.SetPeriphsBright(GB_LED_PERIPHERALS.DEVICE_ALL, level);
+                if (gb_led_periphs != null)
+                {
+                    gb_led_periphs.SetPeriphsBright(GB_LED_PERIPHERALS.DEVICE_ALL, level);
+                }
                 if (this.bSyncRAM)
                 {
                     ram_led_obj.SetBrightness(level);

@@ -534,7 +534,7 @@ namespace LedLib2
             // chip.
             if ((selectStrip & 1) != 0)
             {
-                mcu8297.init_dstrip_direct_control(selectStrip, max_led_count);
+                mcu8297.init_dstrip_direct_control(1, max_led_count);
                 retVal = true;
             }
 
@@ -543,7 +543,7 @@ namespace LedLib2
                 // When bit 1 is asked for on a non-BX chip the whole call fails, even if strip 0
                 // was already set up above.
                 if(mcu8297.chip_ver != IT8297.MCU_8297.ChipVer.BX) {return false;}
-                mcu8297.init_dstrip_direct_control(selectStrip, max_led_count);
+                mcu8297.init_dstrip_direct_control(2, max_led_count);
                 retVal = true;
             }
 

@@ -571,6 +571,10 @@ namespace LedLib2
                 hwmTimer.Elapsed += new ElapsedEventHandler(hwmTimer_Tick);
                 hwmTimer.Interval = 6000; // every 6sec
 
+                // the condition timers read the hardware monitor object
+                condiObj = new ConditionClass();
+                bHWObjReady = true;
+
                 lanSpeedTimer.Elapsed += new ElapsedEventHandler(lanSpeedTimer_Tick);
                 lanSpeedTimer.Interval = 6000; // every 6sec
 

@@ -19,9 +19,40 @@ namespace LedLib2.LED_V4
         public Dictionary<byte, byte[]> Blocks { get; private set; } = new Dictionary<byte, byte[]>();
         public List<string> Writes { get; private set; } = new List<string>();
 
+        /// <summary>
+        /// A controller with register pages (the IT7236): the value written to PageRegister picks the
+        /// map the other registers reach; page 0 is Registers. -1: no pages.
+        /// </summary>
+        public int PageRegister { get; set; } = -1;
+        public Dictionary<byte, byte[]> Pages { get; private set; } = new Dictionary<byte, byte[]>();
+        /// <summary>
+        /// Command bits of page 0 that the controller clears as soon as it has carried the command
+        /// out (register, mask), e.g. a reload or pattern-load request.
+        /// </summary>
+        public Dictionary<byte, byte> SelfClearingBits { get; private set; } = new Dictionary<byte, byte>();
+
         public SimSmbDevice(byte _addr)
         {
             Address = _addr;
+        }
+
+        internal byte Page
+        {
+            get { return PageRegister < 0 ? (byte)0 : Registers[PageRegister]; }
+        }
+
+        internal byte[] Map(byte reg)
+        {
+            if (Page == 0 || reg == PageRegister)
+            {
+                return Registers;
+            }
+            byte[] map;
+            if (!Pages.TryGetValue(Page, out map))
+            {
+                map = Pages[Page] = new byte[256];
+            }
+            return map;
         }
 
         internal void Log(string kind, byte reg, string data)
@@ -114,6 +145,21 @@ namespace LedLib2.LED_V4
                 skxBus[segment << 8 | slaveAddr] = dev;
                 return dev;
             }
+        }
+
+        /// <summary>
+        /// Puts an IT7236 LED controller on the SMBus: page register 0xF0 (page 1 holds the colour
+        /// tables), and the reload (HTCTL bit 1) and pattern-load (LED1PN/LED2PN bit 7) requests
+        /// done at once.
+        /// </summary>
+        public static SimSmbDevice AddIT7236(byte slaveAddr)
+        {
+            SimSmbDevice dev = AddDevice(slaveAddr);
+            dev.PageRegister = 0xF0;
+            dev.SelfClearingBits[0x02] = 0x02;
+            dev.SelfClearingBits[0x00] = 0x80;
+            dev.SelfClearingBits[0x10] = 0x80;
+            return dev;
         }
 
         public static SimSmbDevice GetDevice(byte slaveAddr)
@@ -302,12 +348,17 @@ namespace LedLib2.LED_V4
             {
                 if (rw == 1)
                 {
-                    retData = dev.Registers[reg];
+                    retData = dev.Map(reg)[reg];
                 }
                 else
                 {
-                    dev.Registers[reg] = data;
-                    dev.Log("byte", reg, String.Format("0x{0:X2}", data));
+                    byte mask;
+                    dev.Log(dev.Map(reg) == dev.Registers ? "byte" : "byte p" + dev.Page, reg, String.Format("0x{0:X2}", data));
+                    if (dev.Page == 0 && dev.SelfClearingBits.TryGetValue(reg, out mask))
+                    {
+                        data = (byte)(data & ~mask);
+                    }
+                    dev.Map(reg)[reg] = data;
                 }
             }
             return ERROR_SUCCESS;

@@ -524,6 +524,14 @@ namespace LedLib2.IT8297
             return uRes;
         }
 
+        /// <summary>
+        /// A mode and colour on all divisions, applied at once (the condition colour bands).
+        /// </summary>
+        public uint SetLedEffect(LMode_8297 mode, int iColor)
+        {
+            return SetLedEffect(mode, iColor, -1, -1, -1, true);
+        }
+
         //divisions == -1 means that MO_1/2/3.
         //divisions == -1 表示使用設定 MO_1/2/3
         public uint SetLedEffect(LMode_8297 mode, int iColor, int speed_Lv = -1, int Brightness_Lv = -1, int Divisions = -1, bool bApplyNow = false)
@@ -969,9 +977,9 @@ namespace LedLib2.IT8297
             LMode_8297 mode = (LMode_8297)setting_data.Mode_Sel;
             if (mode == LMode_8297.Pulse)
             {
-                setting_data.wTime_base0 = (byte)PluseTiming[sp_level, 0];
-                setting_data.wTime_base1 = (byte)PluseTiming[sp_level, 1];
-                setting_data.wTime_base2 = (byte)PluseTiming[sp_level, 2];
+                setting_data.wTime_base0 = (ushort)PluseTiming[sp_level, 0];
+                setting_data.wTime_base1 = (ushort)PluseTiming[sp_level, 1];
+                setting_data.wTime_base2 = (ushort)PluseTiming[sp_level, 2];
             }
             else
             {
