@@ -245,6 +245,8 @@ namespace LedLib2
                     {
                         LogFile.wrLog("[ex585]: ScanPeripherals(), GetMemorySpdInfo is false.", false);
                     }
+                    // the SPD read is over: the random task may start
+                    bReadSpdDone = true;
                 }
             });
         }

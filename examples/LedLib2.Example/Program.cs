@@ -40,7 +40,7 @@ namespace LedLib2.Example
                     InvkSMBCtrl.MBId = (uint)MBIdentify.I_B360;
                     InvkSMBCtrl.SIVId = 1u << 28;           // siv pid 1: IT7236
                     InvkSMBCtrl.LEDId = 5u << 20;           // LED function type 5: one IT7236 MCU
-                    smb = InvkSMBCtrl.AddDevice(0x50);
+                    smb = InvkSMBCtrl.AddIT7236(0x50);    // the IT7236 at 0x50
                     break;
                 default:
                     Console.WriteLine("usage: LedLib2.Example.exe [it8297|it8295|it7236]");

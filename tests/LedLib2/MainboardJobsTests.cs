@@ -133,9 +133,11 @@ namespace LedLib2.Tests
             Assert.Equal(0u, led.SetDivColor(1, Color.FromArgb(7, 8, 9)));
             Assert.Equal(0u, led.SetDivColor(2, Color.Red));    // past the MCUs: the graphics card, none here
             led.WhiteLightSwitch(1, true);
+            byte running = mcu.Registers[0x02];
+            led.TurnOffAll();
 
             Assert.Equal(new byte[] { 0, 2 }, new[] { mcu.Registers[0x01], mcu.Registers[0x11] });   // beat on division 1
-            Assert.Equal(0x01, mcu.Registers[0x02]);                                                // started
+            Assert.Equal(new byte[] { 0x01, 0x04 }, new[] { running, mcu.Registers[0x02] });       // started, then off
             Assert.Equal(new byte[] { 0, 0, 0, 7, 8, 9 }, mcu.Pages[1].Take(3).Concat(mcu.Pages[1].Skip(8).Take(3)).ToArray());
             Assert.Equal(0x80, mcu.Registers[0x03] & 0x80);                                         // white LED
         }
@@ -202,7 +204,7 @@ namespace LedLib2.Tests
         }
 
         [Fact]
-        public void IT7236TurnOffAllStopsTheMcuAndCalibrationSetsThePinOrder()
+        public void IT7236CalibrationSetsThePinOrderOfTheDivision()
         {
             SimSmbDevice mcu;
             LedObject led = IT7236(out mcu);
@@ -276,6 +278,49 @@ namespace LedLib2.Tests
                 Assert.Equal(ctrl, d[14]);
             }
             Assert.Equal(0x01FF, mcu.Registers[0x17] | mcu.Registers[0x18] << 8);
+        }
+
+        [Fact]
+        public void IT8295AllWaveSpeedPastNineFallsBackToNine()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            mcu.Blocks[0x30] = new byte[] { 0x00, 0x03, 0x01, 0x00 };     // firmware 3.1: all-wave
+            try
+            {
+                Assert.Equal(0u, new LedObject().SetLedEffect_IT8295(LedMode.WaveMode, 0x123456, 12, 4));
+            }
+            finally
+            {
+                MCU_8295.bNeedPatchFlash = false;
+            }
+
+            Assert.All(Enumerable.Range(0, 10), d => Assert.Equal(30, BitConverter.ToUInt16(Div8295(mcu, d), 8)));
+        }
+
+        // the divisions lit in the last frame applied (5 blocks, then the apply word)
+        private static byte[][] LastFrame8295(SimSmbDevice mcu)
+        {
+            List<string> w;
+            lock (mcu.Writes) { w = mcu.Writes.ToList(); }
+            int k = w.FindLastIndex(x => x.StartsWith("word 0x17"));
+            byte[] frame = w.Skip(k - 5).Take(5).SelectMany(x => x.Substring(14).Split('-').Select(h => Convert.ToByte(h, 16))).ToArray();
+            return Enumerable.Range(0, frame.Length / 16).Select(d => frame.Skip(d * 16).Take(16).ToArray()).Where(d => (d[4] | d[5] | d[6]) != 0).ToArray();
+        }
+
+        [Fact]
+        public void IT8295RandomLightsOneDivisionAtATimeOnceTheSpdIsRead()
+        {
+            SimSmbDevice mcu;
+            LedObject led = IT8295(out mcu);
+
+            Assert.Equal(0u, led.SetLedEffect_IT8295(LedMode.RandomMode, -1, -1, -1));
+            for (int i = 0; i < 300 && LastFrame8295(mcu).Length == 0; i++) System.Threading.Thread.Sleep(10);
+            byte[][] lit = LastFrame8295(mcu);
+            led.esy_SetColor_v4(Color.Black);      // stops the random task
+
+            Assert.Single(lit);
+            Assert.Equal(100, lit[0][2]);
         }
 
         [Fact]
@@ -602,6 +647,7 @@ namespace LedLib2.Tests
                 typeof(ConditionClass).GetProperty("iCpuUsage").SetValue(condi, load);
                 Call(led, "cpuusageTimer_Tick", null, EventArgs.Empty);
                 Assert.Equal(colour, Colour8297(dev));
+                Assert.Equal(0x28, dev.Written.Last()[1]);
             }
             finally
             {

@@ -368,12 +368,12 @@ namespace LedLib2.IT8295
                             if (mode == LMode_8295.FlashUseBeatMode) sdf.CtrlVal0 = 1;
                             else sdf.CtrlVal0 = 2;
                             break;
-                        // AllWave is sent as TimerWave. Its speed index is not clamped here, so a
-                        // value outside the table's range throws.
+                        // AllWave is sent as TimerWave.
                         case LMode_8295.AllWave:
                             sdf.Mode_Sel = (byte)LMode_8295.TimerWave;
                             if (speed != -1)
                             {
+                                speed = IsValid_Speed(speed);
                                 sdf.wTime_base0 = (UInt16)LEDTiming.WaveTiming[speed];
                             }
                             break;
