@@ -689,6 +689,23 @@ namespace LedLib2.Tests
             Assert.Equal(0x09, mcu.Registers[0x02]);
         }
 
+        // the SATA mode of the chipset: AHCI green, RAID blue, anything else purple
+        [Theory]
+        [InlineData("ahci", 0x00, 0x80, 0x00)]
+        [InlineData("RAID", 0x00, 0x00, 0xFF)]
+        [InlineData(null, 0x80, 0x00, 0x80)]
+        public void SataModePicksTheColour(string sata, byte r, byte g, byte b)
+        {
+            SimSmbDevice mcu;
+            Environment.SetEnvironmentVariable("PPCH_SATA_MODE", sata);
+            LedObject led = IT7236(out mcu);
+
+            Assert.Equal(0u, led.SetConditionMode((int)ConditionMode.SataState));
+
+            Assert.Equal(new[] { r, g, b }, mcu.Pages[1].Take(3).ToArray());
+            Assert.Equal(0x09, mcu.Registers[0x02]);
+        }
+
         // both ends of the day-light window count as day; a window past midnight is always night
         [Theory]
         [InlineData("00:00:00", "23:59:59", 0xFFFFFF)]

@@ -62,6 +62,7 @@ namespace LedLib2.condition
                 // A tick every 2 seconds, but nothing starts this timer here;
                 // StartCpuUsageTimer(true) does.
                 this.CpuUsageTimer.Interval = 2000;
+                this.uPpchInit = InvokePpch.Initial();
             }
             catch (Exception ex) { LogFile.wrLog("[ex150]: Initial PerformanceCounter fail, " + ex.Message, true); }
 
