@@ -198,6 +198,7 @@ namespace LedLib2
             bool bRes = true;
             bool wait_spd_timeout = true;
             LogFile.wrLog("[msg_340]: ScanPeripherals() start.", false);
+            ScanExtLedDevs();
 
 
             var lstRamInfoEx = new List<UleRamModuleInformation>();

@@ -700,9 +700,9 @@ namespace LedLib2
 
         public void SyncAllExtLedDevs(bool bSync)
         {
-            // Only the five group flags are changed here. The per-model sync flags, such as
+            // Only the six group flags are changed here. The per-model sync flags, such as
             // bSyncXK700, keep their own values.
-            bSyncVGA = bSyncRAM = bSyncGBLedDevs = bSyncFenrotorLedDevs = bSyncCMLedDevs = bSync;
+            bSyncVGA = bSyncRAM = bSyncGBLedDevs = bSyncFenrotorLedDevs = bSyncCMLedDevs = bSyncCRLedDevs = bSync;
         }
 
         public int esy_SetColor_v4(System.Drawing.Color c, bool bClearState = false)

@@ -1,9 +1,11 @@
 // Stand-in for the peripherals/graphics LED SDK wrapper LedLib2.GBPeripheralsLedAPI.InvkGvLedApi.
 // Simulated devices by GB_LED_PERIPHERALS id; every Set/Save/Apply keeps the config per device,
 // the VGA sensor values and model name are state. Returns GVLED_RESULT codes (0 ok, 1 fail,
-// 2 device not available). Default: no device.
+// 2 device not available). Default: no device. Plug/Unplug change the attached devices and tell
+// the SDK's device-state callback (the native stand-in stubs/native/GvLedLib.c holds it).
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace LedLib2.GBPeripheralsLedAPI
@@ -36,7 +38,33 @@ namespace LedLib2.GBPeripheralsLedAPI
                 VgaModelName = "";
                 AIOPanel = ATC800Monitor = null;
             }
+            try
+            {
+                dllexp_GvLedSetDeviceStateChangeCallbackFunc(IntPtr.Zero);
+            }
+            catch (Exception)
+            {
+                // no native SDK stand-in beside this program: nothing registered
+            }
         }
+
+        public static void Plug(int dev)
+        {
+            lock (lockObj) { Devices.Add(dev); }
+            GvLedSimDeviceStateChanged((int)CONNECT_STATE.Connected, dev);
+        }
+
+        public static void Unplug(int dev)
+        {
+            lock (lockObj) { Devices.Remove(dev); }
+            GvLedSimDeviceStateChanged((int)CONNECT_STATE.Disconnected, dev);
+        }
+
+        [DllImport("GvLedLib.dll")]
+        private static extern void GvLedSimDeviceStateChanged(int iConntState, int iDeviceID);
+
+        [DllImport("GvLedLib.dll")]
+        private static extern UInt32 dllexp_GvLedSetDeviceStateChangeCallbackFunc(IntPtr cb);
 
         public static int GvLedInitial(ref int iDevCount, int[] devList, int iReserved)
         {
@@ -62,7 +90,7 @@ namespace LedLib2.GBPeripheralsLedAPI
 
         public static UInt32 GvLedGetVgaInfo(ref int temp, ref int usage, ref int fan)
         {
-            if (!Has(0x1001)) return 2;
+            lock (lockObj) { if (!Devices.Exists(d => d >> 12 == 1)) return 2; }
             temp = GpuTemp;
             usage = GpuUsage;
             fan = FanSpeed;
@@ -83,7 +111,7 @@ namespace LedLib2.GBPeripheralsLedAPI
         public static int GvLedGetVgaModelName(byte[] buf)
         {
             if (String.IsNullOrEmpty(VgaModelName)) return 2;
-            byte[] name = Encoding.ASCII.GetBytes(VgaModelName);
+            byte[] name = Encoding.Unicode.GetBytes(VgaModelName);
             Array.Clear(buf, 0, buf.Length);
             Array.Copy(name, buf, Math.Min(name.Length, buf.Length));
             return 0;

@@ -18,6 +18,11 @@ namespace LedLib2.TalmeLin
             lock (lockObj) { attached.Add(vid << 16 | pid); }
         }
 
+        public static void Detach(int vid, int pid)
+        {
+            lock (lockObj) { attached.Remove(vid << 16 | pid); }
+        }
+
         public static void Reset()
         {
             lock (lockObj)

@@ -1,5 +1,6 @@
 // Stand-in for the LED USB dongle library LedUsbDongle.LedUsbDongle: simulated dongles (count set by
-// a test) keeping the effect and the calibration step values they were given.
+// a test) keeping the effect and the calibration step values they were given. A new instance finds
+// the Attached dongles; Instances lists the instances made since the last Reset.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +13,21 @@ namespace LedUsbDongle
 
     public class LedUsbDongle
     {
+        public static int Attached { get; set; }
+        public static List<LedUsbDongle> Instances { get; private set; } = new List<LedUsbDongle>();
+
+        public static void Reset()
+        {
+            Attached = 0;
+            Instances = new List<LedUsbDongle>();
+        }
+
+        public LedUsbDongle()
+        {
+            iDevicesCount = Attached;
+            Instances.Add(this);
+        }
+
         public int iDevicesCount { get; set; }
         public Dictionary<int, int[]> Effects { get; private set; } = new Dictionary<int, int[]>();
         public Dictionary<int, int[]> CalibSteps { get; private set; } = new Dictionary<int, int[]>();

@@ -41,8 +41,9 @@ namespace LedLib2.BrinoNo
             Emun_CR_Devices();
 
             ChkCrLedDevConntTimer.Elapsed += new System.Timers.ElapsedEventHandler(ChkCrLedDevConntTimer_Tick);
-            // Interval in milliseconds. The timer is not started in this constructor.
+            // Interval in milliseconds.
             ChkCrLedDevConntTimer.Interval = 4000;
+            ChkCrLedDevConntTimer.Start();
         }
 
 
@@ -198,9 +199,10 @@ namespace LedLib2.BrinoNo
          */
         private void Emun_CR_Devices()
         {
-            // Clears the mask before probing, but the CanControl flags are only ever set to true.
-            // A device that leaves stays marked as controllable.
+            // Clears the mask and the CanControl flags before probing, so a device that leaves
+            // is no longer marked as controllable.
             this.cr_ldevConnectState = 0x00;
+            this.DEV_K08_CanControl = this.DEV_M04_CanControl = false;
             try
             {
                 // Index 0 is probed as the keyboard and 1 as the mouse. Bit 0x1 marks K08 and 0x2

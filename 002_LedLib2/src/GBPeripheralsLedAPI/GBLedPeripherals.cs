@@ -171,6 +171,8 @@ namespace LedLib2.GBPeripheralsLedAPI
 
 
                             UpdateConnectionState();
+                            CallBackFunc = new GvDeviceStateChanged(DeviceStateChangeCallbackFunc);
+                            GvLedSetDeviceStateChangeCallbackFunc(CallBackFunc);
                         }
                         else
                         {
@@ -2175,7 +2177,7 @@ namespace LedLib2.GBPeripheralsLedAPI
 
         /// <summary>
         /// Keeps the delegate in a field so the GC does not collect it while native code still
-        /// holds the function pointer. Nothing in this class assigns it or registers the callback.
+        /// holds the function pointer. Initial registers it once the driver is up.
         /// </summary>
         private GvDeviceStateChanged CallBackFunc;
 

@@ -46,11 +46,12 @@ namespace LedLib2.GarleLixLedDevice
             this.DEV_MMouse_520_CanControl = false;
             this.DEV_MMouse_530_CanControl = false;
 
-            // Runs a first scan now so the CanControl flags are valid at once; polling needs the
-            // timer to be started elsewhere, since nothing here starts it.
+            // Runs a first scan now so the CanControl flags are valid at once; the timer then
+            // polls for changes.
             Emun_Controled_Device();
             ChkCmLedDevConntTimer.Elapsed += new ElapsedEventHandler(ChkCmLedDevConntTimer_Tick);
             ChkCmLedDevConntTimer.Interval = 4000;
+            ChkCmLedDevConntTimer.Start();
         }
 
         public bool SetLedColor(CM_LED_Device dev, uint _color)
@@ -168,9 +169,10 @@ namespace LedLib2.GarleLixLedDevice
 
         private void Emun_Controled_Device()
         {
-            // The mask is rebuilt from zero, but CanControl flags are only ever set, never
-            // cleared, so a removed device keeps its flag true.
+            // The mask and the CanControl flags are rebuilt from zero, so a removed device drops out.
             this.cm_ldevConnectState = 0;
+            this.DEV_MKeys_L_CanControl = this.DEV_MKeys_S_CanControl = this.DEV_MKeys_L_White_CanControl = this.DEV_MKeys_M_White_CanControl = this.DEV_MMouse_L_CanControl = false;
+            this.DEV_MMouse_S_CanControl = this.DEV_MKeys_M_CanControl = this.DEV_MKeys_S_White_CanControl = this.DEV_MMouse_520_CanControl = this.DEV_MMouse_530_CanControl = false;
             try
             {
                 // Device indexes 0 to 9 are probed; each case must match the enum value and own a

@@ -90,6 +90,7 @@ namespace LedLib2.TalmeLin
             // Setting Interval does not start a System.Timers.Timer. Connection polling only
             // begins once Start is called.
             ChkLedDevConntTimer.Interval = 4000;
+            ChkLedDevConntTimer.Start();
         }
 
         public bool SetLDevMode(GB_LED_Device ldev, int mode)

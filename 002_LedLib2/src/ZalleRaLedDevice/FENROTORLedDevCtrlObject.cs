@@ -86,6 +86,7 @@ namespace LedLib2.ZalleRaLedDevice
             // Five seconds between presence scans. Each scan queries WMI, and a mouse that has
             // just appeared also gets a full HID enumeration.
             ChkFenrotorDevConntTimer.Interval = 5000;                            // 每5秒檢查一次
+            ChkFenrotorDevConntTimer.Start();
         }
         /// <summary>
         /// Releases the keyboard DLL when the object is collected. This runs on the finalizer

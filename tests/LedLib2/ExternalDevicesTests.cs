@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using LedLib2;
+using LedLib2.GBPeripheralsLedAPI;
+using LedLib2.IT8297;
+using LedLib2.LED_V4;
+using LedLib2.TalmeLin;
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace LedLib2.Tests
+{
+    // External LED devices that LedObject finds in its peripheral scan, each on its stand-in.
+    [Collection("SimulatedBoard")]
+    public class ExternalDevicesTests
+    {
+        private static void EmptyMachine()
+        {
+            InvkSMBCtrl.Reset();
+            InvkGHidApi.Reset();
+            InvkGvLedApi.Reset();
+            InvkGvLedLib.Reset();
+            LedUsbDongle.LedUsbDongle.Reset();
+            InvkSMBCtrl.ModelName = "test board";
+        }
+
+        // jobs that hand the devices over to a pool task
+        private static void Until(Func<bool> done)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done() && sw.ElapsedMilliseconds < 5000) Thread.Sleep(20);
+        }
+
+        // simulation calls of the native SDK stand-ins (stubs/native)
+        [DllImport("SDKDLL.dll")] private static extern void SdkSimPlug(int dev, int bPlugged);
+        [DllImport("SDKDLL.dll")] private static extern uint SdkSimColor(int dev);
+        [DllImport("CRtive.dll")] private static extern void CrSimAttach(int dev, int bAttached);
+        [DllImport("CRtive.dll")] private static extern uint CrSimColor(int dev);
+
+        // the IT8295 board of LedObjectBoardTests
+        private static SimSmbDevice IT8295Board()
+        {
+            InvkSMBCtrl.MBId = (uint)MBIdentify.I_B360;
+            InvkSMBCtrl.SIVId = 2u << 28;
+            InvkSMBCtrl.LEDId = 1u << 20;
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            mcu.Blocks[0x30] = new byte[] { 0x00, 0x02, 0x01, 0x00 };
+            return mcu;
+        }
+
+        [Fact]
+        public void GraphicsCardReadsComeFromTheLedSdk()
+        {
+            EmptyMachine();
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_VGA_N20_FAN);
+            InvkGvLedApi.GpuTemp = 61;
+            InvkGvLedApi.GpuUsage = 40;
+            InvkGvLedApi.FanSpeed = 1500;
+            InvkGvLedApi.VgaInfo[3] = 77;
+            InvkGvLedApi.MajorVer = 2;
+            InvkGvLedApi.MinorVer = 5;
+            InvkGvLedApi.VgaModelName = "N20 test card";
+            LedObject led = new LedObject();
+
+            int temp = 0, usage = 0, fan = 0, info = 0, major = 0, minor = 0;
+            Assert.Equal(0u, led.GetVgaInfo(ref temp, ref usage, ref fan));
+            Assert.Equal(new[] { 61, 40, 1500 }, new[] { temp, usage, fan });
+            Assert.Equal(0u, led.GetVgaInfo2(3, ref info));
+            Assert.Equal(77, info);
+            led.GetVgaFwVer(ref major, ref minor);
+            Assert.Equal(new[] { 2, 5 }, new[] { major, minor });
+            Assert.Equal("N20 test card", led.Get_Graphic_name());
+        }
+
+        [Fact]
+        public void EasyColourReachesTheVendorPeripherals()
+        {
+            EmptyMachine();
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XH300);
+            SdkSimPlug(0, 1);
+            CrSimAttach(0, 1);
+            LedObject led = new LedObject();
+
+            Assert.Equal(0, led.esy_SetColor_v4(System.Drawing.Color.FromArgb(0x12, 0x34, 0x56)));
+            GVLED_CFG_V1 cfg = (GVLED_CFG_V1)InvkGvLedApi.Configs[(int)GB_LED_PERIPHERALS.DEVICE_X_XH300];
+            Assert.Equal(0x123456u, cfg.dwColor);
+            Assert.Equal(0x123456u, SdkSimColor(0));
+            Assert.Equal(0x123456FFu, CrSimColor(0));
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.GarleLix_DEV_MKeys_L);
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.Creative_K08);
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.Headphone_XH300);
+
+            // with the vendor groups out of sync, only the board follows
+            led.SyncAllExtLedDevs(false);
+            led.esy_SetColor_v4(System.Drawing.Color.Red);
+            Assert.Equal(0x123456u, SdkSimColor(0));
+            Assert.Equal(0x123456FFu, CrSimColor(0));
+            SdkSimPlug(0, 0);
+            CrSimAttach(0, 0);
+        }
+
+        [Fact]
+        public void PeripheralsColourReachesMonitorDongleAndSsd()
+        {
+            EmptyMachine();
+            SimHidDevice monitor = InvkGHidApi.Attach(new SimHidDevice(0x048D, 0x8295, 0xFF89, 0xCC, McuOnDevice.Monitor));
+            monitor.Reports[0x60] = SimHidDevice.IT8297(McuOnDevice.Monitor, 0x00010000, 0).Reports[0x60];
+            LedUsbDongle.LedUsbDongle.Attached = 1;
+            SimSmbDevice ssd = InvkSMBCtrl.AddDevice(0xCA);
+            ssd.Registers[237] = 0x82;
+            ssd.Registers[238] = 0x32;
+            LedObject led = new LedObject();
+
+            led.SetPeripheralsColor(0x123456, 9);
+            Until(() => monitor.Reports.ContainsKey(0x21) && LedUsbDongle.LedUsbDongle.Instances[0].Effects.Count > 0);
+            Assert.Equal(new byte[] { 1, 100, 0, 0x56, 0x34, 0x12 }, monitor.Reports[0x21].Skip(11).Take(6).ToArray());
+            Assert.Equal(new[] { 1, 0x123456, -1, 9, 1 }, LedUsbDongle.LedUsbDongle.Instances[0].Effects[0]);
+            // the M.2 SSD's IT8232: Static block (mode 1, brightness 100, colour B G R), then apply
+            Assert.Equal(new byte[] { 1, 100 }, ssd.Blocks[32].Skip(9).Take(2).ToArray());
+            Assert.Equal(0x123456u, BitConverter.ToUInt32(ssd.Blocks[32], 12));
+            Assert.Equal(1, ssd.Registers[40]);
+            Assert.Equal(new[] { ExtLedDev.SELTEVIA_Monitor_Model_0, ExtLedDev.SELTEVIA_MDot2_SSD, ExtLedDev.GB_LedDongle }, led.lstExtLedDev.Select(d => d.extLDev).ToArray());
+        }
+
+        [Fact]
+        public void FanBoxTakesEffectSavesAndTurnsOff()
+        {
+            EmptyMachine();
+            SimHidDevice box = InvkGHidApi.Attach(SimHidDevice.IT8297(McuOnDevice.LEDBox, 0x00010002, 0x8297));
+            LedObject led = new LedObject();
+
+            Assert.Equal(0u, led.SetFanbox(LedMode.StillMode, 0x123456, 5, 9));
+            byte[] zone0 = box.Reports[0x20];
+            Assert.Equal(1, zone0[11]);
+            Assert.Equal(new byte[] { 0x56, 0x34, 0x12 }, zone0.Skip(14).Take(3).ToArray());
+            Assert.Equal(0u, led.SaveToFanbox());
+            Assert.Equal(0x5E, box.Written.Last()[1]);
+            led.TurnOff_Fanbox();
+            Assert.Equal(new byte[] { 0, 0, 0 }, box.Reports[0x47].Skip(14).Take(3).ToArray());
+        }
+    }
+}
