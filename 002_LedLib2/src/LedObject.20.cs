@@ -26,6 +26,11 @@ namespace LedLib2
                 gb_led_periphs = new GBLedPeripherals();
                 gb_led_periphs.LPeriphsConntNotify += GbLPphsChanged;
                 gb_led_periphs.Initial();
+                // the graphics card's LEDs go through its LED service once the SDK reports a card
+                if (gb_led_periphs.bVGA_CanCtrl)
+                {
+                    vgaObj = new VgaLedCtrlObject();
+                }
             }
             catch (Exception ex)
             {

@@ -1,11 +1,12 @@
 /* Stand-in for SDKDLL.dll, the keyboard/mouse LED SDK that GarleLixLedDevice.Lib_fun imports:
-   ten simulated devices (CM_LED_Device 0..9). SetControlDevice picks the device the next calls
-   act on; a plugged device keeps whether software controls its LEDs, the full colour it was given
-   and its built-in effect. A test plugs devices and reads their state with the SdkSim calls. */
+   ten simulated devices (CM_LED_Device 0..9). SetControlDevice picks the device that the next
+   calls of the same thread act on; a plugged device keeps whether software controls its LEDs,
+   the full colour it was given and its built-in effect. A test plugs devices and reads their
+   state with the SdkSim calls. */
 
 #define DEVS 10
 
-static int sel = -1;
+static __thread int sel = -1;
 static int plugged[DEVS], control[DEVS], effect[DEVS];
 static unsigned int color[DEVS];
 

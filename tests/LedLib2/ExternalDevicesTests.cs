@@ -30,7 +30,7 @@ namespace LedLib2.Tests
         private static void Until(Func<bool> done)
         {
             Stopwatch sw = Stopwatch.StartNew();
-            while (!done() && sw.ElapsedMilliseconds < 5000) Thread.Sleep(20);
+            while (!done() && sw.ElapsedMilliseconds < 10000) Thread.Sleep(20);
         }
 
         // simulation calls of the native SDK stand-ins (stubs/native)
@@ -51,9 +51,10 @@ namespace LedLib2.Tests
         }
 
         [Fact]
-        public void GraphicsCardReadsComeFromTheLedSdk()
+        public void GraphicsCardReadsAndVgaSyncReachTheCard()
         {
             EmptyMachine();
+            IT8295Board();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_VGA_N20_FAN);
             InvkGvLedApi.GpuTemp = 61;
             InvkGvLedApi.GpuUsage = 40;
@@ -62,16 +63,32 @@ namespace LedLib2.Tests
             InvkGvLedApi.MajorVer = 2;
             InvkGvLedApi.MinorVer = 5;
             InvkGvLedApi.VgaModelName = "N20 test card";
-            LedObject led = new LedObject();
+            GvLedServices.Start(VLED_TYPE.TrueColor_V2, 2);
+            try
+            {
+                LedObject led = new LedObject();
 
-            int temp = 0, usage = 0, fan = 0, info = 0, major = 0, minor = 0;
-            Assert.Equal(0u, led.GetVgaInfo(ref temp, ref usage, ref fan));
-            Assert.Equal(new[] { 61, 40, 1500 }, new[] { temp, usage, fan });
-            Assert.Equal(0u, led.GetVgaInfo2(3, ref info));
-            Assert.Equal(77, info);
-            led.GetVgaFwVer(ref major, ref minor);
-            Assert.Equal(new[] { 2, 5 }, new[] { major, minor });
-            Assert.Equal("N20 test card", led.Get_Graphic_name());
+                int temp = 0, usage = 0, fan = 0, info = 0, major = 0, minor = 0;
+                Assert.Equal(0u, led.GetVgaInfo(ref temp, ref usage, ref fan));
+                Assert.Equal(new[] { 61, 40, 1500 }, new[] { temp, usage, fan });
+                Assert.Equal(0u, led.GetVgaInfo2(3, ref info));
+                Assert.Equal(77, info);
+                led.GetVgaFwVer(ref major, ref minor);
+                Assert.Equal(new[] { 2, 5 }, new[] { major, minor });
+                Assert.Equal("N20 test card", led.Get_Graphic_name());
+                Assert.Equal(VLED_TYPE.TrueColor_V2, led.GetVgaType());
+                Assert.Equal(2, led.GetVgaCount());
+
+                // wave on the board turns the synced card off
+                led.bSyncVGA = true;
+                Assert.True(led.SetLedMode_v4(true, -1, -1, LedMode.WaveMode));
+                Until(() => GvLedServices.Applied.Count > 0);
+                Assert.False(GvLedServices.Applied.Last().bOn);
+            }
+            finally
+            {
+                GvLedServices.Stop();
+            }
         }
 
         [Fact]
@@ -122,6 +139,111 @@ namespace LedLib2.Tests
             Assert.Equal(0x123456u, BitConverter.ToUInt32(ssd.Blocks[32], 12));
             Assert.Equal(1, ssd.Registers[40]);
             Assert.Equal(new[] { ExtLedDev.SELTEVIA_Monitor_Model_0, ExtLedDev.SELTEVIA_MDot2_SSD, ExtLedDev.GB_LedDongle }, led.lstExtLedDev.Select(d => d.extLDev).ToArray());
+        }
+
+        [Fact]
+        public void PcieMDot2CardTakesTheEasyColour()
+        {
+            EmptyMachine();
+            SimSmbDevice card = InvkSMBCtrl.AddDevice(0xCC);
+            card.Blocks[0x30] = new byte[] { 0x00, 0x01, 0x00, 0x02 };
+            LedObject led = new LedObject();
+
+            led.esy_SetColor_v4(System.Drawing.Color.FromArgb(0x12, 0x34, 0x56));
+            Assert.Equal(0x123456u, BitConverter.ToUInt32(card.Blocks[0x20], 12));
+            Assert.Equal(0xFF, card.Registers[0x17]);
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.LiteOn_PCIeSSD);
+        }
+
+        [Fact]
+        public void AioPanelAndAtc800MonitorReachTheCoolers()
+        {
+            EmptyMachine();
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_ATC800);
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_AIO);
+            LedObject led = new LedObject();
+
+            Assert.Equal(0u, led.SetAIOPanel(1, 2, 3, 4, 0xFF0000, 0x00FF00));
+            Assert.Equal(new[] { 1, 2, 3, 4, 0xFF0000, 0x00FF00 }, InvkGvLedApi.AIOPanel);
+            Assert.Equal(0u, led.Call_GvATC800Monitor(1, 50, 9));
+            Assert.Equal(new[] { 1, 50, 9 }, InvkGvLedApi.ATC800Monitor);
+            // the cooler takes 9 external divisions, the AIO panel the next 8
+            Assert.Equal(new[] { 0, 9 }, new[] { led.AOR_X_ATC800_StartIdx, led.AOR_X_AIO_StartIdx });
+        }
+
+        [Fact]
+        public void DongleCalibrationGoesToTheChosenDongle()
+        {
+            EmptyMachine();
+            LedUsbDongle.LedUsbDongle.Attached = 2;
+            LedObject led = new LedObject();
+
+            led.Dongle_Calib_Step_1(1);
+            led.GetDongleCalibStep1Value(10);
+            led.Dongle_Calib_Step_2();
+            led.GetDongleCalibStep2Value(20);
+            led.Dongle_Calib_Step_3();
+            led.GetDongleCalibStep3Value(30);
+            LedUsbDongle.LedUsbDongle dongle = LedUsbDongle.LedUsbDongle.Instances[0];
+            Assert.Equal(new[] { 10, 20, 30 }, dongle.CalibSteps[1]);
+            Assert.Equal(new[] { 1 }, dongle.CalibFinished.ToArray());
+        }
+
+        [Fact]
+        public void GbPeripheralPlugAndUnplugAreNotified()
+        {
+            EmptyMachine();
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XH300);
+            LedObject led = new LedObject();
+            int notified = 0;
+            led.ScanPeripheralNotify += (s, e) => { if (e.bScanDone) notified++; };
+
+            InvkGvLedApi.Plug((int)GB_LED_PERIPHERALS.DEVICE_M_M4);
+            Assert.Equal(1, notified);
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.Mouse_SELTEVIA_M4);
+            InvkGvLedApi.Unplug((int)GB_LED_PERIPHERALS.DEVICE_M_M4);
+            Assert.Equal(2, notified);
+            Assert.DoesNotContain(led.lstExtLedDev, d => d.extLDev == ExtLedDev.Mouse_SELTEVIA_M4);
+
+            // a device the SDK did not report shows up on a rescan
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XC300W);
+            led.RescanGBLedPeripherals();
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.Case_XC300W);
+        }
+
+        [Fact]
+        public void GbLedDeviceIsDarkenedAndItsUnplugSeen()
+        {
+            EmptyMachine();
+            IT8295Board();
+            InvkGvLedLib.Attach(4164, 31265);
+            InvkGvLedLib.Attach(4164, 31268);
+            LedObject led = new LedObject();
+            Assert.Equal((uint)(GbLDevID.LDEV_XC300W | GbLDevID.LDEV_XH300), led.GBLedDevConnectState());
+
+            Assert.True(led.SetLedMode_v4(true, -1, -1, LedMode.Off));
+            Until(() => InvkGvLedLib.Configs.ContainsKey(0));
+            GVLED_XCFG cfg = (GVLED_XCFG)InvkGvLedLib.Configs[0];
+            Assert.Equal(new uint[] { 1, 0 }, new uint[] { (uint)cfg.nType, cfg.clrArray });
+
+            // the headset is polled while attached
+            InvkGvLedLib.Detach(4164, 31268);
+            Until(() => led.GBLedDevConnectState() == (uint)GbLDevID.LDEV_XC300W);
+            Assert.Equal((uint)GbLDevID.LDEV_XC300W, led.GBLedDevConnectState());
+        }
+
+        [Fact]
+        public void VendorKeyboardConnectAndDisconnectAreNotified()
+        {
+            EmptyMachine();
+            LedObject led = new LedObject();
+
+            SdkSimPlug(0, 1);
+            Until(() => led.lstExtLedDev.ToArray().Any(d => d.extLDev == ExtLedDev.GarleLix_DEV_MKeys_L));
+            Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.GarleLix_DEV_MKeys_L);
+            SdkSimPlug(0, 0);
+            Until(() => led.lstExtLedDev.ToArray().Length == 0);
+            Assert.Empty(led.lstExtLedDev);
         }
 
         [Fact]

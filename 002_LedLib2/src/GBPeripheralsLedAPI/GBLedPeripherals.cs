@@ -1701,8 +1701,8 @@ namespace LedLib2.GBPeripheralsLedAPI
 
         /// <summary>
         /// Every flag is cleared first, so a removed device reads false after a rescan. The scan
-        /// stops once iDevCount recognised devices have been counted. bIsN20Vga, bM4_CanCtrl and
-        /// GraphicsType are not reset here.
+        /// stops once iDevCount recognised devices have been counted. bIsN20Vga and GraphicsType
+        /// are not reset here.
         /// </summary>
         private void UpdateConnectionState()
         {
@@ -1719,6 +1719,7 @@ namespace LedLib2.GBPeripheralsLedAPI
             bXM300_CanCtrl = false;
             bM2_CanCtrl = false;
             bM3_CanCtrl = false;
+            bM4_CanCtrl = false;
             bM5_CanCtrl = false;
             b1070IXEB_CanCtrl = false;
             b1080IXEB_CanCtrl = false;

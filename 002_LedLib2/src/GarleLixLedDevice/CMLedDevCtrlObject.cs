@@ -49,6 +49,9 @@ namespace LedLib2.GarleLixLedDevice
             // Runs a first scan now so the CanControl flags are valid at once; the timer then
             // polls for changes.
             Emun_Controled_Device();
+            // The constructor's scan is the baseline, so the first timer tick only notifies on a
+            // real change.
+            this.pre_cmConntState = this.cm_ldevConnectState;
             ChkCmLedDevConntTimer.Elapsed += new ElapsedEventHandler(ChkCmLedDevConntTimer_Tick);
             ChkCmLedDevConntTimer.Interval = 4000;
             ChkCmLedDevConntTimer.Start();
@@ -230,9 +233,6 @@ namespace LedLib2.GarleLixLedDevice
                         }
                     }
                 }
-                // After a constructor scan this makes the baseline, so the first timer tick only
-                // notifies on a real change.
-                this.pre_cmConntState = this.cm_ldevConnectState;
             }
             catch (Exception ex) { LogFile.wrLog("[ex821]: Emun_Controled_Device(), " + ex.Message, true); }
         }
