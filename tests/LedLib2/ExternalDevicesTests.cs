@@ -1,13 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using LedLib2;
 using LedLib2.GBPeripheralsLedAPI;
 using LedLib2.IT8297;
 using LedLib2.LED_V4;
 using LedLib2.TalmeLin;
-using System.Runtime.InteropServices;
 using Xunit;
 
 namespace LedLib2.Tests
@@ -23,6 +23,9 @@ namespace LedLib2.Tests
             InvkGvLedApi.Reset();
             InvkGvLedLib.Reset();
             LedUsbDongle.LedUsbDongle.Reset();
+            for (int i = 0; i < 10; i++) SdkSimPlug(i, 0);
+            CrSimAttach(0, 0);
+            CrSimAttach(1, 0);
             InvkSMBCtrl.ModelName = "test board";
         }
 
@@ -114,8 +117,6 @@ namespace LedLib2.Tests
             led.esy_SetColor_v4(System.Drawing.Color.Red);
             Assert.Equal(0x123456u, SdkSimColor(0));
             Assert.Equal(0x123456FFu, CrSimColor(0));
-            SdkSimPlug(0, 0);
-            CrSimAttach(0, 0);
         }
 
         [Fact]
@@ -226,7 +227,7 @@ namespace LedLib2.Tests
             GVLED_XCFG cfg = (GVLED_XCFG)InvkGvLedLib.Configs[0];
             Assert.Equal(new uint[] { 1, 0 }, new uint[] { (uint)cfg.nType, cfg.clrArray });
 
-            // the headset is polled while attached
+            // the polling sees the headset go
             InvkGvLedLib.Detach(4164, 31268);
             Until(() => led.GBLedDevConnectState() == (uint)GbLDevID.LDEV_XC300W);
             Assert.Equal((uint)GbLDevID.LDEV_XC300W, led.GBLedDevConnectState());
