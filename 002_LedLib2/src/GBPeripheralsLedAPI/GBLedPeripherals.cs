@@ -171,6 +171,8 @@ namespace LedLib2.GBPeripheralsLedAPI
 
 
                             UpdateConnectionState();
+                            CallBackFunc = new GvDeviceStateChanged(DeviceStateChangeCallbackFunc);
+                            GvLedSetDeviceStateChangeCallbackFunc(CallBackFunc);
                         }
                         else
                         {
@@ -1699,8 +1701,8 @@ namespace LedLib2.GBPeripheralsLedAPI
 
         /// <summary>
         /// Every flag is cleared first, so a removed device reads false after a rescan. The scan
-        /// stops once iDevCount recognised devices have been counted. bIsN20Vga, bM4_CanCtrl and
-        /// GraphicsType are not reset here.
+        /// stops once iDevCount recognised devices have been counted. bIsN20Vga and GraphicsType
+        /// are not reset here.
         /// </summary>
         private void UpdateConnectionState()
         {
@@ -1717,6 +1719,7 @@ namespace LedLib2.GBPeripheralsLedAPI
             bXM300_CanCtrl = false;
             bM2_CanCtrl = false;
             bM3_CanCtrl = false;
+            bM4_CanCtrl = false;
             bM5_CanCtrl = false;
             b1070IXEB_CanCtrl = false;
             b1080IXEB_CanCtrl = false;
@@ -2175,7 +2178,7 @@ namespace LedLib2.GBPeripheralsLedAPI
 
         /// <summary>
         /// Keeps the delegate in a field so the GC does not collect it while native code still
-        /// holds the function pointer. Nothing in this class assigns it or registers the callback.
+        /// holds the function pointer. Initial registers it once the driver is up.
         /// </summary>
         private GvDeviceStateChanged CallBackFunc;
 
