@@ -44,10 +44,8 @@ namespace LedLib2
             System.Drawing.Color clr = ColorUtil.HSL2RGB(Hue, 1, dbLight);
 
             Hue += (double)iStep;
-            // Wraps only on an exact hit of 360, so the start hue plus a whole number of steps
-            // must land on 360; a step that skips it (e.g. start 0, step 7) lets Hue grow past
-            // 360.
-            if (Hue == 360) Hue = 0;
+            // Wraps by one turn, also when a step skips 360 (e.g. start 0, step 7).
+            if (Hue >= 360) Hue -= 360;
 
             return clr;
         }

@@ -246,6 +246,11 @@ namespace LedLib2
                         LogFile.wrLog("[ex585]: ScanPeripherals(), GetMemorySpdInfo is false.", false);
                     }
                 }
+
+                // the ENE M.2 SSD LED that the pdmDisk paths drive
+                PeripheralDeviceManagement disk = new PeripheralDeviceManagement();
+                disk.Disk_LED_Object((UleMcuTypes)McuOnMB.Mcu_Unknown, uIT8295_FwVer, (UleMBIdentifyNumber)MB_Id, bIsX299_SKX);
+                pdmDisk = disk;
             });
         }
 

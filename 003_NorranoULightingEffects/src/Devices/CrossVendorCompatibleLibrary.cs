@@ -677,7 +677,7 @@ namespace Norrano.ULightingEffects.Devices
             }
             else
             {
-                this.eneDeviceObj = null;
+                this.eneDiskObj = null;
             }
             return;
         }

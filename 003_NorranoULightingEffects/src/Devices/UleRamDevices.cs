@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LedLib2;
 using LedLib2.RAMLed;
+using Norrano.ULightingEffects.Metadata.SPD;
 
 namespace Norrano.ULightingEffects.Devices
 {
@@ -20,6 +21,14 @@ namespace Norrano.ULightingEffects.Devices
         {
             return lstInfo.Select(x => new RamModuleInfo(x.Manufacture, x.PartNumber)).ToList();
         }
+
+        // the SPD dump the vendor checks of LedLib2.RAMLed read (an empty name lets SPDDumpFilePath choose it)
+        internal static string SpdDumpPath()
+        {
+            string path;
+            SPDDumpFilePath.Get("", out path);
+            return path;
+        }
     }
 }
 
@@ -35,7 +44,7 @@ namespace Norrano.ULightingEffects.Devices.Kingston.MemoryModule
 
         public KingstonMemoryDevice(List<UleRamModuleInformation> lstRamInfos, UleMcuTypes mom, uint uMcuOnMBFwVer, bool bIsSkx = false)
         {
-            ramObj = new KingstonRamLedObject("", "", UleRamDeviceHelper.ToRamInfo(lstRamInfos), (McuOnMB)mom, uMcuOnMBFwVer, bIsSkx);
+            ramObj = new KingstonRamLedObject("", UleRamDeviceHelper.SpdDumpPath(), UleRamDeviceHelper.ToRamInfo(lstRamInfos), (McuOnMB)mom, uMcuOnMBFwVer, bIsSkx);
             IsSupported = ramObj.bCanControl;
             Vendor = UleDeviceVendor.Kingston;
             Type = UleDeviceTypes.MemoryModule;
@@ -100,7 +109,8 @@ namespace Norrano.ULightingEffects.Devices.Corsair.MemoryModule
         public UInt32 SetLedEffect(UleLightingEffectModes effectMode, Int32 newColor, Int32 newBrightness, Int32 newSpeed)
         {
             if (!IsSupported) return UleRamDeviceHelper.ERROR_INVALID_OPERATION;
-            return ramObj.SetLedEffect((int)ToCorsair(effectMode), newColor, newBrightness);
+            // CorsairRamLedObject reads the pattern as RAM_LedMode, the numbers of UleLightingEffectModes
+            return ramObj.SetLedEffect((int)effectMode, newColor, newBrightness);
         }
 
         public UInt32 SetColor(int R, int G, int B)
@@ -110,7 +120,7 @@ namespace Norrano.ULightingEffects.Devices.Corsair.MemoryModule
 
         public UInt32 SetPattern(int iPattern)
         {
-            return ramObj.SetPattern((int)ToCorsair((UleLightingEffectModes)iPattern));
+            return ramObj.SetPattern(iPattern);
         }
 
         public UInt32 SetBrightness(int briLevel)
@@ -125,17 +135,6 @@ namespace Norrano.ULightingEffects.Devices.Corsair.MemoryModule
         public UInt32 DarkOff()
         {
             return ramObj.TurnOff();
-        }
-
-        private static CorsairLedMode ToCorsair(UleLightingEffectModes effectMode)
-        {
-            switch (effectMode)
-            {
-                case UleLightingEffectModes.Still: return CorsairLedMode.Static;
-                case UleLightingEffectModes.Breath: return CorsairLedMode.Breath;
-                case UleLightingEffectModes.Cycle: return CorsairLedMode.Cycle;
-                default: return CorsairLedMode.Unknown;
-            }
         }
     }
 
@@ -187,7 +186,7 @@ namespace Norrano.ULightingEffects.Devices.Galax.MemoryModule
 
         public GalaxMemoryDevice(List<UleRamModuleInformation> lstRamInfos)
         {
-            ramObj = new GalaxRamLedObject("", UleRamDeviceHelper.ToRamInfo(lstRamInfos));
+            ramObj = new GalaxRamLedObject(UleRamDeviceHelper.SpdDumpPath(), UleRamDeviceHelper.ToRamInfo(lstRamInfos));
             IsSupported = ramObj.bCanControl;
             Vendor = UleDeviceVendor.Galax;
             Type = UleDeviceTypes.MemoryModule;

@@ -26,7 +26,8 @@ namespace Norrano.ULightingEffects.Metadata.SPD
 
     /// <summary>
     /// The SPD dump file (root MemorySPDInfos, one MemorySPDInfo element per module), shared by all
-    /// memory devices: CreateInstance hands out the one instance, Refresh rereads FilePath.
+    /// memory devices: CreateInstance hands out the one instance, reread from the file each time
+    /// (spddump rewrites it), and Refresh rereads FilePath.
     /// </summary>
     public class MemorySPDDumpFile
     {
@@ -44,8 +45,8 @@ namespace Norrano.ULightingEffects.Metadata.SPD
                 {
                     instance = new MemorySPDDumpFile();
                     instance.FilePath = _path;
-                    instance.Refresh();
                 }
+                instance.Refresh();
                 return instance;
             }
         }

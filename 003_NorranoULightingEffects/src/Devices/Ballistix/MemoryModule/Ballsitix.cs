@@ -107,6 +107,8 @@ namespace Norrano.ULightingEffects.Devices.Ballistix.MemoryModule
             }
             // Effects without a Ballistix equivalent fall back to Still.
             iPattern = ConvertToBallistix_LedMode(effectMode);
+            // -1 (no colour given) keeps the colour set before
+            if (newColor == -1) newColor = Set_Color.ToArgb();
             R_value = (newColor >> 16) & 0x00ff;
             G_value = (newColor >> 8) & 0x0000ff;
             B_value = (newColor) & 0x000000ff;

@@ -30,8 +30,22 @@ namespace Norrano.ULightingEffects.Devices.ENE.DiskModule
         {
             if (!IsSupported) return UleCrossVendorReturnCode.UELE_CV_UNSUPPORTED;
             if (newColor != -1) color = newColor & 0xFFFFFF;
-            int mode = effectMode == UleLightingEffectModes.Unknown ? (int)UleLightingEffectModes.Still : (int)effectMode;
-            return EneNativeMethods.AACDDR_SetMode(mode, (color >> 16) & 0xFF, (color >> 8) & 0xFF, color & 0xFF, newSpeed, newBrightness) == 0 ? 0u : 4317u;
+            return EneNativeMethods.AACDDR_SetMode((int)ToEneMode(effectMode), (color >> 16) & 0xFF, (color >> 8) & 0xFF, color & 0xFF, newSpeed, newBrightness) == 0 ? 0u : 4317u;
+        }
+
+        // the ENE library's mode numbers (EneLedMode), as EneMemoryDevice maps them
+        private static EneLedMode ToEneMode(UleLightingEffectModes effectMode)
+        {
+            switch (effectMode)
+            {
+                case UleLightingEffectModes.Off: return EneLedMode.OFF;
+                case UleLightingEffectModes.Breath: return EneLedMode.Breath;
+                case UleLightingEffectModes.Flash: return EneLedMode.Flash;
+                case UleLightingEffectModes.DFlash: return EneLedMode.DoubleFlash;
+                case UleLightingEffectModes.Cycle: return EneLedMode.Auto;
+                case UleLightingEffectModes.Rainbow: return EneLedMode.Wave;
+                default: return EneLedMode.Still;
+            }
         }
 
         public void Reset()

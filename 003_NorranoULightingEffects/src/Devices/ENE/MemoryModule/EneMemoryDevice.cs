@@ -132,7 +132,8 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                     break;
                 case EneLedMode.Auto:
                     effectCfg.Brightness = newBrightness;
-                    effectCfg.Speed = newSpeed;
+                    // the stored level, so a pattern-only call (speed -1) keeps the last speed
+                    effectCfg.Speed = sp_level;
                     gModeLedEffThd = new Thread(pParam =>
                     {
                         this.EneModeLedEffAutoThd(effectCfg);
@@ -239,8 +240,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                     return ddrType;
                 }
 
-                // Both tests must hold, so this returns for a null or empty path only.
-                if (string.IsNullOrEmpty(strSpdFilePath) && string.IsNullOrWhiteSpace(strSpdFilePath))
+                if (string.IsNullOrEmpty(strSpdFilePath) || string.IsNullOrWhiteSpace(strSpdFilePath))
                 {
                     return ddrType;
                 }
@@ -367,7 +367,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
                     return ddrType;
                 }
 
-                if (string.IsNullOrEmpty(strSpdFilePath) && string.IsNullOrWhiteSpace(strSpdFilePath))
+                if (string.IsNullOrEmpty(strSpdFilePath) || string.IsNullOrWhiteSpace(strSpdFilePath))
                 {
                     return ddrType;
                 }
@@ -467,10 +467,9 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             sleepInterval = (newLedEffectConfig.Speed / 2) / orgStep;
 
             // The lead-in and trailing pause is half the Speed period minus the reference entry
-            // for sp_level. refTbl has six entries, so sp_level must stay within 0 to 5, or this
-            // line throws IndexOutOfRangeException on the effect thread. The constructor's default
-            // of 6 is already out of range until a caller passes a speed.
-            delayForClearance = (newLedEffectConfig.Speed / 2) - refTbl[sp_level];
+            // for sp_level. refTbl has six entries; levels above 5 (the constructor's default 6
+            // included) take the last one.
+            delayForClearance = (newLedEffectConfig.Speed / 2) - refTbl[Math.Min(sp_level, refTbl.Length - 1)];
 
             EneNativeMethods.AACDDR_SetMode(1, cLed.R, cLed.G, cLed.B, 0, newLedEffectConfig.Brightness);
 

@@ -178,7 +178,7 @@ namespace Norrano.ULightingEffects.Devices.Patriot.MemoryModule
 
                 result = false;
 
-                if (string.IsNullOrEmpty(spdDmpFilePath) && string.IsNullOrWhiteSpace(spdDmpFilePath))
+                if (string.IsNullOrEmpty(spdDmpFilePath) || string.IsNullOrWhiteSpace(spdDmpFilePath))
                 {
                     return result;
                 }

@@ -91,10 +91,10 @@ namespace Norrano.ULightingEffects.Devices.UseIT8295.MemoryModule
             }           
 
             // The colour is packed as 0xRRGGBB, so 0x12AB34 splits into R 0x12, G 0xAB and B 0x34;
-            // bits above 23 are dropped.
-            tmpColorR = (newColor >> 16) & 0xff;
-            tmpColorG = (newColor >> 8) & 0xff;
-            tmpColorB = (newColor >> 0) & 0xff;
+            // bits above 23 are dropped. -1 (no colour given) stays -1, which keeps the colour.
+            tmpColorR = newColor == -1 ? -1 : (newColor >> 16) & 0xff;
+            tmpColorG = newColor == -1 ? -1 : (newColor >> 8) & 0xff;
+            tmpColorB = newColor == -1 ? -1 : (newColor >> 0) & 0xff;
 
             tmpPMode = ConverToPeripheral_LedMode(effectMode);
 
@@ -200,7 +200,7 @@ namespace Norrano.ULightingEffects.Devices.UseIT8295.MemoryModule
 
                 result = false;
 
-                if (string.IsNullOrEmpty(spdDmpFilePath) && string.IsNullOrWhiteSpace(spdDmpFilePath))
+                if (string.IsNullOrEmpty(spdDmpFilePath) || string.IsNullOrWhiteSpace(spdDmpFilePath))
                 {
                     return result;
                 }
