@@ -249,6 +249,11 @@ namespace LedLib2
                     // the SPD read is over: the random task may start
                     bReadSpdDone = true;
                 }
+
+                // the ENE M.2 SSD LED that the pdmDisk paths drive
+                PeripheralDeviceManagement disk = new PeripheralDeviceManagement();
+                disk.Disk_LED_Object((UleMcuTypes)McuOnMB.Mcu_Unknown, uIT8295_FwVer, (UleMBIdentifyNumber)MB_Id, bIsX299_SKX);
+                pdmDisk = disk;
             });
         }
 
