@@ -18,6 +18,14 @@ namespace QUALAFEN
         public static string CurLangId = "";//For Multi-Language
         public static int backgroung = 0;
         public static Helper.LogFile log;
+
+        /// <summary>
+        /// The log is opened before the main window is created, so every wrLog call has it.
+        /// </summary>
+        public App()
+        {
+            log = new Helper.LogFile(CTool.AppName, AppDomain.CurrentDomain.BaseDirectory);
+        }
         /// <summary>
         /// With bWait set, returns the child's exit code. Otherwise returns 0 if Start began a
         /// process and 1 if it returned false. A launch exception is logged and returns 0, so log

@@ -705,8 +705,8 @@ namespace QUALAFEN
         {
             // For the listed models, PIP/PBP on and off are disabled and the group gets no hover
             // feedback.
-            if ((Monitor_Model == "IXTELIO2708") || (Monitor_Model == "IXTELIO270A") || (Monitor_Model == "IXTELIO2709") || (Monitor_Model == "IXTELIO270C") || (Monitor_Model == "IXTELIO270F") ||
-                (Monitor_Model == "IXTELIO2715") || (Monitor_Model == "IXTELIO2402") || (Monitor_Model == "IXTELIO2403") || (Monitor_Model == "IXTELIO271B"))
+            if ((Monitor_Model == "GBT2708") || (Monitor_Model == "GBT270A") || (Monitor_Model == "GBT2709") || (Monitor_Model == "GBT270C") || (Monitor_Model == "GBT270F") ||
+                (Monitor_Model == "GBT2715") || (Monitor_Model == "GBT2402") || (Monitor_Model == "GBT2403") || (Monitor_Model == "GBT271B"))
             {
                 PIP_PBP_ON_on.IsEnabled = false;
                 PIP_PBP_ON_off.IsEnabled = false;
@@ -721,8 +721,8 @@ namespace QUALAFEN
         private void pip_grp_MouseLeave(object sender, MouseEventArgs e)
         {
             // This is the same model list as in MouseEnter; the two must be kept in step.
-            if ((Monitor_Model == "IXTELIO2708") || (Monitor_Model == "IXTELIO270A") || (Monitor_Model == "IXTELIO2709") || (Monitor_Model == "IXTELIO270C") || (Monitor_Model == "IXTELIO270F") ||
-                (Monitor_Model == "IXTELIO2715") || (Monitor_Model == "IXTELIO2402") || (Monitor_Model == "IXTELIO2403") || (Monitor_Model == "IXTELIO271B"))
+            if ((Monitor_Model == "GBT2708") || (Monitor_Model == "GBT270A") || (Monitor_Model == "GBT2709") || (Monitor_Model == "GBT270C") || (Monitor_Model == "GBT270F") ||
+                (Monitor_Model == "GBT2715") || (Monitor_Model == "GBT2402") || (Monitor_Model == "GBT2403") || (Monitor_Model == "GBT271B"))
             {
                 PIP_PBP_ON_on.IsEnabled = false;
                 PIP_PBP_ON_off.IsEnabled = false;

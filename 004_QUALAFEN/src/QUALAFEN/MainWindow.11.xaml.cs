@@ -266,7 +266,11 @@ namespace QUALAFEN
             this.KVM_Win_on.Background = Col_Sel.Background;
 
             // Close raises Closed, so ChildWindowClosed also resets the buttons and kvm_w_active.
-            kvm_w.Close();
+            // Before the floating window was ever opened there is nothing to close.
+            if (kvm_w != null)
+            {
+                kvm_w.Close();
+            }
             kvm_w_active = 0;
         }
 
@@ -604,7 +608,6 @@ namespace QUALAFEN
                         }
                         VIA_RealTek = 0;
                         Thread.Sleep(300);
-                        timerK.Tick += new EventHandler(KVM_show);
                         timerK.Interval = new TimeSpan(0, 0, 0, 1);
                         // kvm_e = 1 arms KVM_show for a single pass one second later. KVM_show
                         // clears it again.
@@ -631,7 +634,6 @@ namespace QUALAFEN
                             this.dev = (IntPtr)usb[0];
                         }
                         VIA_RealTek = 0;
-                        timerK.Tick += new EventHandler(KVM_show);
                         timerK.Interval = new TimeSpan(0, 0, 0, 1);
                         if (dev != IntPtr.Zero)
                         {
@@ -663,7 +665,6 @@ namespace QUALAFEN
                         }
                     }
 
-                    timerK.Tick += new EventHandler(KVM_show);
                     timerK.Interval = new TimeSpan(0, 0, 0, 1);
 
                     if (dev_realtek != -1)

@@ -1,4 +1,3 @@
-using gx;
 using picker;
 using System;
 using System.ComponentModel;
@@ -17,7 +16,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml;
 using MessageBox = System.Windows.MessageBox;
-using WpfAccessTips;
 namespace QUALAFEN
 {
     /// <summary>
@@ -215,6 +213,7 @@ namespace QUALAFEN
                     ANC_Page.Visibility = System.Windows.Visibility.Hidden;
                     KVM_Page.Visibility = System.Windows.Visibility.Hidden;
                     About_Page.Visibility = System.Windows.Visibility.Hidden;
+                    Show_Freq_Resolution();
                     break;
                 case "AncSet_btn":
 
@@ -526,7 +525,7 @@ namespace QUALAFEN
                 return null;
             try
             {
-                Icon icon = Icon.ExtractAssociatedIcon(full_path);
+                Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(full_path);
                 ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                 return imageSource;
             }
@@ -741,6 +740,7 @@ namespace QUALAFEN
             IMG_SEL.IsEnabled = true;
             Profile_img.IsEnabled = true;
             create_add_text();
+            img_sel_file = "";
             Modify_Index = 0;
         }
         //------------------------------------------------
@@ -786,6 +786,7 @@ namespace QUALAFEN
             // last row.
             xhdlist_add_edit = 1;
             item_an = (KBBtnStyle_Sel)XHDList.Items[Current_Press - 6];
+            img_sel_file = item_an.icon;
             XHDList.SelectedIndex = Current_Press - 6;
             XHDList.SelectedItem = XHDList.Items[XHDList.SelectedIndex];
             XHDList.ScrollIntoView(XHDList.SelectedItem);
@@ -870,6 +871,7 @@ namespace QUALAFEN
             // The in-memory lists are cleared and reloaded from the file just written, so what is
             // shown matches what was saved.
             profile_index = 0;
+            user_profile_count = 0;
             XHDList.Items.Clear();
             GamingProfile.Clear();
             LoadProfileXML();
@@ -939,19 +941,14 @@ namespace QUALAFEN
 
         }
         /// <summary>
-        /// Reloads the crosshair image after the editor window is closed. The stream is never
-        /// closed, so the file stays open while the image uses it.
+        /// Reloads the crosshair image after the editor window is closed. LoadImage reads the file
+        /// whole and closes it, so the next editor save can replace it.
         /// </summary>
         public void FooClosed(object sender, EventArgs e)
         {
             if (File.Exists(cross_edit_now + ".png"))
             {
-                Stream filestream = File.Open(cross_edit_now + ".png", FileMode.Open);
-                BitmapImage image = new BitmapImage();
-                image.BeginInit();
-                image.StreamSource = filestream;
-                image.EndInit();
-                current_cross.Source = image;
+                current_cross.Source = LoadImage(cross_edit_now + ".png");
             }
         }
     }

@@ -347,7 +347,7 @@ namespace QUALAFEN
 
             try
             {
-                startKey = startKey.OpenSubKey(subSoftwareKey);
+                startKey = startKey.OpenSubKey(subSoftwareKey, true);
 
                 if (startKey != null)
                 {

@@ -16,7 +16,6 @@ using System.Xml;
 using System.Management;//for GetProcessStatus
 using System.Threading;
 
-using HTTP_Lib;
 using QUALAFEN.Helper;
 
 
@@ -313,12 +312,12 @@ namespace QUALAFEN
                 case 0x17: //--------------------Overdrive----------------------
                     // Only the listed monitor models get the "sqbs" text. Every other model falls
                     // through to "qbs".
-                    if ((Monitor_Model == "IXTELIO3206") || (Monitor_Model == "IXTELIO2715")
-                        || (Monitor_Model == "IXTELIO2716") || (Monitor_Model == "IXTELIO2800")
-                        || (Monitor_Model == "IXTELIO3203")
-                        || (Monitor_Model == "IXTELIO270F") || (Monitor_Model == "IXTELIO2710")
-                        || (Monitor_Model == "IXTELIO2402") || (Monitor_Model == "IXTELIO2714")
-                        || (Monitor_Model == "IXTELIO2403") || (Monitor_Model == "IXTELIO271A"))
+                    if ((Monitor_Model == "GBT3206") || (Monitor_Model == "GBT2715")
+                        || (Monitor_Model == "GBT2716") || (Monitor_Model == "GBT2800")
+                        || (Monitor_Model == "GBT3203")
+                        || (Monitor_Model == "GBT270F") || (Monitor_Model == "GBT2710")
+                        || (Monitor_Model == "GBT2402") || (Monitor_Model == "GBT2714")
+                        || (Monitor_Model == "GBT2403") || (Monitor_Model == "GBT271A"))
                     {
                         return (Lang_Obj.Get_Lang_Resource("sqbs"));
                     }
@@ -642,10 +641,9 @@ namespace QUALAFEN
             add_a_node("Second", element, e_ele[13], cur_apge.Second);
             add_a_node("tag", element, e_ele[14], cur_apge.tag);
 
-            // TxtVis is always saved as "0", and LinkAP comes from user_select_file rather than
-            // from the page.
+            // TxtVis is always saved as "0".
             add_a_node("TxtVis", element, e_ele[15], "0");
-            add_a_node("LinkAP", element, e_ele[16], user_select_file);
+            add_a_node("LinkAP", element, e_ele[16], cur_apge.Link_AP_Name);
             add_a_node("SuperResolution", element, e_ele[17], cur_apge.SuperResolution);
             add_a_node("icon", element, e_ele[17], cur_apge.icon);
         }
@@ -850,6 +848,7 @@ namespace QUALAFEN
 
             try
             {
+                startWatch.EventArrived -= new EventArrivedEventHandler(startWatch_EventArrived);
                 startWatch.EventArrived += new EventArrivedEventHandler(startWatch_EventArrived);
                 startWatch.Start();
             }

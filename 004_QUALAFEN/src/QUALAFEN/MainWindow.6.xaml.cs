@@ -18,7 +18,6 @@ using DrawingFont = System.Drawing.Font;
 using QUALAFEN;
 using System.Xml;
 using MessageBox = System.Windows.MessageBox;
-using static QUALAFEN.OpenFileN_dialog;
 using Control = System.Windows.Controls.Control;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Point = System.Drawing.Point;
@@ -233,7 +232,7 @@ namespace QUALAFEN
             {
                 sRGB_cover.Visibility = Visibility.Visible;
                 sRGB_cover3.Visibility = Visibility.Visible;
-                if (Monitor_Model == "IXTELIO2713" || Monitor_Model == "IXTELIO2718" || Monitor_Model == "IXTELIO2403" || Monitor_Model == "IXTELIO270D" || Monitor_Model == "IXTELIO3209")
+                if (Monitor_Model == "GBT2713" || Monitor_Model == "GBT2718" || Monitor_Model == "GBT2403" || Monitor_Model == "GBT270D" || Monitor_Model == "GBT3209")
                 {
                     sRGB_cover4.Visibility = Visibility.Visible;
                 }
@@ -661,15 +660,14 @@ namespace QUALAFEN
             KBBtnStyle_Sel FOO2 = new KBBtnStyle_Sel();
             int A_index2 = System.Convert.ToInt32(GG.tag.ToString());
             FOO2 = (KBBtnStyle_Sel)XHDList.Items[A_index2 - 6];
-            if (Current_Press != -1)
+            // Only a previously pressed user profile has an XHDList row to release.
+            if (Current_Press >= 6)
             {
-                // The item released here is indexed by GG.tag, the incoming profile, not by the
-                // previously pressed one.
-                FOO = (KBBtnStyle_Sel)XHDList.Items[Convert.ToInt32(GG.tag) - 6];
+                FOO = (KBBtnStyle_Sel)XHDList.Items[Current_Press - 6];
                 FOO.press = "0";
                 FOO.enable_flag = "true";
                 FOO.KB_poly = Brushes.Black;
-                XHDList.Items[Convert.ToInt32(GG.tag) - 6] = FOO;
+                XHDList.Items[Current_Press - 6] = FOO;
             }
 
             Current_Press = System.Convert.ToInt32(GG.tag.ToString());

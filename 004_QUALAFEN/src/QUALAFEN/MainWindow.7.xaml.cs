@@ -33,8 +33,8 @@ namespace QUALAFEN
 				0,
 				0
 			};
-			// sRGB_select is cleared before any reset and is set back to 1 only after mode 6 has
-			// been reset, so every other mode leaves it at 0.
+			// sRGB_select is cleared before any reset and is set back to 1 only after sRGB (press
+			// 5) has been reset, so every other mode leaves it at 0.
 			this.sRGB_select = 0;
 			int current_Press = this.Current_Press;
 			
@@ -45,8 +45,8 @@ namespace QUALAFEN
 				// each step reaches the monitor before the next one starts.
 				global::System.Threading.Thread.Sleep(300);
 				array[1] = 44;
-				// The mode value sent is not the press index: presses 0 to 4 send 1 to 5, press 5
-				// sends 0 and press 6 sends 6.
+				// The mode value sent is not the press index: presses 0 to 3 send 1 to 4, press 4
+				// (Standard) sends 0, press 5 (sRGB) sends 5 and press 6 sends 6, as in PictureIndex.
 				array[2] = 1;
 				this.SetOSD(3, array);
 				global::System.Threading.Thread.Sleep(300);
@@ -95,7 +95,7 @@ namespace QUALAFEN
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
 				array[1] = 44;
-				array[2] = 5;
+				array[2] = 0;
 				this.SetOSD(3, array);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
@@ -107,12 +107,11 @@ namespace QUALAFEN
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
 				array[1] = 44;
-				// Press 5 sends mode value 0, which breaks the press + 1 pattern of the branches
-				// above.
-				array[2] = 0;
+				array[2] = 5;
 				this.SetOSD(3, array);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
+				this.sRGB_select = 1;
 				return;
 			}
 			
@@ -127,7 +126,6 @@ namespace QUALAFEN
 			this.SetOSD(3, array);
 			global::System.Threading.Thread.Sleep(300);
 			this.GetResetPictureMode();
-			this.sRGB_select = 1;
 		}
 		private void KB0_text_LostFocus(object sender, System.Windows.RoutedEventArgs e)
 		{

@@ -1,20 +1,6 @@
 using System;
 using System.Windows;
 using QUALAFEN.Helper;
-using QUALAFEN.Struct;
-using QUALAFEN.Monitor_Data;
-using QUALAFEN.Controls;
-using QUALAFEN.Controls.AnalogOC;
-using QUALAFEN.Controls.ButtonBox;
-using QUALAFEN.Controls.VolumeControl;
-using QUALAFEN.Controls.BarControl;
-using QUALAFEN.Controls.DigitalOC;
-using QUALAFEN.Controls.RegValueSet;
-using QUALAFEN.Controls.Recall;
-using QUALAFEN.Controls.EventLog;
-using QUALAFEN.Controls.ExpandPage;
-using QUALAFEN.Controls.IndexController;
-using CheckBox = QUALAFEN.Controls.ButtonBox.CheckBox;
 using System.Windows.Input;
 using System.Windows.Controls;
 using Color = System.Windows.Media.Color;
@@ -31,11 +17,8 @@ using System.Windows.Shapes;
 using System.Drawing;
 using MessageBox = System.Windows.MessageBox;
 using Rectangle = System.Drawing.Rectangle;
-using ShadowDirection = QUALAFEN.Controls.ShadowDirection;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Point0 = QUALAFEN.Controls.Point0;
-using QUALAFEN.OCModule;
 
 namespace QUALAFEN
 {
@@ -79,11 +62,13 @@ namespace QUALAFEN
         private void left_hotk_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             left_hotk_down = 1;
+            Select_Left_HotKey(sender);
         }
 
         private void right_hotk_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             right_hotk_down = 1;
+            Select_Right_HotKey(sender);
         }
 
         private void Cross2_MouseDown(object sender, RoutedEventArgs e)
@@ -504,6 +489,8 @@ namespace QUALAFEN
                 DL_Server_Addr += "OSDSidekick/UpdPack.exe";
                 DLFile.Get_File_By_HTTP_Request(DL_Server_Addr, down_file_path);
             }
+            else
+                UpdateAPSetp = (WebSize == 0) ? -44 : 9;
         }
 
         private void DoWebWork(object sender, DoWorkEventArgs e)
@@ -652,6 +639,9 @@ namespace QUALAFEN
 
         private void AP_LiveUpdate_Click(object sender, RoutedEventArgs e)
         {
+            // The automatic update (no sender) runs once the version check found a newer build.
+            if ((object)sender == null && VerLCur != 1)
+                return;
             if (SoftwareBuild.ToString() == LastSoftwareBuild.ToString())
             {
                 String Str1 = Lang_Obj.Get_Lang_Resource("OSD_Sidekick_is_up_to_date");

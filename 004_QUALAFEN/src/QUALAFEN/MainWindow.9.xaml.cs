@@ -13,7 +13,6 @@ using System.Management;
 using System.Xml;
 using System.Diagnostics;
 using Microsoft.Win32;
-using System.ServiceProcess;
 using System.ComponentModel;
 using picker;
 using System.Windows.Input;
@@ -22,7 +21,7 @@ using System.Windows.Media.Effects;
 using QUALAFEN.Helper;
 using static QUALAFEN.NativeMethods;
 using static HTTP_LIB.HTTP_DL_LIB;
-using QUALAFEN.Properties;
+using HTTP_LIB;
 using System.Windows.Threading;
 
 namespace QUALAFEN
@@ -180,6 +179,8 @@ namespace QUALAFEN
                 WinAPI.GetPrivateProfileString("Info", "Size", "0", str, 256, verfile);
                 string sget = str.ToString();
                 long.TryParse(sget, out WebSize);
+                if (VerLCur == 1 && FileAccessSet.GetAutoUpdate(CTool.AppName, "AutoUpdate") == "1")
+                    AP_LiveUpdate_Click(null, null);
             }
             catch
             {
@@ -353,6 +354,8 @@ namespace QUALAFEN
                 server_add += scurstr;
                 ver_check.Get_File_By_HTTP_Request(server_add, filename);
             }
+            else
+                UpdateFWSetp = (FWWebSize == 0) ? -44 : 9;
         }
 
         private void DL_UI_Completed_Callback(HTTP_DL_LIB.DL_Status_str Dl_status)

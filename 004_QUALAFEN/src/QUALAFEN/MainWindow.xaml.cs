@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Win32;
+using static QUALAFEN.UserRGB;
 
 namespace QUALAFEN {
     public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
@@ -167,7 +168,7 @@ namespace QUALAFEN {
                                     int current_resolution_index = -1;
 
                                     // Retrieve the current resolution and frequency settings
-                                    if (NativeMethods.EnumDisplaySettings(null, NativeMethods.ENUM_CURRENT_SETTINGS, ref curr_resolution) != 0) {
+                                    if (NativeMethods.EnumDisplaySettings(Monitor.DeviceName, NativeMethods.ENUM_CURRENT_SETTINGS, ref curr_resolution) != 0) {
 
                                         for (int index = 0; index < DispFreq.Res_Freq.Count; index++) {
                                             Resulution_Freq item = new Resulution_Freq();
@@ -987,10 +988,6 @@ namespace QUALAFEN {
                 VeryStrong.Background = Strong.Background = MediumNC.Background = Week.Background = VeryWeek.Background = Col_Sel.Background;
                 VeryStrong.Foreground = Strong.Foreground = MediumNC.Foreground = Week.Foreground = VeryWeek.Foreground = Col_Sel.Background;
                 Vh.Foreground = H.Foreground = Med.Foreground = Low.Foreground = Vl.Foreground = System.Windows.Media.Brushes.White;
-
-                // H is set to the selected colour before the switch, so it stays highlighted even
-                // when a different level is chosen.
-                H.Foreground = Col_Sel.Foreground;
 
                 switch (sel) {
                     case (uint)WIN_ENC_NC.ENC_NC_VERY_WEEK:

@@ -19,15 +19,15 @@ namespace QUALAFEN
         [DllImport("RtHIDLib.dll", EntryPoint = "Open_HID", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         private static extern bool Open_HID(UInt16 vendor_id, UInt16 product_id);
         [DllImport("RtHIDLib.dll", EntryPoint = "HID_i2cread", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int HID_i2cread(UInt32 dwRegAddr, byte byRegAddrLen, IntPtr pBuffer, byte byBufferLen, byte bySlaveAddr, byte bySpeed, UInt32 dwTimeout);
+        internal static extern int HID_i2cread(UInt32 dwRegAddr, byte byRegAddrLen, IntPtr pBuffer, byte byBufferLen, byte bySlaveAddr, byte bySpeed, UInt32 dwTimeout);
         [DllImport("RtHIDLib.dll", EntryPoint = "HID_i2cwrite", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int HID_i2cwrite(IntPtr pBuffer, byte byBufferLen, byte bySlaveAddr, byte bySpeed);
+        internal static extern int HID_i2cwrite(IntPtr pBuffer, byte byBufferLen, byte bySlaveAddr, byte bySpeed);
         [DllImport("RtHIDLib.dll", EntryPoint = "Close_HID", CallingConvention = CallingConvention.Cdecl)]
         private static extern void Close_HID();
         [DllImport("RtHIDLib.dll", EntryPoint = "Get_mutiHID", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Get_mutiHID(UInt16 vendor_id, UInt16 product_id);
+        internal static extern int Get_mutiHID(UInt16 vendor_id, UInt16 product_id);
         [DllImport("RtHIDLib.dll", EntryPoint = "Open_mutiHID", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Open_mutiHID(int mutiHIDindex);
+        internal static extern int Open_mutiHID(int mutiHIDindex);
         [DllImport("VIALib.dll", EntryPoint = "G_usb_init", CallingConvention = CallingConvention.Cdecl)]
         private static extern void G_usb_init();
         [DllImport("VIALib.dll", EntryPoint = "G_usb_find_busses", CallingConvention = CallingConvention.Cdecl)]
@@ -37,17 +37,17 @@ namespace QUALAFEN
         [DllImport("VIALib.dll", EntryPoint = "G_Check_Device", CallingConvention = CallingConvention.Cdecl)]
         private static extern unsafe IntPtr* G_Check_Device(UInt16 VID, UInt16 PID);
         [DllImport("VIALib.dll", EntryPoint = "G_usb_control_msg", CallingConvention = CallingConvention.Cdecl)]
-        unsafe private static extern int G_usb_control_msg(IntPtr dev, int requesttype, int request, int value, int index, IntPtr bytes, int size, int timeout);
+        unsafe internal static extern int G_usb_control_msg(IntPtr dev, int requesttype, int request, int value, int index, IntPtr bytes, int size, int timeout);
         [DllImport("VIALib.dll", EntryPoint = "G_usb_close", CallingConvention = CallingConvention.Cdecl)]
         private static extern int G_usb_close(IntPtr dev);
         [DllImport("GenLib.dll", EntryPoint = "Gen_NovaFlash", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Gen_NovaFlash(int iHubIndex, string filename, int ISPFlash, int Model);
+        internal static extern int Gen_NovaFlash(int iHubIndex, string filename, int ISPFlash, int Model);
         [DllImport("GenLib.dll", EntryPoint = "Gen_init", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Gen_init();
+        internal static extern int Gen_init();
         [DllImport("GenLib.dll", EntryPoint = "Gen_SetOSD", CallingConvention = CallingConvention.Cdecl)]
-        unsafe private static extern bool Gen_SetOSD(int iHubIndex, IntPtr bytes, int size);
+        unsafe internal static extern bool Gen_SetOSD(int iHubIndex, IntPtr bytes, int size);
         [DllImport("GenLib.dll", EntryPoint = "Gen_GetOSD", CallingConvention = CallingConvention.Cdecl)]
-        unsafe private static extern bool Gen_GetOSD(int iHubIndex, IntPtr bytes, int size, IntPtr return_value, int rtn_length);
+        unsafe internal static extern bool Gen_GetOSD(int iHubIndex, IntPtr bytes, int size, IntPtr return_value, int rtn_length);
         [DllImport("GenLib.dll", EntryPoint = "Gen_Close", CallingConvention = CallingConvention.Cdecl)]
         private static extern bool Gen_Close();
 
@@ -75,7 +75,7 @@ namespace QUALAFEN
         /// gives 0. The result always fits a byte: for the R read request 0x51, 0x83, 0x01, 0xE0,
         /// 0x04 it is 0x37.
         /// </summary>
-        byte Calculate_XOR_CheckSum(byte[] buffer, UInt32 dwSize)
+        internal static byte Calculate_XOR_CheckSum(byte[] buffer, UInt32 dwSize)
         {
             UInt16 XOR_Val = 0;
             UInt32 index;
@@ -407,12 +407,18 @@ namespace QUALAFEN
                 return (byte)return_code;
             }
         }
+        public void SetOSD(Int32 count, byte[] ary)
+        {
+            SetOSD(count, ary, VIA_Realtek, dev, dev_realtek, dev_genesys);
+        }
+
         /// <summary>
         /// Sends count bytes of ary, which must hold at least count bytes, and at least 3 on the
         /// HID path. A count of 0 makes Convert.ToByte(-1) throw OverflowException. The 32-byte
-        /// frame caps count at 29 on HID and 28 otherwise.
+        /// frame caps count at 29 on HID and 28 otherwise. MainWindow sends through this same
+        /// frame code with its own bridge and handles.
         /// </summary>
-        public void SetOSD(Int32 count, byte[] ary)
+        internal static void SetOSD(Int32 count, byte[] ary, int VIA_Realtek, IntPtr dev, int dev_realtek, int dev_genesys)
         {
             byte[] buffer_out = new byte[32];
             // For count 3, cmd is 0x84, the same value the non-HID path computes as 0x80 + count +
