@@ -223,73 +223,29 @@ namespace QUALAFEN
 
         #region picture settings
         /// <summary>
-        /// Shows a slider's whole value in its label. While the slider is dragged the label takes
-        /// the accent colour; the slider's LostMouseCapture handler turns it white again.
+        /// A slider's handler: shows its whole value in its label (in the accent colour while it is
+        /// dragged; its LostMouseCapture handler turns it white again), sends {code, register,
+        /// value}, keeps the value in the page and saves it under node_item.
         /// </summary>
-        private void Show_Slider_Value(Slider slider, Label val)
+        private void Slider_Set(Slider slider, Label val, byte code, byte register, ref string page_value, string node_item)
         {
             val.Content = ((int)slider.Value).ToString();
             if (slider.IsMouseCaptureWithin)
             {
                 val.Foreground = Col_Sel.Foreground;
             }
+            SetOSD_Page(3, new byte[] { code, register, (byte)slider.Value });
+            page_value = slider.Value.ToString();
+            RealTimeSave(node_item);
         }
 
-        private void Brightness_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(Brightness_Slider, Brightness_val);
-            SetOSD_Page(3, new byte[] { 0x10, 0x00, (byte)Brightness_Slider.Value });
-            CurrentPage.Brightness = Brightness_Slider.Value.ToString();
-            RealTimeSave("Brightness");
-        }
-
-        private void Contrast_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(Contrast_Slider, Contrast_val);
-            SetOSD_Page(3, new byte[] { 0x12, 0x00, (byte)Contrast_Slider.Value });
-            CurrentPage.Contrast = Contrast_Slider.Value.ToString();
-            RealTimeSave("Contrast");
-        }
-
-        private void Sharpness_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(Sharpness_Slider, Sharpness_val);
-            SetOSD_Page(3, new byte[] { 0x87, 0x00, (byte)Sharpness_Slider.Value });
-            CurrentPage.Sharpness = Sharpness_Slider.Value.ToString();
-            RealTimeSave("Sharpness");
-        }
-
-        private void BlackeQ_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(BlackeQ_Slider, BlackeQ_val);
-            SetOSD_Page(3, new byte[] { 0xE0, 0x02, (byte)BlackeQ_Slider.Value });
-            CurrentPage.BlackEQ = BlackeQ_Slider.Value.ToString();
-            RealTimeSave("BlackEQ");
-        }
-
-        private void Color_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(Color_Slider, Color_val);
-            SetOSD_Page(3, new byte[] { 0xE0, 0x08, (byte)Color_Slider.Value });
-            CurrentPage.ColorVibrance = Color_Slider.Value.ToString();
-            RealTimeSave("ColorVibrance");
-        }
-
-        private void LowBlueLight_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(LowBlueLight_Slider, LowBlueLight_val);
-            SetOSD_Page(3, new byte[] { 0xE0, 0x0B, (byte)LowBlueLight_Slider.Value });
-            CurrentPage.LowBlueLight = LowBlueLight_Slider.Value.ToString();
-            RealTimeSave("LowBlueLight");
-        }
-
-        private void SuperResolution_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            Show_Slider_Value(SuperResolution_Slider, SuperResolution_val);
-            SetOSD_Page(3, new byte[] { 0xE0, 0x0D, (byte)SuperResolution_Slider.Value });
-            CurrentPage.SuperResolution = SuperResolution_Slider.Value.ToString();
-            RealTimeSave("SuperResolution");
-        }
+        private void Brightness_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(Brightness_Slider, Brightness_val, 0x10, 0x00, ref CurrentPage.Brightness, "Brightness"); }
+        private void Contrast_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(Contrast_Slider, Contrast_val, 0x12, 0x00, ref CurrentPage.Contrast, "Contrast"); }
+        private void Sharpness_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(Sharpness_Slider, Sharpness_val, 0x87, 0x00, ref CurrentPage.Sharpness, "Sharpness"); }
+        private void BlackeQ_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(BlackeQ_Slider, BlackeQ_val, 0xE0, 0x02, ref CurrentPage.BlackEQ, "BlackEQ"); }
+        private void Color_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(Color_Slider, Color_val, 0xE0, 0x08, ref CurrentPage.ColorVibrance, "ColorVibrance"); }
+        private void LowBlueLight_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(LowBlueLight_Slider, LowBlueLight_val, 0xE0, 0x0B, ref CurrentPage.LowBlueLight, "LowBlueLight"); }
+        private void SuperResolution_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) { Slider_Set(SuperResolution_Slider, SuperResolution_val, 0xE0, 0x0D, ref CurrentPage.SuperResolution, "SuperResolution"); }
 
         private void Gamma_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

@@ -213,7 +213,6 @@ namespace QUALAFEN
                     ANC_Page.Visibility = System.Windows.Visibility.Hidden;
                     KVM_Page.Visibility = System.Windows.Visibility.Hidden;
                     About_Page.Visibility = System.Windows.Visibility.Hidden;
-                    Show_Freq_Resolution();
                     break;
                 case "AncSet_btn":
 
