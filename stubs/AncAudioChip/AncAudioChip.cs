@@ -21,17 +21,6 @@ namespace AncAudio
         /// <summary>Whether the attached chip reports mouse DPI support; a test sets it.</summary>
         public static bool MouseDpiSupported { get; set; }
 
-        /// <summary>Detaches the chip and forgets every register value.</summary>
-        public static void Reset()
-        {
-            lock (sync)
-            {
-                registers.Clear();
-                Attached = false;
-                MouseDpiSupported = false;
-            }
-        }
-
         /// <summary>Value of a register; 0 when it was never set or no chip is attached.</summary>
         public static uint dllexp_GetRegValue(uint reg_id)
         {
