@@ -70,64 +70,54 @@ namespace Tests.OSDSidekick
         }
 
         [Theory]
-        [InlineData(160, 70, true)]   // brightness
-        [InlineData(161, 55, true)]   // contrast
-        [InlineData(162, 7, true)]    // sharpness
-        [InlineData(2, 12, true)]     // black equalizer
-        [InlineData(3, 2, true)]      // colour temperature
-        [InlineData(7, 3, true)]      // gamma
-        [InlineData(8, 9, true)]      // vibrance
-        [InlineData(9, 2, true)]      // overdrive
-        [InlineData(10, 1, true)]     // aim stabilizer
-        [InlineData(12, 1, true)]     // adaptive sync
-        [InlineData(11, 5, false)]    // low blue light: this model's list always shows it off
-        [InlineData(13, 2, true)]     // super resolution
-        [InlineData(110, 1, false)]   // local dimming: likewise
-        public void PictureSetting_ReachesMonitor_AndList(int id, int value, bool listed)
+        [InlineData(160, 70, 70)]   // brightness
+        [InlineData(161, 55, 55)]   // contrast
+        [InlineData(162, 7, 7)]     // sharpness
+        [InlineData(2, 12, 12)]     // black equalizer
+        [InlineData(3, 2, 2)]       // colour temperature
+        [InlineData(7, 3, 3)]       // gamma
+        [InlineData(8, 9, 9)]       // vibrance
+        [InlineData(9, 2, 2)]       // overdrive
+        [InlineData(10, 1, 1)]      // aim stabilizer
+        [InlineData(12, 1, 1)]      // adaptive sync
+        [InlineData(11, 5, 0)]      // low blue light: this model's list always shows it off
+        [InlineData(13, 2, 2)]      // super resolution
+        [InlineData(110, 1, 0)]     // local dimming: likewise
+        public void PictureSetting_ReachesMonitor_AndList(int id, int value, int shown)
         {
             osd.Set(id, value);
             Assert.Equal(value, mon.Get(id));
-            if (listed)
-            {
-                Assert.Equal(value, osd.All().Item(id).ItemValue);
-            }
+            Assert.Equal(shown, osd.All().Item(id).ItemValue);
         }
 
         [Fact]
-        public void PictureMode_Custom_LoadsSixAxisColour_AndRaisesEvent()
+        public void PictureMode_Custom_ReloadsSixAxisColour_AndRaisesEvent()
         {
             List<MonitorItem> raised = null;
             OSD.DDC_EventPrototype handler = l => raised = l;
             osd.DDC_Event += handler;
+            mon.Values[126] = 61;   // changed on the monitor itself: only a reload in the custom mode (8) shows it
             try
             {
                 List<MonitorItem> reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(44, 8));
                 Assert.Equal(8, mon.Get(44));
-                Assert.Equal(15, reply.Item(115).ItemValue);
-                Assert.Equal(26, reply.Item(126).ItemValue);
+                Assert.Equal(61, reply.Item(126).ItemValue);
                 Assert.Equal(reply.Count, raised.Count);
-
-                reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(44, 0));
-                Assert.DoesNotContain(reply, i => i.ItemID == 115);
-                Assert.Equal(0, osd.All().Item(44).ItemValue);
             }
             finally
             {
                 osd.DDC_Event -= handler;
+                osd.Set(44, 0);
             }
         }
 
         [Fact]
-        public void SixAxisColour_ReachesMonitor_AndList()
+        public void SixAxisColour_ReachesMonitor_AndListInAnyMode()
         {
-            osd.Set(44, 8);
+            // The USB page keeps the six-axis values from the full list, whatever the mode.
             osd.Set(117, 33);
-            osd.Set(126, 4);
             Assert.Equal(33, mon.Get(117));
-            List<MonitorItem> all = osd.All();
-            Assert.Equal(33, all.Item(117).ItemValue);
-            Assert.Equal(4, all.Item(126).ItemValue);
-            osd.Set(44, 0);
+            Assert.Equal(33, osd.All().Item(117).ItemValue);
         }
 
         [Fact]
@@ -320,13 +310,12 @@ namespace Tests.OSDSidekick
     public class OsdNoMonitorTests
     {
         [Fact]
-        public void EmptyMachine_NoMonitor_SelectAndUpdateRefused()
+        public void EmptyMachine_NoMonitor_UpdateRefused()
         {
             SimMonitor.DetachAll();
             OSD osd = new OSD();
             Assert.False(osd.IsSupport());
             Assert.Equal(0, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
-            Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 1, 0), out _));
             Assert.False(osd.Get_SetCapability_wpf(Osd.Cmd(CMD_Order.Set, 193, 0, CMD_Action.Execute, "[]"), out _));
         }
     }

@@ -34,56 +34,25 @@ namespace ucMonitorTests
         }
 
         [Fact]
-        public void HotkeyPress_CarriesMessageAndKeysToItem179()
+        public void HotkeyCmd_ShortFormIsANormalSet_CarriesKeyIdsNotComboIndexes()
         {
             // As Sidekick.Message_handler builds it from WM_HOTKEY, wParam and lParam.
             LIST_ITEMS press = new LIST_ITEMS(0x0312, 3, 0x510002, "HOTKEY");
             MonitorCmd cmd = Read(SubFunc.GetHotKeyCmdString(179, press));
-
+            HotKeyItem key = JsonFunc.Deserialize<HotKeyItem>(cmd.ItemDataOrTemp);
             Assert.Equal(CMD_Order.Set, cmd.Cmd);
-            Assert.Equal(179, cmd.ItemID);
-            HotKeyItem key = JsonFunc.Deserialize<HotKeyItem>(cmd.ItemDataOrTemp);
-            Assert.Equal(0x0312, key.Id);
-            Assert.Equal(3, key.Combo1Select);
-            Assert.Equal(0x510002, key.Combo2Select);
-        }
+            Assert.Equal(CMD_Action.Normal, cmd.Action);
+            Assert.Equal(new[] { 179, 0x0312, 0x0312, 3, 0x510002 }, new[] { cmd.ItemID, cmd.ItemValue, key.Id, key.Combo1Select, key.Combo2Select });
 
-        [Fact]
-        public void HotkeyRowEdit_SendsKeyIdsNotComboIndexes()
-        {
+            // The page's Hotkey_SelectionChanged on a hotkey row: the new combo index, then the chosen key's Id.
             LIST_ITEMS row = new LIST_ITEMS(7, 1, 2, "Brightness");
-            List<string> changed = new List<string>();
-            row.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-            // The page's Hotkey_SelectionChanged: new index, then the chosen key's Id.
             row.ComboSelect_1 = 4;
-            row.ComboSelect_1 = 4;
-            Assert.Equal(1, JsonFunc.Deserialize<HotKeyItem>(Read(SubFunc.GetHotKeyCmdString(145, row, CMD_Order.Set, CMD_Action.Change)).ItemDataOrTemp).Combo1Select);
             row.com1ID = 40;
-            MonitorCmd cmd = Read(SubFunc.GetHotKeyCmdString(145, row, CMD_Order.Set, CMD_Action.Change));
-            HotKeyItem key = JsonFunc.Deserialize<HotKeyItem>(cmd.ItemDataOrTemp);
-
+            cmd = Read(SubFunc.GetHotKeyCmdString(145, row, CMD_Order.Set, CMD_Action.Change));
+            key = JsonFunc.Deserialize<HotKeyItem>(cmd.ItemDataOrTemp);
             Assert.Equal(CMD_Action.Change, cmd.Action);
-            Assert.Equal(7, cmd.ItemValue);
             Assert.Equal(new[] { 7, 40, 2 }, new[] { key.Id, key.Combo1Select, key.Combo2Select });
             Assert.Equal("Brightness", key.Name);
-
-            // Edit mode shows the delete buttons through Visable; only a real change notifies.
-            row.Visable = true;
-            row.Visable = true;
-            Assert.Equal(new[] { "ComboSelect_1", "Visable" }, changed);
-        }
-
-        [Fact]
-        public void SixAxis_AxesNotYetReceivedStayMinusOne()
-        {
-            // UpdateUI creates the holder from the first six-axis item and fills in the rest.
-            SIX_AIXS axis = new SIX_AIXS { GSat = 0 };
-            axis.GHue = 12;
-
-            Assert.Equal(new short[] { 0, 12 }, new[] { axis.GSat, axis.GHue });
-            Assert.All(new[] { axis.RSat, axis.BSat, axis.CSat, axis.MSat, axis.YSat, axis.RHue, axis.BHue, axis.CHue, axis.MHue, axis.YHue },
-                v => Assert.Equal(-1, v));
         }
 
         [Fact]

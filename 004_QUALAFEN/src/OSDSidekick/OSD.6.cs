@@ -33,15 +33,12 @@ namespace OSDSidekick
 
         /// <summary>
         /// Appends the six-axis colour items 115 to 126 (R, G, B, C, M, Y: saturation on the odd
-        /// id with its range, hue on the next) while the monitor is in its custom mode.
+        /// id with its range, hue on the next) in every mode: the USB page fills its six-axis
+        /// holder from the full list and expects it to be there when a mode change sends them.
         /// </summary>
         public void Get_6_Axi(ref List<MonitorItem> allItem)
         {
             All_Monitor mm = OSD_DDCCI.MonitorDev[Monitor_Index];
-            if (mm.monitor_ddc[OSD_DDCCI.DDCIndex((int)DDCCI_FUN.PictureModeChange)].current != OSD_DDCCI.SixAxiMode(mm))
-            {
-                return;
-            }
             List<GBT_Item_Name> tList = new List<GBT_Item_Name>();
             tList.Add(new GBT_Item_Name { Name = "Low", Id = 0 });
             tList.Add(new GBT_Item_Name { Name = "High", Id = 100 });

@@ -148,6 +148,21 @@ namespace OSDSidekick
         PictureModeChange = 44
     }
 
+    // user32 display structures; the QUALAFEN program uses the same ones (namespace OSDSidekick).
+    [Flags]
+    public enum DisplayDeviceStateFlags : int
+    {
+        AttachedToDesktop = 0x1,
+        MultiDriver = 0x2,
+        PrimaryDevice = 0x4,
+        MirroringDriver = 0x8,
+        VGACompatible = 0x10,
+        Removable = 0x20,
+        ModesPruned = 0x8000000,
+        Remote = 0x4000000,
+        Disconnect = 0x2000000
+    }
+
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct DISPLAY_DEVICE
     {
@@ -156,7 +171,7 @@ namespace OSDSidekick
         public string DeviceName;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string DeviceString;
-        public int StateFlags;
+        public DisplayDeviceStateFlags StateFlags;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string DeviceID;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
@@ -166,6 +181,16 @@ namespace OSDSidekick
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct DEVMODE
     {
+        /// <summary>
+        /// EnumDisplaySettings and ChangeDisplaySettingsEx read dmSize first, so every new DEVMODE
+        /// carries its own size.
+        /// </summary>
+        public DEVMODE()
+        {
+            this = default;
+            dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
+        }
+
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string dmDeviceName;
         public short dmSpecVersion;
@@ -372,29 +397,6 @@ namespace OSDSidekick
                 {
                     return i;
                 }
-            }
-            return -1;
-        }
-
-        /// <summary>
-        /// The picture mode in which the monitor offers six-axis colour (its custom mode), as
-        /// FillDDCBase loads it: 8 for this family, 7 for brand flag 0, 6 for brand flag 1.
-        /// </summary>
-        public int SixAxiMode(All_Monitor A_MonitorDev)
-        {
-            if ((A_MonitorDev.Soc_model == "CO49DQ") || (A_MonitorDev.Soc_model == "MO34WQC") ||
-                (A_MonitorDev.Soc_model == "MO34WQC2") || (A_MonitorDev.Soc_model == "FO32U2") ||
-                (A_MonitorDev.Soc_model == "FO32U2P") || (A_MonitorDev.Soc_model == "FO27Q3"))
-            {
-                return 8;
-            }
-            if (A_MonitorDev.AOR_GBT_flag == 0)
-            {
-                return 7;
-            }
-            if (A_MonitorDev.AOR_GBT_flag == 1)
-            {
-                return 6;
             }
             return -1;
         }

@@ -614,8 +614,8 @@ namespace OSDSidekick
                         // In StateFlags, bit 1 marks a device attached to the desktop and bit 8
                         // marks the primary device. Only attached displays that are not primary
                         // are recorded.
-                        bool attached = Convert.ToBoolean(outdd.StateFlags & 1);
-                        bool primary = Convert.ToBoolean(outdd.StateFlags & 8);
+                        bool attached = Convert.ToBoolean((int)outdd.StateFlags & 1);
+                        bool primary = Convert.ToBoolean((int)outdd.StateFlags & 8);
                         if (attached && !primary)
                         {
                             DeviceName1 = outdd.DeviceID;
