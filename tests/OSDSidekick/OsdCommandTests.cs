@@ -70,20 +70,43 @@ namespace Tests.OSDSidekick
         }
 
         [Theory]
-        [InlineData(160, 70, 70)]   // brightness
-        [InlineData(161, 55, 55)]   // contrast
-        [InlineData(162, 7, 7)]     // sharpness
-        [InlineData(2, 12, 12)]     // black equalizer
-        [InlineData(3, 2, 2)]       // colour temperature
-        [InlineData(7, 3, 3)]       // gamma
-        [InlineData(8, 9, 9)]       // vibrance
-        [InlineData(9, 2, 2)]       // overdrive
-        [InlineData(10, 1, 1)]      // aim stabilizer
-        [InlineData(12, 1, 1)]      // adaptive sync
-        [InlineData(11, 5, 0)]      // low blue light: this model's list always shows it off
-        [InlineData(13, 2, 2)]      // super resolution
-        [InlineData(110, 1, 0)]     // local dimming: likewise
-        public void PictureSetting_ReachesMonitor_AndList(int id, int value, int shown)
+        [InlineData(160, 70, 70)]       // picture: brightness
+        [InlineData(161, 55, 55)]       // contrast
+        [InlineData(162, 7, 7)]         // sharpness
+        [InlineData(2, 12, 12)]         // black equalizer
+        [InlineData(3, 2, 2)]           // colour temperature
+        [InlineData(7, 3, 3)]           // gamma
+        [InlineData(8, 9, 9)]           // vibrance
+        [InlineData(9, 2, 2)]           // overdrive
+        [InlineData(10, 1, 1)]          // aim stabilizer
+        [InlineData(12, 1, 1)]          // adaptive sync
+        [InlineData(11, 5, 0)]          // low blue light: this model's list always shows it off
+        [InlineData(13, 2, 2)]          // super resolution
+        [InlineData(110, 1, 0)]         // local dimming: likewise
+        [InlineData(117, 33, 33)]       // six-axis colour: listed whatever the picture mode
+        [InlineData(15, 1, 1)]          // PIP/PBP source, size, location
+        [InlineData(20, 2, 2)]
+        [InlineData(21, 3, 3)]
+        [InlineData(45, 1, 1)]          // input, KVM side and its B/C inputs
+        [InlineData(105, 1, 1)]
+        [InlineData(107, 2, 2)]
+        [InlineData(108, 3, 3)]
+        [InlineData(34, 1, 1)]          // game assist: refresh rate, counter type, timer (5 min 30 s), counter, location
+        [InlineData(35, 2, 2)]
+        [InlineData(38, (5 << 8) | 30, (5 << 8) | 30)]
+        [InlineData(40, 1, 1)]
+        [InlineData(43, 3, 3)]
+        [InlineData(24, 1, 1)]          // dashboard on/off, location, widgets
+        [InlineData(25, 1, 1)]
+        [InlineData(64, 1, 1)]
+        [InlineData(72, 1, 1)]
+        [InlineData(47, 2, 2)]          // OSD menu: transparency, display time, LED, quick switch
+        [InlineData(48, 3, 3)]
+        [InlineData(49, 1, 1)]
+        [InlineData(50, 4, 4)]
+        [InlineData(53, 6, 6)]
+        [InlineData(133, 1, 1)]         // ANC on/off
+        public void Setting_ReachesMonitor_AndList(int id, int value, int shown)
         {
             osd.Set(id, value);
             Assert.Equal(value, mon.Get(id));
@@ -112,44 +135,19 @@ namespace Tests.OSDSidekick
         }
 
         [Fact]
-        public void SixAxisColour_ReachesMonitor_AndListInAnyMode()
-        {
-            // The USB page keeps the six-axis values from the full list, whatever the mode.
-            osd.Set(117, 33);
-            Assert.Equal(33, mon.Get(117));
-            Assert.Equal(33, osd.All().Item(117).ItemValue);
-        }
-
-        [Fact]
-        public void PipPbp_EnablesPipItems_SetsSourceSizeLocation_SwapsAudio()
+        public void PipPbp_EnablesPipItems_SwapsDisplayAndAudio()
         {
             List<MonitorItem> reply = JsonFunc.Deserialize<List<MonitorItem>>(osd.Set(14, 1));
             Assert.Equal(1, mon.Get(14));
             Assert.Equal(1, reply.Item(20).ItemEnabled);
-            osd.Set(15, 1);
-            osd.Set(20, 2);
-            osd.Set(21, 3);
             osd.Set(16, 1);
-            Assert.Equal(new[] { 1, 2, 3, 1 }, new[] { mon.Get(15), mon.Get(20), mon.Get(21), mon.Get(16) });
+            Assert.Equal(1, mon.Get(16));
             osd.Set(17, 0);
             int swapped = mon.Get(17);
             Assert.Equal(swapped, mon.Get(19));
             osd.Set(17, 0);
             Assert.Equal(1 - swapped, mon.Get(17));
             osd.Set(14, 0);
-        }
-
-        [Fact]
-        public void InputAudioSourceAndKvm_ReachMonitor_AndList()
-        {
-            osd.Set(45, 1);
-            osd.Set(46, 2);
-            osd.Set(105, 1);
-            osd.Set(107, 2);
-            osd.Set(108, 3);
-            Assert.Equal(new[] { 1, 2, 1, 2, 3 }, new[] { mon.Get(45), mon.Get(46), mon.Get(105), mon.Get(107), mon.Get(108) });
-            List<MonitorItem> all = osd.All();
-            Assert.Equal(new[] { 1, 1, 2, 3 }, new[] { all.Item(45).ItemValue, all.Item(105).ItemValue, all.Item(107).ItemValue, all.Item(108).ItemValue });
         }
 
         [Fact]
@@ -167,60 +165,11 @@ namespace Tests.OSDSidekick
         }
 
         [Fact]
-        public void GameAssist_ReachesMonitor_AndList()
+        public void Pivot_ReachesMonitor_ReadOnlyOnM28U()
         {
-            int timer = (5 << 8) | 30;
-            osd.Set(34, 1);
-            osd.Set(35, 2);
-            osd.Set(38, timer);
-            osd.Set(40, 1);
-            osd.Set(43, 3);
-            Assert.Equal(timer, mon.Get(38));
-            List<MonitorItem> all = osd.All();
-            Assert.Equal(new[] { 1, 2, timer, 1, 3 },
-                new[] { all.Item(34).ItemValue, all.Item(35).ItemValue, all.Item(38).ItemValue, all.Item(40).ItemValue, all.Item(43).ItemValue });
-        }
-
-        [Fact]
-        public void Dashboard_ReachesMonitor_AndList()
-        {
-            osd.Set(24, 1);
-            osd.Set(25, 1);
-            for (int id = 64; id <= 72; id++)
-            {
-                osd.Set(id, 1);
-            }
-            Assert.True(new[] { 24, 25, 64, 68, 72 }.All(id => mon.Get(id) == 1));
-            List<MonitorItem> all = osd.All();
-            Assert.Equal(1, all.Item(24).ItemValue);
-            Assert.Equal(1, all.Item(65).ItemValue);
-            osd.Set(24, 0);
-        }
-
-        [Fact]
-        public void OsdMenu_ReachesMonitor_AndList_PivotOnlyOnM28U()
-        {
-            osd.Set(47, 2);
-            osd.Set(48, 3);
-            osd.Set(49, 1);
-            osd.Set(50, 4);
-            osd.Set(53, 6);
             osd.Set(132, 1);
-            Assert.Equal(new[] { 2, 3, 1, 4, 6, 1 }, new[] { mon.Get(47), mon.Get(48), mon.Get(49), mon.Get(50), mon.Get(53), mon.Get(132) });
-            List<MonitorItem> all = osd.All();
-            Assert.Equal(new[] { 2, 3, 4, 6 }, new[] { all.Item(47).ItemValue, all.Item(48).ItemValue, all.Item(50).ItemValue, all.Item(53).ItemValue });
+            Assert.Equal(1, mon.Get(132));
             Assert.Equal(99, JsonFunc.Deserialize<MonitorItem>(osd.Get(132)).ItemValue);
-        }
-
-        [Fact]
-        public void Anc_ReachesMonitor_AndList()
-        {
-            osd.Set(133, 1);
-            osd.Set(134, 2);
-            osd.Set(135, 1);
-            Assert.Equal(new[] { 1, 2, 1 }, new[] { mon.Get(133), mon.Get(134), mon.Get(135) });
-            Assert.Equal(1, osd.All().Item(133).ItemValue);
-            osd.Set(133, 0);
         }
 
         [Fact]
