@@ -316,7 +316,7 @@ namespace OSDSidekick
                                         }
                                     }
                                 }
-                            }// end of "if( (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].Soc_model == item.Name) && (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].update_flag == 1))"
+                            }// end of "if( (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].Soc_model == item.ItemDescription.Descriptions) && (OSD_DDCCI.MonitorDev[JsonCmd.ItemValue].update_flag == 1))"
                         }
                     }
                 }
