@@ -19,6 +19,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Automation;
 using static QUALAFEN.MainWindow;
 using System.Windows.Interop;
+using OSDSidekick;
 
 
 namespace QUALAFEN

@@ -1,10 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
+using OSDSidekick;
 
 namespace QUALAFEN
 {
     /// <summary>
     /// user32 display calls used to list the monitors and their modes and to change the mode.
+    /// DISPLAY_DEVICE, DisplayDeviceStateFlags and DEVMODE are OSDSidekick's.
     /// </summary>
     public static class NativeMethods
     {
@@ -21,20 +23,6 @@ namespace QUALAFEN
     }
 
     [Flags]
-    public enum DisplayDeviceStateFlags : int
-    {
-        AttachedToDesktop = 0x1,
-        MultiDriver = 0x2,
-        PrimaryDevice = 0x4,
-        MirroringDriver = 0x8,
-        VGACompatible = 0x10,
-        Removable = 0x20,
-        ModesPruned = 0x8000000,
-        Remote = 0x4000000,
-        Disconnect = 0x2000000
-    }
-
-    [Flags]
     public enum DisplaySettingsFlags : int
     {
         CDS_UPDATEREGISTRY = 0x00000001,
@@ -44,67 +32,5 @@ namespace QUALAFEN
         CDS_SET_PRIMARY = 0x00000010,
         CDS_RESET = 0x40000000,
         CDS_NORESET = 0x10000000
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct DISPLAY_DEVICE
-    {
-        public int cb;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string DeviceName;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string DeviceString;
-        public DisplayDeviceStateFlags StateFlags;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string DeviceID;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string DeviceKey;
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct DEVMODE
-    {
-        /// <summary>
-        /// EnumDisplaySettings and ChangeDisplaySettingsEx read dmSize first, so every new DEVMODE
-        /// carries its own size.
-        /// </summary>
-        public DEVMODE()
-        {
-            this = default;
-            dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
-        }
-
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string dmDeviceName;
-        public short dmSpecVersion;
-        public short dmDriverVersion;
-        public short dmSize;
-        public short dmDriverExtra;
-        public int dmFields;
-        public int dmPositionX;
-        public int dmPositionY;
-        public int dmDisplayOrientation;
-        public int dmDisplayFixedOutput;
-        public short dmColor;
-        public short dmDuplex;
-        public short dmYResolution;
-        public short dmTTOption;
-        public short dmCollate;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string dmFormName;
-        public short dmLogPixels;
-        public int dmBitsPerPel;
-        public int dmPelsWidth;
-        public int dmPelsHeight;
-        public int dmDisplayFlags;
-        public int dmDisplayFrequency;
-        public int dmICMMethod;
-        public int dmICMIntent;
-        public int dmMediaType;
-        public int dmDitherType;
-        public int dmReserved1;
-        public int dmReserved2;
-        public int dmPanningWidth;
-        public int dmPanningHeight;
     }
 }
