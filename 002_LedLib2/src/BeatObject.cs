@@ -80,6 +80,7 @@ namespace LedLib2
         {
             int iPeakResult = 0;
             float fPeakResult = 0f;
+            int iDif = 0;
 
             if (!bBeatWorking) return;
 
@@ -100,16 +101,6 @@ namespace LedLib2
             {
                 LogFile.wrLog("[ex594]: " + ex.Message, false);
             }
-
-            BeatLevel(iPeakResult);
-        }
-
-        /// <summary>
-        /// One sample of the peak level (0..1000) drives the beat light.
-        /// </summary>
-        private void BeatLevel(int iPeakResult)
-        {
-            int iDif = 0;
 
             if (iPeakResult != 0)
             {

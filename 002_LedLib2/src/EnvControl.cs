@@ -1,6 +1,7 @@
 using System.Runtime;
 
 
+using Norrano.EasyTune;
 using System.Windows;
 
 

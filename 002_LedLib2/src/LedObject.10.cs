@@ -9,6 +9,11 @@ using System.Windows;
 #endregion
 #region local using directive
 using System.Drawing;
+using Norrano.Engine;
+using Norrano.Engine.EasyTune;
+using Norrano.Engine.EnvironmentControl;
+using Norrano.EasyTune.Common;
+using Norrano.EnvironmentControl.Common;
 using System.Management.Instrumentation;
 using System.Timers;
 using Norrano;

@@ -10,7 +10,11 @@ using LedLib2.GBPeripheralsLedAPI;
 using LedLib2.IT8297;
 using LedLib2.IT8295;
 using LedLib2.LED_V4;
+using Norrano.Engine;
+using Norrano.Engine.EasyTune;
+using Norrano.Engine.EnvironmentControl;
 using Norrano.ULightingEffects.Devices;
+using Norrano.EnvironmentControl.Common;
 
 using System.Management;
 using Norrano.ULightingEffects;

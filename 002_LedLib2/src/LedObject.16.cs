@@ -9,6 +9,10 @@ using Microsoft.Win32;
 
 using System.Management;
 
+using Norrano.Engine.EasyTune;
+using Norrano.EasyTune.Common;
+using Norrano.Engine.EnvironmentControl;
+using Norrano.EnvironmentControl.Common;
 using Norrano.ULightingEffects;
 using Norrano.ULightingEffects.Devices;
 

@@ -1,5 +1,8 @@
 using System;
 using System.Security.Principal;
+using Norrano.Engine;
+using Norrano.Engine.EasyTune;
+using Norrano.Engine.EnvironmentControl;
 using LedUsbDongle;
 using LedLib2.IT8297;
 using LedLib2.condition;

@@ -4,6 +4,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.ServiceProcess;
 
+using Norrano.Engine;
+using Norrano.Engine.EasyTune;
+using Norrano.Engine.EnvironmentControl;
+using Norrano.EasyTune.Common;
+using Norrano.EnvironmentControl.Common;
 using LedLib2;
 using Norrano;
 using Norrano.ULightingEffects;

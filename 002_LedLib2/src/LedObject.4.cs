@@ -20,6 +20,8 @@ namespace LedLib2
     using Norrano.ULightingEffects.Devices;
     using monocled;
 
+    using EasyTune = Norrano.Engine.EasyTune;
+    using ENVCtrl = Norrano.Engine.EnvironmentControl;
     #endregion 
 
     public partial class LedObject

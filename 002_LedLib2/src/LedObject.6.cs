@@ -1,6 +1,9 @@
 using System;
 using System.Threading;
 using System.IO;
+using Norrano.Engine;
+using Norrano.EasyTune.Common;
+using Norrano.EnvironmentControl.Common;
 using Norrano;
 using Norrano.ULightingEffects;
 

@@ -3,6 +3,9 @@ using System.Management;
 using System.Threading;
 
 using Microsoft.Win32;
+using Norrano.Engine;
+using Norrano.Engine.EasyTune;
+using Norrano.Engine.EnvironmentControl;
 
 using Norrano.ULightingEffects;
 using Norrano.ULightingEffects.Devices;

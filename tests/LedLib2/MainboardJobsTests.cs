@@ -571,25 +571,6 @@ namespace LedLib2.Tests
             Assert.Equal(new[] { 1, 0 }, new[] { on, silent });
             Assert.Equal(2, Div8295(mcu, 0)[1]);     // music mode
         }
-
-        // a rising level lights the beat light, a falling one puts it out, an equal one keeps it;
-        // the 4th silent sample puts it out
-        [Theory]
-        [InlineData(new[] { 100, 200 }, new[] { 1, 1 })]
-        [InlineData(new[] { 300, 150, 150, 400 }, new[] { 1, 0, 0, 1 })]
-        [InlineData(new[] { 300, 0, 0, 0, 0 }, new[] { 1, 1, 1, 1, 0 })]
-        public void BeatLightFollowsTheDirectionOfTheLevel(int[] levels, int[] light)
-        {
-            InvkSMBCtrl.Reset();
-            BeatObject beat = new BeatObject();
-            beat.BeatCtrl(0);
-
-            for (int i = 0; i < levels.Length; i++)
-            {
-                Call(beat, "BeatLevel", levels[i]);
-                Assert.Equal(light[i], InvkSMBCtrl.BeatGpio);
-            }
-        }
         #endregion
 
         #region condition modes

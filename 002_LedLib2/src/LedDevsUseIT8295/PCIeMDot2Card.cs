@@ -1,5 +1,6 @@
 using System;
 using System.Management;
+using Norrano.Engine.EasyTune;
 using Norrano.ULightingEffects.Devices;
 
 namespace LedLib2.LedDevsUseIT8295
