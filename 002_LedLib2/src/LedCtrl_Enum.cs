@@ -530,12 +530,13 @@ namespace LedLib2
         Stop = 2,
     }
 
-    // columns of LEDTiming.DFlashTiming
+    // columns of LEDTiming.DFlashTiming as LedObject reads them: the resync period is six flash
+    // times less five stop times, so the flash time is the long column
     public enum DFlashTimeKind
     {
-        Flash = 0,
+        Stop = 0,
         Period = 1,
-        Stop = 2,
+        Flash = 2,
     }
 
     // LED function types of the IT7236 boards (LedFuncType)

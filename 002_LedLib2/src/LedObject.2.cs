@@ -588,7 +588,7 @@ namespace LedLib2
                                 // from single flash: six flash times minus five stop times. With a
                                 // flash time of 500 and a stop time of 100 this gives 3000 - 500 =
                                 // 2500 ms.
-                                _iTimerInterval = LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Stop] * 6 - LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Flash] * 5;
+                                _iTimerInterval = LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Flash] * 6 - LEDTiming.DFlashTiming[_iSpeed, (int)DFlashTimeKind.Stop] * 5;
                                 if (!SyncTimer2.Enabled)
                                 {
                                     SyncTimer2.Interval = _iTimerInterval;

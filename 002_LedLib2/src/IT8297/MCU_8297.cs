@@ -534,7 +534,7 @@ namespace LedLib2.IT8297
 
         //divisions == -1 means that MO_1/2/3.
         //divisions == -1 表示使用設定 MO_1/2/3
-        public uint SetLedEffect(LMode_8297 mode, int iColor, int speed_Lv = -1, int Brightness_Lv = -1, int Divisions = -1, bool bApplyNow = false)
+        public uint SetLedEffect(LMode_8297 mode, int iColor, int speed_Lv, int Brightness_Lv, int Divisions = -1, bool bApplyNow = false)
         {
             uint uRes = ERROR_SUCCESS;
             lock (lockObj3)
