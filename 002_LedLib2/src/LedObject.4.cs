@@ -1145,10 +1145,7 @@ namespace LedLib2
                         level = 9;
                         break;
                 }
-                if (gb_led_periphs != null)
-                {
-                    gb_led_periphs.SetPeriphsBright(GB_LED_PERIPHERALS.DEVICE_ALL, level);
-                }
+                gb_led_periphs.SetPeriphsBright(GB_LED_PERIPHERALS.DEVICE_ALL, level);
                 if (this.bSyncRAM)
                 {
                     ram_led_obj.SetBrightness(level);

@@ -34,7 +34,8 @@ namespace LedLib2.GBPeripheralsLedAPI
                 Configs = new Dictionary<int, object>();
                 Saved = new Dictionary<int, object>();
                 VgaInfo = new Dictionary<int, int>();
-                GpuTemp = GpuUsage = FanSpeed = 0;
+                MajorVer = 1;
+                MinorVer = GpuTemp = GpuUsage = FanSpeed = 0;
                 VgaModelName = "";
                 AIOPanel = ATC800Monitor = null;
             }

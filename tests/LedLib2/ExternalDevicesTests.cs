@@ -16,19 +16,6 @@ namespace LedLib2.Tests
     [Collection("SimulatedBoard")]
     public class ExternalDevicesTests
     {
-        private static void EmptyMachine()
-        {
-            InvkSMBCtrl.Reset();
-            InvkGHidApi.Reset();
-            InvkGvLedApi.Reset();
-            InvkGvLedLib.Reset();
-            LedUsbDongle.LedUsbDongle.Reset();
-            for (int i = 0; i < 10; i++) SdkSimPlug(i, 0);
-            CrSimAttach(0, 0);
-            CrSimAttach(1, 0);
-            InvkSMBCtrl.ModelName = "test board";
-        }
-
         // jobs that hand the devices over to a pool task
         private static void Until(Func<bool> done)
         {
@@ -37,27 +24,13 @@ namespace LedLib2.Tests
         }
 
         // simulation calls of the native SDK stand-ins (stubs/native)
-        [DllImport("SDKDLL.dll")] private static extern void SdkSimPlug(int dev, int bPlugged);
         [DllImport("SDKDLL.dll")] private static extern uint SdkSimColor(int dev);
-        [DllImport("CRtive.dll")] private static extern void CrSimAttach(int dev, int bAttached);
         [DllImport("CRtive.dll")] private static extern uint CrSimColor(int dev);
-
-        // the IT8295 board of LedObjectBoardTests
-        private static SimSmbDevice IT8295Board()
-        {
-            InvkSMBCtrl.MBId = (uint)MBIdentify.I_B360;
-            InvkSMBCtrl.SIVId = 2u << 28;
-            InvkSMBCtrl.LEDId = 1u << 20;
-            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
-            mcu.Blocks[0x30] = new byte[] { 0x00, 0x02, 0x01, 0x00 };
-            return mcu;
-        }
 
         [Fact]
         public void GraphicsCardReadsAndVgaSyncReachTheCard()
         {
-            EmptyMachine();
-            IT8295Board();
+            SimulatedBoard.IT8295();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_VGA_N20_FAN);
             InvkGvLedApi.GpuTemp = 61;
             InvkGvLedApi.GpuUsage = 40;
@@ -97,10 +70,10 @@ namespace LedLib2.Tests
         [Fact]
         public void EasyColourReachesTheVendorPeripherals()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XH300);
-            SdkSimPlug(0, 1);
-            CrSimAttach(0, 1);
+            SimulatedBoard.SdkSimPlug(0, 1);
+            SimulatedBoard.CrSimAttach(0, 1);
             LedObject led = new LedObject();
 
             Assert.Equal(0, led.esy_SetColor_v4(System.Drawing.Color.FromArgb(0x12, 0x34, 0x56)));
@@ -122,7 +95,7 @@ namespace LedLib2.Tests
         [Fact]
         public void PeripheralsColourReachesMonitorDongleAndSsd()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             SimHidDevice monitor = InvkGHidApi.Attach(new SimHidDevice(0x048D, 0x8295, 0xFF89, 0xCC, McuOnDevice.Monitor));
             monitor.Reports[0x60] = SimHidDevice.IT8297(McuOnDevice.Monitor, 0x00010000, 0).Reports[0x60];
             LedUsbDongle.LedUsbDongle.Attached = 1;
@@ -145,7 +118,7 @@ namespace LedLib2.Tests
         [Fact]
         public void PcieMDot2CardTakesTheEasyColour()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             SimSmbDevice card = InvkSMBCtrl.AddDevice(0xCC);
             card.Blocks[0x30] = new byte[] { 0x00, 0x01, 0x00, 0x02 };
             LedObject led = new LedObject();
@@ -159,7 +132,7 @@ namespace LedLib2.Tests
         [Fact]
         public void AioPanelAndAtc800MonitorReachTheCoolers()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_ATC800);
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_AIO);
             LedObject led = new LedObject();
@@ -175,7 +148,7 @@ namespace LedLib2.Tests
         [Fact]
         public void DongleCalibrationGoesToTheChosenDongle()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             LedUsbDongle.LedUsbDongle.Attached = 2;
             LedObject led = new LedObject();
 
@@ -193,7 +166,7 @@ namespace LedLib2.Tests
         [Fact]
         public void GbPeripheralPlugAndUnplugAreNotified()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XH300);
             LedObject led = new LedObject();
             int notified = 0;
@@ -215,8 +188,7 @@ namespace LedLib2.Tests
         [Fact]
         public void GbLedDeviceIsDarkenedAndItsUnplugSeen()
         {
-            EmptyMachine();
-            IT8295Board();
+            SimulatedBoard.IT8295();
             InvkGvLedLib.Attach(4164, 31265);
             InvkGvLedLib.Attach(4164, 31268);
             LedObject led = new LedObject();
@@ -236,13 +208,13 @@ namespace LedLib2.Tests
         [Fact]
         public void VendorKeyboardConnectAndDisconnectAreNotified()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             LedObject led = new LedObject();
 
-            SdkSimPlug(0, 1);
+            SimulatedBoard.SdkSimPlug(0, 1);
             Until(() => led.lstExtLedDev.ToArray().Any(d => d.extLDev == ExtLedDev.GarleLix_DEV_MKeys_L));
             Assert.Contains(led.lstExtLedDev, d => d.extLDev == ExtLedDev.GarleLix_DEV_MKeys_L);
-            SdkSimPlug(0, 0);
+            SimulatedBoard.SdkSimPlug(0, 0);
             Until(() => led.lstExtLedDev.ToArray().Length == 0);
             Assert.Empty(led.lstExtLedDev);
         }
@@ -250,7 +222,7 @@ namespace LedLib2.Tests
         [Fact]
         public void FanBoxTakesEffectSavesAndTurnsOff()
         {
-            EmptyMachine();
+            SimulatedBoard.Empty();
             SimHidDevice box = InvkGHidApi.Attach(SimHidDevice.IT8297(McuOnDevice.LEDBox, 0x00010002, 0x8297));
             LedObject led = new LedObject();
 

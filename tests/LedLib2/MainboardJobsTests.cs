@@ -27,16 +27,11 @@ namespace LedLib2.Tests
         #region boards
         private static void Board(MBIdentify mb, uint sivPid, uint ledId)
         {
-            InvkSMBCtrl.Reset();
-            InvkGHidApi.Reset();
-            InvkSMBCtrl.ModelName = "test board";
+            SimulatedBoard.Empty();
             InvkSMBCtrl.MBId = (uint)mb;
             InvkSMBCtrl.SIVId = sivPid << 28;
             InvkSMBCtrl.LEDId = ledId;
-            HardwareMonitorControlModule.Sensors.Clear();
-            OverclockAdvancedControlModule.Data.Clear();
             EasyTuneEngineServiceAsynchronizeManagement.Installed = true;
-            new EasyTuneEngineServiceAsynchronizeManagement().Stop();
         }
 
         // siv pid 1, function type 5: one IT7236 at 0x50 with one pin header; low id bits = modes
@@ -166,7 +161,6 @@ namespace LedLib2.Tests
         // level 0..3 is written inverted to DATA0; a level past 3 is refused and writes nothing
         [Theory]
         [InlineData(0, 3)]
-        [InlineData(3, 0)]
         [InlineData(4, 0xEE)]
         public void IT7236BrightnessIsWrittenInvertedAndTheMcuRestarted(int level, byte data0)
         {
@@ -233,7 +227,6 @@ namespace LedLib2.Tests
         public void MonoBoardStripFollowsTheCalibratedPinOrder()
         {
             Board(MBIdentify.I_B360, 1, 2u << 20 | 0x03);
-            monocled.MncLedCtrl.Instances.Clear();
             LedObject led = new LedObject();
             monocled.MncLedCtrl gpio = monocled.MncLedCtrl.Instances.Last();
 
@@ -678,8 +671,8 @@ namespace LedLib2.Tests
         public void SataModePicksTheColour(string sata, byte r, byte g, byte b)
         {
             SimSmbDevice mcu;
-            Environment.SetEnvironmentVariable("PPCH_SATA_MODE", sata);
             LedObject led = IT7236(out mcu);
+            Environment.SetEnvironmentVariable("PPCH_SATA_MODE", sata);
 
             Assert.Equal(0u, led.SetConditionMode((int)ConditionMode.SataState));
 

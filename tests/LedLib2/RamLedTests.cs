@@ -20,11 +20,9 @@ namespace LedLib2.Tests
     [Collection("SimulatedBoard")]
     public class RamLedTests : IDisposable
     {
-        [DllImport("MSIO32.dll")] private static extern void PatriotSimAttach(int bPresent);
         [DllImport("MSIO32.dll")] private static extern int PatriotSimMode();
         [DllImport("MSIO32.dll")] private static extern int PatriotSimInterval();
         [DllImport("MSIO32.dll")] private static extern uint PatriotSimColor();
-        [DllImport("MsIo32_Galax.dll")] private static extern void GalaxSimAttach(int bPresent);
         [DllImport("MsIo32_Galax.dll")] private static extern int GalaxSimMode();
         [DllImport("MsIo32_Galax.dll")] private static extern uint GalaxSimColor();
 
@@ -39,17 +37,7 @@ namespace LedLib2.Tests
         // an empty machine but for an IT8295 board (so SetLedMode_v4 and SetLedEffect_IT8295 run)
         private static void Machine(params string[] dimms)
         {
-            InvkSMBCtrl.Reset();
-            InvkGHidApi.Reset();
-            EneNativeMethods.Reset();
-            MODAPI.Motherboard.Reset();
-            PatriotSimAttach(0);
-            GalaxSimAttach(0);
-            InvkSMBCtrl.ModelName = "test board";
-            InvkSMBCtrl.MBId = (uint)MBIdentify.I_B360;
-            InvkSMBCtrl.SIVId = 2u << 28;
-            InvkSMBCtrl.LEDId = 1u << 20;
-            InvkSMBCtrl.AddDevice(0xD0).Blocks[0x30] = new byte[] { 0x00, 0x02, 0x01, 0x00 };
+            SimulatedBoard.IT8295();
             WriteSpdDump(dimms);
         }
 
@@ -156,7 +144,7 @@ namespace LedLib2.Tests
         public void PatriotModulesTakeEffectAndOffThroughMsio32()
         {
             Machine("Patriot Memory (PDP Systems)|PVS416G320C6K|X140=133 X141=2 X161=77 X162=73 X168=68");
-            PatriotSimAttach(1);
+            SimulatedBoard.PatriotSimAttach(1);
             LedObject led = StartWithRam();
 
             led.SetLedEffect_IT8295(LedMode.AutoMode, C.ToArgb(), 4, 9);
@@ -222,7 +210,7 @@ namespace LedLib2.Tests
         public void GalaxModulesTakeColourAndOffThroughTheGalaxDriver()
         {
             Machine("Galaxy Microsystems|GALAX-HOF-8G|X140=136 X141=146 X161=77 X162=73 X168=69");
-            GalaxSimAttach(1);
+            SimulatedBoard.GalaxSimAttach(1);
             LedObject led = StartWithRam();
 
             led.esy_SetColor_v4(C);
