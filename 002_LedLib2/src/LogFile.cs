@@ -4,8 +4,8 @@ using System.IO;
 namespace LedLib2
 {
     /// <summary>
-    /// The library's event log: one line per call, written to m_logfile. Messages flagged true are
-    /// errors and always written; the others only when the log file name has been set.
+    /// The library's event log: one line per call, written to m_logfile once a name is set;
+    /// messages flagged true are marked as errors.
     /// </summary>
     public static class LogFile
     {

@@ -24,13 +24,10 @@ namespace Norrano.ULightingEffects.Devices
 
         private readonly byte slaveAddr;
         private readonly Peripheral_Manufacturer manufacturer;
-        private readonly string curPath;
         private byte pNull = 0;
         private PeripheralsUseIT8295_DataFormat setting = new PeripheralsUseIT8295_DataFormat(0x3FF, 0, (byte)Peripheral_LedMode.Static, 100, 0, 0xFF0000, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
         public bool bIT8295Exist { get; private set; }
-        public int iModel { get; private set; }
-        public bool bIsSkx { get; private set; }
         public UInt32 uFwVer { get; private set; }
         public UInt32 uFwVerOnSPD { get; set; }
         public UInt32 uMcuOnMBFwVer { get; private set; }
@@ -44,9 +41,6 @@ namespace Norrano.ULightingEffects.Devices
         {
             slaveAddr = (byte)_dev;
             manufacturer = _manufacturer;
-            iModel = _model;
-            bIsSkx = _bIsSkx;
-            curPath = _cur_path;
 
             byte dataSize = 4;
             byte[] getData = new byte[4];

@@ -30,22 +30,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.DiskModule
         {
             if (!IsSupported) return UleCrossVendorReturnCode.UELE_CV_UNSUPPORTED;
             if (newColor != -1) color = newColor & 0xFFFFFF;
-            return EneNativeMethods.AACDDR_SetMode((int)ToEneMode(effectMode), (color >> 16) & 0xFF, (color >> 8) & 0xFF, color & 0xFF, newSpeed, newBrightness) == 0 ? 0u : 4317u;
-        }
-
-        // the ENE library's mode numbers (EneLedMode), as EneMemoryDevice maps them
-        private static EneLedMode ToEneMode(UleLightingEffectModes effectMode)
-        {
-            switch (effectMode)
-            {
-                case UleLightingEffectModes.Off: return EneLedMode.OFF;
-                case UleLightingEffectModes.Breath: return EneLedMode.Breath;
-                case UleLightingEffectModes.Flash: return EneLedMode.Flash;
-                case UleLightingEffectModes.DFlash: return EneLedMode.DoubleFlash;
-                case UleLightingEffectModes.Cycle: return EneLedMode.Auto;
-                case UleLightingEffectModes.Rainbow: return EneLedMode.Wave;
-                default: return EneLedMode.Still;
-            }
+            return EneNativeMethods.AACDDR_SetMode((int)EneMemoryDevice.ConvertToEne_LedMode(effectMode), (color >> 16) & 0xFF, (color >> 8) & 0xFF, color & 0xFF, newSpeed, newBrightness) == 0 ? 0u : 4317u;
         }
 
         public void Reset()

@@ -78,7 +78,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             // would write to the driver at the same time.
             this.StopLedEffectThread();
 
-            ledMode = this.ConvertToEne_LedMode(effectMode);
+            ledMode = ConvertToEne_LedMode(effectMode);
 
             if (ledMode == EneLedMode.DoubleFlash)
                 this.IsDoubleFlash = true;
@@ -412,7 +412,7 @@ namespace Norrano.ULightingEffects.Devices.ENE.MemoryModule
             return ddrType;
         }
 
-        private EneLedMode ConvertToEne_LedMode(UleLightingEffectModes iPattern)
+        internal static EneLedMode ConvertToEne_LedMode(UleLightingEffectModes iPattern)
         {
             switch (iPattern)
             {
