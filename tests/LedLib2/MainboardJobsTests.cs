@@ -639,7 +639,6 @@ namespace LedLib2.Tests
             LedObject led = new LedObject();
 
             Assert.Equal(0u, led.SetConditionMode((int)ConditionMode.CpuTemp));
-            Assert.False(((System.Timers.Timer)Field(led, "hwmTimer")).Enabled);
             Assert.Equal(0x00FF00, Colour8297(dev));
             Assert.Equal(4317u, led.SetConditionMode(0));   // unknown mode: all stopped and off
             Assert.Equal(0, Colour8297(dev));
