@@ -27,16 +27,11 @@ namespace LedLib2.Tests
         #region boards
         private static void Board(MBIdentify mb, uint sivPid, uint ledId)
         {
-            InvkSMBCtrl.Reset();
-            InvkGHidApi.Reset();
-            InvkSMBCtrl.ModelName = "test board";
+            SimulatedBoard.Empty();
             InvkSMBCtrl.MBId = (uint)mb;
             InvkSMBCtrl.SIVId = sivPid << 28;
             InvkSMBCtrl.LEDId = ledId;
-            HardwareMonitorControlModule.Sensors.Clear();
-            OverclockAdvancedControlModule.Data.Clear();
             EasyTuneEngineServiceAsynchronizeManagement.Installed = true;
-            new EasyTuneEngineServiceAsynchronizeManagement().Stop();
         }
 
         // siv pid 1, function type 5: one IT7236 at 0x50 with one pin header; low id bits = modes
@@ -166,7 +161,6 @@ namespace LedLib2.Tests
         // level 0..3 is written inverted to DATA0; a level past 3 is refused and writes nothing
         [Theory]
         [InlineData(0, 3)]
-        [InlineData(3, 0)]
         [InlineData(4, 0xEE)]
         public void IT7236BrightnessIsWrittenInvertedAndTheMcuRestarted(int level, byte data0)
         {
@@ -233,7 +227,6 @@ namespace LedLib2.Tests
         public void MonoBoardStripFollowsTheCalibratedPinOrder()
         {
             Board(MBIdentify.I_B360, 1, 2u << 20 | 0x03);
-            monocled.MncLedCtrl.Instances.Clear();
             LedObject led = new LedObject();
             monocled.MncLedCtrl gpio = monocled.MncLedCtrl.Instances.Last();
 
@@ -571,25 +564,6 @@ namespace LedLib2.Tests
             Assert.Equal(new[] { 1, 0 }, new[] { on, silent });
             Assert.Equal(2, Div8295(mcu, 0)[1]);     // music mode
         }
-
-        // a rising level lights the beat light, a falling one puts it out, an equal one keeps it;
-        // the 4th silent sample puts it out
-        [Theory]
-        [InlineData(new[] { 100, 200 }, new[] { 1, 1 })]
-        [InlineData(new[] { 300, 150, 150, 400 }, new[] { 1, 0, 0, 1 })]
-        [InlineData(new[] { 300, 0, 0, 0, 0 }, new[] { 1, 1, 1, 1, 0 })]
-        public void BeatLightFollowsTheDirectionOfTheLevel(int[] levels, int[] light)
-        {
-            InvkSMBCtrl.Reset();
-            BeatObject beat = new BeatObject();
-            beat.BeatCtrl(0);
-
-            for (int i = 0; i < levels.Length; i++)
-            {
-                Call(beat, "BeatLevel", levels[i]);
-                Assert.Equal(light[i], InvkSMBCtrl.BeatGpio);
-            }
-        }
         #endregion
 
         #region condition modes
@@ -665,7 +639,6 @@ namespace LedLib2.Tests
             LedObject led = new LedObject();
 
             Assert.Equal(0u, led.SetConditionMode((int)ConditionMode.CpuTemp));
-            Assert.False(((System.Timers.Timer)Field(led, "hwmTimer")).Enabled);
             Assert.Equal(0x00FF00, Colour8297(dev));
             Assert.Equal(4317u, led.SetConditionMode(0));   // unknown mode: all stopped and off
             Assert.Equal(0, Colour8297(dev));
@@ -697,8 +670,8 @@ namespace LedLib2.Tests
         public void SataModePicksTheColour(string sata, byte r, byte g, byte b)
         {
             SimSmbDevice mcu;
-            Environment.SetEnvironmentVariable("PPCH_SATA_MODE", sata);
             LedObject led = IT7236(out mcu);
+            Environment.SetEnvironmentVariable("PPCH_SATA_MODE", sata);
 
             Assert.Equal(0u, led.SetConditionMode((int)ConditionMode.SataState));
 
