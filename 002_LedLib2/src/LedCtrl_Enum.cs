@@ -474,28 +474,6 @@ namespace LedLib2
 
 namespace LedLib2
 {
-    // Effect codes that PeripheralDeviceManagement.SetLEDEffect2 reads as UleLightingEffectModes.
-    public enum UleDeviceEffects
-    {
-        Static = 1,
-        Breathing = 2,
-        Flash = 3,
-        DFlash = 4,
-        ColorCycle = 5,
-        ColorStrip = 6,
-    }
-
-    public enum EM_PDM_Ctrl_Effect
-    {
-        Off = 0,
-        Static = 1,
-        Breath = 2,
-        Flash = 3,
-        DFlash = 4,
-        Cycle = 5,
-        Wave = 6,
-    }
-
     public enum LedDev_DRam : uint
     {
         MASTER_MODE_FIX = 1,

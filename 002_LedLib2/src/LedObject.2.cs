@@ -13,6 +13,9 @@ using LedLib2;
 using Norrano;
 using Norrano.ULightingEffects;
 using Norrano.ULightingEffects.Devices;
+// the effect codes PeripheralDeviceManagement.SetLEDEffect2 reads
+using UleDeviceEffects = Norrano.ULightingEffects.Devices.UleLightingEffectModes;
+using EM_PDM_Ctrl_Effect = Norrano.ULightingEffects.Devices.UleLightingEffectModes;
 using LedLib2.IT8295;
 using LedLib2.IT8297;
 using LedUsbDongle;

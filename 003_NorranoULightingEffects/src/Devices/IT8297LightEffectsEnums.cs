@@ -22,6 +22,12 @@ namespace Norrano.ULightingEffects.Devices
         DFlash = 4,
         Cycle = 5,
         Rainbow = 6,
+        // the names LedObject gives these effects (UleDeviceEffects, EM_PDM_Ctrl_Effect)
+        Static = Still,
+        Breathing = Breath,
+        ColorCycle = Cycle,
+        ColorStrip = Rainbow,
+        Wave = Rainbow,
 
         Seltevia_Breath_Wave = 7, // Motherboard Special
         Seltevia_Mono_Meteor = 8, // Motherboard Special
