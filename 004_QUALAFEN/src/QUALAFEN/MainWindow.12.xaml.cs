@@ -444,7 +444,7 @@ namespace QUALAFEN
 
         /// <summary>
         /// Switches to another monitor and reads all its values again, as at start-up. The hotkey
-        /// list is rebuilt by that read, so it is emptied first.
+        /// list stays: HotKey.xml is not per monitor.
         /// </summary>
         private void Select_Monitor(int index)
         {
@@ -454,8 +454,6 @@ namespace QUALAFEN
             }
             Apply_Monitor(index);
             Show_Monitor_Tiles();
-            HotKeyProfile.Clear();
-            HotKeyList.Items.Clear();
             Loading.Visibility = Visibility.Visible;
             BackgroundWorker Vworker = new BackgroundWorker();
             Vworker.WorkerReportsProgress = true;

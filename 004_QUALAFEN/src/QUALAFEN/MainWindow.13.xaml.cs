@@ -271,13 +271,23 @@ namespace QUALAFEN
 
         /// <summary>
         /// The group gets no MouseLeave while the list is open, so the hover look is taken back
-        /// here when the pointer is no longer over the group.
+        /// here when the pointer is no longer over the group. When the list closes on "User
+        /// Define", chosen now or before, the user colour editor opens on the current monitor.
         /// </summary>
         private void Color_temp_DropDownClosed(object sender, EventArgs e)
         {
             if (!colortmp_grp.IsMouseOver)
             {
                 colortmp_grp_MouseLeave(colortmp_grp, null);
+            }
+            if (Color_temp.SelectedIndex == Color_temp.Items.Count - 1)
+            {
+                UserRGB userRGB = new UserRGB();
+                userRGB.dev = dev;
+                userRGB.dev_realtek = dev_realtek;
+                userRGB.dev_genesys = dev_genesys;
+                userRGB.VIA_Realtek = VIA_RealTek;
+                userRGB.ShowDialog();
             }
         }
 

@@ -205,6 +205,7 @@ namespace QUALAFEN
                 /*--------------------Load EXE------------------*/
                 GamingPage Temp_page = new GamingPage();
                 Temp_page = GamingProfile[Current_Press];
+                CurrentPage = Temp_page;
                 user_select_file = Temp_page.Link_AP_Name;
                 LinkAP_EXE.Text = GetEXE(user_select_file);
                 exe_file_name = LinkAP_EXE.Text.ToString();
@@ -217,6 +218,7 @@ namespace QUALAFEN
                 BC_Enable = GetCurrentBC_Enable();
                 if (BC_Enable == 1)
                 {
+                    Show_KVM_W();
                     if (GetCurrentBC() == 1)
                     {                      
                         TypeB_img.Source = TypeB_Dis;
