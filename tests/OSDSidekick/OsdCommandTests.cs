@@ -273,11 +273,15 @@ namespace Tests.OSDSidekick
     public class OsdUsbMonitorTests
     {
         [Fact]
-        public void UsbHub_SkipsUnknownDevice_FindsModel_KvmAndAncRead()
+        public void UsbHub_SkipsUnknownDevice_FindsModel_ResetsItsPictureMode_KvmAndAncRead()
         {
             SimMonitor.DetachAll();
+            SimMonitor fo27q3 = SimMonitor.Attach(SimBus.Windows, "GBT2723");   // listed first, so entry 0
+            fo27q3.Values[160] = 40;                           // brightness unlike the FI32U's: not taken for the same display
+            fo27q3.Values[44] = 3;
             SimMonitor.Attach(SimBus.Realtek, "XX99");          // answers on the hub, but no model of ours
             SimMonitor fi32u = SimMonitor.Attach(SimBus.Realtek, "FI32U");
+            fi32u.Values[44] = 11;                              // a picture mode this model does not have
             fi32u.HasAnc = true;
             fi32u.Values[134] = 2;
             fi32u.Values[105] = 1;
@@ -285,12 +289,13 @@ namespace Tests.OSDSidekick
             try
             {
                 OSD osd = new OSD();
-                Assert.Equal(1, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
-                MonitorModel model = JsonFunc.Deserialize<MonitorModel>(osd.Get(196, 0));
+                Assert.Equal(2, JsonFunc.Deserialize<MonitorItem>(osd.Get(1)).ItemValue);
+                MonitorModel model = JsonFunc.Deserialize<MonitorModel>(osd.Get(196, 1));
                 Assert.Equal("FI32U", model.ModelName);
                 Assert.Equal(MonitorType.gaming, model.Type);
+                Assert.Equal(new[] { 3, 0 }, new[] { fo27q3.Get(44), fi32u.Get(44) });   // reset on the FI32U only
 
-                osd.Set(1, 0);
+                osd.Set(1, 1);
                 Assert.Equal(1, Norrano_DDC.RTK_HUB.Opened);
                 List<MonitorItem> all = osd.All();
                 Assert.Equal(1, all.Item(176).ItemValue);

@@ -225,7 +225,7 @@ namespace OSDSidekick
                 // exist.
                 if (m_pd_cm > 8)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
-                    SetMonitorFunc((int)DDCCI_FUN.PictureModeChange, 0);
+                    DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
                     m_pd_cm = 0;
                 }
             }
@@ -238,7 +238,7 @@ namespace OSDSidekick
             {
                 if (m_pd_cm > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
-                    SetMonitorFunc((int)DDCCI_FUN.PictureModeChange, 0);
+                    DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
                     m_pd_cm = 0;
                 }
 
@@ -247,7 +247,7 @@ namespace OSDSidekick
             {
                 if (m_pd_cm > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
-                    SetMonitorFunc((int)DDCCI_FUN.PictureModeChange, 0);
+                    DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
                     m_pd_cm = 0;
                 }
 
@@ -259,7 +259,7 @@ namespace OSDSidekick
                 // line does not offer.
                 if (m_pd_cm >= 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
-                    SetMonitorFunc((int)DDCCI_FUN.PictureModeChange, 0);
+                    DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
                     m_pd_cm = 0;
                 }
 
