@@ -169,6 +169,8 @@ namespace LedLib2.Tests
             Assert.Equal(new byte[] { 0x12, 0x34, 0x56 }, mcu.Registers.Skip(0xEC).Take(3).ToArray());
             led.SetLedBrightNess_IT8295(4);
             Assert.Equal(50, mcu.Registers[0xDD]);
+            Assert.Equal(0u, led.SetLedEffect_IT8295(LedMode.FlashMode, C.ToArgb(), 6, 9));   // board speed 6 of 0-9
+            led.SetLedEffect_IT8295(LedMode.StillMode, C.ToArgb(), 6, 9);                      // ends the flash's resync timer
             led.SetLedMode_v4(true, -1, -1, LedMode.AutoMode);
             Assert.Equal(4, mcu.Registers[0xE3]);
             Assert.Equal(3, mcu.Registers[0xE1]);

@@ -71,7 +71,7 @@ namespace Norrano.ULightingEffects.Devices.Kingston.MemoryModule
             }
             if (newColor != -1) color = newColor & 0xFFFFFF;
             if (newBrightness != -1) brightness = newBrightness;
-            if (newSpeed != -1) speed = newSpeed;
+            if (newSpeed != -1) speed = newSpeed >= 5 ? 5 : newSpeed;   // KingstonRamLedObject has six speed levels, 0-5
             return ramObj.SetLedEffect(mode, (color >> 16) & 0xFF, (color >> 8) & 0xFF, color & 0xFF, brightness, speed);
         }
 
