@@ -209,7 +209,7 @@ namespace LedLib2.Tests
         }
 
         [Fact]
-        public void GalaxModulesTakeColourAndOffThroughTheGalaxDriver()
+        public void GalaxModulesTakeColourCycleAndOffThroughTheGalaxDriver()
         {
             Machine("Galaxy Microsystems|GALAX-HOF-8G|X140=136 X141=146 X161=77 X162=73 X168=69");
             SimulatedBoard.GalaxSimAttach(1);
@@ -218,6 +218,11 @@ namespace LedLib2.Tests
             led.esy_SetColor_v4(C);
             Assert.Equal(1, GalaxSimMode());
             Assert.Equal(0xFF123456u, GalaxSimColor());
+            led.SetLedMode_v4(true, -1, -1, LedMode.AutoMode);
+            Thread.Sleep(100);
+            uint first = GalaxSimColor();
+            Thread.Sleep(300);
+            Assert.NotEqual(first, GalaxSimColor());           // the colours cycle
             led.SetLedMode_v4(true, -1, -1, LedMode.Off);
             Assert.Equal(0, GalaxSimMode());
         }

@@ -208,7 +208,7 @@ namespace Norrano.ULightingEffects.Devices.Galax.MemoryModule
                 case UleLightingEffectModes.Breath: mode = LedLib2.RAMLed.GalaxLedMode.Breathing; break;
                 case UleLightingEffectModes.Flash: mode = LedLib2.RAMLed.GalaxLedMode.Flash; break;
                 case UleLightingEffectModes.DFlash: mode = LedLib2.RAMLed.GalaxLedMode.DoubleFlash; break;
-                case UleLightingEffectModes.Cycle: mode = LedLib2.RAMLed.GalaxLedMode.ColorCycle; break;
+                case UleLightingEffectModes.Cycle: mode = LedLib2.RAMLed.GalaxLedMode.Rainbow; break;   // GalaxRamLedObject leaves its ColorCycle empty
                 case UleLightingEffectModes.Rainbow: mode = LedLib2.RAMLed.GalaxLedMode.Rainbow; break;
             }
             if (newColor != -1) color = newColor & 0xFFFFFF;
