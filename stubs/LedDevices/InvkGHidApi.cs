@@ -1,7 +1,8 @@
 // Stand-in for the USB HID wrapper (LedLib2.IT8297.InvkGHidApi) whose native library the code does
 // not name: simulated HID devices by VID/PID. A device keeps every report written to it and the
 // last report per command (byte 1); a read answers with the report stored for the command the
-// caller puts in byte 1. Default: no device attached.
+// caller puts in byte 1. A save (0x5E) keeps the calibration last written (0x33) in the info
+// report (0x60), as the controller does. Default: no device attached.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -128,6 +129,11 @@ namespace LedLib2.IT8297
                 if (report.Length > 1)
                 {
                     dev.Reports[report[1]] = report;
+                    // a save: the two strip calibrations (0x33 bytes 2..9) go to the info report at 44..51
+                    if (report[1] == 0x5E && dev.Reports.ContainsKey(0x33) && dev.Reports.ContainsKey(0x60))
+                    {
+                        Array.Copy(dev.Reports[0x33], 2, dev.Reports[0x60], 44, 8);
+                    }
                 }
             }
             return 1;

@@ -478,8 +478,9 @@ namespace LedLib2.Tests
         [Fact]
         public void IT8297CalibrationSavesThePinOrderTheStripUses()
         {
-            SimHidDevice dev;
-            LedObject led = IT8297(out dev);
+            Board(MBIdentify.I_Z390, 4, 7u << 20 | 0x1FF);
+            SimHidDevice dev = InvkGHidApi.Attach(SimHidDevice.IT8297(McuOnDevice.Motherboard, 0x00020001, 0x8297));   // shipped pin order
+            LedObject led = new LedObject();
             int[] cal = new int[6];
 
             led.RGB_Calibration_Step_1(5);
@@ -492,7 +493,7 @@ namespace LedLib2.Tests
 
             Assert.Equal(new byte[] { 0xCC, 0x33, 0, 2, 1, 0 }, dev.Reports[0x33].Take(6).ToArray());
             Assert.Equal(0x5E, dev.Written.Last()[1]);
-            Assert.True(led.GetDStripCalVal(ref cal));
+            Assert.True(new LedObject().GetDStripCalVal(ref cal));     // read back from the controller
             Assert.Equal(new[] { 1, 2, 0, -1, -1, -1 }, cal);
         }
         #endregion
