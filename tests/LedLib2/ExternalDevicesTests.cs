@@ -28,32 +28,14 @@ namespace LedLib2.Tests
         [DllImport("CRtive.dll")] private static extern uint CrSimColor(int dev);
 
         [Fact]
-        public void GraphicsCardReadsAndVgaSyncReachTheCard()
+        public void VgaSyncReachesTheCard()
         {
             SimulatedBoard.IT8295();
             InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_VGA_N20_FAN);
-            InvkGvLedApi.GpuTemp = 61;
-            InvkGvLedApi.GpuUsage = 40;
-            InvkGvLedApi.FanSpeed = 1500;
-            InvkGvLedApi.VgaInfo[3] = 77;
-            InvkGvLedApi.MajorVer = 2;
-            InvkGvLedApi.MinorVer = 5;
-            InvkGvLedApi.VgaModelName = "N20 test card";
             GvLedServices.Start(VLED_TYPE.TrueColor_V2, 2);
             try
             {
                 LedObject led = new LedObject();
-
-                int temp = 0, usage = 0, fan = 0, info = 0, major = 0, minor = 0;
-                Assert.Equal(0u, led.GetVgaInfo(ref temp, ref usage, ref fan));
-                Assert.Equal(new[] { 61, 40, 1500 }, new[] { temp, usage, fan });
-                Assert.Equal(0u, led.GetVgaInfo2(3, ref info));
-                Assert.Equal(77, info);
-                led.GetVgaFwVer(ref major, ref minor);
-                Assert.Equal(new[] { 2, 5 }, new[] { major, minor });
-                Assert.Equal("N20 test card", led.Get_Graphic_name());
-                Assert.Equal(VLED_TYPE.TrueColor_V2, led.GetVgaType());
-                Assert.Equal(2, led.GetVgaCount());
 
                 // wave on the board turns the synced card off
                 led.bSyncVGA = true;

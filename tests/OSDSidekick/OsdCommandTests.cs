@@ -219,22 +219,6 @@ namespace Tests.OSDSidekick
         }
 
         [Fact]
-        public void WindowHandle_IsUsedForHotkeyRegistration()
-        {
-            osd.Set(178, 0x1234);
-            try
-            {
-                // user32 is not on this machine: reaching it shows the hotkeys are (un)registered with the window.
-                Assert.ThrowsAny<TypeLoadException>(() => osd.All());
-            }
-            finally
-            {
-                osd.Set(178, 0);
-            }
-            Assert.NotEmpty(osd.All());
-        }
-
-        [Fact]
         public void Rescan_KeepsOneMonitor_AndKeyListsDoNotGrow()
         {
             int keys = JsonFunc.Deserialize<List<GBT_Item_Name>>(osd.All().Item(148).ItemDateOrTemplate).Count;

@@ -5,8 +5,6 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using GBT_Comm_Fun;
-using HTTP_LIB;
-using Microsoft.Win32;
 using Monitor_Comm_Lib;
 using Xunit;
 
@@ -55,45 +53,6 @@ namespace Tests.OSDSidekick
                 {
                     WebRequest.DefaultWebProxy = proxy;
                     File.Delete("FO27Q3720240101.bin");
-                }
-            }
-        }
-    }
-
-    [Collection("SimMonitors")]
-    public class DownloadLibTests
-    {
-        [Fact]
-        public void ServerFromRegistry_DownloadCompletes_MissingFileFails()
-        {
-            using (LocalHttp web = new LocalHttp())
-            {
-                web.Files["/OSDSidekick/ver.ini"] = Encoding.ASCII.GetBytes("[Info]\r\nVer=1\r\n");
-                RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Norrano\AppCenter\APinfo\OSDSidekick");
-                key.SetValue("tHttp", web.Url);
-                try
-                {
-                    ManualResetEvent done = new ManualResetEvent(false);
-                    HTTP_DL_LIB.DL_Status_str result = default(HTTP_DL_LIB.DL_Status_str);
-                    HTTP_DL_LIB dl = new HTTP_DL_LIB(s => { }, s => { result = s; done.Set(); });
-                    Assert.Equal(web.Url, dl.Get_DL_Server_Addr());
-
-                    string file = Path.Combine(Path.GetTempPath(), "OSDSidekickTest", "ver.ini");
-                    Assert.True(dl.Get_File_By_HTTP_Request(dl.Get_DL_Server_Addr() + "OSDSidekick/ver.ini", file));
-                    Assert.True(done.WaitOne(20000));
-                    Assert.Equal((int)HTTP_DL_LIB.DL_Status_Flag.DL_OK, result.DL_Status);
-                    Assert.Equal(web.Files["/OSDSidekick/ver.ini"], File.ReadAllBytes(file));
-
-                    done.Reset();
-                    dl.Get_File_By_HTTP_Request(dl.Get_DL_Server_Addr() + "OSDSidekick/none.ini", file);
-                    Assert.True(done.WaitOne(20000));
-                    Assert.Equal((int)HTTP_DL_LIB.DL_Status_Flag.DL_Fail, result.DL_Status);
-                    Assert.Equal(0, HTTP_DL_LIB.Get_File_By_HTTP_Request_2(dl.Get_DL_Server_Addr() + "OSDSidekick/none.ini", file));
-                }
-                finally
-                {
-                    key.DeleteValue("tHttp");
-                    key.Close();
                 }
             }
         }

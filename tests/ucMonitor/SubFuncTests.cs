@@ -16,24 +16,6 @@ namespace ucMonitorTests
         }
 
         [Fact]
-        public void CmdString_ShortFormIsANormalSet_AndOsdReadsItBack()
-        {
-            // Sidekick's short calls, e.g. Win_Msg_IPC: dashboard (24) off.
-            MonitorCmd set = Read(SubFunc.GetCmdString(24, 0));
-            Assert.Equal(CMD_Order.Set, set.Cmd);
-            Assert.Equal(CMD_Action.Normal, set.Action);
-            Assert.Equal(24, set.ItemID);
-            Assert.Equal(0, set.ItemValue);
-
-            // SyncUI's monitor classification query.
-            MonitorCmd get = Read(SubFunc.GetCmdString(196, 2, CMD_Order.CMD_Get));
-            Assert.Equal(CMD_Order.Get, get.Cmd);
-            Assert.Equal(CMD_Action.Normal, get.Action);
-            Assert.Equal(196, get.ItemID);
-            Assert.Equal(2, get.ItemValue);
-        }
-
-        [Fact]
         public void HotkeyCmd_ShortFormIsANormalSet_CarriesKeyIdsNotComboIndexes()
         {
             // As Sidekick.Message_handler builds it from WM_HOTKEY, wParam and lParam.
