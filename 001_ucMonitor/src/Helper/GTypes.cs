@@ -96,7 +96,7 @@ namespace ucMonitor.Helper
                 case "CLICK":
                     // CrossEditBtn keeps its Default image when clicked. PM_EditBtn and ListTemp
                     // share Btn_edit.png but still switch to the Click folder.
-                    if (!sValue.Equals("CrossEditBtn"))
+                    if (sValue != "CrossEditBtn")
                         uri = uri.Replace("Default", "Click");
                     break;
                 default: break;
