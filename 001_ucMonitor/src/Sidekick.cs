@@ -128,6 +128,10 @@ namespace ucMonitor
             }
             else if (message == Win_Msg_IPC)
             {
+                if (osd == null || !osd.IsSupport())
+                {
+                    return;
+                }
                 _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(24, 0), out _);
             }
         }
