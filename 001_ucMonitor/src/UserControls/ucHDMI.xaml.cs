@@ -679,12 +679,12 @@ namespace ucMonitor.UserControls
                         Temp = Slider_Sup;
                         break;
                     case 0x07:
-                        // Values above 0x10 are skipped. First throws if no list entry has the
-                        // value, and that exception is not caught here.
+                        // Values above 0x10 are skipped. A value with no list entry clears the
+                        // selection.
                         if (mi.ItemValue <= 0x10)
                         {
                             PICTURE_GAMMA.SelectionChanged -= SelectionChanged;
-                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<GBT_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_GAMMA.SelectionChanged += SelectionChanged;
                             Temp = PICTURE_GAMMA;
                         }
@@ -701,10 +701,10 @@ namespace ucMonitor.UserControls
                         break;
 
                     // Unlike gamma and overdrive, this has no range check, so an unknown value
-                    // makes First throw.
+                    // clears the selection.
                     case 0x03:
                         PICTURE_COLOR_TEMP.SelectionChanged -= SelectionChanged;
-                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<GBT_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                         PICTURE_COLOR_TEMP.SelectionChanged += SelectionChanged;
                         Temp = PICTURE_COLOR_TEMP;
                         break;
@@ -1510,10 +1510,18 @@ namespace ucMonitor.UserControls
                     }
 
                     break;
-                case 0x23:
-                // Both the timer mode and the timer time IDs update the mode radios only.
-                // InitState is 0 here, so Radio_Checked sends the mode back to the monitor.
                 case 0x26:
+                    // The timer time arrives as (minutes << 8) | seconds.
+                    GAMING_TIMER_MIN.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_MIN.SelectedIndex = (hk.Combo1Select >> 8) & 0xFF;
+                    GAMING_TIMER_MIN.SelectionChanged += SelectionChanged;
+                    GAMING_TIMER_SEC.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_SEC.SelectedIndex = hk.Combo1Select & 0xFF;
+                    GAMING_TIMER_SEC.SelectionChanged += SelectionChanged;
+                    break;
+                case 0x23:
+                // The timer mode ID updates the mode radios.
+                // InitState is 0 here, so Radio_Checked sends the mode back to the monitor.
                     {
                         if (hk.Combo1Select == 0)
                         {
