@@ -1662,8 +1662,8 @@ namespace ucMonitor.UserControls
         private void InitCross(int val)
         {
             string image_url = string.Empty;
-            // Crosshair values above 5 are ignored. Value 5 passes this check but matches no case,
-            // so it redraws the off image.
+            // Crosshair values above 5 are ignored. Value 5 passes this check and falls to the
+            // default case, which redraws the off image.
             if (val > 5)
                 return;
             switch (val)
@@ -1709,6 +1709,9 @@ namespace ucMonitor.UserControls
                         image_url = @"pack://application:,,,/ucMonitor;component/Images/crosshair1.png";
                     CrossSelect = 4;
                     CrossSelection.SelectedIndex = 3;
+                    break;
+                default:
+                    image_url = @"pack://application:,,,/ucMonitor;component/Images/crosshair1.png";
                     break;
             }
             CROSS_BIG.Source = DoGetImageSourceFromFile(new Uri(image_url));
