@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using MODAPI;
 using LedLib2.LED_V4;
 
@@ -28,6 +29,7 @@ namespace LedLib2
         private int iCount = 0;
         private int ibefore = 0;
         private bool bLedOn = false;
+        private readonly object beatLock = new object();
 
         /// <summary>
         /// Any running sampling is stopped first so the timer cannot override the manual on/off
@@ -35,39 +37,45 @@ namespace LedLib2
         /// </summary>
         public void BeatCtrl(int iCtrl)
         {
-            if (BeatTimer.Enabled)
+            lock (beatLock)
             {
-                BeatTimer.Stop();
-                bBeatWorking = false;
-                bLedOn = false;
-                LogFile.wrLog("[msg_748]: BeatCtrl(), Stop BeatTimer.", false);
+                if (BeatTimer.Enabled)
+                {
+                    BeatTimer.Stop();
+                    bBeatWorking = false;
+                    bLedOn = false;
+                    LogFile.wrLog("[msg_748]: BeatCtrl(), Stop BeatTimer.", false);
+                }
+                bLedOn = iCtrl == 1 ? true : false;
+                InvkSMBCtrl.BeatGpioCtrl(iCtrl);
             }
-            bLedOn = iCtrl == 1 ? true : false;
-            InvkSMBCtrl.BeatGpioCtrl(iCtrl);
         }
 
         public void StartBeatWork(bool bStart)
         {
-            if (bStart)
+            lock (beatLock)
             {
-                // Resets the history so the first sample after a restart is compared with zero.
-                iCount = 0;
-                ibefore = 0;
-                if (!BeatTimer.Enabled)
+                if (bStart)
                 {
-                    bBeatWorking = true;
-                    BeatTimer.Start();
+                    // Resets the history so the first sample after a restart is compared with zero.
+                    iCount = 0;
+                    ibefore = 0;
+                    if (!BeatTimer.Enabled)
+                    {
+                        bBeatWorking = true;
+                        BeatTimer.Start();
+                    }
                 }
-            }
-            else
-            {
-                if (BeatTimer.Enabled)
+                else
                 {
-                    bBeatWorking = false;
-                    BeatTimer.Stop();
-                    // The light is forced off on stop so it is not left lit from the last beat.
-                    LedLib2.LED_V4.InvkSMBCtrl.BeatGpioCtrl(0);
-                    bLedOn = false;
+                    if (BeatTimer.Enabled)
+                    {
+                        bBeatWorking = false;
+                        BeatTimer.Stop();
+                        // The light is forced off on stop so it is not left lit from the last beat.
+                        LedLib2.LED_V4.InvkSMBCtrl.BeatGpioCtrl(0);
+                        bLedOn = false;
+                    }
                 }
             }
         }
@@ -144,7 +152,15 @@ namespace LedLib2
 
         private void BeatTimer_Tick(object sender, EventArgs e)
         {
-            BeatWork();
+            if (!Monitor.TryEnter(beatLock)) return;
+            try
+            {
+                BeatWork();
+            }
+            finally
+            {
+                Monitor.Exit(beatLock);
+            }
         }
     }
     /// <summary>
