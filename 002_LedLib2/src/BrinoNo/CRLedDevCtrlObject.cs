@@ -70,8 +70,8 @@ namespace LedLib2.BrinoNo
                 }
                 if (can_set)
                 {
-                    // Stops the connection check while the driver is being driven. Nothing here
-                    // restarts it.
+                    // Stops the connection check while the driver is being driven. It is
+                    // restarted once the driver calls are done.
                     ChkCrLedDevConntTimer.Stop();
 
                     if (mode != CR_LED_Mode.Unknown)
@@ -101,6 +101,8 @@ namespace LedLib2.BrinoNo
                         // any mode is set, this is the enum default.
                         InvkCRtive.SetMode(((int)dev), (int)ledMode, m_color, cycle);
                     }
+                    result = true;
+                    ChkCrLedDevConntTimer.Start();
                 }
             }
             catch (Exception ex)
@@ -108,8 +110,7 @@ namespace LedLib2.BrinoNo
                 LogFile.wrLog("[ex564]: CRLedDevCtrlObject.SetLedMode(), " + ex.Message, true);
                 result = false;
             }
-            // result is never set true, so callers always get false, even when the driver call is
-            // made.
+            // result is true only when the driver calls were made without an exception.
             return result;
         }
 
@@ -148,6 +149,8 @@ namespace LedLib2.BrinoNo
                     }
                     // Unlike SetLedMode, the mode is sent as given, and ledMode is not updated.
                     InvkCRtive.SetMode(((int)dev), (int)mode, m_color, cycle);
+                    result = true;
+                    ChkCrLedDevConntTimer.Start();
                 }
             }
             catch (Exception ex)
@@ -181,6 +184,7 @@ namespace LedLib2.BrinoNo
                 default:
                     break;
             }
+            ChkCrLedDevConntTimer.Start();
         }
 
         public void TurnOffAll()
@@ -241,8 +245,7 @@ namespace LedLib2.BrinoNo
         private void ChkCrLedDevConntTimer_Tick(object sender, EventArgs e)
         {
             bool bTaskDone = true;
-            // Stopped during the check and never restarted here, so the check runs once per
-            // Start().
+            // Stopped during the check and restarted after it.
             ChkCrLedDevConntTimer.Stop();
 
             bTaskDone = Task.Factory.StartNew(()=>
@@ -263,6 +266,7 @@ namespace LedLib2.BrinoNo
                 args.conntState = pre_cmConntState = cr_ldevConnectState;
                 OnCrLDevConntNotify(args);
             }
+            ChkCrLedDevConntTimer.Start();
         }
 
         protected virtual void OnCrLDevConntNotify(CrLDevConntNotifydEventArgs e)
