@@ -239,7 +239,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                         curSetting.nSync = 1;
                         // Recompute the timing fields for the new mode, because the pulse, flash
                         // and cycle timings differ per mode. Speed comes from curSetting.nSpeed,
-                        // which only SetLDevState's own local struct ever sets.
+                        // which SetPeriphsSpeed stores.
                         ChkSpeedTiming();
 
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSet(-1, curSetting);
@@ -415,6 +415,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                         curSetting.dwTime1 = t1;
                         curSetting.dwTime2 = t2;
                         curSetting.dwTime3 = t3;
+                        curSetting.nSpeed = sp;
                         curSetting.nSync = 1;
                         // GvLedSet is called here with the DEVICE_ALL value rather than -1.
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSet((int)pph, curSetting);
@@ -445,6 +446,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                         curSetting.dwTime1 = t1;
                         curSetting.dwTime2 = t2;
                         curSetting.dwTime3 = t3;
+                        curSetting.nSpeed = sp;
                         curSetting.nSync = 0;
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSave((int)pph, curSetting);
                         break;
