@@ -539,6 +539,9 @@ namespace LedLib2.IT8295
         public uint SetLedMode(LMode_8295 mode, uint uColor, bool bSetColor = false, int iWLightState = -1, bool bApplyNow = false)
         {
             if (lstSData == null || lstSData.Count < 1) return LedLib2.IT8295.MCU_8295.ERROR_INVALID_OPERATION;
+            // A new mode for every division (TurnOffLed too) ends a beat-driven flash, so the beat
+            // timer that Apply armed stops here.
+            Disabled_Flash_Timer();
 
             uint uRet = LedLib2.IT8295.MCU_8295.ERROR_SUCCESS;
             byte byMode;
@@ -1437,8 +1440,8 @@ namespace LedLib2.IT8295
         public uint Set_AdvSceneMode(int iDivision, List<Color_Sceenes_class> lstCSData)
         {
             uint uRet = LedLib2.IT8295.MCU_8295.ERROR_SUCCESS;
-            // A scene needs at least three steps. The playback loop wraps before reaching the last
-            // one, and with fewer steps it would not advance correctly.
+            // A scene needs at least three steps. The playback loop then cycles through every
+            // step in order.
             if (lstCSData.Count < 3) return LedLib2.IT8295.MCU_8295.ERROR_INVALID_OPERATION;
             bStartScenes = true;
             GetSceneData(iDivision, lstCSData);
@@ -1510,11 +1513,14 @@ namespace LedLib2.IT8295
             }
 
             // Register 0x17 takes a bit mask of the divisions to apply. 0xff covers divisions 0 to
-            // 7. The wider word forms used by the bNew1 path (0x1ff) reach a ninth division.
+            // 7. The wider word forms used by the bNew1 and bNew2 paths (0x1ff, 0x3ff) reach the
+            // ninth and tenth divisions.
             if (iApplyBit == -1)
             {
                 if (bNew1)
                     uRet = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0, 0x1ff, ref wRet);
+                else if (bNew2)
+                    uRet = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0, 0x3ff, ref wRet);
                 else
                     uRet = InvkSMBCtrl.MCU_Rw(IT2958_slvAddr, 0x17, 0xff, ref pNull);
             }
@@ -2047,9 +2053,9 @@ namespace LedLib2.IT8295
 
             while (true)
             {
-                // The index wraps at Count - 1, so playback after the first pass cycles steps 1 ..
-                // Count-2 and 0. The last step's colour is not shown as a step in the loop.
-                if (_iTaskIdx == sm.m_lstSCD.Count - 1)
+                // The index wraps at Count, so playback after the first pass cycles steps 1 ..
+                // Count-1 and 0, showing every step in order.
+                if (_iTaskIdx == sm.m_lstSCD.Count)
                 {
                     _iTaskIdx = 0;
                 }
