@@ -407,7 +407,7 @@ namespace LedLib2.IT8297
             byte[] _buff = new byte[STRIP_BUFFER_SIZE]; //temp变量
             int i, pos;
 
-            int __strip = (int)strip;
+            int __strip = StripOffset[(int)strip];
 
             switch (strip)
             {
@@ -467,12 +467,13 @@ namespace LedLib2.IT8297
             {
                 case SeletStrip.strip0:
                     ColorUtil.RGB2HSL(Color.FromArgb(param_strip0.iFgColor), out h, out s, out l);
+                    lstDLedScene0.Clear();
                     for (i = 0.5; i >= 0.0; i -= amount)
                     {
                         Color c = ColorUtil.HSL2RGB(h, s, i);
                         myColorObj objc = new myColorObj(c, RGBCal);
                         buff = objc.GetArray();
-                        lstDLedScene0.Add(buff);
+                        lstDLedScene0.Add(FillStripFrame(buff));
                     }
                     // Only strip 0 also places its first pulse frame straight into
                     // g_display_buffer. The other strips only fill their scene lists.
@@ -484,38 +485,51 @@ namespace LedLib2.IT8297
                     break;
                 case SeletStrip.strip1:
                     ColorUtil.RGB2HSL(Color.FromArgb(param_strip1.iFgColor), out h, out s, out l);
+                    lstDLedScene1.Clear();
                     for (i = 0.5; i >= 0.0; i -= amount)
                     {
                         Color c = ColorUtil.HSL2RGB(h, s, i);
                         myColorObj objc = new myColorObj(c, RGBCal);
                         objc.Set(c);
                         buff = objc.GetArray();
-                        lstDLedScene1.Add(buff);
+                        lstDLedScene1.Add(FillStripFrame(buff));
                     }
                     break;
                 case SeletStrip.strip2:
                     ColorUtil.RGB2HSL(Color.FromArgb(param_strip2.iFgColor), out h, out s, out l);
+                    lstDLedScene2.Clear();
                     for (i = 0.5; i >= 0.0; i -= amount)
                     {
                         Color c = ColorUtil.HSL2RGB(h, s, i);
                         myColorObj objc = new myColorObj(c, RGBCal);
                         objc.Set(c);
                         buff = objc.GetArray();
-                        lstDLedScene2.Add(buff);
+                        lstDLedScene2.Add(FillStripFrame(buff));
                     }
                     break;
                 case SeletStrip.strip3:
                     ColorUtil.RGB2HSL(Color.FromArgb(param_strip3.iFgColor), out h, out s, out l);
+                    lstDLedScene3.Clear();
                     for (i = 0.5; i >= 0.0; i -= amount)
                     {
                         Color c = ColorUtil.HSL2RGB(h, s, i);
                         myColorObj objc = new myColorObj(c, RGBCal);
                         objc.Set(c);
                         buff = objc.GetArray();
-                        lstDLedScene3.Add(buff);
+                        lstDLedScene3.Add(FillStripFrame(buff));
                     }
                     break;
             }
+        }
+
+        private byte[] FillStripFrame(byte[] color)
+        {
+            byte[] frame = new byte[STRIP_BUFFER_SIZE];
+            for (int pos = 0; pos < STRIP_BUFFER_SIZE; pos += 3)
+            {
+                System.Array.Copy(color, 0, frame, pos, 3);
+            }
+            return frame;
         }
 
         //复制波型
@@ -1152,11 +1166,12 @@ namespace LedLib2.IT8297
                 }
                 else
                 {
-                    // An empty list is only logged. The index below still runs, so an empty scene
-                    // list throws on the first frame.
+                    // An empty list is logged and the thread ends, because there is no frame to
+                    // play.
                     if (lstDLedScene0.Count == 0)
                     {
                         LogFile.wrLog("[warr_520]: lstDLedScene0.Count == 0", true);
+                        return;
                     }
                     byte[] _data = lstDLedScene0[index];
                     access_display_buffer(SeletStrip.strip0, AccessBuffer.Write, _data);
@@ -1201,6 +1216,7 @@ namespace LedLib2.IT8297
                     if (lstDLedScene1.Count == 0)
                     {
                         LogFile.wrLog("[warr_521]: lstDLedScene1.Count == 0", true);
+                        return;
                     }
                     byte[] _data = lstDLedScene1[index];
                     access_display_buffer(SeletStrip.strip1, AccessBuffer.Write, _data);
@@ -1240,6 +1256,7 @@ namespace LedLib2.IT8297
                     if (lstDLedScene2.Count == 0)
                     {
                         LogFile.wrLog("[warr_522]: lstDLedScene2.Count == 0", true);
+                        return;
                     }
                     byte[] _data = lstDLedScene2[index];
                     access_display_buffer(SeletStrip.strip2, AccessBuffer.Write, _data);
@@ -1279,6 +1296,7 @@ namespace LedLib2.IT8297
                     if (lstDLedScene3.Count == 0)
                     {
                         LogFile.wrLog("[warr_523]: lstDLedScene3.Count == 0", true);
+                        return;
                     }
                     byte[] _data = lstDLedScene3[index];
                     access_display_buffer(SeletStrip.strip3, AccessBuffer.Write, _data);
