@@ -746,6 +746,9 @@ namespace LedLib2.IT8297
         {
             uint _return = 0;
 
+            if (uConnected == ERROR_INVALID_OPERATION)
+            { return ERROR_INVALID_OPERATION; }
+
             //speed
             object valSpeedx = new object();
 
