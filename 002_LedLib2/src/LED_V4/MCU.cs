@@ -655,12 +655,12 @@ namespace LedLib2.LED_V4
                 InvkSMBCtrl.MCU_Rw(m_MCUAddr, HTCTL, LED_START, ref pNull, 0, 0);
                 m_bRunning = true;
 
-                // White-LED state is reapplied on a pool thread, so Start returns before those
-                // register writes are made.
+                // White-LED state is reapplied on a pool thread, and Start waits for those
+                // register writes to finish.
                 Task.Factory.StartNew(() =>
                 {
                     RestoreWLedState();
-                });
+                }).Wait();
 
 
             }
@@ -726,6 +726,7 @@ namespace LedLib2.LED_V4
                         // A fresh token source is made on every start. The continuation below
                         // disposes it, so a later SceneTaskStop only cancels while the stopped
                         // flag is still false.
+                        bSceneD0_Stoped = false;
                         cts_D0 = new CancellationTokenSource();
                         Task task_D0 = Task.Factory.StartNew(() =>
                         {
@@ -756,6 +757,7 @@ namespace LedLib2.LED_V4
                     }//m_Scene_D0
                     if (m_Scene_D1)
                     {
+                        bSceneD1_Stoped = false;
                         cts_D1 = new CancellationTokenSource();
                         Task task_D1 = Task.Factory.StartNew(() =>
                         {
@@ -1233,7 +1235,7 @@ namespace LedLib2.LED_V4
                     iStatus = InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED1FE1R, 0x00, ref btLED1, 1, 0);
                     btLED1 &= 0x80;//Bit[6]: Blending disable, Bit[5:4]: No flash, only breath
                     btLED1 |= 0x50; //Wave
-                    InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED1FE1R, 0x50, ref pNull, 0, 0);
+                    InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED1FE1R, btLED1, ref pNull, 0, 0);
 
                     InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED1NR, (byte)iIdx, ref pNull, 0, 0);
 
