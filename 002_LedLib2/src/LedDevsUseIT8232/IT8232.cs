@@ -25,6 +25,8 @@ namespace LedLib2.LedDevsUseIT8232
 
 		private bool bDFlash;
 
+		private int lastSpLv;
+
 		public bool bDevExist
 		{
 			get;
@@ -129,11 +131,16 @@ namespace LedLib2.LedDevsUseIT8232
 				}
 				cfg_8232.MaxBrightness = LedBrightness[_bri_Lv];
 			}
-			// Speed is capped at 5; -1 is not clamped and would index the timing tables with -1.
+			// Speed is capped at 5; -1 reuses the last speed level given.
+			if (_sp_Lv == -1)
+			{
+				_sp_Lv = lastSpLv;
+			}
 			if (_sp_Lv != -1 && _sp_Lv > 5)
 			{
 				_sp_Lv = 5;
 			}
+			lastSpLv = _sp_Lv;
 			switch ((IT8232_LedMode)cfg_8232.Mode_Sel)
 			{
 			case IT8232_LedMode.Static:
@@ -193,8 +200,8 @@ namespace LedLib2.LedDevsUseIT8232
 				cfg_8232.wTime_base1 = (ushort)(num3 - num4);
 				cfg_8232.wTime_base2 = (ushort)(num2 + num4 / 2);
 				cfg_8232.wTime_base3 = 0;
-				// The colour-cycle bits are set only when the caller asked for Pulse_ColorCycle.
-				cfg_8232.CtrlVal0 = ((_LMode == IT8232_LedMode.Pulse_ColorCycle) ? ((byte)7) : ((byte)0));
+				// The colour-cycle bits are set when the caller asked for Pulse_ColorCycle, and kept with the current mode.
+				cfg_8232.CtrlVal0 = ((_LMode == IT8232_LedMode.Pulse_ColorCycle || (_LMode == IT8232_LedMode.KeepCurrentMode && cfg_8232.CtrlVal0 == 7)) ? ((byte)7) : ((byte)0));
 				cfg_8232.CtrlVal1 = 0;
 				break;
 			}
