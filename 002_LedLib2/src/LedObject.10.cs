@@ -190,9 +190,9 @@ namespace LedLib2
                         SyncGarleLixLDev(LedMode.StillMode, (uint)color);
 #endregion
 
-                        // Unlike the first frame, the loop drives the board controller whether or
-                        // not bSyncMB is set.
-                        if (mcu8297 != null)
+                        // Like the first frame, the loop drives the board controller only when
+                        // bSyncMB is set.
+                        if (param.bSyncMB && mcu8297 != null)
                         {
                             mcu8297.SetLedEffect(IT8297.LMode_8297.Static, color, 0, 9, -1, true);
                         }
@@ -271,7 +271,7 @@ namespace LedLib2
                         SyncGarleLixLDev(LedMode.StillMode, (uint)color);
 #endregion
 
-                        if (mcu8297 != null)
+                        if (param.bSyncMB && mcu8297 != null)
                         {
                             mcu8297.SetLedEffect(IT8297.LMode_8297.Static, color, 0, 9, -1, true);
                         }
@@ -644,9 +644,9 @@ namespace LedLib2
                 mcu.FillMCUColorTable(c, 0, false);
                 mcu.ReloadSetting();
             }
-            // lstMcu[0] is indexed directly, so an empty list throws here after the loop has run
-            // zero times.
-            lstMcu[0].AllStart();
+            // lstMcu[0] is only used when the list holds at least one controller.
+            if (lstMcu.Count > 0)
+                lstMcu[0].AllStart();
             ChkWLedState();
             // This always returns true; no step above changes bRet.
             return bRet;
