@@ -250,7 +250,7 @@ namespace LedLib2
 
                     Task.Factory.StartNew(() => {
                         // The peripherals(keyboard, mouse) effect.
-                        SyncFenrotorLDev(LedMode.Unknown, 0u, false);
+                        SyncFenrotorLDev(LedMode.Unknown, uNight, false);
 
                         if (fanboxObj != null)
                         {
