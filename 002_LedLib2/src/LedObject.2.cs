@@ -122,9 +122,9 @@ namespace LedLib2
                                         break;
                                     case LedMode.BeatMode:
                                         if (mncLedObj != null) mncLedObj.SetMonoLedMode((int)_LMode);
-                                        // beatObj is not null-checked here, unlike the stop at the
+                                        // beatObj is null-checked here, like the stop at the
                                         // top.
-                                        beatObj.StartBeatWork(true);
+                                        if (beatObj != null) beatObj.StartBeatWork(true);
                                         break;
                                     case LedMode.AutoMode:
                                         ret = ERROR_INVALID_OPERATION;
@@ -684,9 +684,9 @@ namespace LedLib2
                                 SyncTimer2.Interval = _iTimerInterval;
                                 SyncTimer2.Start();
                             }
-                            // This dereferences mcu8295 without a null check, unlike the effect
+                            // Apply is called only when mcu8295 exists, as with the effect
                             // calls above.
-                            ret = mcu8295.Apply();
+                            if (mcu8295 != null) ret = mcu8295.Apply();
                             ram_led_obj.Apply();
                         }
                         else
@@ -697,7 +697,7 @@ namespace LedLib2
                                 SyncTimer2.Interval = _iTimerInterval;
                                 SyncTimer2.Start();
                             }
-                            ret = mcu8295.Apply();
+                            if (mcu8295 != null) ret = mcu8295.Apply();
                         }
                     }
                     else
@@ -707,7 +707,7 @@ namespace LedLib2
                             SyncTimer2.Interval = _iTimerInterval;
                             SyncTimer2.Start();
                         }
-                        ret = mcu8295.Apply();
+                        if (mcu8295 != null) ret = mcu8295.Apply();
                     }
 
                     // The current mode, colour, speed and brightness are stored only on the
