@@ -262,7 +262,7 @@ namespace LedLib2
                     break;
                 case LedArrayMode.Beat:                    
                     ret = mcu8295.SetLedArray(_patn, _fgColor, _bgColor);
-                    beatObj.StartBeatWork(true);
+                    if (beatObj != null) { beatObj.StartBeatWork(true); }
                     break;
                 case LedArrayMode.PatternCycle:                                        
                     // Cycle times below 100 are raised to 100, so 0 or a negative value gives a
@@ -275,6 +275,7 @@ namespace LedLib2
                     System.Threading.Thread.Sleep(100);
                     //[Team]Chg, create Task every time, not once at start.
                     cts_AryPatnCycle = new CancellationTokenSource();
+                    CancellationTokenSource ctsCycle = cts_AryPatnCycle;
                     // A fresh token source is made for each run because the continuation disposes
                     // it once the task ends; reusing an older one would hand a disposed token to
                     // the new task.
@@ -299,9 +300,9 @@ namespace LedLib2
                              {
                                  // Disposing here means cts_AryPatnCycle must be reassigned before
                                  // the next StartNew; the field may already point at a newer
-                                 // source if SetLedArray ran again, since the lambda reads the
-                                 // field, not a captured copy.
-                                 cts_AryPatnCycle.Dispose();
+                                 // source if SetLedArray ran again, so the lambda disposes its
+                                 // captured copy, not the field.
+                                 ctsCycle.Dispose();
                              }
                          }
                     );
@@ -325,6 +326,7 @@ namespace LedLib2
 
                     //[Team]Chg, create Task every time, not once at start.
                     cts_AryPatnCycle = new CancellationTokenSource();
+                    CancellationTokenSource ctsCycleFlash = cts_AryPatnCycle;
                     Task.Factory.StartNew(() => ArrayPatternCycleTask(), cts_AryPatnCycle.Token).ContinueWith((task) =>
                          {
                              try
@@ -340,7 +342,7 @@ namespace LedLib2
                              }
                              finally
                              {
-                                 cts_AryPatnCycle.Dispose();
+                                 ctsCycleFlash.Dispose();
                              }
                          }
                     );
