@@ -443,7 +443,7 @@ namespace LedLib2
                 {
                     lstExtLedDev.Add(
                         new ExtLedDevInfo(
-                                    iExtLedDev_StartIdx, ExtLedDev.Keyboard_XK700, ExtLedDevCategory.Keyboard));
+                                    iExtLedDev_StartIdx, this.divis_for_random, ExtLedDev.Keyboard_XK700, ExtLedDevCategory.Keyboard));
                     iExtLedDev_StartIdx++;
                     this.divis_for_random++;
                 }
