@@ -136,7 +136,7 @@ namespace LedLib2.RAMLed
             // blue in 0-7. For example 255, 128, 0 gives 0xFF8000. The effect thread and
             // PollingLedEffect unpack it with the same shifts, so both sides must keep this
             // layout.
-            ksColor = (color_R << 16) | (color_G << 8) | color_B;
+            if (color_R != -1) ksColor = (color_R << 16) | (color_G << 8) | color_B;
 
             if (Speed != -1)
             {
@@ -149,7 +149,7 @@ namespace LedLib2.RAMLed
                 m == KingstonLedMode.DBlink)
             {
                 curMode = m;
-                ksBrig_Lv = Brightness;
+                if (Brightness != -1) ksBrig_Lv = Brightness;
                 // BreathTiming has six entries, so sp_level must be 0 to 5; any other value throws
                 // here. Level 0 gives 1200 ms and level 5 gives 200 ms, so a higher level means a
                 // faster effect.
