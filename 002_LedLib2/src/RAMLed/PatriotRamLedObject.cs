@@ -50,7 +50,10 @@ namespace LedLib2.RAMLed
         ~PatriotRamLedObject()
         {
             LogFile.wrLog("[msg_528]: PatriotRamLedObject DTor is called.", false);
-            ShutdownSMB();
+            if (bCanControl)
+            {
+                ShutdownSMB();
+            }
         }
 
         /// <summary>
