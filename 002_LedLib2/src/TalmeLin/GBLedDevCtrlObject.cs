@@ -88,7 +88,7 @@ namespace LedLib2.TalmeLin
             // constructor is still probing.
             ChkLedDevConntTimer.Elapsed += new System.Timers.ElapsedEventHandler(ChkLedDevConntTimer_Tick);
             // Setting Interval does not start a System.Timers.Timer. Connection polling only
-            // begins once Start is called.
+            // begins once Start is called, which is done right after.
             ChkLedDevConntTimer.Interval = 4000;
             ChkLedDevConntTimer.Start();
         }
@@ -709,6 +709,11 @@ namespace LedLib2.TalmeLin
                     this.AM300_Cfg.uColor = 0;
                     InvkGvLedLib.GvLedAM300Set(AM300_idx, AM300_Cfg);
                 }
+                if (this.AC300W_CanControl)
+                {
+                    this.AC300W_Cfg.clrArray = 0;
+                    InvkGvLedLib.GvLedXSet(AC300W_idx, AC300W_Cfg);
+                }
                 if (this.LEDPAD_CanControl)
                 {
                     this.LEDPAD_Cfg.clrArray = 0;
@@ -1169,6 +1174,7 @@ namespace LedLib2.TalmeLin
             Init_AC300W();
             Init_ATC700();
             Init_SELTEVIA_H5();
+            Init_LedPad();
 
             // The first probe is taken as the baseline. The first timer tick raises an event only
             // if the state differs from what the constructor found.
