@@ -215,8 +215,8 @@ namespace LedLib2
                 }
 
                 // This reloads vSettng from shared memory, which overwrites any earlier unapplied
-                // staged changes except nSelectCard, which was set just before. Note that
-                // nSelectCard is also overwritten by this read.
+                // staged changes and the nSelectCard set just before, so the card is set again
+                // after the wait.
                 if (GetMemMapData(ref vSettng) != true)
                 {
                     return ERROR_INVALID_OPERATION;
@@ -234,6 +234,8 @@ namespace LedLib2
                     LogFile.wrLog("[err213]: SetVLedColor(), apply setting to VGA fail.", true);
                     return ERROR_INVALID_OPERATION;
                 }
+
+                vSettng.nSelectCard = iVCard;
 
                 // The color is stored as 32-bit ARGB, with alpha in the high byte.
                 vSettng.uLedClr = (uint)(_color.ToArgb());
@@ -294,6 +296,8 @@ namespace LedLib2
                     LogFile.wrLog("[err214]: SetVLedBrightness(), apply setting to VGA fail.", true);
                     return ERROR_INVALID_OPERATION;
                 }
+
+                vSettng.nSelectCard = iVCard;
 
                 // Brightness Level
                 switch (iBrightness)
@@ -376,6 +380,8 @@ namespace LedLib2
                 {
                     return ERROR_INVALID_OPERATION;
                 }
+
+                vSettng.nSelectCard = iVCard;
 
                 // [1.0.1.61] bugfix, enable SetSpeed only for Flashing, Breath and Beat.
                 if (vSettng.nStyle < 1 && vSettng.nStyle > 3)
