@@ -317,6 +317,8 @@ namespace LedLib2.ZalleRaLedDevice
                     if (KM780_DllInit == true)
                     {
                         KM780_DllInit = false;
+                        KM780_CanControl = false;
+                        InvkHidDll.UnIntialDllInfo();
                         LogFile.wrLog("InvkHidDll.UnIntialDllInfo() is called.");
                     }
                     // Clears only the keyboard bit. For example, 0x03 becomes 0x02.
