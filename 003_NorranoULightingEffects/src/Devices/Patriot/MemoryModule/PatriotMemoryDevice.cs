@@ -94,6 +94,13 @@ namespace Norrano.ULightingEffects.Devices.Patriot.MemoryModule
                     PatriotNativeMethods.RGBI2CMode(0x03, (byte)tmpPMode, tmpBrightnessSpeed, 0x00);
 
                     break;
+                case PatriotLedMode.DarkOff:
+                    PatriotNativeMethods.RGBI2CMode(0x03, 0xFA, 0x00, 0x00);
+                    PatriotNativeMethods.RGBI2CMode(0x03, 0x07, 0x00, 0x00);
+                    PatriotNativeMethods.SetRGB(0x05, 0, 0, 0);
+                    PatriotNativeMethods.RGBI2CMode(0x03, (byte)PatriotLedMode.Static, 0x00, 0x00);
+
+                    break;
             }
 
             return tmpRtnCode;
@@ -220,7 +227,7 @@ namespace Norrano.ULightingEffects.Devices.Patriot.MemoryModule
         {
             switch (iPattern)
             {
-                // DarkOff has no case in SetLedEffect, so Off only sends the opening 0xFF call;
+                // DarkOff is sent as Static with a black colour in SetLedEffect;
                 // unmapped effects fall back to Static.
                 case UleLightingEffectModes.Off: return PatriotLedMode.DarkOff;
                 case UleLightingEffectModes.Still: return PatriotLedMode.Static;
