@@ -433,6 +433,7 @@ namespace Norrano.ULightingEffects.IT8295
                             iData.Mode_Sel = 10;
                             if (speed != -1)
                             {
+                                speed = IsValid_Speed(speed);
                                 iData.wTime_base0 = (ushort)LEDTiming.WaveTiming[speed];
                             }
 
@@ -1641,6 +1642,10 @@ namespace Norrano.ULightingEffects.IT8295
                 {
                     uRtn = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0x00, 0x1ff, ref uTmp);
                 }
+                else if (bNew2)
+                {
+                    uRtn = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0x00, 0x3ff, ref uTmp);
+                }
                 else
                 {
                     uRtn = InvkSMBCtrl.MCU_Rw(IT2958_slvAddr, 0x17, 0xff, ref pNull, 0);
@@ -1652,7 +1657,7 @@ namespace Norrano.ULightingEffects.IT8295
                 // bNew2), only divisions 0..7 fit.
                 Int32 tmp = (Int32)Math.Pow(2, iApplyBit);
 
-                if (bNew1)
+                if (bNew1 || bNew2)
                 {
                     uRtn = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0x00, (UInt16)tmp, ref uTmp);
                 }
@@ -2371,8 +2376,8 @@ namespace Norrano.ULightingEffects.IT8295
 
             while (true)
             {
-                // The step index wraps to 0 when it reaches Count - 1.
-                if (i_n == sMD.m_lstSCD.Count - 1)
+                // The step index wraps to 0 when it reaches Count.
+                if (i_n == sMD.m_lstSCD.Count)
                 {
                     i_n = 0;
                 }
