@@ -594,6 +594,14 @@ namespace Norrano.ULightingEffects.IT8297
             // pin happen before any new mode is written.
             lock (this.lockObj3)
             {
+                if (FlashThd != null)
+                {
+                    if (FlashThd.IsAlive)
+                        FlashThd.Abort();
+
+                    FlashThd = null;
+                }
+
                 if (SWaveMode1Thd != null)
                 {
                     if (SWaveMode1Thd.IsAlive)
@@ -1748,6 +1756,9 @@ namespace Norrano.ULightingEffects.IT8297
             int iDirectSpeed = 30 / iTimer;
             speed = WaveTiming[Speed_Lv] / iDirectSpeed;
 
+            if (this.SWaveMode1Thd != null && this.SWaveMode1Thd.IsAlive)
+                this.SWaveMode1Thd.Abort();
+
             this.SWaveMode1Thd = new Thread(new ParameterizedThreadStart(this.swave_mode1_thread));
             SWaveMode1Thd.IsBackground = true;
             SWaveMode1Thd.Start(speed);
@@ -2320,7 +2331,7 @@ namespace Norrano.ULightingEffects.IT8297
                             {
                                 iNum = (int)(Char.GetNumericValue(c1));
 
-                                var col = new myColorObj(fgColor.R, fgColor.G, fgColor.B, iNum, this.Cal_For_DStrip0);
+                                var col = new myColorObj(fgColor.R, fgColor.G, fgColor.B, iNum, (_strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
                                 colorlist.Add(col);
                             }
                             else
@@ -2334,7 +2345,7 @@ namespace Norrano.ULightingEffects.IT8297
                             {
                                 iNum = (int)(Char.GetNumericValue(c1));
 
-                                var col = new myColorObj(bgColor.R, bgColor.G, bgColor.B, iNum, this.Cal_For_DStrip0);
+                                var col = new myColorObj(bgColor.R, bgColor.G, bgColor.B, iNum, (_strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
                                 colorlist.Add(col);
                             }
                             else
@@ -2992,8 +3003,8 @@ namespace Norrano.ULightingEffects.IT8297
         private uint Set_Digital_LED_Strip(LED_Strip strip, LMode_8297 mode, Color fgColor, Color bgColor, int Brightness, int Speed, int Direction)
         {
             uint res = 0;
-            myColorObj fg_Color = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, this.Cal_For_DStrip0);
-            myColorObj bg_Color = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, this.Cal_For_DStrip0);
+            myColorObj fg_Color = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
+            myColorObj bg_Color = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
 
             switch (strip)
             {
@@ -3024,7 +3035,16 @@ namespace Norrano.ULightingEffects.IT8297
                 case LMode_8297.ColorStack_Mono:
                 case LMode_8297.ColorRain_Mono:
                 case LMode_8297.DWave1:
-                    Init_DLED_Effect(strip, mode, Brightness, fg_Color, bg_Color);
+                    res = Init_DLED_Effect(strip, mode, Brightness, fg_Color, bg_Color);
+                    if (res != 0)
+                    {
+                        if (strip == LED_Strip.Strip_0)
+                            this.bSetDigitalMode_0 = false;
+                        else
+                            this.bSetDigitalMode_1 = false;
+
+                        return res;
+                    }
                     SetDStripParam(strip, mode, Speed);
                     break;
 
