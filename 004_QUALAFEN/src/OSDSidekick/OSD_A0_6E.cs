@@ -402,14 +402,14 @@ namespace OSDSidekick
                 else if (
                 OSD_DDCCI.MonitorDev[Monitor_Index].Soc_model == "M27F")
                 {
-                    // "Auto" has Id 3, but the clamp below only passes 0..2. A stored 3 is
-                    // therefore reported as 0, never as Auto.
+                    // "Auto" has Id 3, and the clamp below passes 0..3, so a stored 3 is
+                    // reported as Auto.
                     tList.Add(new GBT_Item_Name { Name = "Auto", Id = 3 });
                     tList.Add(new GBT_Item_Name { Name = LangArray[35], Id = 0 });
                     tList.Add(new GBT_Item_Name { Name = LangArray[36], Id = 1 });
                     tList.Add(new GBT_Item_Name { Name = LangArray[37], Id = 2 });
                     int setNumber = 0;
-                    if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[10].current > 2 || OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[10].current < 0)
+                    if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[10].current > 3 || OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[10].current < 0)
                     {
                         setNumber = 0;
                     }
