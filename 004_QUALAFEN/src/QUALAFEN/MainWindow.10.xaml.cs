@@ -143,6 +143,7 @@ namespace QUALAFEN
             back2picture.Source = back_click_bk_img;
             this.Cursor = Cursors.Arrow;
             
+            timer_canvasB.Tick -= new EventHandler(timerB_Tick);
             timer_canvasB.Tick += new EventHandler(timerB_Tick);
             timer_canvasB.Interval = new TimeSpan(0, 0, 0, 0, 30);
             timer_canvasB.Start();
