@@ -456,6 +456,7 @@ namespace QUALAFEN
             // one. Example: B_Input 2 removes "DP" from KVMC, leaving HDMI 1, HDMI 2, TYPE C. When
             // B is 3, KVMC is disabled instead of losing TYPE C. Values outside 0 to 3 change
             // nothing.
+            KVMC.IsEnabled = true;
             switch (B_Input)
             {
                 case 0: KVMC.Items.Remove("HDMI 1"); break;
@@ -589,8 +590,7 @@ namespace QUALAFEN
                     int cnt = G_usb_find_devices();	//设备硬件
 
                     // If enumeration finds no devices, the library is set up once more after a 300
-                    // ms pause. This path looks up only product 0x8883. The other branch also
-                    // tries 0x8886.
+                    // ms pause. Both paths look up product 0x8883 and fall back to 0x8886.
                     if (cnt == 0)
                     {
                         G_usb_init();
@@ -604,6 +604,10 @@ namespace QUALAFEN
                             // The first entry of the returned array is the handle. IntPtr.Zero
                             // there means no device matched.
                             IntPtr* usb = G_Check_Device(0x2109, 0x8883);
+                            if (usb[0] == IntPtr.Zero)
+                            {
+                                usb = G_Check_Device(0x2109, 0x8886);
+                            }
                             this.dev = (IntPtr)usb[0];
                         }
                         VIA_RealTek = 0;
