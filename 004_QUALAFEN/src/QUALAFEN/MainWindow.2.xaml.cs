@@ -924,9 +924,8 @@ namespace QUALAFEN
 			TEMP_Sec = (byte)(wd9a & 0xFF);
 			TEMP_Min = (byte)((wd9a & 0xFF00)>>8);
 			Minute.SelectedIndex = TEMP_Min;
-			// minrtn takes the low byte (the seconds), not TEMP_Min, because the cast to byte
-			// keeps only bits 0 to 7.
-			minrtn = (byte)wd9a;
+			// minrtn takes the high byte (the minutes).
+			minrtn = TEMP_Min;
 			secrtn = TEMP_Sec;
 			Second.SelectedIndex = TEMP_Sec;
 		}
