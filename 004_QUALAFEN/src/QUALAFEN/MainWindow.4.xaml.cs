@@ -894,11 +894,14 @@ namespace QUALAFEN
             catch
             {
 
-                using (XmlWriter writer = XmlWriter.Create(gprofile_name))
+                if (!System.IO.File.Exists(gprofile_name))
                 {
-                    writer.WriteStartElement("body");
-                    writer.WriteEndElement();
-                    writer.Flush();
+                    using (XmlWriter writer = XmlWriter.Create(gprofile_name))
+                    {
+                        writer.WriteStartElement("body");
+                        writer.WriteEndElement();
+                        writer.Flush();
+                    }
                 }
             }
             #endregion
