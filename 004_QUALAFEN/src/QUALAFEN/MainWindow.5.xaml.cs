@@ -587,9 +587,9 @@ namespace QUALAFEN
             LoadHotKeyProfile2ListView();//display listview 
         }
         /// <summary>
-        /// Loads HotKey.xml from the working directory. Any failure, such as a missing file, bad
-        /// XML or a bad number in an entry, replaces the file with an empty &lt;body&gt; element,
-        /// so every saved hotkey is lost.
+        /// Loads HotKey.xml from the working directory. A missing file is created with an empty
+        /// &lt;body&gt; element. Other failures, such as bad XML or a bad number in an entry,
+        /// leave the file as it is.
         /// </summary>
         public void LoadHotKeyXML()
         {
@@ -605,11 +605,14 @@ namespace QUALAFEN
             {
                 // The relative name resolves against the same working directory that the load
                 // used.
-                using (XmlWriter writer = XmlWriter.Create("HotKey.xml"))
+                if (!System.IO.File.Exists(System.IO.Path.Combine(Environment.CurrentDirectory, "HotKey.xml")))
                 {
-                    writer.WriteStartElement("body");
-                    writer.WriteEndElement();
-                    writer.Flush();
+                    using (XmlWriter writer = XmlWriter.Create("HotKey.xml"))
+                    {
+                        writer.WriteStartElement("body");
+                        writer.WriteEndElement();
+                        writer.Flush();
+                    }
                 }
             }
         }
@@ -804,10 +807,14 @@ namespace QUALAFEN
                     aa = doc_page.SelectSingleNode(node_name + "/tag");
                     aa.InnerText = CurrentPage.tag;
 
-                    // Fields not rewritten here keep their saved value in the file: TxtVis,
-                    // SuperResolution and icon.
+                    // Fields not rewritten here keep their saved value in the file: TxtVis.
                     aa = doc_page.SelectSingleNode(node_name + "/LinkAP");
                     aa.InnerText = CurrentPage.Link_AP_Name;
+
+                    aa = doc_page.SelectSingleNode(node_name + "/SuperResolution");
+                    if (aa != null) aa.InnerText = CurrentPage.SuperResolution;
+                    aa = doc_page.SelectSingleNode(node_name + "/icon");
+                    if (aa != null) aa.InnerText = CurrentPage.icon;
 
                     doc_page.Save(gprofile_name);
                 }
