@@ -230,7 +230,7 @@ namespace QUALAFEN
                     }
                     if (File.Exists(CurrentPath + change_profile + "\\" + cross_hair_select + "_1.png"))
                     {
-                        FileInfo del_info = new FileInfo(cross_hair_select + "_1.png");
+                        FileInfo del_info = new FileInfo(CurrentPath + change_profile + "\\" + cross_hair_select + "_1.png");
                         del_info.Attributes = System.IO.FileAttributes.Normal;
                         write_way_pic = 1;
                         del_info.Delete();
@@ -258,7 +258,7 @@ namespace QUALAFEN
                             }
 
                             String Way_file_path = CurrentPath + change_profile + "\\" + cross_hair_select + "_1.png";
-                            File.Copy(Way_file_path, CurrentPath + change_profile + "\\" + cross_hair_select + ".png");
+                            File.Copy(Way_file_path, CurrentPath + change_profile + "\\" + cross_hair_select + ".png", true);
                             
                             switch (cross_hair_select)
                             {
