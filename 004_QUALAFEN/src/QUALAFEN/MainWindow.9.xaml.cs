@@ -352,7 +352,12 @@ namespace QUALAFEN
                 string server_add = "";
                 server_add = ver_check.Get_DL_Server_Addr();
                 server_add += scurstr;
-                ver_check.Get_File_By_HTTP_Request(server_add, filename);
+                // A download that does not start reports no status, so it ends as a failed one
+                // (-6): timerFWUpd stops and fw_download_Click can start it again.
+                if (!ver_check.Get_File_By_HTTP_Request(server_add, filename))
+                {
+                    UpdateFWSetp = -6;
+                }
             }
             else
                 UpdateFWSetp = (FWWebSize == 0) ? -44 : 9;
@@ -543,6 +548,12 @@ namespace QUALAFEN
             }
             try
             {
+                // timerFWUpd runs until the download ends (it stops on every end state), so a
+                // second click meanwhile starts nothing.
+                if (timerFWUpd != null && timerFWUpd.IsEnabled)
+                {
+                    return;
+                }
                 timerFWUpd = new System.Windows.Threading.DispatcherTimer();
                 timerFWUpd.Interval = TimeSpan.FromMilliseconds(1000);
                 timerFWUpd.Tick += new EventHandler(timerFWUpd_Tick);
