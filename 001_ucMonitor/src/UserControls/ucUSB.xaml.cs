@@ -2333,9 +2333,15 @@ namespace ucMonitor.UserControls
                     else
                         GAMING_COUNTER_SW.IsChecked = true;
                     break;
+                case 38://Gaming Timer: (minutes << 8) | seconds
+                    GAMING_TIMER_MIN.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_MIN.SelectedIndex = (hotKeyItem.Combo1Select >> 8) & 0xFF;
+                    GAMING_TIMER_MIN.SelectionChanged += SelectionChanged;
+                    GAMING_TIMER_SEC.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_SEC.SelectedIndex = hotKeyItem.Combo1Select & 0xFF;
+                    GAMING_TIMER_SEC.SelectionChanged += SelectionChanged;
+                    break;
                 case 35://Counter start type
-                // Item 38 is handled like 35 here: its Combo1Select picks the counter mode radio.
-                case 38:
                     if (hotKeyItem.Combo1Select == 0)
                         COUNT_OFF.IsChecked = true;
                     else if (hotKeyItem.Combo1Select == 1)
