@@ -849,9 +849,8 @@ namespace ucMonitor.UserControls
                         if (mi.ItemValue <= 16)
                         {
                             PICTURE_GAMMA.SelectionChanged -= SelectionChanged;
-                            // First throws if no option has this Id. The range checks above cover
-                            // gamma and overdrive, but color temperature is matched with no check.
-                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            // A value with no option of this Id clears the selection.
+                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_GAMMA.SelectionChanged += SelectionChanged;
                             element = PICTURE_GAMMA;
                         }
@@ -860,14 +859,14 @@ namespace ucMonitor.UserControls
                         if (mi.ItemValue < PICTURE_OD.Items.Count)
                         {
                             PICTURE_OD.SelectionChanged -= SelectionChanged;
-                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_OD.SelectionChanged += SelectionChanged;
                             element = PICTURE_OD;
                         }
                         break;
                     case 3://PICTURE_D_COLOR_TEMPERATURE
                         PICTURE_COLOR_TEMP.SelectionChanged -= SelectionChanged;
-                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                         PICTURE_COLOR_TEMP.SelectionChanged += SelectionChanged;
                         element = PICTURE_COLOR_TEMP;
                         break;
