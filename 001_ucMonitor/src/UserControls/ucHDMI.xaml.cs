@@ -694,7 +694,7 @@ namespace ucMonitor.UserControls
                         if (mi.ItemValue <= 0x10)
                         {
                             PICTURE_OD.SelectionChanged -= SelectionChanged;
-                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<GBT_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_OD.SelectionChanged += SelectionChanged;
                             Temp = PICTURE_OD;
                         }
