@@ -254,6 +254,27 @@ namespace Tests.OSDSidekick
     }
 
     [Collection("SimMonitors")]
+    public class OsdM27FTests
+    {
+        [Fact]
+        public void Overdrive_Auto_IsListed()
+        {
+            SimMonitor.DetachAll();
+            SimMonitor m27f = SimMonitor.Attach(SimBus.Realtek, "M27F");
+            m27f.Values[9] = 3;                                 // overdrive "Auto" (Id 3 in this model's list)
+            try
+            {
+                OSD osd = new OSD();
+                Assert.Equal(3, osd.All().Item(9).ItemValue);
+            }
+            finally
+            {
+                SimMonitor.DetachAll();
+            }
+        }
+    }
+
+    [Collection("SimMonitors")]
     public class OsdUsbMonitorTests
     {
         [Fact]
