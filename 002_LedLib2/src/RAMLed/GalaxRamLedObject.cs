@@ -69,12 +69,14 @@ namespace LedLib2.RAMLed
         }
 
         /// <summary>
-        /// ShutdownSMB is called from the finalizer even when InitializeSMB never ran or returned
-        /// false.
+        /// ShutdownSMB is called from the finalizer only when InitializeSMB succeeded.
         /// </summary>
         ~GalaxRamLedObject()
         {
-            ShutdownSMB();
+            if (bCanControl)
+            {
+                ShutdownSMB();
+            }
         }
 
         #region Galax effects
