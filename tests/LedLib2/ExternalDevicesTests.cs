@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using LedLib2;
+using LedLib2.BrinoNo;
 using LedLib2.GBPeripheralsLedAPI;
 using LedLib2.IT8297;
 using LedLib2.LED_V4;
@@ -47,6 +48,40 @@ namespace LedLib2.Tests
             {
                 GvLedServices.Stop();
             }
+        }
+
+        [Fact]
+        public void VgaColourGoesToTheChosenCard()
+        {
+            SimulatedBoard.Empty();
+            GvLedServices.Start(VLED_TYPE.TrueColor_V2, 2);
+            try
+            {
+                VgaLedCtrlObject vga = new VgaLedCtrlObject();
+                Assert.Equal(0u, vga.SetVLedColor(1, System.Drawing.Color.Red, true));
+                Until(() => GvLedServices.Applied.Count > 0);
+                Assert.Equal(1, GvLedServices.Applied.Last().nSelectCard);
+            }
+            finally
+            {
+                GvLedServices.Stop();
+                // its finalizer kills every GvLedServices process: let it run before another test starts one
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+        }
+
+        [Fact]
+        public void PeripheralsKeepTheSpeedSetBeforeAModeChange()
+        {
+            SimulatedBoard.IT8295();
+            InvkGvLedApi.Devices.Add((int)GB_LED_PERIPHERALS.DEVICE_X_XH300);
+            LedObject led = new LedObject();
+
+            led.IT8295_Speed = 3;
+            Assert.True(led.SetLedMode_v4(true, -1, -1, LedMode.BreathMode));
+            GVLED_CFG_V1 cfg = (GVLED_CFG_V1)InvkGvLedApi.Configs[(int)GB_LED_PERIPHERALS.DEVICE_X_XH300];
+            Assert.Equal((uint)LEDTiming.PluseTiming[3, 0], cfg.dwTime1);
         }
 
         [Fact]
@@ -185,6 +220,41 @@ namespace LedLib2.Tests
             InvkGvLedLib.Detach(4164, 31268);
             Until(() => led.GBLedDevConnectState() == (uint)GbLDevID.LDEV_XC300W);
             Assert.Equal((uint)GbLDevID.LDEV_XC300W, led.GBLedDevConnectState());
+        }
+
+        [Fact]
+        public void GbLedPadIsFoundAndTurnOffAllBlanksTheCase()
+        {
+            SimulatedBoard.Empty();
+            InvkGvLedLib.Attach(4164, 31280);   // AC300W, index 0
+            InvkGvLedLib.Attach(4164, 31282);   // LED pad, index 1
+            GBLedDevCtrlObject gb = new GBLedDevCtrlObject();
+            Assert.Equal((uint)(GbLDevID.LDEV_AC300W | GbLDevID.LDEV_LEDPAD), gb.ldevConnectState);
+
+            gb.TurnOffAll();
+            Assert.Equal(new uint[] { 0, 0 }, new[] { ((GVLED_XCFG)InvkGvLedLib.Configs[0]).clrArray, ((GVLED_XCFG)InvkGvLedLib.Configs[1]).clrArray });
+        }
+
+        [Fact]
+        public void CreativeModeSucceedsAndPlugsKeepBeingSeenAfterItAndAfterTurnOff()
+        {
+            SimulatedBoard.Empty();
+            SimulatedBoard.CrSimAttach(0, 1);
+            CRLedDevCtrlObject cr = new CRLedDevCtrlObject();
+            uint state = 0;
+            cr.CrLDevConntNotify += (s, e) => state = e.conntState;
+
+            Assert.True(cr.SetLedMode(CR_LED_Device.DEV_K08, CR_LED_Mode.Still, 0x123456, true));
+            SimulatedBoard.CrSimAttach(1, 1);
+            Until(() => state == 3);
+            Assert.Equal(3u, state);
+            SimulatedBoard.CrSimAttach(1, 0);
+            Until(() => state == 1);
+            Assert.Equal(1u, state);
+            cr.TurnOffAll();
+            SimulatedBoard.CrSimAttach(1, 1);
+            Until(() => state == 3);
+            Assert.Equal(3u, state);
         }
 
         [Fact]
