@@ -177,6 +177,27 @@ namespace LedLib2.Tests
         }
 
         [Fact]
+        public void KingstonBlinkWithColourAndBrightnessMinusOneKeepsThem()
+        {
+            Machine("Kingston|KHX3200C16D4/8GX|X168=16");
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0x4E);
+            LedLib2.RAMLed.KingstonRamLedObject ram = new LedLib2.RAMLed.KingstonRamLedObject("", DumpPaths[0],
+                new List<RamModuleInfo> { new RamModuleInfo("Kingston", "KHX3200C16D4/8GX") }, McuOnMB.Mcu_Unknown, 0, false);
+
+            Func<string[]> writes = () => { lock (mcu.Writes) return mcu.Writes.ToArray(); };
+
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Static, 0x12, 0x34, 0x56, -1, -1);
+            lock (mcu.Writes) mcu.Writes.Clear();
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Blink, -1, -1, -1, -1, 2);
+            for (int i = 0; i < 100 && !writes().Any(w => w.Contains("0xDD <-")); i++) Thread.Sleep(20);
+            string[] first = writes();
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Static, -1, -1, -1, -1, -1);   // ends the blink thread
+            // the blink's first lit step: the kept colour and the kept level 9 (register value 100)
+            Assert.Equal(new[] { "0x12", "0x34", "0x56", "0x64" }, new[] { "0xEC", "0xED", "0xEE", "0xDD" }
+                .Select(r => first.First(w => w.Contains(r + " <-")).Split(' ').Last()).ToArray());
+        }
+
+        [Fact]
         public void CorsairModulesTakeColourStillPatternAndBrightness()
         {
             Machine("Corsair|CMR16GX4M2C3000C15", "Corsair|CMR16GX4M2C3000C15");
