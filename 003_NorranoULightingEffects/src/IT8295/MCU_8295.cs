@@ -608,6 +608,9 @@ namespace Norrano.ULightingEffects.IT8295
             if (lstSData == null || lstSData.Count < 1)
                 return ERROR_INVALID_OPERATION;
 
+            // A new mode for every division (TurnOffLed too) ends a beat-driven flash.
+            Disabled_Flash_Timer();
+
             lock (lockObj)
             {
                 for (int i = 0; i < lstSData.Count; i++)
