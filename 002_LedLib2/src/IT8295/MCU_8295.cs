@@ -1529,7 +1529,7 @@ namespace LedLib2.IT8295
                 // Mask for a single division, e.g. iApplyBit 3 gives 2^3 = 8. On the byte path any
                 // index above 7 truncates to 0 when cast to byte.
                 int iBit_value = (int)Math.Pow(2, iApplyBit);
-                if (bNew1)
+                if (bNew1 || bNew2)
                     uRet = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0, (UInt16)iBit_value, ref wRet);
                 else
                     uRet = InvkSMBCtrl.MCU_Rw(IT2958_slvAddr, 0x17, (byte)iBit_value, ref pNull);
@@ -1598,7 +1598,7 @@ namespace LedLib2.IT8295
             else
             {
                 int iBit_value = (int)Math.Pow(2, iApplyBit);
-                // Unlike ApplySetting, this path also uses the word write for bNew2, so division
+                // As in ApplySetting, the word write is used for bNew1 and bNew2, so division
                 // indices 8 and 9 keep their bit.
                 if (bNew1 || bNew2)
                     uRet = InvkSMBCtrl.SMB_Word_RW(IT2958_slvAddr, 0x17, 0, (UInt16)iBit_value, ref wRet);
