@@ -1258,7 +1258,7 @@ namespace LedLib2.LED_V4
                     iStatus = InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED2FE1R, 0x00, ref btLED2, 1, 0);
                     btLED2 &= 0x80;//Bit[6]: Blending disable, Bit[5:4]: No flash, only breath
                     btLED2 |= 0x10;
-                    InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED2FE1R, 0x10, ref pNull, 0, 0);
+                    InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED2FE1R, btLED2, ref pNull, 0, 0);
 
                     InvkSMBCtrl.MCU_Rw(m_MCUAddr, LED2NR, (byte)(iIdx - 1), ref pNull, 0, 0);
 
