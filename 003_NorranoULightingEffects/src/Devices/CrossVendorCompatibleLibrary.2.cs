@@ -1023,7 +1023,7 @@ namespace Norrano.ULightingEffects.Devices
                     #region "ENE"
 
                     //--- raising change Color.
-                    if (Pattern == -1) // only change color.
+                    if (Pattern == -1 || Red != -1) // change color, and pattern when given.
                     {
 
                         if (Type == UleDeviceTypes.MemoryModule)
