@@ -708,5 +708,81 @@ namespace LedLib2.Tests
             Assert.Equal(start != null ? 80 : 100, r[12]);
         }
         #endregion
+
+        #region IT8295 beat flash, ten divisions and scenes; IT7236 wave
+        [Fact]
+        public void IT8295OffStopsTheBeatFlashTimer()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            mcu.Blocks[0x30] = new byte[] { 0x00, 0x03, 0x01, 0x00 };     // firmware 3.1: flash on the beat GPIO
+            LedObject led = new LedObject();
+            System.Timers.Timer beat = (System.Timers.Timer)Field(Field(led, "mcu8295"), "FlashTimer");
+            try
+            {
+                led.SetLedEffect_IT8295(LedMode.FlashMode, 0x123456, 3, 9);
+                Assert.True(beat.Enabled);
+                led.SetLedMode_v4(true, -1, -1, LedMode.Off);
+            }
+            finally
+            {
+                MCU_8295.bNeedPatchFlash = false;
+            }
+
+            Assert.False(beat.Enabled);
+        }
+
+        [Fact]
+        public void IT8295TenDivisionsApplyDivisionsEightAndNine()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            MCU_8295 m = new MCU_8295(1u << 20, 10, MBIdentify.I_B360, "");
+
+            Assert.Equal(0u, m.SetLedMode(LMode_8295.Static, 0x123456, true, -1, true));
+            int all = mcu.Registers[0x17] | mcu.Registers[0x18] << 8;
+            m.TurnOffLed(9);
+
+            Assert.Equal(new[] { 0x3FF, 0x200 }, new[] { all, mcu.Registers[0x17] | mcu.Registers[0x18] << 8 });
+        }
+
+        [Fact]
+        public void IT8295ScenePlaysItsLastStep()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            MCU_8295 m = new MCU_8295(1u << 20, 8, MBIdentify.I_B360, "");
+            // still, still, breath: no hold and a one-second fade after each step
+            List<Color_Sceenes_class> steps = new[] { SceneType.Still, SceneType.Still, SceneType.Breath }
+                .Select(t => new Color_Sceenes_class { Color = 0xFF102030, Scenes_type = (int)t, Bri = 9 }).ToList();
+
+            Assert.Equal(0u, m.Set_AdvSceneMode(0, steps));
+            m.StartSceneTasks();
+            bool last = false;
+            for (int i = 0; i < 500 && !last; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                lock (mcu.Writes) last = mcu.Writes.Any(w => w.StartsWith("block 0x20 <- 00-01-"));    // division 0 in Pulse
+            }
+            m.StopSceneTask();
+
+            Assert.True(last);
+        }
+
+        [Fact]
+        public void IT7236WaveKeepsTheWhiteLedsOn()
+        {
+            Board(MBIdentify.I_B360, 1, 8u << 20 | 0x3F);
+            SimSmbDevice[] mcus = Enumerable.Range(0, 5).Select(i => InvkSMBCtrl.AddIT7236((byte)(0x50 + 2 * i))).ToArray();
+            LedObject led = new LedObject();
+            led.WhiteLightSwitch(4, true);      // MCU 2, division 0
+            led.WhiteLightSwitch(7, true);      // MCU 3, division 1
+
+            Assert.True(led.SetLedMode_v4(true, -1, -1, LedMode.WaveMode));
+
+            // wave (0x50 on division 0, 0x10 on division 1) with the white-LED bit kept
+            Assert.Equal(new byte[] { 0xD0, 0x90 }, new[] { mcus[2].Registers[0x03], mcus[3].Registers[0x13] });
+        }
+        #endregion
     }
 }

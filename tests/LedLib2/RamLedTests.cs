@@ -158,6 +158,36 @@ namespace LedLib2.Tests
         }
 
         [Fact]
+        public void PatriotModulesGoDarkOnTheOffEffect()
+        {
+            string dimm = "Patriot Memory (PDP Systems)|PVS416G320C6K|X140=133 X141=2 X161=77 X162=73 X168=68";
+            Machine(dimm);
+            SimulatedBoard.PatriotSimAttach(1);
+            PeripheralDeviceManagement pdm = new PeripheralDeviceManagement();
+            pdm.RAM_LED_Object("", "SPD_Dump.XML", Modules(new[] { dimm }), UleMcuTypes.Mcu_IT8295, 0, UleMBIdentifyNumber.I_B360);
+
+            pdm.SetLEDEffect2((int)UleLightingEffectModes.Still, C.ToArgb(), 4, 9);
+            Assert.Equal(0x123456u, PatriotSimColor());
+            pdm.SetLEDEffect2((int)UleLightingEffectModes.Off, -1, 4, 9);
+
+            Assert.Equal(0u, PatriotSimColor());
+        }
+
+        [Fact]
+        public void EneModuleTakesAColourAndAPatternGivenTogether()
+        {
+            string[] dimms = { "Apacer Technology|AH4U16G32C28YNBAA-1" };
+            Machine(dimms);
+            EneNativeMethods.SupportedTypes.UnionWith(new[] { 7, 8 });
+            PeripheralDeviceManagement pdm = new PeripheralDeviceManagement();
+            pdm.RAM_LED_Object("", "SPD_Dump.XML", Modules(dimms), UleMcuTypes.Mcu_IT8295, 0, UleMBIdentifyNumber.I_B360);
+
+            pdm.SetLEDEffect(0x12, 0x34, 0x56, 3, (int)UleLightingEffectModes.Still);
+
+            Assert.Equal(new[] { 1, 0x12, 0x34, 0x56, 3, 50 }, EneNativeMethods.LastMode);
+        }
+
+        [Fact]
         public void KingstonModulesTakeColourBrightnessAndCycleOverSMBus()
         {
             Machine("Kingston|KHX3200C16D4/8GX|X168=16", "Kingston|KHX3200C16D4/8GX|X168=16");
