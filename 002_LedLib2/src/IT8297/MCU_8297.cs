@@ -551,6 +551,13 @@ namespace LedLib2.IT8297
                 // device as their defaults.
                 setting_data = new DataFormat_8297();
 
+                // The beat flash thread of an earlier beat mode is stopped before any new mode.
+                if (FlashThd != null && FlashThd.IsAlive == true)
+                {
+                    FlashThd.Abort();
+                    FlashThd = null;
+                }
+
                 // The software wave thread writes setting_data itself, so it is stopped before
                 // setting_data is rebuilt here.
                 if (SWaveMode1Thd != null && SWaveMode1Thd.IsAlive == true)
@@ -680,8 +687,7 @@ namespace LedLib2.IT8297
                             setting_data.MaxBrightness = LedBrightness[Brightness_Lv];
                         }
                         // The beat modes are timed in software. FlashThread toggles the beat GPIO
-                        // and nothing stops it here, so the thread runs until the process exits
-                        // (it is a background thread).
+                        // until the next SetLedEffect call stops it.
                         Beat_Enable(true);
                         FlashThd = new System.Threading.Thread(FlashThread);
                         FlashThd.IsBackground = true;
@@ -1738,6 +1744,10 @@ namespace LedLib2.IT8297
             int Times_Sum = 30 / speed_threadhold;
             iSp = WaveTiming[Speed_Lv] / Times_Sum;
             //mode
+            if (SWaveMode1Thd != null && SWaveMode1Thd.IsAlive == true)
+            {
+                SWaveMode1Thd.Abort();
+            }
             SWaveMode1Thd = new System.Threading.Thread(swave_mode1_thread);
             SWaveMode1Thd.IsBackground = true;
             SWaveMode1Thd.Start(iSp);
@@ -2321,7 +2331,7 @@ namespace LedLib2.IT8297
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
                                     sat = (int)Char.GetNumericValue(c1);
-                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
                                     Scene_Color.Add(fgColor2);
                                 }
                                 else
@@ -2333,7 +2343,7 @@ namespace LedLib2.IT8297
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
                                     sat = (int)Char.GetNumericValue(c1);
-                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, sat, Cal_For_DStrip0);
+                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, sat, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
                                     Scene_Color.Add(bgColor2);
                                 }
                                 else
@@ -3016,14 +3026,14 @@ namespace LedLib2.IT8297
 
         /// <summary>
         /// Marks the strip as digital, enables its control bit and builds the frames. The threads
-        /// are started later by Apply. Colours are built with the strip 0 calibration.
+        /// are started later by Apply. Colours are built with the calibration of that strip.
         /// </summary>
         private uint Set_Digital_LED_Strip(LED_Strip strip, LMode_8297 mode, Color fgColor, Color bgColor, int Brightness, int Speed, int Direction)
         {
             uint uRes = ERROR_SUCCESS;
             //calibration
-            myColorObj D_fg = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, Cal_For_DStrip0);
-            myColorObj D_bg = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, Cal_For_DStrip0);
+            myColorObj D_fg = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+            myColorObj D_bg = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
 
             switch (strip)
             {
@@ -3055,7 +3065,19 @@ namespace LedLib2.IT8297
                 case LMode_8297.ColorStack_Mono:
                 case LMode_8297.ColorRain_Mono:
                 case LMode_8297.DWave1:
-                    Init_DLED_Effect(strip, mode, Brightness, D_fg, D_bg);
+                    uRes = Init_DLED_Effect(strip, mode, Brightness, D_fg, D_bg);
+                    if (uRes != ERROR_SUCCESS)
+                    {
+                        if (strip == LED_Strip.Strip_0)
+                        {
+                            bSetDigitalMode_0 = false;
+                        }
+                        else
+                        {
+                            bSetDigitalMode_1 = false;
+                        }
+                        return uRes;
+                    }
                     SetDStripParam(strip, mode, Speed);
                     break;
                 case LMode_8297.Recover:
