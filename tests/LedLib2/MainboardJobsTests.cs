@@ -784,5 +784,81 @@ namespace LedLib2.Tests
             Assert.Equal(new byte[] { 0xD0, 0x90 }, new[] { mcus[2].Registers[0x03], mcus[3].Registers[0x13] });
         }
         #endregion
+
+        #region IT8297 digital strips
+        // an LED box IT8297 opened as handle 0, with or without its info report
+        private static SimHidDevice LedBox(bool info = true)
+        {
+            SimulatedBoard.Empty();
+            SimHidDevice dev = InvkGHidApi.Attach(SimHidDevice.IT8297(McuOnDevice.LEDBox, 0x00010200, 0x8297));
+            if (!info)
+            {
+                dev.Reports.Remove(0x60);
+            }
+            InvkGHidApi.ConnectDevice(0x048D, 0x8297, 0xFF89, 0xCC, null);
+            return dev;
+        }
+
+        [Fact]
+        public void DLedStaticColourFillsTheSlotOfItsStrip()
+        {
+            DLEDObject dled = new DLEDObject(LED_Strip.Strip_0, 0, new RGBCalibration());
+            dled.InitDLEDeffect(SeletStrip.strip1, LMode_8297.StarSlide, 3, 9, 0x123456, 0, new LEDTime(100, 0, 0, 0));
+
+            dled.Init_DGStaticMode(SeletStrip.strip1);
+
+            byte[] frame = (byte[])Field(dled, "g_display_buffer");
+            Assert.Equal(new byte[60], frame.Take(60).ToArray());     // strip 0 untouched
+            Assert.Equal(Enumerable.Repeat(new byte[] { 0x12, 0x34, 0x56 }, 20).SelectMany(c => c).ToArray(), frame.Skip(60).Take(60).ToArray());
+        }
+
+        [Fact]
+        public void DLedPulseReplacesTheEarlierEffectAndPlays()
+        {
+            SimHidDevice dev = LedBox();
+            DLEDObject dled = new DLEDObject(LED_Strip.Strip_0, 0, new RGBCalibration());
+            dled.InitDLEDeffect(SeletStrip.strip1, LMode_8297.StarSlide, 3, 9, 0xFF0000, 0, new LEDTime(10, 0, 0, 0));
+            dled.Init_DGPulseMode(SeletStrip.strip1);
+
+            dled.StartLEDeffect(0x02);
+            System.Threading.Thread.Sleep(300);
+            dled.StopLEDeffect();
+
+            // the first report of strip 1 (offset 60): its 19 LEDs one shade of red, no star-slide frame
+            List<byte[]> sent;
+            lock (dev) { sent = dev.Written.Where(r => r[2] == 60).ToList(); }
+            Assert.Contains(sent, r => r[5] != 0);
+            Assert.All(sent, r => Assert.Equal(Enumerable.Repeat(new byte[] { r[5], 0, 0 }, 19).SelectMany(c => c).ToArray(), r.Skip(5).Take(57).ToArray()));
+        }
+
+        [Fact]
+        public void LedBoxWithoutItsInfoRefusesAdvancedModes()
+        {
+            LedBox(false);
+            LEDBox_8297 box = new LEDBox_8297(0, 64, 0, MBIdentify.I_Z390, "");
+            List<Color_Sceenes_class> scene = new List<Color_Sceenes_class> { new Color_Sceenes_class { Color = 0xFF0000, Speed = 3, Bri = 9 } };
+
+            Assert.Equal(4317u, box.AdvancedSetMode(12, LMode_8297.StarSlide, scene));
+        }
+
+        [Fact]
+        public void IT8297BeatFlashStopsWithTheNextMode()
+        {
+            SimHidDevice dev;
+            MCU_8297 mcu = (MCU_8297)Field(IT8297(out dev), "mcu8297");
+            mcu.SetLedEffect(LMode_8297.DFlashUseBeatMode, 0x123456, 9, 9, -1, true);
+            mcu.SetLedEffect(LMode_8297.Static, 0x123456, 9, 9, -1, true);
+            InvkSMBCtrl.BeatGpioCtrl(0);
+
+            bool lit = false;
+            for (int i = 0; i < 80 && !lit; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                lit = InvkSMBCtrl.BeatGpio == 1;
+            }
+
+            Assert.False(lit);
+        }
+        #endregion
     }
 }
