@@ -631,13 +631,14 @@ namespace LedLib2
             {
                 MCU mcu = lstMcu[j];
                 // Each MCU is started before its mode and colour table are written. After the
-                // loop, AllStart on the first MCU needs the list to be non-empty.
+                // loop, AllStart is sent through the first MCU when the list holds one.
                 mcu.Start(false);
                 mcu.Set_Mcu_StillMode();
                 mcu.FillMCUColorTable(clR, 0, false);
                 mcu.ReloadSetting();
             }
-            lstMcu[0].AllStart();
+            if (lstMcu.Count > 0)
+                lstMcu[0].AllStart();
             ChkWLedState();
             // The return value is always true and does not reflect the result of any device write.
             return bRet;
