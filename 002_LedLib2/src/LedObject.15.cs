@@ -873,6 +873,7 @@ namespace LedLib2
         private void StartArrayFlashTask()
         {
             cts_AryFlash = new CancellationTokenSource();
+            CancellationTokenSource ctsFlash = cts_AryFlash;
             Task.Factory.StartNew(() =>
             {
                 ArrayFlashTask();
@@ -893,7 +894,7 @@ namespace LedLib2
                 }
                 finally
                 {
-                    cts_AryFlash.Dispose();
+                    ctsFlash.Dispose();
                 }
             });
         }
