@@ -860,5 +860,31 @@ namespace LedLib2.Tests
             Assert.False(lit);
         }
         #endregion
+
+        #region boards without the controller a job reaches
+        // an IT8297 board has no IT7236 in lstMcu: the state is shown and the job succeeds
+        [Theory]
+        [InlineData(ConditionMode.SataState)]
+        [InlineData(ConditionMode.MemoryState)]
+        public void StateConditionOnABoardWithoutIT7236Succeeds(ConditionMode mode)
+        {
+            SimHidDevice dev;
+            LedObject led = IT8297(out dev);
+
+            Assert.Equal(0u, led.SetConditionMode((int)mode));
+        }
+
+        // siv pid 3, A_B450, function type 2: the LEDs are GPIO driven and there is no IT8295
+        [Fact]
+        public void MonoBoardEffectGoesToTheGpioWithoutAnIT8295()
+        {
+            Board(MBIdentify.A_B450, 3, 2u << 20 | 0x07);
+            LedObject led = new LedObject();
+            monocled.MncLedCtrl gpio = monocled.MncLedCtrl.Instances.Last();
+
+            Assert.Equal(0u, led.SetLedEffect_IT8295(LedMode.StillMode, 0x123456, 3, 9));
+            Assert.Equal((int)LedMode.StillMode, gpio.MonoLedMode);
+        }
+        #endregion
     }
 }
