@@ -311,15 +311,19 @@ namespace QUALAFEN
 			}
 			catch (global::System.Exception thrown)
 			{
-				// Any failure while loading, such as a missing file, malformed XML or a
-				// non-numeric value, replaces the file with an empty body element. All stored
-				// hotkeys in that file are lost, and HotKeyProfile_current keeps any notes added
-				// before the failure.
-				using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
+				// A missing file, or one that is not XML, is replaced with an empty body element,
+				// so that HotKeyAddItem2XML can load it. A file that loads but holds an entry that
+				// fails, such as a non-numeric value, is left as it is. HotKeyProfile_current
+				// keeps any notes added before the failure.
+				bool flag = !global::System.IO.File.Exists(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "HotKey.xml")) || thrown is global::System.Xml.XmlException;
+				if (flag)
 				{
-					xmlWriter.WriteStartElement("body");
-					xmlWriter.WriteEndElement();
-					xmlWriter.Flush();
+					using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
+					{
+						xmlWriter.WriteStartElement("body");
+						xmlWriter.WriteEndElement();
+						xmlWriter.Flush();
+					}
 				}
 			}
 		}
