@@ -708,5 +708,183 @@ namespace LedLib2.Tests
             Assert.Equal(start != null ? 80 : 100, r[12]);
         }
         #endregion
+
+        #region IT8295 beat flash, ten divisions and scenes; IT7236 wave
+        [Fact]
+        public void IT8295OffStopsTheBeatFlashTimer()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            mcu.Blocks[0x30] = new byte[] { 0x00, 0x03, 0x01, 0x00 };     // firmware 3.1: flash on the beat GPIO
+            LedObject led = new LedObject();
+            System.Timers.Timer beat = (System.Timers.Timer)Field(Field(led, "mcu8295"), "FlashTimer");
+            try
+            {
+                led.SetLedEffect_IT8295(LedMode.FlashMode, 0x123456, 3, 9);
+                Assert.True(beat.Enabled);
+                led.SetLedMode_v4(true, -1, -1, LedMode.Off);
+            }
+            finally
+            {
+                MCU_8295.bNeedPatchFlash = false;
+            }
+
+            Assert.False(beat.Enabled);
+        }
+
+        [Fact]
+        public void IT8295TenDivisionsApplyDivisionsEightAndNine()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            MCU_8295 m = new MCU_8295(1u << 20, 10, MBIdentify.I_B360, "");
+
+            Assert.Equal(0u, m.SetLedMode(LMode_8295.Static, 0x123456, true, -1, true));
+            int all = mcu.Registers[0x17] | mcu.Registers[0x18] << 8;
+            m.TurnOffLed(9);
+
+            Assert.Equal(new[] { 0x3FF, 0x200 }, new[] { all, mcu.Registers[0x17] | mcu.Registers[0x18] << 8 });
+        }
+
+        [Fact]
+        public void IT8295ScenePlaysItsLastStep()
+        {
+            Board(MBIdentify.I_B360, 2, 1u << 20 | 0x7F);
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0xD0);
+            MCU_8295 m = new MCU_8295(1u << 20, 8, MBIdentify.I_B360, "");
+            // still, still, breath: no hold and a one-second fade after each step
+            List<Color_Sceenes_class> steps = new[] { SceneType.Still, SceneType.Still, SceneType.Breath }
+                .Select(t => new Color_Sceenes_class { Color = 0xFF102030, Scenes_type = (int)t, Bri = 9 }).ToList();
+
+            Assert.Equal(0u, m.Set_AdvSceneMode(0, steps));
+            m.StartSceneTasks();
+            bool last = false;
+            for (int i = 0; i < 500 && !last; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                lock (mcu.Writes) last = mcu.Writes.Any(w => w.StartsWith("block 0x20 <- 00-01-"));    // division 0 in Pulse
+            }
+            m.StopSceneTask();
+
+            Assert.True(last);
+        }
+
+        [Fact]
+        public void IT7236WaveKeepsTheWhiteLedsOn()
+        {
+            Board(MBIdentify.I_B360, 1, 8u << 20 | 0x3F);
+            SimSmbDevice[] mcus = Enumerable.Range(0, 5).Select(i => InvkSMBCtrl.AddIT7236((byte)(0x50 + 2 * i))).ToArray();
+            LedObject led = new LedObject();
+            led.WhiteLightSwitch(4, true);      // MCU 2, division 0
+            led.WhiteLightSwitch(7, true);      // MCU 3, division 1
+
+            Assert.True(led.SetLedMode_v4(true, -1, -1, LedMode.WaveMode));
+
+            // wave (0x50 on division 0, 0x10 on division 1) with the white-LED bit kept
+            Assert.Equal(new byte[] { 0xD0, 0x90 }, new[] { mcus[2].Registers[0x03], mcus[3].Registers[0x13] });
+        }
+        #endregion
+
+        #region IT8297 digital strips
+        // an LED box IT8297 opened as handle 0, with or without its info report
+        private static SimHidDevice LedBox(bool info = true)
+        {
+            SimulatedBoard.Empty();
+            SimHidDevice dev = InvkGHidApi.Attach(SimHidDevice.IT8297(McuOnDevice.LEDBox, 0x00010200, 0x8297));
+            if (!info)
+            {
+                dev.Reports.Remove(0x60);
+            }
+            InvkGHidApi.ConnectDevice(0x048D, 0x8297, 0xFF89, 0xCC, null);
+            return dev;
+        }
+
+        [Fact]
+        public void DLedStaticColourFillsTheSlotOfItsStrip()
+        {
+            DLEDObject dled = new DLEDObject(LED_Strip.Strip_0, 0, new RGBCalibration());
+            dled.InitDLEDeffect(SeletStrip.strip1, LMode_8297.StarSlide, 3, 9, 0x123456, 0, new LEDTime(100, 0, 0, 0));
+
+            dled.Init_DGStaticMode(SeletStrip.strip1);
+
+            byte[] frame = (byte[])Field(dled, "g_display_buffer");
+            Assert.Equal(new byte[60], frame.Take(60).ToArray());     // strip 0 untouched
+            Assert.Equal(Enumerable.Repeat(new byte[] { 0x12, 0x34, 0x56 }, 20).SelectMany(c => c).ToArray(), frame.Skip(60).Take(60).ToArray());
+        }
+
+        [Fact]
+        public void DLedPulseReplacesTheEarlierEffectAndPlays()
+        {
+            SimHidDevice dev = LedBox();
+            DLEDObject dled = new DLEDObject(LED_Strip.Strip_0, 0, new RGBCalibration());
+            dled.InitDLEDeffect(SeletStrip.strip1, LMode_8297.StarSlide, 3, 9, 0xFF0000, 0, new LEDTime(10, 0, 0, 0));
+            dled.Init_DGPulseMode(SeletStrip.strip1);
+
+            dled.StartLEDeffect(0x02);
+            System.Threading.Thread.Sleep(300);
+            dled.StopLEDeffect();
+
+            // the first report of strip 1 (offset 60): its 19 LEDs one shade of red, no star-slide frame
+            List<byte[]> sent;
+            lock (dev) { sent = dev.Written.Where(r => r[2] == 60).ToList(); }
+            Assert.Contains(sent, r => r[5] != 0);
+            Assert.All(sent, r => Assert.Equal(Enumerable.Repeat(new byte[] { r[5], 0, 0 }, 19).SelectMany(c => c).ToArray(), r.Skip(5).Take(57).ToArray()));
+        }
+
+        [Fact]
+        public void LedBoxWithoutItsInfoRefusesAdvancedModes()
+        {
+            LedBox(false);
+            LEDBox_8297 box = new LEDBox_8297(0, 64, 0, MBIdentify.I_Z390, "");
+            List<Color_Sceenes_class> scene = new List<Color_Sceenes_class> { new Color_Sceenes_class { Color = 0xFF0000, Speed = 3, Bri = 9 } };
+
+            Assert.Equal(4317u, box.AdvancedSetMode(12, LMode_8297.StarSlide, scene));
+        }
+
+        [Fact]
+        public void IT8297BeatFlashStopsWithTheNextMode()
+        {
+            SimHidDevice dev;
+            MCU_8297 mcu = (MCU_8297)Field(IT8297(out dev), "mcu8297");
+            mcu.SetLedEffect(LMode_8297.DFlashUseBeatMode, 0x123456, 9, 9, -1, true);
+            mcu.SetLedEffect(LMode_8297.Static, 0x123456, 9, 9, -1, true);
+            InvkSMBCtrl.BeatGpioCtrl(0);
+
+            bool lit = false;
+            for (int i = 0; i < 80 && !lit; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                lit = InvkSMBCtrl.BeatGpio == 1;
+            }
+
+            Assert.False(lit);
+        }
+        #endregion
+
+        #region boards without the controller a job reaches
+        // an IT8297 board has no IT7236 in lstMcu: the state is shown and the job succeeds
+        [Theory]
+        [InlineData(ConditionMode.SataState)]
+        [InlineData(ConditionMode.MemoryState)]
+        public void StateConditionOnABoardWithoutIT7236Succeeds(ConditionMode mode)
+        {
+            SimHidDevice dev;
+            LedObject led = IT8297(out dev);
+
+            Assert.Equal(0u, led.SetConditionMode((int)mode));
+        }
+
+        // siv pid 3, A_B450, function type 2: the LEDs are GPIO driven and there is no IT8295
+        [Fact]
+        public void MonoBoardEffectGoesToTheGpioWithoutAnIT8295()
+        {
+            Board(MBIdentify.A_B450, 3, 2u << 20 | 0x07);
+            LedObject led = new LedObject();
+            monocled.MncLedCtrl gpio = monocled.MncLedCtrl.Instances.Last();
+
+            Assert.Equal(0u, led.SetLedEffect_IT8295(LedMode.StillMode, 0x123456, 3, 9));
+            Assert.Equal((int)LedMode.StillMode, gpio.MonoLedMode);
+        }
+        #endregion
     }
 }

@@ -158,6 +158,36 @@ namespace LedLib2.Tests
         }
 
         [Fact]
+        public void PatriotModulesGoDarkOnTheOffEffect()
+        {
+            string dimm = "Patriot Memory (PDP Systems)|PVS416G320C6K|X140=133 X141=2 X161=77 X162=73 X168=68";
+            Machine(dimm);
+            SimulatedBoard.PatriotSimAttach(1);
+            PeripheralDeviceManagement pdm = new PeripheralDeviceManagement();
+            pdm.RAM_LED_Object("", "SPD_Dump.XML", Modules(new[] { dimm }), UleMcuTypes.Mcu_IT8295, 0, UleMBIdentifyNumber.I_B360);
+
+            pdm.SetLEDEffect2((int)UleLightingEffectModes.Still, C.ToArgb(), 4, 9);
+            Assert.Equal(0x123456u, PatriotSimColor());
+            pdm.SetLEDEffect2((int)UleLightingEffectModes.Off, -1, 4, 9);
+
+            Assert.Equal(0u, PatriotSimColor());
+        }
+
+        [Fact]
+        public void EneModuleTakesAColourAndAPatternGivenTogether()
+        {
+            string[] dimms = { "Apacer Technology|AH4U16G32C28YNBAA-1" };
+            Machine(dimms);
+            EneNativeMethods.SupportedTypes.UnionWith(new[] { 7, 8 });
+            PeripheralDeviceManagement pdm = new PeripheralDeviceManagement();
+            pdm.RAM_LED_Object("", "SPD_Dump.XML", Modules(dimms), UleMcuTypes.Mcu_IT8295, 0, UleMBIdentifyNumber.I_B360);
+
+            pdm.SetLEDEffect(0x12, 0x34, 0x56, 3, (int)UleLightingEffectModes.Still);
+
+            Assert.Equal(new[] { 1, 0x12, 0x34, 0x56, 3, 50 }, EneNativeMethods.LastMode);
+        }
+
+        [Fact]
         public void KingstonModulesTakeColourBrightnessAndCycleOverSMBus()
         {
             Machine("Kingston|KHX3200C16D4/8GX|X168=16", "Kingston|KHX3200C16D4/8GX|X168=16");
@@ -174,6 +204,27 @@ namespace LedLib2.Tests
             led.SetLedMode_v4(true, -1, -1, LedMode.AutoMode);
             Assert.Equal(4, mcu.Registers[0xE3]);
             Assert.Equal(3, mcu.Registers[0xE1]);
+        }
+
+        [Fact]
+        public void KingstonBlinkWithColourAndBrightnessMinusOneKeepsThem()
+        {
+            Machine("Kingston|KHX3200C16D4/8GX|X168=16");
+            SimSmbDevice mcu = InvkSMBCtrl.AddDevice(0x4E);
+            LedLib2.RAMLed.KingstonRamLedObject ram = new LedLib2.RAMLed.KingstonRamLedObject("", DumpPaths[0],
+                new List<RamModuleInfo> { new RamModuleInfo("Kingston", "KHX3200C16D4/8GX") }, McuOnMB.Mcu_Unknown, 0, false);
+
+            Func<string[]> writes = () => { lock (mcu.Writes) return mcu.Writes.ToArray(); };
+
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Static, 0x12, 0x34, 0x56, -1, -1);
+            lock (mcu.Writes) mcu.Writes.Clear();
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Blink, -1, -1, -1, -1, 2);
+            for (int i = 0; i < 100 && !writes().Any(w => w.Contains("0xDD <-")); i++) Thread.Sleep(20);
+            string[] first = writes();
+            ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Static, -1, -1, -1, -1, -1);   // ends the blink thread
+            // the blink's first lit step: the kept colour and the kept level 9 (register value 100)
+            Assert.Equal(new[] { "0x12", "0x34", "0x56", "0x64" }, new[] { "0xEC", "0xED", "0xEE", "0xDD" }
+                .Select(r => first.First(w => w.Contains(r + " <-")).Split(' ').Last()).ToArray());
         }
 
         [Fact]

@@ -849,9 +849,8 @@ namespace ucMonitor.UserControls
                         if (mi.ItemValue <= 16)
                         {
                             PICTURE_GAMMA.SelectionChanged -= SelectionChanged;
-                            // First throws if no option has this Id. The range checks above cover
-                            // gamma and overdrive, but color temperature is matched with no check.
-                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            // A value with no option of this Id clears the selection.
+                            PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_GAMMA.SelectionChanged += SelectionChanged;
                             element = PICTURE_GAMMA;
                         }
@@ -860,14 +859,14 @@ namespace ucMonitor.UserControls
                         if (mi.ItemValue < PICTURE_OD.Items.Count)
                         {
                             PICTURE_OD.SelectionChanged -= SelectionChanged;
-                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                            PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_OD.SelectionChanged += SelectionChanged;
                             element = PICTURE_OD;
                         }
                         break;
                     case 3://PICTURE_D_COLOR_TEMPERATURE
                         PICTURE_COLOR_TEMP.SelectionChanged -= SelectionChanged;
-                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<IXTELIO_Item_Name>().First(obj => obj.Id == mi.ItemValue);
+                        PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<IXTELIO_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                         PICTURE_COLOR_TEMP.SelectionChanged += SelectionChanged;
                         element = PICTURE_COLOR_TEMP;
                         break;
@@ -1662,8 +1661,8 @@ namespace ucMonitor.UserControls
         private void InitCross(int val)
         {
             string image_url = string.Empty;
-            // Crosshair values above 5 are ignored. Value 5 passes this check but matches no case,
-            // so it redraws the off image.
+            // Crosshair values above 5 are ignored. Value 5 passes this check and falls to the
+            // default case, which redraws the off image.
             if (val > 5)
                 return;
             switch (val)
@@ -1709,6 +1708,9 @@ namespace ucMonitor.UserControls
                         image_url = @"pack://application:,,,/ucMonitor;component/Images/crosshair1.png";
                     CrossSelect = 4;
                     CrossSelection.SelectedIndex = 3;
+                    break;
+                default:
+                    image_url = @"pack://application:,,,/ucMonitor;component/Images/crosshair1.png";
                     break;
             }
             CROSS_BIG.Source = DoGetImageSourceFromFile(new Uri(image_url));
@@ -2330,9 +2332,15 @@ namespace ucMonitor.UserControls
                     else
                         GAMING_COUNTER_SW.IsChecked = true;
                     break;
+                case 38://Gaming Timer: (minutes << 8) | seconds
+                    GAMING_TIMER_MIN.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_MIN.SelectedIndex = (hotKeyItem.Combo1Select >> 8) & 0xFF;
+                    GAMING_TIMER_MIN.SelectionChanged += SelectionChanged;
+                    GAMING_TIMER_SEC.SelectionChanged -= SelectionChanged;
+                    GAMING_TIMER_SEC.SelectedIndex = hotKeyItem.Combo1Select & 0xFF;
+                    GAMING_TIMER_SEC.SelectionChanged += SelectionChanged;
+                    break;
                 case 35://Counter start type
-                // Item 38 is handled like 35 here: its Combo1Select picks the counter mode radio.
-                case 38:
                     if (hotKeyItem.Combo1Select == 0)
                         COUNT_OFF.IsChecked = true;
                     else if (hotKeyItem.Combo1Select == 1)
