@@ -66,21 +66,21 @@ namespace LedLib2
 				}				
 
 				#endregion
-                object LinkObj = new object();
+                object reg_val = new object();
                 // A non-zero "TestSpeed" registry value reloads the IT8295 speed tables from XML
                 // before any timing below is read. If the value cannot be converted, it is logged
                 // and treated as 0, so the built-in tables stay.
-                GetRegVal("TestSpeed", ref LinkObj);
-                int iMode = 0;
+                GetRegVal("TestSpeed", ref reg_val);
+                int iTestSpeed = 0;
                 try
                 {
-                    iMode = Convert.ToInt32(LinkObj);
+                    iTestSpeed = Convert.ToInt32(reg_val);
                 }
                 catch (Exception ex)
                 {
                     LogFile.wrLog("[ex398]: Set_IT8295_LedSpeed(), " + ex.Message, true);
                 }
-                if (iMode != 0)
+                if (iTestSpeed != 0)
                 {
                     LEDTiming.LoadSpeedValFromXml("IT8295", true);
                 }

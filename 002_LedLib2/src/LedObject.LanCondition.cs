@@ -39,16 +39,16 @@ namespace LedLib2
             // end. Every break in the switch below only leaves the switch, so even the early exits
             // reach the restart.
             lanSpeedTimer.Stop();
-            object vv = new object();
+            object v = new object();
             // The TestCondition value, when present and nonzero, overrides the measured speed: 1
             // forces Mbps, 2 forces Gbps, and any other nonzero value forces the disconnected
-            // branch. A value that fails to convert leaves nn at 0, which keeps the measured
+            // branch. A value that fails to convert leaves iTestCond at 0, which keeps the measured
             // speed.
-            GetRegVal("TestCondition", ref vv);
-            int nn = 0;
+            GetRegVal("TestCondition", ref v);
+            int iTestCond = 0;
             try
             {
-                nn = Convert.ToInt32(vv);
+                iTestCond = Convert.ToInt32(v);
             }
             catch (Exception ex)
             {
@@ -56,9 +56,9 @@ namespace LedLib2
             }
             // Only the branch selector is replaced. sLanValue still holds the real text, so a
             // forced "Mbps" with a real "0 Mbps" reading still goes to black.
-            if (nn != 0)
+            if (iTestCond != 0)
             {
-                switch (nn)
+                switch (iTestCond)
                 {
                     case 1:
                         sLanValue2 = "Mbps";

@@ -128,11 +128,11 @@ namespace LedLib2
                         {
                             // Single-division off: darken the division, then stop and reload the
                             // MCU so the new setting takes effect.
-                            LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                            LED_V4.MCU mcu = lstMcu[iMcu];
 
-                            aeoUSB.Division_DarkOff(iDivision);
-                            aeoUSB.Start(false);
-                            aeoUSB.ReloadSetting();
+                            mcu.Division_DarkOff(iDivision);
+                            mcu.Start(false);
+                            mcu.ReloadSetting();
                         }
                     }
                     else
@@ -191,26 +191,26 @@ namespace LedLib2
                             // Every MCU is configured first and only then reloaded in a second
                             // pass, so the controllers switch to the new mode together rather than
                             // one after another.
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.Set_Mcu_StillMode();
+                                mcu.Set_Mcu_StillMode();
                             }
 
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.ReloadSetting();
+                                mcu.ReloadSetting();
                             }
                         }
                         else
                         {
-                            LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                            LED_V4.MCU mcu = lstMcu[iMcu];
 
-                            aeoUSB.Set_Div_StillMode(iDivision);
-                            aeoUSB.ReloadSetting();
+                            mcu.Set_Div_StillMode(iDivision);
+                            mcu.ReloadSetting();
 
                             // The element is written back to the list, which only matters if
                             // LED_V4.MCU is a value type.
-                            lstMcu[iMcu] = aeoUSB;
+                            lstMcu[iMcu] = mcu;
                         }
                     }
                     else
@@ -253,22 +253,22 @@ namespace LedLib2
                                 uRes = ram_led_obj.SetLEDEffect(-1, -1, -1, -1, 2, false);
                             }
                             
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.Set_Mcu_BreathMode();
+                                mcu.Set_Mcu_BreathMode();
                             }
 
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.ReloadSetting();
+                                mcu.ReloadSetting();
                             }
                         }
                         else
                         {
-                            LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                            LED_V4.MCU mcu = lstMcu[iMcu];
 
-                            aeoUSB.Set_Div_BreathMode(iDivision, false);
-                            aeoUSB.ReloadSetting();
+                            mcu.Set_Div_BreathMode(iDivision, false);
+                            mcu.ReloadSetting();
                         }
                     }
                     else
@@ -302,34 +302,34 @@ namespace LedLib2
 
                             // MCUs are first put into still mode and applied with ApplyAll_v4 so
                             // they hold a base colour, and only then switched to beat mode.
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.Set_Mcu_StillMode();
+                                mcu.Set_Mcu_StillMode();
                             }
 
-                            foreach (LED_V4.MCU aeoUSB in lstMcu)
+                            foreach (LED_V4.MCU mcu in lstMcu)
                             {
-                                aeoUSB.ReloadSetting();
+                                mcu.ReloadSetting();
                             }
                             
                             ApplyAll_v4();
 
                             for (int loop = 0; loop < lstMcu.Count; loop++)
                             {
-                                LED_V4.MCU aeoUSB = lstMcu[loop];
+                                LED_V4.MCU mcu = lstMcu[loop];
 
-                                aeoUSB.Set_Mcu_BeatMode();
-                                aeoUSB.ReloadSetting();
+                                mcu.Set_Mcu_BeatMode();
+                                mcu.ReloadSetting();
 
-                                lstMcu[loop] = aeoUSB;
+                                lstMcu[loop] = mcu;
                             }
                         }
                         else
                         {
-                            LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                            LED_V4.MCU mcu = lstMcu[iMcu];
 
-                            aeoUSB.Set_Div_BeatMode(iDivision);
-                            aeoUSB.ReloadSetting();
+                            mcu.Set_Div_BeatMode(iDivision);
+                            mcu.ReloadSetting();
                         }
                     }
                     else
@@ -376,14 +376,14 @@ namespace LedLib2
 
                         for (int loop = 0; loop < lstMcu.Count; loop++)
                         {
-                            LED_V4.MCU aeoUSB = lstMcu[loop];
+                            LED_V4.MCU mcu = lstMcu[loop];
 
-                            aeoUSB.Start(false);
+                            mcu.Start(false);
                             // Each MCU is reset to a red still table before colour cycling, so
                             // every MCU starts the cycle from the same state.
-                            aeoUSB.FillMCUColorTable(Color.Red, 0, true);
-                            aeoUSB.Set_Mcu_StillMode();
-                            aeoUSB.ReloadSetting();
+                            mcu.FillMCUColorTable(Color.Red, 0, true);
+                            mcu.Set_Mcu_StillMode();
+                            mcu.ReloadSetting();
                         }
 
                         // AllStart is sent through the first MCU only, so lstMcu must not be empty
@@ -394,27 +394,27 @@ namespace LedLib2
 
                         // MCUs are stopped again before the auto mode is loaded, so the cycle
                         // begins from a stopped controller.
-                        foreach (LED_V4.MCU aeoUSB in lstMcu)
+                        foreach (LED_V4.MCU mcu in lstMcu)
                         {
-                            aeoUSB.Start(false);
+                            mcu.Start(false);
                         }
                         
                         for (int loop = 0; loop < lstMcu.Count; loop++)
                         {
-                            LED_V4.MCU aeoUSB = lstMcu[loop];
-                            aeoUSB.Set_Mcu_AutoMode();
-                            aeoUSB.ReloadSetting();
+                            LED_V4.MCU mcu = lstMcu[loop];
+                            mcu.Set_Mcu_AutoMode();
+                            mcu.ReloadSetting();
 
-                            lstMcu[loop] = aeoUSB;
+                            lstMcu[loop] = mcu;
                         }
                     }
                     else
                     {
-                        LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                        LED_V4.MCU mcu = lstMcu[iMcu];
 
-                        aeoUSB.Start(false);
-                        aeoUSB.Set_Div_AutoMode(iDivision, false);
-                        aeoUSB.ReloadSetting();
+                        mcu.Start(false);
+                        mcu.Set_Div_AutoMode(iDivision, false);
+                        mcu.ReloadSetting();
                     }
                     break;
 
@@ -439,22 +439,22 @@ namespace LedLib2
                             uRes = ram_led_obj.SetLEDEffect(-1, -1, -1, -1, 3, false);
                         }
                         
-                        foreach (LED_V4.MCU aeoUSB in lstMcu)
+                        foreach (LED_V4.MCU mcu in lstMcu)
                         {
-                            aeoUSB.Set_Mcu_FlashMode();
+                            mcu.Set_Mcu_FlashMode();
                         }
 
-                        foreach (LED_V4.MCU aeoUSB in lstMcu)
+                        foreach (LED_V4.MCU mcu in lstMcu)
                         {
-                            aeoUSB.ReloadSetting();
+                            mcu.ReloadSetting();
                         }
                     }
                     else
                     {
-                        LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                        LED_V4.MCU mcu = lstMcu[iMcu];
 
-                        aeoUSB.Set_Div_FlashMode(iDivision, false, false);
-                        aeoUSB.ReloadSetting();
+                        mcu.Set_Div_FlashMode(iDivision, false, false);
+                        mcu.ReloadSetting();
                     }
                     break;
 
@@ -479,22 +479,22 @@ namespace LedLib2
                             uRes = ram_led_obj.SetLEDEffect(-1, -1, -1, -1, 4, false);
                         }
                         
-                        foreach (LED_V4.MCU aeoUSB in lstMcu)
+                        foreach (LED_V4.MCU mcu in lstMcu)
                         {
-                            aeoUSB.Set_Mcu_DFlashMode();
+                            mcu.Set_Mcu_DFlashMode();
                         }
 
-                        foreach (LED_V4.MCU aeoUSB in lstMcu)
+                        foreach (LED_V4.MCU mcu in lstMcu)
                         {
-                            aeoUSB.ReloadSetting();
+                            mcu.ReloadSetting();
                         }
                     }
                     else
                     {
-                        LED_V4.MCU aeoUSB = lstMcu[iMcu];
+                        LED_V4.MCU mcu = lstMcu[iMcu];
 
-                        aeoUSB.Set_Div_FlashMode(iDivision, false, true);
-                        aeoUSB.ReloadSetting();
+                        mcu.Set_Div_FlashMode(iDivision, false, true);
+                        mcu.ReloadSetting();
                     }
                     break;
 
@@ -508,14 +508,14 @@ namespace LedLib2
                     EasyState.ActMode = McuActMode.Normal;
                     EasyState.DivMode = LedMode.RandomMode;
 
-                    foreach (LED_V4.MCU aeoUSB in lstMcu)
+                    foreach (LED_V4.MCU mcu in lstMcu)
                     {
-                        aeoUSB.Set_Mcu_RandomMode();
+                        mcu.Set_Mcu_RandomMode();
                     }
 
-                    foreach (LED_V4.MCU aeoUSB in lstMcu)
+                    foreach (LED_V4.MCU mcu in lstMcu)
                     {
-                        aeoUSB.ReloadSetting();
+                        mcu.ReloadSetting();
                     }
 
                     break;
@@ -540,29 +540,29 @@ namespace LedLib2
 
                     for (int loop = 0; loop < lstMcu.Count; loop++)
                     {
-                        LED_V4.MCU aeoUSB = lstMcu[loop];
+                        LED_V4.MCU mcu = lstMcu[loop];
 
                         // Wave mode runs only on the MCUs at index 2 and 3, with wave settings 2
                         // and 4; every other MCU is switched off. With fewer than four MCUs, fewer
                         // wave zones light.
                         if (loop == 2)
                         {
-                            aeoUSB.Start(false);
+                            mcu.Start(false);
 
-                            aeoUSB.Set_Mcu_WaveMode(2);
-                            aeoUSB.ReloadSetting();
+                            mcu.Set_Mcu_WaveMode(2);
+                            mcu.ReloadSetting();
                         }
                         else if (loop == 3)
                         {
-                            aeoUSB.Start(false);
+                            mcu.Start(false);
 
-                            aeoUSB.Set_Mcu_WaveMode(4);
+                            mcu.Set_Mcu_WaveMode(4);
 
-                            aeoUSB.ReloadSetting();
+                            mcu.ReloadSetting();
                         }
                         else
                         {
-                            aeoUSB.MCU_Off(true);
+                            mcu.MCU_Off(true);
                         }
                     }
                     break;
