@@ -333,9 +333,9 @@ namespace LedLib2.LedDevsUseIT8295
 
                 tmpList = _doc.SelectNodes("html/Monitor_IT8295/Breathing/sp");
             i = 0;
-            int test_int;
-            int test_int2;
-            int test_int3;
+            int wt_base0;
+            int wt_base1;
+            int wt_base2;
             string wt_base0_string;
             string wt_base1_string;
             string wt_base2_string;
@@ -344,20 +344,20 @@ namespace LedLib2.LedDevsUseIT8295
             bool convert_result3;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
-                test_int2 = 0;
-                test_int3 = 0;
+                wt_base0 = 0;
+                wt_base1 = 0;
+                wt_base2 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
                 wt_base1_string = node.Attributes["wtBase1"].Value;
                 wt_base2_string = node.Attributes["wtBase2"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
-                convert_result2 = Int32.TryParse(wt_base1_string, out test_int2);
-                convert_result3 = Int32.TryParse(wt_base2_string, out test_int3);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
+                convert_result2 = Int32.TryParse(wt_base1_string, out wt_base1);
+                convert_result3 = Int32.TryParse(wt_base2_string, out wt_base2);
                 if ((convert_result == true) && (convert_result2 == true) && (convert_result3 == true))
                 {
-                    PluseTiming[i, 0] = test_int;
-                    PluseTiming[i, 1] = test_int2;
-                    PluseTiming[i, 2] = test_int3;
+                    PluseTiming[i, 0] = wt_base0;
+                    PluseTiming[i, 1] = wt_base1;
+                    PluseTiming[i, 2] = wt_base2;
                     i++;
                 }
             }
@@ -366,20 +366,20 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
-                test_int2 = 0;
-                test_int3 = 0;
+                wt_base0 = 0;
+                wt_base1 = 0;
+                wt_base2 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
                 wt_base1_string = node.Attributes["wtBase1"].Value;
                 wt_base2_string = node.Attributes["wtBase2"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
-                convert_result2 = Int32.TryParse(wt_base1_string, out test_int2);
-                convert_result3 = Int32.TryParse(wt_base2_string, out test_int3);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
+                convert_result2 = Int32.TryParse(wt_base1_string, out wt_base1);
+                convert_result3 = Int32.TryParse(wt_base2_string, out wt_base2);
                 if ((convert_result == true) && (convert_result2 == true) && (convert_result3 == true))
                 {
-                    FlashTiming[i, 0] = test_int;
-                    FlashTiming[i, 1] = test_int2;
-                    FlashTiming[i, 2] = test_int3;
+                    FlashTiming[i, 0] = wt_base0;
+                    FlashTiming[i, 1] = wt_base1;
+                    FlashTiming[i, 2] = wt_base2;
                     i++;
                 }
             }
@@ -388,20 +388,20 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
-                test_int2 = 0;
-                test_int3 = 0;
+                wt_base0 = 0;
+                wt_base1 = 0;
+                wt_base2 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
                 wt_base1_string = node.Attributes["wtBase1"].Value;
                 wt_base2_string = node.Attributes["wtBase2"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
-                convert_result2 = Int32.TryParse(wt_base1_string, out test_int2);
-                convert_result3 = Int32.TryParse(wt_base2_string, out test_int3);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
+                convert_result2 = Int32.TryParse(wt_base1_string, out wt_base1);
+                convert_result3 = Int32.TryParse(wt_base2_string, out wt_base2);
                 if ((convert_result == true) && (convert_result2 == true) && (convert_result3 == true))
                 {
-                    DFlashTiming[i, 0] = test_int;
-                    DFlashTiming[i, 1] = test_int2;
-                    DFlashTiming[i, 2] = test_int3;
+                    DFlashTiming[i, 0] = wt_base0;
+                    DFlashTiming[i, 1] = wt_base1;
+                    DFlashTiming[i, 2] = wt_base2;
                     i++;
                 }
             }
@@ -410,16 +410,16 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
-                test_int2 = 0;
+                wt_base0 = 0;
+                wt_base1 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
                 wt_base1_string = node.Attributes["wtBase1"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
-                convert_result2 = Int32.TryParse(wt_base1_string, out test_int2);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
+                convert_result2 = Int32.TryParse(wt_base1_string, out wt_base1);
                 if ((convert_result == true) && (convert_result2 == true))
                 {
-                    CycleTiming[i, 0] = test_int;
-                    CycleTiming[i, 1] = test_int2;
+                    CycleTiming[i, 0] = wt_base0;
+                    CycleTiming[i, 1] = wt_base1;
                     i++;
                 }
             }
@@ -428,12 +428,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    WaveTiming[i] = test_int;
+                    WaveTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -442,12 +442,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    StarSlideTiming[i] = test_int;
+                    StarSlideTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -456,12 +456,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    MeteorTiming[i] = test_int;
+                    MeteorTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -470,12 +470,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    ShakingTiming[i] = test_int;
+                    ShakingTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -484,12 +484,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    ExplodeTiming[i] = test_int;
+                    ExplodeTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -498,12 +498,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    RecoverTiming[i] = test_int;
+                    RecoverTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -512,12 +512,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    DoubleMeteorTiming[i] = test_int;
+                    DoubleMeteorTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -526,12 +526,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    ColorStackTiming[i] = test_int;
+                    ColorStackTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -540,12 +540,12 @@ namespace LedLib2.LedDevsUseIT8295
             i = 0;
             foreach (XmlNode node in tmpList)
             {
-                test_int = 0;
+                wt_base0 = 0;
                 wt_base0_string = node.Attributes["wtBase0"].Value;
-                convert_result = Int32.TryParse(wt_base0_string, out test_int);
+                convert_result = Int32.TryParse(wt_base0_string, out wt_base0);
                 if (convert_result == true)
                 {
-                    ColorRainTiming[i] = test_int;
+                    ColorRainTiming[i] = wt_base0;
                     i++;
                 }
             }
@@ -1063,8 +1063,8 @@ namespace LedLib2.LedDevsUseIT8295
                     DISPLAY_DEVICE DispObj = new DISPLAY_DEVICE();  //寫在迴圈內才會歸零
                     DispObj.cb = Marshal.SizeOf(DispObj);
 
-                    uint yyy = 0;
-                    while (EnumDisplayDevices(DevObj.DeviceName, yyy, ref DispObj, 0))
+                    uint iMonNum = 0;
+                    while (EnumDisplayDevices(DevObj.DeviceName, iMonNum, ref DispObj, 0))
                     {
                         Boolean BoolActive = Convert.ToBoolean(DispObj.StateFlags & DISPLAY_DEVICE_ACTIVE);
                         Boolean BoolFake = Convert.ToBoolean(DispObj.StateFlags & DISPLAY_DEVICE_MIRRORING_DRIVER);
@@ -1084,7 +1084,7 @@ namespace LedLib2.LedDevsUseIT8295
                             tstr = tstr.Remove(iPos, tstr.Length - iPos);
                             sRet = tstr;
                         }
-                        yyy++;
+                        iMonNum++;
                         DispObj.cb = Marshal.SizeOf(DispObj);
                     }
                     DevObj.cb = Marshal.SizeOf(DevObj);
@@ -1409,7 +1409,7 @@ namespace LedLib2.LedDevsUseIT8295
                 {
                     string execStr = lstr.Substring(j, 2);
                     char _char = execStr[0];
-                    char _charBased = execStr[1];
+                    char _charBright = execStr[1];
 
                     int _number = 0;
                     switch (_char)
@@ -1418,11 +1418,11 @@ namespace LedLib2.LedDevsUseIT8295
                         // the second character is a digit 0 to 9, it replaces the brightness for
                         // that LED; anything else, such as '-', keeps the caller's brightness.
                         case 'f':
-                            if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                            if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                             {
-                                _number = (int)Char.GetNumericValue(_charBased);
-                                myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                group.Add(ani);
+                                _number = (int)Char.GetNumericValue(_charBright);
+                                myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                group.Add(ledColor);
                             }
                             else
                             {
@@ -1431,11 +1431,11 @@ namespace LedLib2.LedDevsUseIT8295
                            break;
 
                         case 'g':
-                            if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                            if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                             {
-                                _number = (int)Char.GetNumericValue(_charBased);
-                                myColorObj_Old ani = new myColorObj_Old(bgColor.R, bgColor.G, bgColor.B, _number);
-                                group.Add(ani);
+                                _number = (int)Char.GetNumericValue(_charBright);
+                                myColorObj_Old ledColor = new myColorObj_Old(bgColor.R, bgColor.G, bgColor.B, _number);
+                                group.Add(ledColor);
                             }
                             else
                             {
@@ -1450,11 +1450,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '0':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1464,11 +1464,11 @@ namespace LedLib2.LedDevsUseIT8295
                             else
                             {
 
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[0].R, lstRainbow[0].G, lstRainbow[0].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[0].R, lstRainbow[0].G, lstRainbow[0].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1481,11 +1481,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '1':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1494,11 +1494,11 @@ namespace LedLib2.LedDevsUseIT8295
                             }
                             else
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[1].R, lstRainbow[1].G, lstRainbow[1].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[1].R, lstRainbow[1].G, lstRainbow[1].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1510,11 +1510,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '2':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1524,11 +1524,11 @@ namespace LedLib2.LedDevsUseIT8295
                             else
                             {
 
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[2].R, lstRainbow[2].G, lstRainbow[2].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[2].R, lstRainbow[2].G, lstRainbow[2].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1540,11 +1540,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '3':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1553,11 +1553,11 @@ namespace LedLib2.LedDevsUseIT8295
                             }
                             else
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[3].R, lstRainbow[3].G, lstRainbow[3].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[3].R, lstRainbow[3].G, lstRainbow[3].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1569,11 +1569,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '4':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1582,11 +1582,11 @@ namespace LedLib2.LedDevsUseIT8295
                             }
                             else
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[4].R, lstRainbow[4].G, lstRainbow[4].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[4].R, lstRainbow[4].G, lstRainbow[4].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1598,11 +1598,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '5':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1611,11 +1611,11 @@ namespace LedLib2.LedDevsUseIT8295
                             }
                             else
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[5].R, lstRainbow[5].G, lstRainbow[5].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[5].R, lstRainbow[5].G, lstRainbow[5].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1627,11 +1627,11 @@ namespace LedLib2.LedDevsUseIT8295
                         case '6':
                             if (bColorToMonoc)
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(fgColor.R, fgColor.G, fgColor.B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
@@ -1640,11 +1640,11 @@ namespace LedLib2.LedDevsUseIT8295
                             }
                             else
                             {
-                                if ((_charBased != '-') && (_charBased >= '0' && _charBased <= '9'))  //Calibration user input.
+                                if ((_charBright != '-') && (_charBright >= '0' && _charBright <= '9'))  //Calibration user input.
                                 {
-                                    _number = (int)Char.GetNumericValue(_charBased);
-                                    myColorObj_Old ani = new myColorObj_Old(lstRainbow[6].R, lstRainbow[6].G, lstRainbow[6].B, _number);
-                                    group.Add(ani);
+                                    _number = (int)Char.GetNumericValue(_charBright);
+                                    myColorObj_Old ledColor = new myColorObj_Old(lstRainbow[6].R, lstRainbow[6].G, lstRainbow[6].B, _number);
+                                    group.Add(ledColor);
                                 }
                                 else
                                 {
