@@ -407,7 +407,7 @@ namespace LedLib2.IT8297
             byte[] _buff = new byte[STRIP_BUFFER_SIZE]; //temp变量
             int i, pos;
 
-            int __strip = StripOffset[(int)strip];
+            int offset = StripOffset[(int)strip];
 
             switch (strip)
             {
@@ -419,7 +419,7 @@ namespace LedLib2.IT8297
                     {
                         System.Array.Copy(buff, 0, _buff, pos, 3);
                     }
-                    System.Array.Copy(_buff, 0, g_display_buffer, __strip, STRIP_BUFFER_SIZE);
+                    System.Array.Copy(_buff, 0, g_display_buffer, offset, STRIP_BUFFER_SIZE);
                     break;
                 case SeletStrip.strip1:
                     buff = param_strip1.FgCObj.GetArray();
@@ -427,7 +427,7 @@ namespace LedLib2.IT8297
                     {
                         System.Array.Copy(buff, 0, _buff, pos, 3);
                     }
-                    System.Array.Copy(_buff, 0, g_display_buffer, __strip, STRIP_BUFFER_SIZE);
+                    System.Array.Copy(_buff, 0, g_display_buffer, offset, STRIP_BUFFER_SIZE);
                     break;
                 case SeletStrip.strip2:
                     buff = param_strip2.FgCObj.GetArray();
@@ -435,7 +435,7 @@ namespace LedLib2.IT8297
                     {
                         System.Array.Copy(buff, 0, _buff, pos, 3);
                     }
-                    System.Array.Copy(_buff, 0, g_display_buffer, __strip, STRIP_BUFFER_SIZE);
+                    System.Array.Copy(_buff, 0, g_display_buffer, offset, STRIP_BUFFER_SIZE);
                     break;
                 case SeletStrip.strip3:
                     buff = param_strip3.FgCObj.GetArray();
@@ -443,7 +443,7 @@ namespace LedLib2.IT8297
                     {
                         System.Array.Copy(buff, 0, _buff, pos, 3);
                     }
-                    System.Array.Copy(_buff, 0, g_display_buffer, __strip, STRIP_BUFFER_SIZE);
+                    System.Array.Copy(_buff, 0, g_display_buffer, offset, STRIP_BUFFER_SIZE);
                     break;
             }
         }
@@ -461,7 +461,7 @@ namespace LedLib2.IT8297
             byte[] _buff = new byte[STRIP_BUFFER_SIZE];
             int k, pos;
 
-            int __strip = (int)strip;
+            int iStrip = (int)strip;
 
             switch (strip)
             {
@@ -481,7 +481,7 @@ namespace LedLib2.IT8297
                     {
                         System.Array.Copy(lstDLedScene0[0], 0, _buff, pos, 3);
                     }
-                    System.Array.Copy(_buff, 0, g_display_buffer, __strip, STRIP_BUFFER_SIZE);
+                    System.Array.Copy(_buff, 0, g_display_buffer, iStrip, STRIP_BUFFER_SIZE);
                     break;
                 case SeletStrip.strip1:
                     ColorUtil.RGB2HSL(Color.FromArgb(param_strip1.iFgColor), out h, out s, out l);
@@ -734,9 +734,9 @@ namespace LedLib2.IT8297
                 // characters, or Substring throws.
                 for (n = 0; n < group_led_count; i += 2, n += 1)
                 {
-                    string doi = strText.Substring(i, 2);
-                    char charX = doi[0];
-                    char charY = doi[1];
+                    string token = strText.Substring(i, 2);
+                    char charX = token[0];
+                    char charY = token[1];
                     int percent = 0;
 
                     // In this code, 'f' and 'g' select the foreground and background colour. The
@@ -1000,11 +1000,11 @@ namespace LedLib2.IT8297
                     }
                 }
 
-                byte[] twoDim = new byte[DLEDObject.STRIP_BUFFER_SIZE];
+                byte[] frame = new byte[DLEDObject.STRIP_BUFFER_SIZE];
                 _n = 0;
                 for (z = 0; z < to_copyTitme; z++) //to_copyTitme = STRIP_MAX_LED_COUNT / group_led_count
                 {
-                    System.Array.Copy(single, 0, twoDim, _n, single.Length);
+                    System.Array.Copy(single, 0, frame, _n, single.Length);
                     _n += single.Length;
                 }
 
@@ -1012,12 +1012,12 @@ namespace LedLib2.IT8297
                 // reversed ones when the direction is left.
                 if (remainder != 0)
                 {
-                    System.Array.Copy(single, 0, twoDim, _n, remainder * 3);
+                    System.Array.Copy(single, 0, frame, _n, remainder * 3);
                 }
 
                 // One 60-byte frame is added per content line, in file order. The update thread
                 // plays them in that order and wraps around.
-                lstArray.Add(twoDim);
+                lstArray.Add(frame);
             }
 
             return iRet;

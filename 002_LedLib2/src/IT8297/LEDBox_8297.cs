@@ -1096,10 +1096,10 @@ namespace LedLib2.IT8297
         {
             for (int i = 0; i < 4; i++)
             {
-                int shift_12 = i * 8;
+                int shift = i * 8;
                 // The cast to byte keeps only the low 8 bits after the shift, so i=0..3 yields
                 // bytes 0..3 of uVal.
-                byte _v = (byte)(uVal >> shift_12);
+                byte _v = (byte)(uVal >> shift);
                 cal_strip_default[start_idx + i] = _v;
             }
         }

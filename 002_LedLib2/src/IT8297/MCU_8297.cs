@@ -1426,7 +1426,7 @@ namespace LedLib2.IT8297
         public uint AdvancedSetMode(int iDivision, LMode_8297 mode, List<LedLib2.LED_V4.Color_Sceenes_class> lstCSData)
         {
             uint uRes = ERROR_SUCCESS;
-            uint c_bit = lstCSData[0].Color;
+            uint uColor = lstCSData[0].Color;
             object obj = new object();
 
             GetRegVal("TestSpeed", ref obj);
@@ -1445,7 +1445,7 @@ namespace LedLib2.IT8297
                 LoadSpeedValFromXml();
             }
 
-            uRes = SetLedEffect(mode, (int)c_bit, lstCSData[0].Speed, lstCSData[0].Bri, iDivision);
+            uRes = SetLedEffect(mode, (int)uColor, lstCSData[0].Speed, lstCSData[0].Bri, iDivision);
             return uRes;
 
         }
@@ -2025,8 +2025,8 @@ namespace LedLib2.IT8297
             byte bVal;
             for (int k = 0; k < 0x04; k++)
             {
-                int temp = k * 8;
-                bVal = (byte)(uVal >> temp);
+                int shift = k * 8;
+                bVal = (byte)(uVal >> shift);
                 cal_strip_default[start_idx + k] = (byte)bVal;
             }
         }
@@ -2321,17 +2321,17 @@ namespace LedLib2.IT8297
                     // group_led_count characters.
                     for (; j < group_led_count; i += 2, j++)
                     {
-                        string xx = data.Substring(i, 2);
-                        char c0 = xx[0];
-                        char c1 = xx[1];
-                        int sat = 0;
+                        string token = data.Substring(i, 2);
+                        char c0 = token[0];
+                        char c1 = token[1];
+                        int bri_Lv = 0;
                         switch (c0)
                         {
                             case 'f':    //foreground color   
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
-                                    sat = (int)Char.GetNumericValue(c1);
-                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+                                    bri_Lv = (int)Char.GetNumericValue(c1);
+                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
                                     Scene_Color.Add(fgColor2);
                                 }
                                 else
@@ -2342,8 +2342,8 @@ namespace LedLib2.IT8297
                             case 'g':       //background color
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
-                                    sat = (int)Char.GetNumericValue(c1);
-                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, sat, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+                                    bri_Lv = (int)Char.GetNumericValue(c1);
+                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, bri_Lv, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
                                     Scene_Color.Add(bgColor2);
                                 }
                                 else
@@ -2358,15 +2358,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2379,18 +2379,18 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
                                             // Rainbow entries come from InitRainbowColorData,
                                             // which must run before modes that use indices 0..6 in
                                             // colour.
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[0].R, lstRainbow0[0].G, lstRainbow0[0].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[0].R, lstRainbow0[0].G, lstRainbow0[0].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[0].R, lstRainbow1[0].G, lstRainbow1[0].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[0].R, lstRainbow1[0].G, lstRainbow1[0].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2413,15 +2413,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2434,15 +2434,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[1].R, lstRainbow0[1].G, lstRainbow0[1].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[1].R, lstRainbow0[1].G, lstRainbow0[1].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[1].R, lstRainbow1[1].G, lstRainbow1[1].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[1].R, lstRainbow1[1].G, lstRainbow1[1].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2465,15 +2465,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2486,15 +2486,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[2].R, lstRainbow0[2].G, lstRainbow0[2].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[2].R, lstRainbow0[2].G, lstRainbow0[2].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[2].R, lstRainbow1[2].G, lstRainbow1[2].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[2].R, lstRainbow1[2].G, lstRainbow1[2].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2517,15 +2517,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2538,15 +2538,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[3].R, lstRainbow0[3].G, lstRainbow0[3].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[3].R, lstRainbow0[3].G, lstRainbow0[3].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[3].R, lstRainbow1[3].G, lstRainbow1[3].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[3].R, lstRainbow1[3].G, lstRainbow1[3].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2569,15 +2569,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2590,15 +2590,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[4].R, lstRainbow0[4].G, lstRainbow0[4].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[4].R, lstRainbow0[4].G, lstRainbow0[4].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[4].R, lstRainbow1[4].G, lstRainbow1[4].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[4].R, lstRainbow1[4].G, lstRainbow1[4].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2621,15 +2621,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2642,15 +2642,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[5].R, lstRainbow0[5].G, lstRainbow0[5].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[5].R, lstRainbow0[5].G, lstRainbow0[5].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[5].R, lstRainbow1[5].G, lstRainbow1[5].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[5].R, lstRainbow1[5].G, lstRainbow1[5].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
@@ -2672,15 +2672,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip0);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(fgColor0);
                                         }
                                         else
                                         {
-                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, sat, Cal_For_DStrip1);
+                                            myColorObj fgColor0 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(fgColor0);
                                         }
                                     }
@@ -2693,15 +2693,15 @@ namespace LedLib2.IT8297
                                 {
                                     if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                     {
-                                        sat = (int)Char.GetNumericValue(c1);
+                                        bri_Lv = (int)Char.GetNumericValue(c1);
                                         if (_strip == LED_Strip.Strip_0)
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[6].R, lstRainbow0[6].G, lstRainbow0[6].B, sat, Cal_For_DStrip0);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow0[6].R, lstRainbow0[6].G, lstRainbow0[6].B, bri_Lv, Cal_For_DStrip0);
                                             Scene_Color.Add(rainbow0);
                                         }
                                         else
                                         {
-                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[6].R, lstRainbow1[6].G, lstRainbow1[6].B, sat, Cal_For_DStrip1);
+                                            myColorObj rainbow0 = new myColorObj(lstRainbow1[6].R, lstRainbow1[6].G, lstRainbow1[6].B, bri_Lv, Cal_For_DStrip1);
                                             Scene_Color.Add(rainbow0);
                                         }
                                     }
