@@ -573,7 +573,7 @@ namespace LedLib2.IT8297
             { return ERROR_INVALID_OPERATION; }
 
             Array.Clear(setting_buf, 0, setting_buf.Length);
-            setting_buf[0] = (byte)m_reportId;
+            setting_buf[0] = m_reportId;
             setting_buf[1] = (byte)Command.IT8297_XTM;
             if (bEnable) { setting_buf[2] = 1; }
             else { setting_buf[2] = 0; }
@@ -594,7 +594,7 @@ namespace LedLib2.IT8297
             if (uConnected == ERROR_INVALID_OPERATION)
             { return ERROR_INVALID_OPERATION; }
 
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
             _data[1] = (byte)Command.Apply;
             // -1 means all zones: mask 0xFFFF is split little-endian into bytes 2 and 3.
             if(iApplyBit == -1)
@@ -616,8 +616,8 @@ namespace LedLib2.IT8297
                     byte s0 = (byte)(d_start_bit & 0xF);
                     byte s1 = (byte)((d_start_bit >> 4) & 0xF);
 
-                    if (s0 > 0x0) { digit_strip0.StartLEDeffect((byte)s0); }
-                    if (s1 > 0x0) { digit_strip1.StartLEDeffect((byte)s1); }
+                    if (s0 > 0x0) { digit_strip0.StartLEDeffect(s0); }
+                    if (s1 > 0x0) { digit_strip1.StartLEDeffect(s1); }
                 }
             }
             // The wrapper returns 0 on failure, so 0 maps to ERROR_INVALID_OPERATION; any other
@@ -677,8 +677,8 @@ namespace LedLib2.IT8297
                 Marshal.Copy(p, rawData, 0, size);
 
                 Array.Clear(setting_buf, 0, setting_buf.Length);
-                setting_buf[0] = (byte)m_reportId;
-                setting_buf[1] = (byte)commandOrder[i];
+                setting_buf[0] = m_reportId;
+                setting_buf[1] = commandOrder[i];
                 Array.Copy(rawData, 0, setting_buf, 2, rawData.Length);
                 InvkGHidApi.WriteDataToDevice(m_vid, m_pid, (byte)devHandle, setting_buf, (byte)uFeatureLength); //ACPI
             }
@@ -694,8 +694,8 @@ namespace LedLib2.IT8297
             Marshal.Copy(p, rawData, 0, size);
 
             Array.Clear(setting_buf, 0, setting_buf.Length);
-            setting_buf[0] = (byte)m_reportId;
-            setting_buf[1] = (byte)commandOrder[iDivs];
+            setting_buf[0] = m_reportId;
+            setting_buf[1] = commandOrder[iDivs];
             Array.Copy(rawData, 0, setting_buf, 2, rawData.Length);
             InvkGHidApi.WriteDataToDevice(m_vid, m_pid, (byte)devHandle, setting_buf, (byte)uFeatureLength); //ACPI
 
@@ -723,7 +723,7 @@ namespace LedLib2.IT8297
                 { strip_ctrl_bit = (byte)CtrlBit; }
             }
 
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
             _data[1] = (byte)Command.DRGB_Ctrl;
             // Low nibble enables digital strip 0 outputs, high nibble strip 1, matching
             // d_start_bit.
@@ -776,7 +776,7 @@ namespace LedLib2.IT8297
             bInAdvMode = true;
             // Only the first entry of lstCSData is used, and an empty list throws. Writing without
             // apply lets several zones be set before one Apply.
-            _return = SetParameter(mode, (int)lstCSData[0].Color, (int)lstCSData[0].Speed, (int)lstCSData[0].Bri, iDivision, false);
+            _return = SetParameter(mode, (int)lstCSData[0].Color, lstCSData[0].Speed, lstCSData[0].Bri, iDivision, false);
 
             return _return;
         }
@@ -787,7 +787,7 @@ namespace LedLib2.IT8297
             if (uConnected == ERROR_INVALID_OPERATION)
             { return ERROR_INVALID_OPERATION; }
 
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
             _data[1] = (byte)Command.SaveSetting;
             int _r = InvkGHidApi.WriteDataToDevice(m_vid, m_pid, (byte)devHandle, _data, (byte)uFeatureLength); //ACPI
             if (_r != 1)
@@ -804,12 +804,12 @@ namespace LedLib2.IT8297
             int i = ifrom;
 
             Array.Clear(_data, 0, _data.Length);
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
 
             // Starting at ifrom, each zone command is sent with an all-zero body.
             for(; i < 16; i++)
             {
-                _data[1] = (byte)commandOrder[i];
+                _data[1] = commandOrder[i];
                 InvkGHidApi.WriteDataToDevice(m_vid, m_pid, (byte)devHandle, _data, (byte)uFeatureLength); //ACPI
             }            
         }
@@ -837,7 +837,7 @@ namespace LedLib2.IT8297
             byte[] _data = new byte[64];
             byte[] _cal = new byte[] { (byte)DStrip_Function.R, (byte)DStrip_Function.G, (byte)DStrip_Function.B, 0 };
             
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
             _data[1] = (byte)Command.StripColorDefine;
 
             if (iFunc == 0)
@@ -895,14 +895,14 @@ namespace LedLib2.IT8297
                     }
                     // 0xFF applies zones 0-7, 0xF00 zones 8-11, and 0xF000 zones 12-15, matching
                     // each loop's range.
-                    Apply((int)0xFF);
+                    Apply(0xFF);
                     break;
                 case 0x8:
                     for (int i = 8; i < 12; i++)
                     {
                         SetParameter(LMode_8297.Static, iColor, -1, 9, i, false);
                     }
-                    Apply((int)0xF00);
+                    Apply(0xF00);
                     break;
                 case 0x0C:
                     for (int i = 12; i < 16; i++)
@@ -911,7 +911,7 @@ namespace LedLib2.IT8297
                         // applied on its own before the group apply.
                         SetParameter(LMode_8297.Static, iColor, -1, 9, i);
                     }
-                    Apply((int)0xF000);
+                    Apply(0xF000);
                     break;
             }
 
@@ -1041,7 +1041,7 @@ namespace LedLib2.IT8297
             { return bRet; }
 
             Array.Clear(buffer_tempData, 0, buffer_tempData.Length);
-            buffer_tempData[0] = (byte)m_reportId;
+            buffer_tempData[0] = m_reportId;
             buffer_tempData[1] = (byte)Command.GetMcuInfo;
 
             // This is a read with the command in byte 1. Any positive result is taken as a valid
@@ -1216,7 +1216,7 @@ namespace LedLib2.IT8297
                 Marshal.FreeHGlobal(p);
 
                 Array.Clear(setting_buf, 0, setting_buf.Length);
-                setting_buf[0] = (byte)m_reportId;
+                setting_buf[0] = m_reportId;
                 // The struct lands from byte 2 onward; bytes 0 and 1 are report id and per-zone
                 // command.
                 Array.Copy(rawData, 0, setting_buf, 2, rawData.Length);
@@ -1227,7 +1227,7 @@ namespace LedLib2.IT8297
                     // from commandOrder.
                     for (int i = 0; i < 16; i++)
                     {
-                        setting_buf[1] = (byte)commandOrder[i];
+                        setting_buf[1] = commandOrder[i];
                         // Zone bitmask overwrites the first struct byte after the command: zones
                         // 0-7 set one bit in byte 2; zones 8-15 clear byte 2 and set one bit in
                         // byte 3. Example: zone 10 gives byte2=0x00, byte3=0x04.
@@ -1242,7 +1242,7 @@ namespace LedLib2.IT8297
                 }
                 else
                 {
-                    setting_buf[1] = (byte)commandOrder[iDivis];
+                    setting_buf[1] = commandOrder[iDivis];
                     if (iDivis < 8) { setting_buf[2] = (byte)(1 << iDivis); }
                     else
                     {
@@ -1329,7 +1329,7 @@ namespace LedLib2.IT8297
             }
             if (Brightness_Lv != -1)
             {
-                bri_level = IsValid_Brightness((int)Brightness_Lv);
+                bri_level = IsValid_Brightness(Brightness_Lv);
             }
 
             // Divisions 8-15 are digital-strip zones, and getStrip must map them. Any other value
@@ -1548,7 +1548,7 @@ namespace LedLib2.IT8297
                 _set |= (byte)(iVal << 4);
             }
 
-            _data[0] = (byte)m_reportId;
+            _data[0] = m_reportId;
             _data[1] = (byte)Command.Set_CountOfLed;
             _data[2] = _set;
             int _ret = InvkGHidApi.WriteDataToDevice(m_vid, m_pid, (byte)devHandle, _data, (byte)uFeatureLength);

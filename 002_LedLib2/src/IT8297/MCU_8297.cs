@@ -2027,7 +2027,7 @@ namespace LedLib2.IT8297
             {
                 int shift = k * 8;
                 bVal = (byte)(uVal >> shift);
-                cal_strip_default[start_idx + k] = (byte)bVal;
+                cal_strip_default[start_idx + k] = bVal;
             }
         }
 
@@ -2284,8 +2284,8 @@ namespace LedLib2.IT8297
                     }
                     // The scenario pattern is tiled along the strip. For example, 256 LEDs with a
                     // group of 10 gives 25 full copies plus 6 LEDs.
-                    out_times = (int)LED_Count / group_led_count;
-                    led_remainder = (int)LED_Count % group_led_count;
+                    out_times = LED_Count / group_led_count;
+                    led_remainder = LED_Count % group_led_count;
                     break;
             }
 
