@@ -321,22 +321,22 @@ namespace LedLib2.RAMLed
             {
                 foreach (byte skAddr in lstSkxSlvAddr_C0)
                 {
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB0, (byte)initColor.R, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB1, (byte)initColor.G, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB2, (byte)initColor.B, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB3, (byte)initColor.R, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB4, (byte)initColor.G, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB5, (byte)initColor.B, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB0, initColor.R, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB1, initColor.G, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB2, initColor.B, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB3, initColor.R, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB4, initColor.G, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xB5, initColor.B, ref pNull);
                     result = InvkSMBCtrl.Skx_SMB_ByteRW(0, skAddr, 0xA7, 0x01, ref pNull);
                 }
                 foreach (byte skAddr in lstSkxSlvAddr_C1)
                 {
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB0, (byte)initColor.R, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB1, (byte)initColor.G, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB2, (byte)initColor.B, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB3, (byte)initColor.R, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB4, (byte)initColor.G, ref pNull);
-                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB5, (byte)initColor.B, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB0, initColor.R, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB1, initColor.G, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB2, initColor.B, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB3, initColor.R, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB4, initColor.G, ref pNull);
+                    result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xB5, initColor.B, ref pNull);
                     result = InvkSMBCtrl.Skx_SMB_ByteRW(1, skAddr, 0xA7, 0x01, ref pNull);
                 }
 
@@ -357,12 +357,12 @@ namespace LedLib2.RAMLed
             {
                 foreach (byte addr in lstAvaAddr)
                 {
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB0, (byte)initColor.R, ref pNull, 0, 0);
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB1, (byte)initColor.G, ref pNull, 0, 0);
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB2, (byte)initColor.B, ref pNull, 0, 0);
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB3, (byte)initColor.R, ref pNull, 0, 0);
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB4, (byte)initColor.G, ref pNull, 0, 0);
-                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB5, (byte)initColor.B, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB0, initColor.R, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB1, initColor.G, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB2, initColor.B, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB3, initColor.R, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB4, initColor.G, ref pNull, 0, 0);
+                    result = InvkSMBCtrl.MCU_Rw(addr, 0xB5, initColor.B, ref pNull, 0, 0);
                     result = InvkSMBCtrl.MCU_Rw(addr, 0xA7, 0x01, ref pNull, 0, 0);
                 }
 

@@ -110,7 +110,7 @@ namespace LedLib2.RAMLed
             Sync_timer.Change(-1, 8192);
             // Only the R, G and B channels are used, so the alpha byte of _color has no effect.
             // For example, 0x00FF8000 gives R=255, G=128, B=0.
-            Color c = Color.FromArgb((Int32)_color);
+            Color c = Color.FromArgb(_color);
 
             if (_color != -1)
             {

@@ -434,7 +434,7 @@ namespace LedLib2.RAMLed
                     else
                         Thread.Sleep(iTw);
 
-                    slope += (int)divide;
+                    slope += divide;
                     if (slope == 360)
                     {
                         slope = 0;

@@ -116,7 +116,7 @@ namespace LedLib2.RAMLed
             //set color to all ram strips
             for (uint i = 0; i < DimmCount; i++)
             {
-                SetDramColor(DimmLightControl[i], color, (uint)(LedCount * 3));
+                SetDramColor(DimmLightControl[i], color, LedCount * 3);
             }
 
             return ret;

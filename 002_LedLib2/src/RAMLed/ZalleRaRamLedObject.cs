@@ -100,7 +100,7 @@ namespace LedLib2.RAMLed
             //set color to all ram strips
             for (uint i = 0; i < DimmCount; i++)
             {
-                SetZalleRaDramColor(DimmLightControl[i], color, (uint)(LedCount * 3));
+                SetZalleRaDramColor(DimmLightControl[i], color, LedCount * 3);
             }
 
             return ret;
