@@ -1311,7 +1311,7 @@ namespace LedLib2
                     {
                         // Only the low 24 bits are kept, one byte each for red, green and blue;
                         // for example 0xAB123456 becomes 0x123456.
-                        uint iRGB_UMask = (uint)(iRGB & 0xFFFFFF);
+                        uint iRGB_UMask = iRGB & 0xFFFFFF;
                         uRes = InvkSMBCtrl.SetTrueColorValueToBios(iRGB_UMask);
                     }
                     else

@@ -398,9 +398,9 @@ namespace LedLib2
                     case ExtLedDev.SELTEVIA_DDR_V2:
                         // One call covers every memory module type listed above; -1 is passed for
                         // the two trailing parameters on both calls.
-                        this.ram_led_obj.SetLEDEffect(_color.R, _color.G, _color.B, (int)-1, (int)-1, false);
+                        this.ram_led_obj.SetLEDEffect(_color.R, _color.G, _color.B, -1, -1, false);
                         Thread.Sleep(100);
-                        this.ram_led_obj.SetLEDEffect(0, 0, 0, (int)-1, (int)-1, false);
+                        this.ram_led_obj.SetLEDEffect(0, 0, 0, -1, -1, false);
                         break;
                     #endregion
                     #region [CpuCooler_XTC700]

@@ -284,7 +284,7 @@ namespace LedLib2
                         if (aor_md2_ssd != null && aor_md2_ssd.bDevExist) aor_md2_ssd.TurnOff();
                         // Off and Wave send Wave with colour 0 to the PCIe SSD instead of a
                         // turn-off call.
-                        if (aor_pcie_ssd != null && aor_pcie_ssd.bDevExist) aor_pcie_ssd.SetLedEffect(LedDevsUseIT8232.IT8232_LedMode.Wave, (int)0, _iSpeed, _iBrightness, true);
+                        if (aor_pcie_ssd != null && aor_pcie_ssd.bDevExist) aor_pcie_ssd.SetLedEffect(LedDevsUseIT8232.IT8232_LedMode.Wave, 0, _iSpeed, _iBrightness, true);
                         if (pdmDisk != null && pdmDisk.IsSupported) pdmDisk.SetLEDEffect2((int)EM_PDM_Ctrl_Effect.Off, 0, 0, 0, true);
                         if (pcie_md2_card_ldev_obj != null && pcie_md2_card_ldev_obj.bCanControl)
                         {
@@ -374,7 +374,7 @@ namespace LedLib2
                             ram_led_obj.SetLEDEffect2((int)UleDeviceEffects.ColorStrip, 0, _iSpeed, _iBrightness, true);
                         }
                         if (aor_md2_ssd != null && aor_md2_ssd.bDevExist) aor_md2_ssd.TurnOff();
-                        if (aor_pcie_ssd != null && aor_pcie_ssd.bDevExist) aor_pcie_ssd.SetLedEffect(LedDevsUseIT8232.IT8232_LedMode.Wave, (int)0, _iSpeed, _iBrightness, true);
+                        if (aor_pcie_ssd != null && aor_pcie_ssd.bDevExist) aor_pcie_ssd.SetLedEffect(LedDevsUseIT8232.IT8232_LedMode.Wave, 0, _iSpeed, _iBrightness, true);
                         if (pdmDisk != null && pdmDisk.IsSupported) pdmDisk.SetLEDEffect2((int)EM_PDM_Ctrl_Effect.Wave, 0, 0, 0, true);
                         break;
                 }
@@ -713,9 +713,9 @@ namespace LedLib2
                     // The current mode, colour, speed and brightness are stored only on the
                     // non-random path. In Random they keep their previous values.
                     curLMode = (int)_LMode;
-                    curColor = (int)_LedColor;
-                    curSpeed = (int)_iSpeed;
-                    curBright = (int)_iBrightness;
+                    curColor = _LedColor;
+                    curSpeed = _iSpeed;
+                    curBright = _iBrightness;
                 }
 				#endregion
 			}
