@@ -179,7 +179,7 @@ namespace LedLib2.BrinoNo
                 case CR_LED_Device.DEV_M04:
                     // Mode 0 with colour and cycle 0 turns the device off. This is sent even when
                     // the device was not found at enumeration.
-                    InvkCRtive.SetMode(((int)dev), (int)0x0, 0, 0);
+                    InvkCRtive.SetMode(((int)dev), 0x0, 0, 0);
                     break;
                 default:
                     break;

@@ -312,7 +312,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                 switch (pph)
                 {
                     case GB_LED_PERIPHERALS.DEVICE_ALL:
-                        curSetting.dwColor = (UInt32)(color & 0xFFFFFF);
+                        curSetting.dwColor = color & 0xFFFFFF;
                         curSetting.nSync = 1;
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSet(-1, curSetting);
                         break;
@@ -337,7 +337,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                     case GB_LED_PERIPHERALS.DEVICE_X_ATC800:
                     case GB_LED_PERIPHERALS.DEVICE_X_GAMINGBOX:
                     case GB_LED_PERIPHERALS.DEVICE_X_AIO:
-                        curSetting.dwColor = (UInt32)(color & 0xFFFFFF);
+                        curSetting.dwColor = color & 0xFFFFFF;
                         curSetting.nSync = 0;
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSave((int)pph, curSetting);
                         break;
@@ -350,7 +350,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                     case GB_LED_PERIPHERALS.DEVICE_K_K9_105K:
                         // Sets one colour slot and marks it global, so the whole keyboard shows
                         // clrArray[0].
-                        kcfg.clrArray[0] = (UInt32)(color & 0xFFFFFF);
+                        kcfg.clrArray[0] = color & 0xFFFFFF;
                         kcfg.nCount = 1;
                         kcfg.nGlobalClr = 1;
                         rVal = (GVLED_RESULT)InvkGvLedApi.GvKKBLedSet((int)pph, kcfg);
@@ -566,7 +566,7 @@ namespace LedLib2.GBPeripheralsLedAPI
             try
             {
                 curSetting.nType = (int)mode;
-                curSetting.dwColor = (UInt32)(color & 0xFFFFFF);
+                curSetting.dwColor = color & 0xFFFFFF;
                 if (sp != -1)
                 {
                     GetSpeedTiming(sp, ref t1, ref t2, ref t3);
@@ -1525,7 +1525,7 @@ namespace LedLib2.GBPeripheralsLedAPI
             try
             {
                 gv_cfg.nType = (int)mode;
-                gv_cfg.dwColor = (UInt32)(color & 0xFFFFFF);
+                gv_cfg.dwColor = color & 0xFFFFFF;
                 gv_cfg.nSpeed = sp;
                 gv_cfg.nMaxBright = bright;
 
@@ -1581,7 +1581,7 @@ namespace LedLib2.GBPeripheralsLedAPI
             }
 
             // Commits the shared setting to every device; -1 is the broadcast id.
-            rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSet((int)(-1), curSetting);
+            rVal = (GVLED_RESULT)InvkGvLedApi.GvLedSet(-1, curSetting);
 
             return rVal;
         }

@@ -559,7 +559,7 @@ namespace LedLib2.IT8295
                     else  byMode = (byte)mode;
 
 
-                    sdf.Mode_Sel = (byte)byMode;
+                    sdf.Mode_Sel = byMode;
 
                     if (bSetColor)
                     {
@@ -702,7 +702,7 @@ namespace LedLib2.IT8295
 
 
 
-                sdf.Mode_Sel = (byte)byMode;
+                sdf.Mode_Sel = byMode;
 
                 if (bSetColor)
                 {
@@ -870,7 +870,7 @@ namespace LedLib2.IT8295
                     byMode = (byte)LMode_8295.Flash;
                 else byMode = (byte)_lm;
 
-                sdf.Mode_Sel = (byte)byMode;
+                sdf.Mode_Sel = byMode;
 
                 sdf.dwColor = sdf.dwColor & 0xff000000;
                 uint uColor = (uint)_sd.sColor.ToArgb();

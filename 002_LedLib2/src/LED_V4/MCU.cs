@@ -2496,7 +2496,7 @@ namespace LedLib2.LED_V4
             int iTotalTime = 0;
 
             // One unit of iTime becomes 114 register units, e.g. 3 gives 342.
-            iTotalTime = (int)iTime * 114; //10ms
+            iTotalTime = iTime * 114; //10ms
 
             return iTotalTime;
         }
@@ -2880,7 +2880,7 @@ namespace LedLib2.LED_V4
 
             // Only the low two bits are kept, so the result is 0..3. It is stored raw in
             // m_brightness and not mapped back to the Brightness scale.
-            m_brightness = (int)(val & 0x03);
+            m_brightness = val & 0x03;
 
         }
 
@@ -2894,7 +2894,7 @@ namespace LedLib2.LED_V4
                 throw new InvalidOperationException("Brightness must be small or equal than 3");
 
             // The register scale is inverted: Brightness 3 writes 0 and Brightness 0 writes 3.
-            m_brightness = (int)3 - brig;
+            m_brightness = 3 - brig;
 
             InvkSMBCtrl.MCU_Rw(m_MCUAddr, DATA0, (byte)m_brightness, ref pNull, 0, 0);
 
