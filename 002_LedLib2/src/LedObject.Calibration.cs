@@ -1263,9 +1263,7 @@ namespace LedLib2
         /// <returns></returns>
         public int GetLedModeCurrentSetting()
         {
-            int iRes = InvkSMBCtrl.GetLedModeCurrentValue();
-
-            return iRes;
+            return InvkSMBCtrl.GetLedModeCurrentValue();
         }
 
         /// <summary>
@@ -1274,8 +1272,8 @@ namespace LedLib2
         /// <returns></returns>
         public int GetBiosColorSetting()
         {
-            int iRes = InvkSMBCtrl.GetTrueColorVal();
-            return iRes;
+            return InvkSMBCtrl.GetTrueColorVal();
+
         }
 
         /// <summary>

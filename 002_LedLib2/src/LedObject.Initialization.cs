@@ -391,8 +391,8 @@ namespace LedLib2
         
         public uint ReadEzSetup()
         {
-            uint retVel = InvkSMBCtrl.ChkEzSetupSupport();
-            return retVel;
+            return InvkSMBCtrl.ChkEzSetupSupport();
+
         }
 
         public uint SetFanbox(LedMode _LMode, int _color, int _sp_Lv, int _bri_Lv)

@@ -690,8 +690,8 @@ namespace LedLib2
 
         public int ChkMemoryLedInfo()
         {
-            int iRtc = 1;
-            return iRtc;
+            return 1;
+
         }
 
         public uint GBLedDevConnectState()
