@@ -124,10 +124,9 @@ namespace LedLib2.RAMLed
 
         public uint SetPattern(int iPattn)
         {
-            uint ret = ERROR_SUCCESS;
-
-            return ret;
+            return ERROR_SUCCESS;
         }
+
 
         /// <summary>
         /// Requires every module to be Golden Empire and to pass the SPD check, and the library to

@@ -123,10 +123,9 @@ namespace LedLib2.RAMLed
 
         public uint SetPattern(Int32 iPattn)
         {
-            uint ret = 0;
-
-            return ret;
+            return 0;
         }
+
 
         /// <summary>
         /// Every module in the list must report the manufacturer "team group inc" and a part number

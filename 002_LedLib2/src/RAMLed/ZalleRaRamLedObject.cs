@@ -108,10 +108,9 @@ namespace LedLib2.RAMLed
 
         public uint SetPattern(int iPattn)
         {
-            uint ret = ERROR_SUCCESS;
-
-            return ret;
+            return ERROR_SUCCESS;
         }
+
 
         /// <summary>
         /// Every module must report G Skill Intl or Qidan as its brand and a part number starting
