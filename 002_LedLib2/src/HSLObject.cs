@@ -38,10 +38,7 @@ namespace LedLib2
         }
         public System.Drawing.Color GetColor()
         {
-            double dbLight = 0;
-            dbLight = Lightness;
-
-            System.Drawing.Color clr = ColorUtil.HSL2RGB(Hue, 1, dbLight);
+            System.Drawing.Color clr = ColorUtil.HSL2RGB(Hue, 1, Lightness);
 
             Hue += (double)iStep;
             // Wraps by one turn, also when a step skips 360 (e.g. start 0, step 7).
@@ -201,8 +198,8 @@ namespace LedLib2
             int iG = (int)(g * 255.0);
             int iB = (int)(b * 255.0);
 
-            System.Drawing.Color clr = System.Drawing.Color.FromArgb(iR, iG, iB);
-            return clr;
+            return System.Drawing.Color.FromArgb(iR, iG, iB);
+
         }
 
         /// <summary>

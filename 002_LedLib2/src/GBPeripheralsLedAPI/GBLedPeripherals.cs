@@ -1203,8 +1203,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                 return GVLED_RESULT.GV_LED_API_FAIL;
             }
 
-            GVLED_RESULT rVal = (GVLED_RESULT)InvkGvLedApi.GvVGAN20LedSet((int)GraphicsType, n20_config);
-            return rVal;
+            return (GVLED_RESULT)InvkGvLedApi.GvVGAN20LedSet((int)GraphicsType, n20_config);
         }
 
         /// <summary>
@@ -1610,9 +1609,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                 return (1);
             }
 
-            UInt32 rVal = InvkGvLedApi.GvLedGetVgaInfo(ref _GpuTemp, ref _GpuUsage, ref _FanSpeed);
-
-            return rVal;
+            return InvkGvLedApi.GvLedGetVgaInfo(ref _GpuTemp, ref _GpuUsage, ref _FanSpeed);
         }
 
         public UInt32 call_GvLedGetVgaInfo2(int iInfoType , ref int iInfo)
@@ -1623,9 +1620,7 @@ namespace LedLib2.GBPeripheralsLedAPI
                 return (1);
             }
 
-            UInt32 rVal = InvkGvLedApi.GvLedGetVgaInfo2(iInfoType, ref iInfo);
-
-            return rVal;
+            return InvkGvLedApi.GvLedGetVgaInfo2(iInfoType, ref iInfo);
         }
 
         public UInt32 call_GvAIOPanelSet(int index, int mode, int sp, int bri, UInt32 color1, UInt32 color2)
@@ -1636,9 +1631,8 @@ namespace LedLib2.GBPeripheralsLedAPI
                 return (1);
             }
 
-            UInt32 rVal = InvkGvLedApi.GvAIOPanelSet(index, mode, sp, bri, color1, color2);
+            return InvkGvLedApi.GvAIOPanelSet(index, mode, sp, bri, color1, color2);
 
-            return rVal;
         }
 
         /// <summary>

@@ -49,8 +49,8 @@ namespace LedLib2.GarleLixLedDevice
         /// </summary>
         public static byte[] Int_To_Color(uint Argb)
         {
-            byte[] buff = BitConverter.GetBytes(Argb);
-            return buff;
+            return BitConverter.GetBytes(Argb);
+
         }
     }
 }

@@ -269,8 +269,8 @@ namespace LedLib2.LedDevsUseIT8232
 		public uint TurnOff()
 		{
 			// Static mode with colour 0, applied at once.
-			uint result = SetLedEffect(IT8232_LedMode.Static, 0, 0, 0, true);
-			return result;
+			return SetLedEffect(IT8232_LedMode.Static, 0, 0, 0, true);
+
 		}
 
 		private void GetFwVersoin()

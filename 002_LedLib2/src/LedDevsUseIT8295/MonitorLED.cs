@@ -129,8 +129,8 @@ namespace LedLib2.LedDevsUseIT8295
 
         private bool ImportGHidApi(string dllPath)
         {
-            bool bRet = true;
-            return bRet;
+            return true;
+
         }
         //------PInvoke for .NET---------------------------------------------------------<E>
         //---Use EnumDisplayDevice to find the brand of monitor----------------<S>
