@@ -215,7 +215,7 @@ namespace OSDSidekick
             int i = 0;
             DDC.UI_Value m_UI_value = new DDC.UI_Value();
             DDC.Monitor_Handle monitor_handle = HandleConvert(A_MonitorDev);
-            int m_pd_cm = DDC.GetPictureMode(monitor_handle);
+            int cur_picture_mode = DDC.GetPictureMode(monitor_handle);
             // The GS family and any other model that matches none of these branches keep whatever
             // ID the monitor returned, with no range check.
             if ((A_MonitorDev.Soc_model == "FO42U"))
@@ -223,10 +223,10 @@ namespace OSDSidekick
                 // An ID beyond the last mode this model accepts is written back to the monitor as
                 // 0 (Standard) and also shown as 0, so the UI never selects a mode that does not
                 // exist.
-                if (m_pd_cm > 8)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
+                if (cur_picture_mode > 8)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
                     DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
-                    m_pd_cm = 0;
+                    cur_picture_mode = 0;
                 }
             }
             else if ((A_MonitorDev.Soc_model == "CO49DQ") ||
@@ -236,19 +236,19 @@ namespace OSDSidekick
                 (A_MonitorDev.Soc_model == "FO32U2P") ||
                 (A_MonitorDev.Soc_model == "FO27Q3"))
             {
-                if (m_pd_cm > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
+                if (cur_picture_mode > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
                     DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
-                    m_pd_cm = 0;
+                    cur_picture_mode = 0;
                 }
 
             }
             else if ((A_MonitorDev.AOR_GBT_flag == 0))
             {
-                if (m_pd_cm > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
+                if (cur_picture_mode > 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
                     DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
-                    m_pd_cm = 0;
+                    cur_picture_mode = 0;
                 }
 
             }
@@ -257,10 +257,10 @@ namespace OSDSidekick
                 // Brand flag 1 uses >= 9 while the branches above use > 9, so mode 9 is reset here
                 // but kept for flag 0. The bound for each branch marks the first ID that model
                 // line does not offer.
-                if (m_pd_cm >= 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
+                if (cur_picture_mode >= 9)//各个机型,11种模式，因为有些机型有USER，有些没有，所以取值不同
                 {
                     DDC.SetVCPFeature(monitor_handle, (int)DDCCI_FUN.PictureModeChange, 0);
-                    m_pd_cm = 0;
+                    cur_picture_mode = 0;
                 }
 
             }
@@ -677,7 +677,7 @@ namespace OSDSidekick
                 // reset to 0.
                 if (_ddcci.title == "Current Picture")
                 {
-                    _ddcci.current = m_pd_cm;
+                    _ddcci.current = cur_picture_mode;
                 }
                 m_monitor_ddc.Add(_ddcci);
             }

@@ -181,20 +181,20 @@ namespace OSDSidekick
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor rng1 = MonitorDev[x];
+                All_Monitor dev = MonitorDev[x];
                 // Before the list is rebuilt, the open hub handles are released according to the
                 // hub type. Types 0 and 3 close their VIA handle, type 1 releases the Realtek HID,
                 // and type 2 has no close step here.
-                if ((rng1.via_or_realtek == 0) ||
-                    (rng1.via_or_realtek == 1) ||
-                    (rng1.via_or_realtek == 2) ||
-                    (rng1.via_or_realtek == 3))
+                if ((dev.via_or_realtek == 0) ||
+                    (dev.via_or_realtek == 1) ||
+                    (dev.via_or_realtek == 2) ||
+                    (dev.via_or_realtek == 3))
                 {
-                    switch (rng1.via_or_realtek)
+                    switch (dev.via_or_realtek)
                     {
                         case 0:
                         case 3:
-                            VIA_HUB.VIA_Close(rng1.via_dev_handle);
+                            VIA_HUB.VIA_Close(dev.via_dev_handle);
                             break;
                         case 1:
                             RTK_HUB.RTK_HND_Release();
@@ -421,57 +421,57 @@ namespace OSDSidekick
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor mmm = new All_Monitor();
-                mmm.monitor_ddc = new List<DDCCI>{ };
-                mmm = MonitorDev[x];
-                if (mmm.HDIM_USB == 1)
+                All_Monitor dev = new All_Monitor();
+                dev.monitor_ddc = new List<DDCCI>{ };
+                dev = MonitorDev[x];
+                if (dev.HDIM_USB == 1)
                 {
-                    mmm.Scaler_number = ModelMapScaler(mmm.Soc_model);
-                    mmm.AOR_GBT_flag = ModelMapAorG(mmm.Soc_model);
+                    dev.Scaler_number = ModelMapScaler(dev.Soc_model);
+                    dev.AOR_GBT_flag = ModelMapAorG(dev.Soc_model);
 
-                    mmm.ModelMapID = ModelMapID(mmm.Soc_model);
-                    ModelMapFlash(mmm.Soc_model, ref mmm);
-                    mmm.KVM_Support_Flag = KVMSupport(mmm.Soc_model);
-                    mmm.KVM_Enable_Flag = KVMSupport(mmm.Soc_model);
-                    mmm.Quick_SW_Type = QuickSWType(mmm.Soc_model);
-                    mmm.quick_sw = FillQuickSW(ref mmm);
-                    if (mmm.via_or_realtek == -1)
+                    dev.ModelMapID = ModelMapID(dev.Soc_model);
+                    ModelMapFlash(dev.Soc_model, ref dev);
+                    dev.KVM_Support_Flag = KVMSupport(dev.Soc_model);
+                    dev.KVM_Enable_Flag = KVMSupport(dev.Soc_model);
+                    dev.Quick_SW_Type = QuickSWType(dev.Soc_model);
+                    dev.quick_sw = FillQuickSW(ref dev);
+                    if (dev.via_or_realtek == -1)
                     {
                         MonitorDev.Remove(MonitorDev[x]);
                         x--;
                     }
                     else
                     {
-                        FillDDCBase(ref mmm);
-                        if (mmm.AOR_GBT_flag == 0)
+                        FillDDCBase(ref dev);
+                        if (dev.AOR_GBT_flag == 0)
                         {
                             // These models are given no ANC setup here. The listed 32-inch models
                             // use the IGO path, and all other models try the Cmedia library. If
                             // the library check fails, the ANC fields keep their defaults.
-                            if ((mmm.ModelMapID == "GBT4300") || (mmm.ModelMapID == "GBT4800") || (mmm.ModelMapID == "GBT4200") || (mmm.ModelMapID == "GBT4900"))
+                            if ((dev.ModelMapID == "GBT4300") || (dev.ModelMapID == "GBT4800") || (dev.ModelMapID == "GBT4200") || (dev.ModelMapID == "GBT4900"))
                             {
                                 //ANC ce file is not  including these model
                             }
                             else
                             {
-                                if ((mmm.ModelMapID == "GBT3201") || (mmm.ModelMapID == "GBT3202") || (mmm.ModelMapID == "GBT3207"))
+                                if ((dev.ModelMapID == "GBT3201") || (dev.ModelMapID == "GBT3202") || (dev.ModelMapID == "GBT3207"))
                                 {
                                     if (DDC.IGO_Check())
                                     {
-                                        mmm.ANC_Support_Flag = ANC.IGO;
-                                        mmm.ANC_ON_OFF = ANC_Check_ON(mmm);
-                                        mmm.ANC_MIC_Position = ANC_Get_MIC_POS(mmm);
-                                        mmm.ANC_NC_LEVEL = ANC_Get_NC_Level(mmm);
+                                        dev.ANC_Support_Flag = ANC.IGO;
+                                        dev.ANC_ON_OFF = ANC_Check_ON(dev);
+                                        dev.ANC_MIC_Position = ANC_Get_MIC_POS(dev);
+                                        dev.ANC_NC_LEVEL = ANC_Get_NC_Level(dev);
                                     }
                                 }
                                 else
                                 {
                                     if (DDC.dllexp_LibInitial() == 0)
                                     {
-                                        mmm.ANC_Support_Flag = ANC.Cmedia;
-                                        mmm.ANC_ON_OFF = ANC_Check_ON(mmm);
-                                        mmm.ANC_MIC_Position = ANC_Get_MIC_POS(mmm);
-                                        mmm.ANC_NC_LEVEL = ANC_Get_NC_Level(mmm);
+                                        dev.ANC_Support_Flag = ANC.Cmedia;
+                                        dev.ANC_ON_OFF = ANC_Check_ON(dev);
+                                        dev.ANC_MIC_Position = ANC_Get_MIC_POS(dev);
+                                        dev.ANC_NC_LEVEL = ANC_Get_NC_Level(dev);
                                     }
                                 }
                             }
@@ -479,12 +479,12 @@ namespace OSDSidekick
                         }
                         else
                         {
-                            mmm.ANC_Support_Flag = ANC.None;
+                            dev.ANC_Support_Flag = ANC.None;
                         }
 
                         // All_Monitor is written back into the list after editing, since the local
                         // copy is changed through ref calls.
-                        MonitorDev[x] = mmm;
+                        MonitorDev[x] = dev;
                     }
                 }
             }
@@ -493,28 +493,28 @@ namespace OSDSidekick
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor rng1 = new All_Monitor();
-                rng1 = MonitorDev[x];
-                if (rng1.HDIM_USB == 1)
+                All_Monitor dev = new All_Monitor();
+                dev = MonitorDev[x];
+                if (dev.HDIM_USB == 1)
                 {
                     for (int i = x + 1; i < MonitorDev.Count; i++)
                     {
-                        All_Monitor rng3 = new All_Monitor();
-                        rng3 = MonitorDev[i];                                               
+                        All_Monitor other = new All_Monitor();
+                        other = MonitorDev[i];                                               
                         // Two USB-attached entries reading the same value at monitor_ddc[0] get
                         // the later one bumped by one and written back to the monitor, so later
                         // steps can tell them apart by that value. Example: both read 50, so the
                         // later one is set to 51. Three entries reading 50 leave the second and
                         // third both at 51, because each is compared only with the earlier entry
                         // x.
-                        if (rng1.monitor_ddc[0].current == rng3.monitor_ddc[0].current)
+                        if (dev.monitor_ddc[0].current == other.monitor_ddc[0].current)
                         {
                             DDCCI temp = new DDCCI();
-                            temp = rng3.monitor_ddc[0];
+                            temp = other.monitor_ddc[0];
                             temp.current += 1;
-                            rng3.monitor_ddc[0] = temp;
-                            DDC.SetBrightness(HandleConvert(rng3), (byte)temp.current);
-                            MonitorDev[i] = rng3;
+                            other.monitor_ddc[0] = temp;
+                            DDC.SetBrightness(HandleConvert(other), (byte)temp.current);
+                            MonitorDev[i] = other;
                         }
                     }
                 }
@@ -524,45 +524,45 @@ namespace OSDSidekick
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor rng1 = new All_Monitor();
-                rng1.monitor_ddc = new List<DDCCI>{ };
-                rng1 = MonitorDev[x];
-                if (rng1.HDIM_USB == 0)
+                All_Monitor dev = new All_Monitor();
+                dev.monitor_ddc = new List<DDCCI>{ };
+                dev = MonitorDev[x];
+                if (dev.HDIM_USB == 0)
                 {
-                    rng1.AOR_GBT_flag = 1;
-                    rng1.ModelMapID = rng1.win_name;
-                    rng1.KVM_Support_Flag = 0;
-                    rng1.KVM_Enable_Flag = 0;
-                    rng1.ANC_Support_Flag = ANC.None;
-                    rng1.Quick_SW_Type = QuickSWType(rng1.Soc_model);
-                    rng1.quick_sw = FillQuickSW(ref rng1);
-                    FillDDCBase(ref rng1);
-                    MonitorDev[x] = rng1;
+                    dev.AOR_GBT_flag = 1;
+                    dev.ModelMapID = dev.win_name;
+                    dev.KVM_Support_Flag = 0;
+                    dev.KVM_Enable_Flag = 0;
+                    dev.ANC_Support_Flag = ANC.None;
+                    dev.Quick_SW_Type = QuickSWType(dev.Soc_model);
+                    dev.quick_sw = FillQuickSW(ref dev);
+                    FillDDCBase(ref dev);
+                    MonitorDev[x] = dev;
                 }                
             }            
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor rng1 = new All_Monitor();
-                rng1.monitor_ddc = new List<DDCCI>{ };
-                rng1 = MonitorDev[x];
-                if (rng1.HDIM_USB == 0)
+                All_Monitor dev = new All_Monitor();
+                dev.monitor_ddc = new List<DDCCI>{ };
+                dev = MonitorDev[x];
+                if (dev.HDIM_USB == 0)
                 {
                     for (int i = 0; i < MonitorDev.Count; i++)
                     {
-                        All_Monitor rng3 = new All_Monitor();
-                        rng3 = MonitorDev[i];
-                        if (rng3.HDIM_USB == 1)
+                        All_Monitor other = new All_Monitor();
+                        other = MonitorDev[i];
+                        if (other.HDIM_USB == 1)
                         {
                             // A Windows-list entry that matches a USB-attached entry on both
                             // monitor_ddc[0] and monitor_ddc[34] is taken to be the same physical
                             // display. It is marked 99 rather than removed here, so the indices of
                             // this loop stay valid.
-                            if ((rng1.monitor_ddc[0].current == rng3.monitor_ddc[0].current) &&
-                                (rng1.monitor_ddc[34].current == rng3.monitor_ddc[34].current))
+                            if ((dev.monitor_ddc[0].current == other.monitor_ddc[0].current) &&
+                                (dev.monitor_ddc[34].current == other.monitor_ddc[34].current))
                             {
-                                rng1.HDIM_USB = 99;
-                                MonitorDev[x] = rng1;
+                                dev.HDIM_USB = 99;
+                                MonitorDev[x] = dev;
                             }
                         }
                     }
@@ -571,12 +571,12 @@ namespace OSDSidekick
             x = 0;
             for (; x < MonitorDev.Count; x++)
             {
-                All_Monitor rng1 = new All_Monitor();
-                rng1.monitor_ddc = new List<DDCCI>{ };
-                rng1 = MonitorDev[x];
+                All_Monitor dev = new All_Monitor();
+                dev.monitor_ddc = new List<DDCCI>{ };
+                dev = MonitorDev[x];
                 // Entries marked 99 in the step above are dropped here. x is stepped back after
                 // each removal so the entry that moves into slot x is still checked.
-                if (rng1.HDIM_USB == 99)
+                if (dev.HDIM_USB == 99)
                 {
                     MonitorDev.Remove(MonitorDev[x]);
                     x--;
@@ -699,8 +699,8 @@ namespace OSDSidekick
                                         Tip_flag = 0;
                                         for (int i = 0; i < Freq_Tip.Count; i++)
                                         {
-                                            string rng5 = Freq_Tip[i];
-                                            if (Tip_ == rng5)
+                                            string seen = Freq_Tip[i];
+                                            if (Tip_ == seen)
                                                 Tip_flag = 1;
                                         }
                                         if (Tip_flag == 0)
@@ -778,136 +778,136 @@ namespace OSDSidekick
         /// </summary>
         public string ProductIDMapModel(string ProductID)
         {
-            string iRet = "";
+            string model = "";
             switch (ProductID)
             {
                 case "GBT2708":
-                    iRet = "G27F";
+                    model = "G27F";
                     break;
                 case "GBT2709":
-                    iRet = "G27Q";
+                    model = "G27Q";
                     break;
                 case "GBT270C":
-                    iRet = "M27F";
+                    model = "M27F";
                     break;
                 case "GBT270D":
-                    iRet = "M27Q";
+                    model = "M27Q";
                     break;
                 case "GBT270E":
-                    iRet = "FI27Q-X";
+                    model = "FI27Q-X";
                     break;
                 case "GBT270F":
-                    iRet = "G27FC V2";
+                    model = "G27FC V2";
                     break;
                 case "GBT2711":
-                    iRet = "M27FC";
+                    model = "M27FC";
                     break;
                 case "GBT2712":
-                    iRet = "M27QC";
+                    model = "M27QC";
                     break;
                 case "GBT2713":
-                    iRet = "M27F A";
+                    model = "M27F A";
                     break;
                 case "GBT2714":
-                    iRet = "M27Q X";
+                    model = "M27Q X";
                     break;
                 case "GBT2715":
-                    iRet = "G27FC A";
+                    model = "G27FC A";
                     break;
                 case "GBT2716":
-                    iRet = "G27QC A";
+                    model = "G27QC A";
                     break;
                 case "GBT2717":
-                    iRet = "G27F A";
+                    model = "G27F A";
                     break;
                 case "GBT2718":
-                    iRet = "M27Q P";
+                    model = "M27Q P";
                     break;
                 case "GBT2719":
-                    iRet = "M27F X";
+                    model = "M27F X";
                     break;
                 case "GBT271A":
-                    iRet = "M27U";
+                    model = "M27U";
                     break;
                 case "GBT271B":
-                    iRet = "G27F 2";
+                    model = "G27F 2";
                     break;
                 case "GBT2800":
-                    iRet = "M28U";
+                    model = "M28U";
                     break;
                 case "GBT2400":
-                    iRet = "KD25F";
+                    model = "KD25F";
                     break;
                 case "GBT2401":
-                    iRet = "FI25F";
+                    model = "FI25F";
                     break;
                 case "GBT2402":
-                    iRet = "G24F";
+                    model = "G24F";
                     break;
                 case "GBT2403":
-                    iRet = "G24F 2";
+                    model = "G24F 2";
                     break;
                 case "GBT3201":
-                    iRet = "FI32Q";
+                    model = "FI32Q";
                     break;
                 case "GBT3202":
-                    iRet = "FI32U";
+                    model = "FI32U";
                     break;
                 case "GBT3203":
-                    iRet = "M32Q";
+                    model = "M32Q";
                     break;
                 case "GBT3204":
-                    iRet = "M32U";
+                    model = "M32U";
                     break;
                 case "GBT3205":
-                    iRet = "M32QC";
+                    model = "M32QC";
                     break;
                 case "GBT3206":
-                    iRet = "G32QC A";
+                    model = "G32QC A";
                     break;
                 case "GBT3207":
-                    iRet = "FI32Q X";
+                    model = "FI32Q X";
                     break;
                 case "GBT3208":
-                    iRet = "P32U";
+                    model = "P32U";
                     break;
                 case "GBT3209":
-                    iRet = "M32UC";
+                    model = "M32UC";
                     break;
                 case "GBT3402":
-                    iRet = "M34WQ";
+                    model = "M34WQ";
                     break;
                 case "GBT4200":
-                    iRet = "FO42U";
+                    model = "FO42U";
                     break;
                 case "GBT4900":
-                    iRet = "CO49DQ";
+                    model = "CO49DQ";
                     break;
                 case "GBT4300":
-                    iRet = "FV43U";
+                    model = "FV43U";
                     break;
                 case "GBT4800":
-                    iRet = "FO48U";
+                    model = "FO48U";
                     break;
                 case "GBT3407":
-                    iRet = "MO34WQC";
+                    model = "MO34WQC";
                     break;
                 case "GBT3408":
-                    iRet = "MO34WQC2";
+                    model = "MO34WQC2";
                     break;
                 case "GBT3214":
-                    iRet = "FO32U2";
+                    model = "FO32U2";
                     break;
                 case "GBT3215":
-                    iRet = "FO32U2P";
+                    model = "FO32U2P";
                     break;
                 case "GBT2723":
-                    iRet = "FO27Q3";
+                    model = "FO27Q3";
                     break;
                 default:
                     break;
             }
-            return iRet;
+            return model;
             
         }
 
