@@ -449,17 +449,17 @@ namespace OSDSidekick
                     }
                 };
 
-            List<GBT_Item_Name> temp_REF = new List<GBT_Item_Name>();
+            List<GBT_Item_Name> input_list = new List<GBT_Item_Name>();
 
             // With the flag set, a model starting with 'M' gets four inputs including TYPE C. A
-            // model starting with 'G' gets three. Any other first letter leaves temp_REF empty, so
+            // model starting with 'G' gets three. Any other first letter leaves input_list empty, so
             // item 15 carries an empty JSON array.
             if (OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].AOR_GBT_flag == 1)
             {
                 if (OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model[0] == 'M')
-                    temp_REF = AORmenuparse;
+                    input_list = AORmenuparse;
                 else if (OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model[0] == 'G')
-                    temp_REF = GBTmenuparse;
+                    input_list = GBTmenuparse;
             }
             else
             {
@@ -472,17 +472,17 @@ namespace OSDSidekick
                     OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model == "CVI27Q" ||
                     OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model == "FI25F" ||
                     OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model == "KD25")
-                    temp_REF = GBTmenuparse;
+                    input_list = GBTmenuparse;
                 else if (OSD_DDCCI.MonitorDev[OSD_DDCCI.Monitor_act_Index].Soc_model == "FO32U2P")
-                    temp_REF = GBTU2Pmenuparse;
+                    input_list = GBTU2Pmenuparse;
                 else
-                    temp_REF = AORmenuparse;
+                    input_list = AORmenuparse;
             }
 
             // From here menuparse is the same object as the chosen input list, not a copy. The
             // later Clear calls empty that list. Item 15 is not affected because its JSON was
             // produced before those calls.
-            menuparse = temp_REF;
+            menuparse = input_list;
 
 
 
@@ -641,10 +641,10 @@ namespace OSDSidekick
             string tempDevName = OSD_DDCCI.MonitorDev[Monitor_Index].Soc_model;
             // Only the part before the first underscore is kept. For example, "G27F 2_1" becomes
             // "G27F 2". A name with no underscore is sent as it is.
-            int hehaveDashPos = tempDevName.IndexOf("_");
-            if (hehaveDashPos != -1)
+            int index = tempDevName.IndexOf("_");
+            if (index != -1)
             {
-                tempDevName = tempDevName.Substring(0, hehaveDashPos);
+                tempDevName = tempDevName.Substring(0, index);
             }
             // The model name travels in ItemName. This item sets no ItemValue.
             item = new MonitorItem
@@ -1006,8 +1006,8 @@ namespace OSDSidekick
 
             menuparse.Clear();
 
-            int mode_hotkey_en = -1;
-            mode_hotkey_en = OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current;
+            int cur_picture_mode = -1;
+            cur_picture_mode = OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current;
 
             // Every model's list starts with LangArray[24] at Id 0, and the Ids after it are
             // contiguous. The range checks below depend on the last Id in each list.
@@ -1082,7 +1082,7 @@ namespace OSDSidekick
                 {
                     Thread.Sleep(300);
                     OSD_DDCCI.SetMonitorFunc(44, 0);
-                    mode_hotkey_en = 0;
+                    cur_picture_mode = 0;
                 }
             }
             else if (OSD_DDCCI.MonitorDev[Monitor_Index].Soc_model == "GS27Q X")
@@ -1345,7 +1345,7 @@ namespace OSDSidekick
                 {
                     Thread.Sleep(300);
                     OSD_DDCCI.SetMonitorFunc(44, 0);
-                    mode_hotkey_en = 0;
+                    cur_picture_mode = 0;
                 }
             }
             else if (OSD_DDCCI.MonitorDev[Monitor_Index].Soc_model == "FI27Q-X")
@@ -1418,7 +1418,7 @@ namespace OSDSidekick
                 {
                     Thread.Sleep(300);
                     OSD_DDCCI.SetMonitorFunc(44, 0);
-                    mode_hotkey_en = 0;
+                    cur_picture_mode = 0;
                 }
             }
             else if (OSD_DDCCI.MonitorDev[Monitor_Index].AOR_GBT_flag == 0)
@@ -1491,7 +1491,7 @@ namespace OSDSidekick
                 {
                     Thread.Sleep(300);
                     OSD_DDCCI.SetMonitorFunc(44, 0);
-                    mode_hotkey_en = 0;
+                    cur_picture_mode = 0;
                 }
             }
             else
@@ -1559,7 +1559,7 @@ namespace OSDSidekick
                 {
                     Thread.Sleep(300);
                     OSD_DDCCI.SetMonitorFunc(44, 0);
-                    mode_hotkey_en = 0;
+                    cur_picture_mode = 0;
                 }
 
             }
@@ -1583,12 +1583,12 @@ namespace OSDSidekick
             {
                 ItemID = 44,
                 ItemEnabled = event_sw.init_en,
-                ItemValue = mode_hotkey_en,
+                ItemValue = cur_picture_mode,
                 ItemDateOrTemplate = JsonFunc.Serialize(Picture_menuparse)
             };
             list.Add(item);
 
-            Change_Event_Switch(44, mode_hotkey_en);
+            Change_Event_Switch(44, cur_picture_mode);
 
             A0_6E(ref list);
 
@@ -1631,13 +1631,13 @@ namespace OSDSidekick
 
             menuparse.Clear();
             int k;
-            int temp_num = 0;
+            int matched = 0;
 
 
             for (i = 0; i < OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey.Count; i++)
             {
 
-                temp_num = 0;
+                matched = 0;
                 // The loop has no break. A title that equals several Eng entries adds one menu
                 // entry per match, all with the same Id. Unlike HotKeyGroup below, the Id here is
                 // the list position i, not the hotkey's id.
@@ -1653,13 +1653,13 @@ namespace OSDSidekick
                             Id = i
 
                         });
-                        temp_num = 1;
+                        matched = 1;
                        
                     }
                 }
 
                 // A title with no match in Eng is shown as its raw text.
-                if (temp_num == 0)
+                if (matched == 0)
                 {
                     menuparse.Add(new GBT_Item_Name
                     {
