@@ -408,8 +408,7 @@ namespace OSDSidekick
                 GroupName = UpdateGroup.CurrentItem
             };
             list1.Add(item);
-            string aa = JsonConvert.SerializeObject(list1);
-            device_upgrade.Ext_Desp.Add("Update_List", aa);
+            device_upgrade.Ext_Desp.Add("Update_List", JsonConvert.SerializeObject(list1));
 
             List<UpdateItemInfo> list2 = new List<UpdateItemInfo>();
             UpdateItemInfo item1 = new UpdateItemInfo
@@ -430,8 +429,7 @@ namespace OSDSidekick
                 GroupName = UpdateGroup.CurrentItem
             };
             list2.Add(item1);
-            string bb = JsonConvert.SerializeObject(list2);
-            device_upgrade.Ext_Desp.Add("Update_List_UpToDate", bb);
+            device_upgrade.Ext_Desp.Add("Update_List_UpToDate", JsonConvert.SerializeObject(list2));
             desp.Add(device_upgrade);
 
             if (null != desp)
@@ -513,8 +511,7 @@ namespace OSDSidekick
                 GroupName = UpdateGroup.CurrentItem
             };
             list1.Add(item);
-            string aa = JsonConvert.SerializeObject(list1);
-            device_upgrade.Ext_Desp.Add("Update_List", aa);
+            device_upgrade.Ext_Desp.Add("Update_List", JsonConvert.SerializeObject(list1));
 
             List<UpdateItemInfo> list2 = new List<UpdateItemInfo>();
             UpdateItemInfo item1 = new UpdateItemInfo
@@ -535,8 +532,7 @@ namespace OSDSidekick
                 GroupName = UpdateGroup.CurrentItem
             };
             list2.Add(item1);
-            string bb = JsonConvert.SerializeObject(list2);
-            device_upgrade.Ext_Desp.Add("Update_List_UpToDate", bb);
+            device_upgrade.Ext_Desp.Add("Update_List_UpToDate", JsonConvert.SerializeObject(list2));
             if (null != device_upgrade)
                 desp.Add(device_upgrade);
 
@@ -554,9 +550,7 @@ namespace OSDSidekick
             // Reset before the timer starts so the first tick reports 1.
             global_timer_cnt = 0;
 
-            Update_args args = new Update_args();
-            args = argu;
-            Update_timer.Tag = args;
+            Update_timer.Tag = argu;
             // Each call adds this handler, and only the Complete tick in report_event removes it.
             // A second update started before the first has reported Complete would make every tick
             // report twice.
@@ -595,8 +589,7 @@ namespace OSDSidekick
             // long. Any extra entries are dropped.
             for (int i = 0; i < Cht.Length; i++)
             {
-                string abc = ary_lang[i];
-                LangArray.Add(abc);
+                LangArray.Add(ary_lang[i]);
             }
         }
 

@@ -326,11 +326,8 @@ namespace OSDSidekick
                     CrossFile UpdateInfo = JsonFunc.Deserialize<CrossFile>(JsonCmd.ItemDataOrTemp);
                     int _color = UpdateInfo.color;
                     OSD_DDCCI.Crosshair_Index = JsonCmd.ItemValue;
-                    Byte[] barray = new Byte[72 * 72];
-
-                    barray = UpdateInfo.bArray;
                     OSD_DDCCI.SaveCrosshairIndex(OSD_DDCCI.Crosshair_Index);
-                    OSD_DDCCI.DrawCrosshair(barray, _color, OSD_DDCCI.Crosshair_Index);
+                    OSD_DDCCI.DrawCrosshair(UpdateInfo.bArray, _color, OSD_DDCCI.Crosshair_Index);
 
                 }
                 else if (JsonCmd.ItemID == (short)GUID_Item_Def.LOCAL_SHORTKEY_1)

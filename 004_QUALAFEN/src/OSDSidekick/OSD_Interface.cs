@@ -282,17 +282,13 @@ namespace OSDSidekick
             x = 0;
             for (; x < i3; x++)
             {
-                VK temp = new VK();
-                temp = vk_key[x];
-                VK_ALL.Add(temp);
+                VK_ALL.Add(vk_key[x]);
             }
             i3 = ctrl_key.Length;
             x = 0;
             for (; x < i3; x++)
             {
-                CTRL temp1 = new CTRL();
-                temp1 = ctrl_key[x];
-                CTRL_ALL.Add(temp1);
+                CTRL_ALL.Add(ctrl_key[x]);
             }            
             // Each hub family is probed inside its own try block, with failures ignored, so one
             // missing driver does not stop detection of the other families.
@@ -750,8 +746,7 @@ namespace OSDSidekick
                                 // The current refresh rate is taken from the matched entry, so
                                 // this line relies on a match having been found.
                                 mm.Current_Freq = mst_f1.Res_Freq[currentModelNum].freq;
-                                Monitor_Handle mmmm = new Monitor_Handle();
-                                mm.m_handle = mmmm;
+                                mm.m_handle = new Monitor_Handle();
                                 MonitorDev.Add(mm);
                                 // The returned name is always taken from MonitorDev[0], not from
                                 // the entry just added.
