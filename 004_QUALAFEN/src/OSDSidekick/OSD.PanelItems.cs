@@ -674,7 +674,7 @@ namespace OSDSidekick
             {
                 ItemID = 105,
                 ItemEnabled = OSD_DDCCI.MonitorDev[Monitor_Index].KVM_Enable_Flag,
-                ItemValue = (int)OSD_DDCCI.MonitorDev[Monitor_Index].KVM_BC
+                ItemValue = OSD_DDCCI.MonitorDev[Monitor_Index].KVM_BC
             };
             list.Add(item);
 
@@ -706,7 +706,7 @@ namespace OSDSidekick
             {
                 ItemID = 107,
                 ItemEnabled = event_sw.init_en,
-                ItemValue = (int)OSD_DDCCI.MonitorDev[Monitor_Index].KVMB_Input,
+                ItemValue = OSD_DDCCI.MonitorDev[Monitor_Index].KVMB_Input,
                 ItemDateOrTemplate = JsonFunc.Serialize(menuparse)
             };
             list.Add(item);
@@ -737,7 +737,7 @@ namespace OSDSidekick
             {
                 ItemID = 108,
                 ItemEnabled = event_sw.init_en,
-                ItemValue = (int)OSD_DDCCI.MonitorDev[Monitor_Index].KVMC_Input,
+                ItemValue = OSD_DDCCI.MonitorDev[Monitor_Index].KVMC_Input,
                 ItemDateOrTemplate = JsonFunc.Serialize(menuparse)
             };
             list.Add(item);
@@ -1675,7 +1675,7 @@ namespace OSDSidekick
             {
                 if(OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].selected == 0)
                 {
-                    OSD_DDCCI.UnregisterHotKey((IntPtr)OSD_DDCCI.Wnd_Handle, OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].reg);
+                    OSD_DDCCI.UnregisterHotKey(OSD_DDCCI.Wnd_Handle, OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].reg);
 
                 }
             }
@@ -1723,7 +1723,7 @@ namespace OSDSidekick
                     // The modifier and key codes are passed straight to the window hotkey
                     // registration, cast to uint. The combo ids above are only used for display in
                     // the panel.
-                    OSD_DDCCI.RegisterHotKey((IntPtr)OSD_DDCCI.Wnd_Handle, OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].reg,
+                    OSD_DDCCI.RegisterHotKey(OSD_DDCCI.Wnd_Handle, OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].reg,
                         (uint)OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].ctrl,
                         (uint)OSD_DDCCI.MonitorDev[Monitor_Index].monitor_hotkey[i].vk_key);
                 }

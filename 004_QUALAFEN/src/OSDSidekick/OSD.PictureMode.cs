@@ -333,7 +333,7 @@ namespace OSDSidekick
                             {
                                 ItemID = 0x69,
                                 ItemEnabled = OSD_DDCCI.MonitorDev[Monitor_Index].KVM_Enable_Flag,
-                                ItemValue = (int)OSD_DDCCI.MonitorDev[Monitor_Index].KVM_BC
+                                ItemValue = OSD_DDCCI.MonitorDev[Monitor_Index].KVM_BC
                             };
                             data.Add(item2);
                             break;
