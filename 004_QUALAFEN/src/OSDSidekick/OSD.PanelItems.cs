@@ -1081,7 +1081,7 @@ namespace OSDSidekick
                 if(OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current > 6)
                 {
                     Thread.Sleep(300);
-                    OSD_DDCCI.SetMonitorFunc(44, 0);
+                    OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.PICTURE_MODE_LIST, 0);
                     cur_picture_mode = 0;
                 }
             }
@@ -1344,7 +1344,7 @@ namespace OSDSidekick
                 if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current > 9)
                 {
                     Thread.Sleep(300);
-                    OSD_DDCCI.SetMonitorFunc(44, 0);
+                    OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.PICTURE_MODE_LIST, 0);
                     cur_picture_mode = 0;
                 }
             }
@@ -1417,7 +1417,7 @@ namespace OSDSidekick
                 if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current > 9)
                 {
                     Thread.Sleep(300);
-                    OSD_DDCCI.SetMonitorFunc(44, 0);
+                    OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.PICTURE_MODE_LIST, 0);
                     cur_picture_mode = 0;
                 }
             }
@@ -1490,7 +1490,7 @@ namespace OSDSidekick
                 if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current > 9)
                 {
                     Thread.Sleep(300);
-                    OSD_DDCCI.SetMonitorFunc(44, 0);
+                    OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.PICTURE_MODE_LIST, 0);
                     cur_picture_mode = 0;
                 }
             }
@@ -1558,7 +1558,7 @@ namespace OSDSidekick
                 if (OSD_DDCCI.MonitorDev[Monitor_Index].monitor_ddc[55].current >= 9)
                 {
                     Thread.Sleep(300);
-                    OSD_DDCCI.SetMonitorFunc(44, 0);
+                    OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.PICTURE_MODE_LIST, 0);
                     cur_picture_mode = 0;
                 }
 

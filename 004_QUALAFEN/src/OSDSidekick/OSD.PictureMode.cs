@@ -371,7 +371,7 @@ namespace OSDSidekick
 
             Device_Capability_Desp device_upgrade = new Device_Capability_Desp();
 
-            device_upgrade.Support_Flag = 64;
+            device_upgrade.Support_Flag = (int)Monitor_Capability.FW_Update_Capability;
             device_upgrade.Device_Category_ID = (int)Category_ID_Enum.DisplayControl;
             device_upgrade.Device_ID = 1;
             device_upgrade.Device_Desp_Name = OSD_DDCCI.MonitorDev[j].Soc_model;
@@ -474,7 +474,7 @@ namespace OSDSidekick
 
             Device_Capability_Desp device_upgrade = new Device_Capability_Desp();
 
-            device_upgrade.Support_Flag = 64;
+            device_upgrade.Support_Flag = (int)Monitor_Capability.FW_Update_Capability;
             device_upgrade.Device_Category_ID = (int)Category_ID_Enum.DisplayControl;
             device_upgrade.Device_ID = 1;
             device_upgrade.Device_Desp_Name = OSD_DDCCI.MonitorDev[j].Soc_model;

@@ -510,8 +510,8 @@ namespace OSDSidekick
                                 {
                                     global_audio_sw = 0;
                                 }
-                                OSD_DDCCI.SetMonitorFunc(19, global_audio_sw);
-                                OSD_DDCCI.SetMonitorFunc(17, global_audio_sw);
+                                OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.AUDIO_MUTE, global_audio_sw);
+                                OSD_DDCCI.SetMonitorFunc((int)GUID_Item_Def.AUDIO_INPUT, global_audio_sw);
                             }
                         }
                         else
