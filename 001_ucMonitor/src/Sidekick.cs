@@ -110,7 +110,7 @@ namespace ucMonitor
                     return;
                 }
                 LIST_ITEMS Param = new(message, (int)wParam, (int)lParam, "HOTKEY");
-                if (osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(179, Param), out string res))
+                if (osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.OSD_INFO_HOTKEY_STATUS, Param), out string res))
                 {
                     // The OSD call returns on the caller's thread, while the child control must be
                     // updated on the UI thread.
@@ -159,8 +159,8 @@ namespace ucMonitor
                         uc.ClearContact();
                     }
 
-                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(1, DevInfo.Device_ID), out string bb);
-                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(196, DevInfo.Device_ID, CMD_Order.CMD_Get), out string classifyJson);
+                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, DevInfo.Device_ID), out string bb);
+                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_TYPE, DevInfo.Device_ID, CMD_Order.CMD_Get), out string classifyJson);
                     // Without the classification reply the page cannot be chosen, so the current
                     // page stays shown.
                     if (classifyJson == string.Empty)
@@ -228,7 +228,7 @@ namespace ucMonitor
                 // sent.
                 if (DevInfo.Ext_Desp["Cap_Update"] == "Query")
                 {
-                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(192, DevInfo.Device_ID), out _);
+                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.UPDATE_INFORMATION, DevInfo.Device_ID), out _);
                 }
                 else if (DevInfo.Ext_Desp["Cap_Update"] == "Ext")
                 {
@@ -237,7 +237,7 @@ namespace ucMonitor
                     {
                         Cmd = CMD_Order.CMD_Set,
                         Action = CMD_Action.Execute,
-                        ItemID = 193,
+                        ItemID = (int)GUID_Item_Def.UPDATE_FIRMWARE,
                         ItemValue = DevInfo.Device_ID,
                         ItemDataOrTemp = ttt
                     };
@@ -267,7 +267,7 @@ namespace ucMonitor
                 {
                     Cmd = CMD_Order.CMD_Set,
                     Action = CMD_Action.Execute,
-                    ItemID = 194,
+                    ItemID = (int)GUID_Item_Def.SYSTEM_LANGUAGE,
                     ItemValue = 0,
                     ItemDataOrTemp = CurrentUICulture
                 };
@@ -286,7 +286,7 @@ namespace ucMonitor
             // A handle that comes after InitOSDThread has created the OSD is forwarded here.
             if (osd != null && osd.IsSupport())
             {
-                _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString(178, (int)ipteHandle), out _);
+                _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.UWP_OSD_HANDLE, (int)ipteHandle), out _);
             }
         }
         public Page? Get_Setting_Page()
@@ -315,7 +315,7 @@ namespace ucMonitor
                     {
                         // The reply's ItemValue is taken as the monitor count; with 3 monitors,
                         // descriptors for device IDs 0, 1 and 2 are published.
-                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString(1, 0, CMD_Order.CMD_Get), out string cc);
+                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.SYSTEM_MONITOR_SELECT, 0, CMD_Order.CMD_Get), out string cc);
                         this.APLinkList.Clear();
                         var mm = JsonFunc.Deserialize<MonitorItem>(cc);
 
@@ -325,7 +325,7 @@ namespace ucMonitor
                             {
                                 Support_Flag = (int)Capability_Keys.Keys_Update_Cap_List + (int)Capability_Keys.Keys_Monitor_Page,
                                 Device_ID = i,
-                                Device_Category_ID = 11
+                                Device_Category_ID = (int)Category_ID_Enum.CATEGORY_MONITOR
                             };
                             s.lstEventArgs.Add(cap);
                         }
@@ -342,7 +342,7 @@ namespace ucMonitor
                 {
                     if (s.osd.IsSupport())
                     {
-                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString(178, (int)s.HotkeyHandle), out string rr);
+                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.UWP_OSD_HANDLE, (int)s.HotkeyHandle), out string rr);
                     }
                 }
 
@@ -382,7 +382,7 @@ namespace ucMonitor
         {
             MonitorCmd mc = new()
             {
-                ItemID = 197,
+                ItemID = (int)GUID_Item_Def.PICTURE_MODE_APP_LINK,
                 Action = CMD_Action.Set,
                 Cmd = CMD_Order.CMD_Set,
                 ItemValue = 0,
@@ -399,7 +399,7 @@ namespace ucMonitor
                 }
                 HotKeyItem? hotKey = new()
                 {
-                    Id = 44,
+                    Id = (int)GUID_Item_Def.PICTURE_MODE_LIST,
                     Combo1Select = apLinkNotify.PictureModeID
                 };
                 string ss = JsonFunc.Serialize(hotKey);

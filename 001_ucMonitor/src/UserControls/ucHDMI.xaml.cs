@@ -134,14 +134,14 @@ namespace ucMonitor.UserControls
                 {
                     // When id is not -1, one Set with function 1 and value id is sent before the
                     // full state is read back. The constructor passes -1 and skips this step.
-                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString(1, id, CMD_Order.Set, CMD_Action.Normal), out _);
+                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, id, CMD_Order.Set, CMD_Action.Normal), out _);
                 }
 
                 try
                 {
                     // A single Get with function 0 returns every item as a JSON list. Each item is
                     // applied by its ItemID below.
-                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString(0, 0, CMD_Order.Get, CMD_Action.Normal), out var json))
+                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.ALL_CATEGORY_CAPABILITY, 0, CMD_Order.Get, CMD_Action.Normal), out var json))
                     {
                         var Items = JsonFunc.Deserialize<List<MonitorItem>>(json);
 
@@ -963,7 +963,7 @@ namespace ucMonitor.UserControls
                     // Turning the crosshair on sends no Set. It reads the monitor's current
                     // crosshair value and shows it, and returns before the generic toggle code
                     // below would send 0x37 with param 1.
-                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString(0x37, 0, CMD_Order.Get, CMD_Action.Normal), out var json);
+                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, 0, CMD_Order.Get, CMD_Action.Normal), out var json);
                     if (json != string.Empty)
                     {
                         var item = JsonFunc.Deserialize<MonitorItem>(json);
@@ -1006,7 +1006,7 @@ namespace ucMonitor.UserControls
             // click on a stale item sends nothing.
             if (MyItems.Remove(context))
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(0x91, context, CMD_Order.Set, CMD_Action.DelRead), out var json);
+                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, context, CMD_Order.Set, CMD_Action.DelRead), out var json);
                 Console.Write(json);
 
                 List<GBT_Item_Name> TempList = new List<GBT_Item_Name>(HotkeyNameList);
@@ -1059,7 +1059,7 @@ namespace ucMonitor.UserControls
                     return;
                 context.ComboSelect_1 = cmbox.SelectedIndex;
                 context.com1ID = ((GBT_Item_Name)cmbox.SelectedItem).Id;
-                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(0x91, context, CMD_Order.Set, CMD_Action.Edit), out var json);
+                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, context, CMD_Order.Set, CMD_Action.Edit), out var json);
 
             }
             else
@@ -1068,7 +1068,7 @@ namespace ucMonitor.UserControls
                     return;
                 context.ComboSelect_2 = cmbox.SelectedIndex;
                 context.com2ID = ((GBT_Item_Name)cmbox.SelectedItem).Id;
-                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(0x91, context, CMD_Order.Set, CMD_Action.Edit), out var json);
+                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, context, CMD_Order.Set, CMD_Action.Edit), out var json);
 
 
             }
@@ -1218,7 +1218,7 @@ namespace ucMonitor.UserControls
                     // New rows go to the top of the list, and the Add command is then sent with
                     // the chosen pair.
                     MyItems.Insert(0, temp);
-                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(0x91, temp, CMD_Order.Set, CMD_Action.Add), out var json);
+                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, temp, CMD_Order.Set, CMD_Action.Add), out var json);
                     Console.Write(json);
 
                     List<GBT_Item_Name> TempList = new List<GBT_Item_Name>(HotkeyNameList);
@@ -1319,7 +1319,7 @@ namespace ucMonitor.UserControls
 
             // The crosshair value is the list index plus one, because 0 means off. Index 0 is sent
             // as 1 and index 3 as 4. InitCross maps these values back.
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(0x37, i + 1, CMD_Order.Set, CMD_Action.Normal), out var str);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, i + 1, CMD_Order.Set, CMD_Action.Normal), out var str);
         }
         #endregion
 

@@ -103,13 +103,13 @@ namespace ucMonitor.UserControls
                 {
                     // When an id is given, that item is set to 1 first. The full capability list
                     // is then read, so the refreshed UI reflects the change.
-                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString(1, id, CMD_Order.Set, 0), out string ret);
+                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, id, CMD_Order.Set, 0), out string ret);
                 }
                 try
                 {
                     // Item 0 with Get returns every capability as a JSON list of MonitorItem. The
                     // whole panel is rebuilt from that one reply.
-                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString(0, 0, CMD_Order.Get, 0), out string json_caps))
+                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.ALL_CATEGORY_CAPABILITY, 0, CMD_Order.Get, 0), out string json_caps))
                     {
                         var mis = JsonFunc.Deserialize<List<MonitorItem>>(json_caps);
                         {
@@ -1331,7 +1331,7 @@ namespace ucMonitor.UserControls
             }
             else if (sw.Name.Equals("CROSS_SW") && sw.IsChecked == true)
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(55, 0, CMD_Order.Get, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, 0, CMD_Order.Get, 0), out string ret);
                 if (ret != string.Empty)
                 {
                     var item = JsonFunc.Deserialize<MonitorItem>(ret);
@@ -1357,7 +1357,7 @@ namespace ucMonitor.UserControls
             // picker is then rebuilt so the freed name can be chosen again.
             if (MyItems.Remove(item))
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(145, item, CMD_Order.Set, CMD_Action.Delete), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, item, CMD_Order.Set, CMD_Action.Delete), out string ret);
                 Console.Write(ret);
                 List<IXTELIO_Item_Name> latestHotkeyName = new List<IXTELIO_Item_Name>(HotkeyNameList);
                 int index = 0;
@@ -1395,7 +1395,7 @@ namespace ucMonitor.UserControls
                 {
                     item.ComboSelect_1 = combobox.SelectedIndex;
                     item.com1ID = (combobox.SelectedItem as IXTELIO_Item_Name).Id;
-                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(145, item, CMD_Order.Set, CMD_Action.Change), out string ret);
+                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, item, CMD_Order.Set, CMD_Action.Change), out string ret);
                 }
             }
             else
@@ -1404,7 +1404,7 @@ namespace ucMonitor.UserControls
                 {
                     item.ComboSelect_2 = combobox.SelectedIndex;
                     item.com2ID = (combobox.SelectedItem as IXTELIO_Item_Name).Id;
-                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(145, item, CMD_Order.Set, CMD_Action.Change), out string ret);
+                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, item, CMD_Order.Set, CMD_Action.Change), out string ret);
                 }
             }
         }
@@ -1528,7 +1528,7 @@ namespace ucMonitor.UserControls
                     LIST_ITEMS Item = new LIST_ITEMS(upperNameItem.Id, findguid1, findguid2, upperNameItem.Name);
                     // New rows go to the top. The Add command is sent after the row is inserted.
                     MyItems.Insert(0, Item);
-                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString(145, Item, CMD_Order.Set, CMD_Action.Add), out string ret);
+                    osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, Item, CMD_Order.Set, CMD_Action.Add), out string ret);
                     Console.Write(ret);
                     List<IXTELIO_Item_Name> latestHotkeyName = new List<IXTELIO_Item_Name>(HotkeyNameList);
                     int index = 0;
@@ -1777,7 +1777,7 @@ namespace ucMonitor.UserControls
                 return;
             CROSS_BIG.Source = DoGetImageSourceFromFile(uri);
             // Combo index 0..3 maps to crosshair values 1..4 on the monitor.
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(55, index + 1, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, index + 1, CMD_Order.Set, 0), out string ret);
         }
 
         private void SAVE_CROSS_Click(object sender, RoutedEventArgs e)
@@ -1836,7 +1836,7 @@ namespace ucMonitor.UserControls
             {
                 Cmd = CMD_Order.Set,
                 Action = CMD_Action.Change,
-                ItemID = 55,
+                ItemID = (int)GUID_Item_Def.CROSS_ARRAY_1,
                 ItemValue = Convert.ToInt32(CrossSelect.ToString()),
                 ItemDataOrTemp = JsonFunc.Serialize(crossFile)
             };
