@@ -103,13 +103,13 @@ namespace ucMonitor.UserControls
                 {
                     // When an id is given, that item is set to 1 first. The full capability list
                     // is then read, so the refreshed UI reflects the change.
-                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, id, CMD_Order.Set, 0), out string ret);
+                    osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, id, CMD_Order.Set, CMD_Action.Normal), out string ret);
                 }
                 try
                 {
                     // Item 0 with Get returns every capability as a JSON list of MonitorItem. The
                     // whole panel is rebuilt from that one reply.
-                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.ALL_CATEGORY_CAPABILITY, 0, CMD_Order.Get, 0), out string json_caps))
+                    if (osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.ALL_CATEGORY_CAPABILITY, 0, CMD_Order.Get, CMD_Action.Normal), out string json_caps))
                     {
                         var mis = JsonFunc.Deserialize<List<MonitorItem>>(json_caps);
                         {
@@ -1119,7 +1119,7 @@ namespace ucMonitor.UserControls
             // 45, the same ID UpdateUI reads as Video Selection. A Tag written in decimal would
             // address a different item.
             int id = Convert.ToInt32(combo.Tag.ToString(), 16);
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, CMD_Action.Normal), out string ret);
         }
 
         private void ANC_Click(object sender, RoutedEventArgs e)
@@ -1129,7 +1129,7 @@ namespace ucMonitor.UserControls
             btn.IsEnabled = false;
             // Unlike most handlers here, this Tag is parsed as decimal (0, 1, 2). The ANC input
             // item ID 135 is fixed in code.
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(135, Convert.ToInt32(btn.Tag), CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(135, Convert.ToInt32(btn.Tag), CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1138,7 +1138,7 @@ namespace ucMonitor.UserControls
             var btn = sender as Button;
             // These button Tags are hex item IDs ("10" → 16, "11" → 17). The value is always 0, so
             // the item acts as a trigger rather than a setting.
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(Convert.ToInt32(btn.Tag.ToString(), 16), 0, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(Convert.ToInt32(btn.Tag.ToString(), 16), 0, CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1150,7 +1150,7 @@ namespace ucMonitor.UserControls
             if (sw.IsChecked == true)
                 value = 1;
 
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1167,7 +1167,7 @@ namespace ucMonitor.UserControls
                 // PIP mode radios carry the mode number (0 off, 1 PIP, 2 PBP) as a decimal Tag.
                 // The item ID 14 is fixed here rather than taken from the Tag.
                 value = Convert.ToInt32(sw.Tag);
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(14, value, CMD_Order.Set, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(14, value, CMD_Order.Set, CMD_Action.Normal), out string ret);
                 System.Console.WriteLine(ret);
             }
             else if (sw.GroupName.Equals("GAMINGCOUNTER"))
@@ -1187,7 +1187,7 @@ namespace ucMonitor.UserControls
                 }
                 // All three counter radios share Tag "23" (hex, 35 = Counter start type). The
                 // value comes from which radio is checked, not from the Tag.
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(Convert.ToInt32(sw.Tag.ToString(), 16), value, CMD_Order.Set, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(Convert.ToInt32(sw.Tag.ToString(), 16), value, CMD_Order.Set, CMD_Action.Normal), out string ret);
                 System.Console.WriteLine(ret);
             }
             else if (sw.GroupName.Equals("AXIS"))
@@ -1245,7 +1245,7 @@ namespace ucMonitor.UserControls
         private void MySendCommandThraed(object obj)
         {
             var dev = (obj as GTestObj);
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(dev.id, dev.value, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(dev.id, dev.value, CMD_Order.Set, CMD_Action.Normal), out string ret);
             Dispatcher.BeginInvoke(new Action(delegate
             {
                 LoadingAmi.Visibility = Visibility.Collapsed;
@@ -1316,7 +1316,7 @@ namespace ucMonitor.UserControls
                         break;
                 }
             }
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(value, setting, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(value, setting, CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1331,7 +1331,7 @@ namespace ucMonitor.UserControls
             }
             else if (sw.Name.Equals("CROSS_SW") && sw.IsChecked == true)
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, 0, CMD_Order.Get, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, 0, CMD_Order.Get, CMD_Action.Normal), out string ret);
                 if (ret != string.Empty)
                 {
                     var item = JsonFunc.Deserialize<MonitorItem>(ret);
@@ -1345,7 +1345,7 @@ namespace ucMonitor.UserControls
             int id = Convert.ToInt32(sw.Tag.ToString(), 16), value = 0;
             if (sw.IsChecked == true)
                 value = 1;
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, 0), out string ret1);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, CMD_Action.Normal), out string ret1);
             System.Console.WriteLine(ret1);
         }
 
@@ -1621,7 +1621,7 @@ namespace ucMonitor.UserControls
             if (cbox.IsChecked == true)
                 value = 1;
 
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1632,14 +1632,14 @@ namespace ucMonitor.UserControls
             // 105 and swaps the highlighted frame.
             if (btn.Tag.ToString().Equals("0"))
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(105, 1, CMD_Order.Set, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(105, 1, CMD_Order.Set, CMD_Action.Normal), out string ret);
                 KVM_B.Source = new BitmapImage(new Uri(@"pack://application:,,,/ucMonitor;component/Images/kvm_frame_n.png"));
                 KVM_C.Source = new BitmapImage(new Uri(@"pack://application:,,,/ucMonitor;component/Images/kvm_frame_d.png"));
                 btn.Tag = 1;
             }
             else
             {
-                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(105, 0, CMD_Order.Set, 0), out string ret);
+                osd.Get_SetCapability_wpf(SubFunc.GetCmdString(105, 0, CMD_Order.Set, CMD_Action.Normal), out string ret);
                 KVM_B.Source = new BitmapImage(new Uri(@"pack://application:,,,/ucMonitor;component/Images/kvm_frame_d.png"));
                 KVM_C.Source = new BitmapImage(new Uri(@"pack://application:,,,/ucMonitor;component/Images/kvm_frame_n.png"));
                 btn.Tag = 0;
@@ -1654,7 +1654,7 @@ namespace ucMonitor.UserControls
             // step.
             int id = (int)Convert.ToUInt32(sw.Tag.ToString(), 16);
             int value = (int)sw.Value;
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString(id, value, CMD_Order.Set, CMD_Action.Normal), out string ret);
             System.Console.WriteLine(ret);
         }
 
@@ -1777,7 +1777,7 @@ namespace ucMonitor.UserControls
                 return;
             CROSS_BIG.Source = DoGetImageSourceFromFile(uri);
             // Combo index 0..3 maps to crosshair values 1..4 on the monitor.
-            osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, index + 1, CMD_Order.Set, 0), out string ret);
+            osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.CROSSHAIR_MODE, index + 1, CMD_Order.Set, CMD_Action.Normal), out string ret);
         }
 
         private void SAVE_CROSS_Click(object sender, RoutedEventArgs e)
