@@ -145,11 +145,11 @@ namespace ucMonitor.UserControls
                     {
                         var Items = JsonFunc.Deserialize<List<MonitorItem>>(json);
 
-                        UIElement Temp = null;
+                        UIElement element = null;
 
                         foreach (var mi in Items)
                         {
-                            Temp = null;
+                            element = null;
                             switch (mi.ItemID)
                             {
                                 case 0x5E:
@@ -170,7 +170,7 @@ namespace ucMonitor.UserControls
                                         // the table, which leaves the box with no selection.
                                         VideoSelection.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         VideoSelection.SelectionChanged += SelectionChanged;
-                                        Temp = VideoSelection;
+                                        element = VideoSelection;
                                     }
                                     break;
                                 case 0x2e:
@@ -182,7 +182,7 @@ namespace ucMonitor.UserControls
                                         AudioSelection.ItemsSource = UiTable;
                                         AudioSelection.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         AudioSelection.SelectionChanged += SelectionChanged;
-                                        Temp = AudioSelection;
+                                        element = AudioSelection;
                                     }
                                     break;
                                 case 0x31:
@@ -192,7 +192,7 @@ namespace ucMonitor.UserControls
                                         LED_Indicator.ItemsSource = UiTable;
                                         LED_Indicator.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         LED_Indicator.SelectionChanged += SelectionChanged;
-                                        Temp = LED_Indicator;
+                                        element = LED_Indicator;
                                     }
                                     break;
                                 case 0x2F:
@@ -202,7 +202,7 @@ namespace ucMonitor.UserControls
                                         OSD_Opacity.ItemsSource = UiTable;
                                         OSD_Opacity.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         OSD_Opacity.SelectionChanged += SelectionChanged;
-                                        Temp = OSD_Opacity;
+                                        element = OSD_Opacity;
                                     }
                                     break;
 
@@ -213,7 +213,7 @@ namespace ucMonitor.UserControls
                                         OSD_DisplayTime.ItemsSource = UiTable;
                                         OSD_DisplayTime.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         OSD_DisplayTime.SelectionChanged += SelectionChanged;
-                                        Temp = OSD_DisplayTime;
+                                        element = OSD_DisplayTime;
                                     }
                                     break;
                                 case 0x0A:
@@ -221,7 +221,7 @@ namespace ucMonitor.UserControls
                                         AIM_SW.Checked -= SW_Toggled;
                                         AIM_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                                         AIM_SW.Checked += SW_Toggled;
-                                        Temp = AIM_SW;
+                                        element = AIM_SW;
                                     }
                                     break;
                                 case 0x22:
@@ -229,7 +229,7 @@ namespace ucMonitor.UserControls
                                         REFLASH_RATE_SW.Checked -= SW_Toggled;
                                         REFLASH_RATE_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                                         REFLASH_RATE_SW.Checked += SW_Toggled;
-                                        Temp = REFLASH_RATE_SW;
+                                        element = REFLASH_RATE_SW;
                                     }
                                     break;
                                 case 0x2b:
@@ -239,7 +239,7 @@ namespace ucMonitor.UserControls
                                         GAMING_LOCATION.ItemsSource = UiTable;
                                         GAMING_LOCATION.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         GAMING_LOCATION.SelectionChanged += SelectionChanged;
-                                        Temp = GAMING_LOCATION;
+                                        element = GAMING_LOCATION;
                                     }
                                     break;
                                 case 0x26:
@@ -248,13 +248,13 @@ namespace ucMonitor.UserControls
                                         // seconds. For example, 0x051E gives 5 minutes and 30
                                         // seconds. The value has to fit in a ushort.
                                         ushort val = Convert.ToUInt16(mi.ItemValue);
-                                        var value0 = (byte)(val >> 8);
-                                        var value1 = (byte)(val & 0xFF);
+                                        var _min = (byte)(val >> 8);
+                                        var _sec = (byte)(val & 0xFF);
 
                                         var UiTable = new List<GBT_Item_Name>();
                                         UiTable.Clear();
                                         // The seconds list runs from 0 to 59, so a seconds index
-                                        // equals its value and can be set directly from value1.
+                                        // equals its value and can be set directly from _sec.
                                         for (int i = 0; i < 60; i++)
                                         {
                                             var temp = new GBT_Item_Name()
@@ -269,7 +269,7 @@ namespace ucMonitor.UserControls
 
                                         GAMING_TIMER_SEC.SelectionChanged -= SelectionChanged;
                                         GAMING_TIMER_SEC.ItemsSource = UiTable;
-                                        GAMING_TIMER_SEC.SelectedIndex = (int)value1;
+                                        GAMING_TIMER_SEC.SelectedIndex = (int)_sec;
                                         GAMING_TIMER_SEC.SelectionChanged += SelectionChanged;
 
                                         var UiTable2 = new List<GBT_Item_Name>();
@@ -289,7 +289,7 @@ namespace ucMonitor.UserControls
 
                                         GAMING_TIMER_MIN.SelectionChanged -= SelectionChanged;
                                         GAMING_TIMER_MIN.ItemsSource = UiTable2;
-                                        GAMING_TIMER_MIN.SelectedIndex = (int)value0;
+                                        GAMING_TIMER_MIN.SelectedIndex = (int)_min;
                                         GAMING_TIMER_MIN.SelectionChanged += SelectionChanged;
 
                                     }
@@ -334,7 +334,7 @@ namespace ucMonitor.UserControls
                                         Slider_Bri.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Bri.Value = mi.ItemValue;
                                         Slider_Bri.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Bri;
+                                        element = Slider_Bri;
                                     }
                                     break;
                                 case 0xA1:
@@ -345,7 +345,7 @@ namespace ucMonitor.UserControls
                                         Slider_Con.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Con.Value = mi.ItemValue;
                                         Slider_Con.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Con;
+                                        element = Slider_Con;
                                     }
                                     break;
                                 case 0xA2:
@@ -356,7 +356,7 @@ namespace ucMonitor.UserControls
                                         Slider_Sha.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Sha.Value = mi.ItemValue;
                                         Slider_Sha.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Sha;
+                                        element = Slider_Sha;
                                     }
                                     break;
                                 case 0x02:
@@ -367,7 +367,7 @@ namespace ucMonitor.UserControls
                                         Slider_Bla.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Bla.Value = mi.ItemValue;
                                         Slider_Bla.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Bla;
+                                        element = Slider_Bla;
                                     }
                                     break;
                                 case 0x08:
@@ -378,7 +378,7 @@ namespace ucMonitor.UserControls
                                         Slider_Col.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Col.Value = mi.ItemValue;
                                         Slider_Col.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Col;
+                                        element = Slider_Col;
                                     }
                                     break;
 
@@ -390,7 +390,7 @@ namespace ucMonitor.UserControls
                                         Slider_Low.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Low.Value = mi.ItemValue;
                                         Slider_Low.PreviewMouseLeftButtonUp += this.Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Low;
+                                        element = Slider_Low;
                                     }
                                     break;
 
@@ -402,12 +402,12 @@ namespace ucMonitor.UserControls
                                         Slider_Sup.Maximum = Convert.ToDouble(UiTable[1].Id.ToString());
                                         Slider_Sup.Value = mi.ItemValue;
                                         Slider_Sup.PreviewMouseLeftButtonUp += this.Slider_PreviewMouseLeftButtonUp;
-                                        Temp = Slider_Sup;
+                                        element = Slider_Sup;
                                     }
                                     break;
                                 case 0x07:
                                     // A missing template means the monitor offers no choices for
-                                    // this item. The box is disabled, and Temp stays null so the
+                                    // this item. The box is disabled, and element stays null so the
                                     // enable rule below does not turn it back on.
                                     if (mi.ItemDateOrTemplate == null)
                                     {
@@ -420,7 +420,7 @@ namespace ucMonitor.UserControls
                                         PICTURE_GAMMA.ItemsSource = UiTable;
                                         PICTURE_GAMMA.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         PICTURE_GAMMA.SelectionChanged += SelectionChanged;
-                                        Temp = PICTURE_GAMMA;
+                                        element = PICTURE_GAMMA;
                                     }
                                     break;
 
@@ -436,7 +436,7 @@ namespace ucMonitor.UserControls
                                         PICTURE_OD.ItemsSource = UiTable;
                                         PICTURE_OD.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         PICTURE_OD.SelectionChanged += SelectionChanged;
-                                        Temp = PICTURE_OD;
+                                        element = PICTURE_OD;
                                     }
                                     break;
 
@@ -452,7 +452,7 @@ namespace ucMonitor.UserControls
                                         PICTURE_COLOR_TEMP.ItemsSource = UiTable;
                                         PICTURE_COLOR_TEMP.SelectedIndex = UiTable.FindIndex(obj => (obj.Id == mi.ItemValue));
                                         PICTURE_COLOR_TEMP.SelectionChanged += SelectionChanged;
-                                        Temp = PICTURE_COLOR_TEMP;
+                                        element = PICTURE_COLOR_TEMP;
                                     }
                                     break;
 
@@ -461,7 +461,7 @@ namespace ucMonitor.UserControls
                                         FREESYNC_SW.Checked -= SW_Toggled;
                                         FREESYNC_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                                         FREESYNC_SW.Checked += SW_Toggled;
-                                        Temp = FREESYNC_SW;
+                                        element = FREESYNC_SW;
                                     }
                                     break;
                                 case 0x6e:
@@ -469,7 +469,7 @@ namespace ucMonitor.UserControls
                                         LOCAL_DIMMING_SW.Checked -= SW_Toggled;
                                         LOCAL_DIMMING_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                                         LOCAL_DIMMING_SW.Checked += SW_Toggled;
-                                        Temp = LOCAL_DIMMING_SW;
+                                        element = LOCAL_DIMMING_SW;
                                     }
                                     break;
                                 case 0x90:
@@ -539,15 +539,15 @@ namespace ucMonitor.UserControls
 
                             // ItemEnabled of 1 enables the control that was just filled. Any other
                             // value disables it.
-                            if (Temp != null)//set element status
+                            if (element != null)//set element status
                             {
                                 if (mi.ItemEnabled == 1)
                                 {
-                                    Temp.IsEnabled = true;
+                                    element.IsEnabled = true;
                                 }
                                 else
                                 {
-                                    Temp.IsEnabled = false;
+                                    element.IsEnabled = false;
                                 }
                             }
                         }
@@ -629,54 +629,54 @@ namespace ucMonitor.UserControls
         /// </summary>
         private void UpdateUIRelate(List<MonitorItem> ddc_en)
         {
-            UIElement Temp = null;
+            UIElement element = null;
             foreach (var mi in ddc_en)
             {
-                Temp = null;
+                element = null;
                 switch (mi.ItemID)
                 {
                     case 0xA0:
                         Slider_Bri.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Bri.Value = mi.ItemValue;
                         Slider_Bri.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Bri;
+                        element = Slider_Bri;
                         break;
                     case 0xA1:
                         Slider_Con.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Con.Value = mi.ItemValue;
                         Slider_Con.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Con;
+                        element = Slider_Con;
                         break;
                     case 0xA2:
                         Slider_Sha.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Sha.Value = mi.ItemValue;
                         Slider_Sha.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Sha;
+                        element = Slider_Sha;
                         break;
                     case 0x02:
                         Slider_Bla.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Bla.Value = mi.ItemValue;
                         Slider_Bla.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Bla;
+                        element = Slider_Bla;
                         break;
                     case 0x08:
                         Slider_Col.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Col.Value = mi.ItemValue;
                         Slider_Col.PreviewMouseLeftButtonUp += Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Col;
+                        element = Slider_Col;
                         break;
                     case 0x0B:
                         Slider_Low.PreviewMouseLeftButtonUp -= Slider_PreviewMouseLeftButtonUp;
                         Slider_Low.Value = mi.ItemValue;
                         Slider_Low.PreviewMouseLeftButtonUp += this.Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Low;
+                        element = Slider_Low;
                         break;
 
                     case 0x0D:
                         Slider_Sup.PreviewMouseLeftButtonUp -= this.Slider_PreviewMouseLeftButtonUp;
                         Slider_Sup.Value = mi.ItemValue;
                         Slider_Sup.PreviewMouseLeftButtonUp += this.Slider_PreviewMouseLeftButtonUp;
-                        Temp = Slider_Sup;
+                        element = Slider_Sup;
                         break;
                     case 0x07:
                         // Values above 0x10 are skipped. A value with no list entry clears the
@@ -686,7 +686,7 @@ namespace ucMonitor.UserControls
                             PICTURE_GAMMA.SelectionChanged -= SelectionChanged;
                             PICTURE_GAMMA.SelectedItem = PICTURE_GAMMA.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_GAMMA.SelectionChanged += SelectionChanged;
-                            Temp = PICTURE_GAMMA;
+                            element = PICTURE_GAMMA;
                         }
                         break;
 
@@ -696,7 +696,7 @@ namespace ucMonitor.UserControls
                             PICTURE_OD.SelectionChanged -= SelectionChanged;
                             PICTURE_OD.SelectedItem = PICTURE_OD.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                             PICTURE_OD.SelectionChanged += SelectionChanged;
-                            Temp = PICTURE_OD;
+                            element = PICTURE_OD;
                         }
                         break;
 
@@ -706,26 +706,26 @@ namespace ucMonitor.UserControls
                         PICTURE_COLOR_TEMP.SelectionChanged -= SelectionChanged;
                         PICTURE_COLOR_TEMP.SelectedItem = PICTURE_COLOR_TEMP.Items.Cast<GBT_Item_Name>().FirstOrDefault(obj => obj.Id == mi.ItemValue);
                         PICTURE_COLOR_TEMP.SelectionChanged += SelectionChanged;
-                        Temp = PICTURE_COLOR_TEMP;
+                        element = PICTURE_COLOR_TEMP;
                         break;
 
                     case 0x0C:
                         FREESYNC_SW.Checked -= SW_Toggled;
                         FREESYNC_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                         FREESYNC_SW.Checked += SW_Toggled;
-                        Temp = FREESYNC_SW;
+                        element = FREESYNC_SW;
                         break;
                     case 0x6e:
                         LOCAL_DIMMING_SW.Checked -= SW_Toggled;
                         LOCAL_DIMMING_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
                         LOCAL_DIMMING_SW.Checked += SW_Toggled;
-                        Temp = LOCAL_DIMMING_SW;
+                        element = LOCAL_DIMMING_SW;
                         break;
                     case 0x0A:
                         // Here the handler stays attached. SW_Toggled is wired to Click, and
                         // setting IsChecked does not raise Click.
                         AIM_SW.IsChecked = (mi.ItemValue > 0) ? true : false;
-                        Temp = AIM_SW;
+                        element = AIM_SW;
                         break;
                     // These IDs are received but have no control on this page.
                     case 0x04:
@@ -736,15 +736,15 @@ namespace ucMonitor.UserControls
                         break;
                 }
 
-                if (Temp != null)//set element status
+                if (element != null)//set element status
                 {
                     if (mi.ItemEnabled == 0)
                     {
-                        Temp.IsEnabled = false;
+                        element.IsEnabled = false;
                     }
                     else
                     {
-                        Temp.IsEnabled = true;
+                        element.IsEnabled = true;
                     }
                 }
             }
@@ -1423,52 +1423,52 @@ namespace ucMonitor.UserControls
         /// </summary>
         public void SetLeng(string lang)
         {
-            var Temp = new ResourceDictionary();
+            var dict = new ResourceDictionary();
             switch (lang)
             {
                 case "zh-CN":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.zh-CN.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.zh-CN.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "zh-TW":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.zh-TW.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.zh-TW.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "ja-JP":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ja-jp.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ja-jp.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "de-DE":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.de-DE.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.de-DE.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "ko-KR":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ko-KR.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ko-KR.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "fr-FR":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.fr-FR.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.fr-FR.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "es-ES":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.es-ES.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.es-ES.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 case "ru-RU":
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ru-RU.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.ru-RU.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
                 default:
-                    Temp.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.xaml",
+                    dict.Source = new Uri("pack://application:,,,/ucMonitor;component/Cultures/StringResource.xaml",
                         UriKind.RelativeOrAbsolute);
                     break;
             }
 
-            if (Temp.Source != null)
+            if (dict.Source != null)
             {
                 // A dictionary added later overrides earlier ones for the same keys. Each call
                 // adds another dictionary and none are removed, so the latest language wins.
-                Resources.MergedDictionaries.Add(Temp);
+                Resources.MergedDictionaries.Add(dict);
                 SortStringList();
             }
 
