@@ -269,7 +269,7 @@ namespace ucMonitor.UserControls
 
                                         GAMING_TIMER_SEC.SelectionChanged -= SelectionChanged;
                                         GAMING_TIMER_SEC.ItemsSource = UiTable;
-                                        GAMING_TIMER_SEC.SelectedIndex = (int)_sec;
+                                        GAMING_TIMER_SEC.SelectedIndex = _sec;
                                         GAMING_TIMER_SEC.SelectionChanged += SelectionChanged;
 
                                         var UiTable2 = new List<GBT_Item_Name>();
@@ -289,7 +289,7 @@ namespace ucMonitor.UserControls
 
                                         GAMING_TIMER_MIN.SelectionChanged -= SelectionChanged;
                                         GAMING_TIMER_MIN.ItemsSource = UiTable2;
-                                        GAMING_TIMER_MIN.SelectedIndex = (int)_min;
+                                        GAMING_TIMER_MIN.SelectedIndex = _min;
                                         GAMING_TIMER_MIN.SelectionChanged += SelectionChanged;
 
                                     }
