@@ -159,7 +159,7 @@ namespace ucMonitor
                         uc.ClearContact();
                     }
 
-                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, DevInfo.Device_ID), out string bb);
+                    _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_SELECT, DevInfo.Device_ID), out _);
                     _ = osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.MONITOR_TYPE, DevInfo.Device_ID, CMD_Order.CMD_Get), out string classifyJson);
                     // Without the classification reply the page cannot be chosen, so the current
                     // page stays shown.
@@ -232,14 +232,13 @@ namespace ucMonitor
                 }
                 else if (DevInfo.Ext_Desp["Cap_Update"] == "Ext")
                 {
-                    string ttt = DevInfo.Ext_Desp["Update_List"];
                     MonitorCmd emc = new()
                     {
                         Cmd = CMD_Order.CMD_Set,
                         Action = CMD_Action.Execute,
                         ItemID = (int)GUID_Item_Def.UPDATE_FIRMWARE,
                         ItemValue = DevInfo.Device_ID,
-                        ItemDataOrTemp = ttt
+                        ItemDataOrTemp = DevInfo.Ext_Desp["Update_List"]
                     };
 
                     _ = osd.Get_SetCapability_wpf(emc.ToString(), out _);
@@ -342,7 +341,7 @@ namespace ucMonitor
                 {
                     if (s.osd.IsSupport())
                     {
-                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.UWP_OSD_HANDLE, (int)s.HotkeyHandle), out string rr);
+                        _ = s.osd.Get_SetCapability_wpf(SubFunc.GetCmdString((int)GUID_Item_Def.UWP_OSD_HANDLE, (int)s.HotkeyHandle), out _);
                     }
                 }
 
@@ -402,11 +401,9 @@ namespace ucMonitor
                     Id = (int)GUID_Item_Def.PICTURE_MODE_LIST,
                     Combo1Select = apLinkNotify.PictureModeID
                 };
-                string ss = JsonFunc.Serialize(hotKey);
-
                 IUC_COMM iuc = (IUC_COMM)this.MyContant.Child;
 
-                iuc.UpdateUIAfterHotkeyPassed(ss);
+                iuc.UpdateUIAfterHotkeyPassed(JsonFunc.Serialize(hotKey));
                 if (hotKey != null)
                 {
                     mc.ItemValue = 1;
