@@ -1499,33 +1499,33 @@ namespace ucMonitor.UserControls
                 var selectHotkeyName = MyItems.FirstOrDefault(obj => obj.ReadID == upperNameItem.Id);
                 if (selectHotkeyName == null)
                 {
-                    int findguid1 = 0;
-                    int findguid2 = 0;
+                    int key1 = 0;
+                    int key2 = 0;
                     bool foundMissNum = false;
-                    findguid1 = 0;
+                    key1 = 0;
                     // Finds the first Ctrl/Func index pair (Ctrl outer, Func inner) not used by
                     // any row, so a new hotkey starts with a free combination. It compares against
                     // com1ID/com2ID, so this relies on key Ids equalling their list positions.
-                    while (findguid1 < _CtrlKeyList.Count)
+                    while (key1 < _CtrlKeyList.Count)
                     {
-                        findguid2 = 0;
-                        while (findguid2 < _FuncKeyList.Count)
+                        key2 = 0;
+                        while (key2 < _FuncKeyList.Count)
                         {
-                            var selectedItem = MyItems.FirstOrDefault(x => x.com1ID == findguid1 && x.com2ID == findguid2);
+                            var selectedItem = MyItems.FirstOrDefault(x => x.com1ID == key1 && x.com2ID == key2);
                             if (selectedItem == null)
                             {
                                 foundMissNum = true;
                                 break;
                             }
-                            findguid2++;
+                            key2++;
                         }
                         if (foundMissNum)
                             break;
-                        findguid1++;
+                        key1++;
                     }
                     if (MyItems.Count == 0)
                         ListTemp.Visibility = Visibility.Visible;
-                    LIST_ITEMS Item = new LIST_ITEMS(upperNameItem.Id, findguid1, findguid2, upperNameItem.Name);
+                    LIST_ITEMS Item = new LIST_ITEMS(upperNameItem.Id, key1, key2, upperNameItem.Name);
                     // New rows go to the top. The Add command is sent after the row is inserted.
                     MyItems.Insert(0, Item);
                     osd.Get_SetCapability_wpf(SubFunc.GetHotKeyCmdString((int)GUID_Item_Def.LOCAL_SHORTKEY_1, Item, CMD_Order.Set, CMD_Action.Add), out string ret);
