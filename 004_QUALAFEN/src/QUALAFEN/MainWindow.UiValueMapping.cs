@@ -18,12 +18,12 @@ namespace QUALAFEN
 		/// Each feature below is a pair: GetCurrentX sends a read command through GetOSD and
 		/// returns the raw value, and GetCurrentX_show maps that value onto the window's controls.
 		/// </summary>
-		public void GetCurrentOverDriver_show(UInt16 wd9a)
+		public void GetCurrentOverDriver_show(UInt16 value)
 		{
 			// The raw value is used as the combo index, so the item order in Overdriver must match
 			// the monitor's value order. A value past the last item is rejected by the ComboBox
 			// and leaves no selection.
-			Overdriver.SelectedIndex = wd9a;
+			Overdriver.SelectedIndex = value;
 		}
 
 		public UInt16 GetCurrentOverDriver()
@@ -36,9 +36,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentCrosshair_show(UInt16 wd9a)
+		public void GetCurrentCrosshair_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				Crosshair_off.Background = Col_Sel.Foreground;
 				Crosshair_on.Background = Col_Sel.Background;
@@ -62,9 +62,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentFreeSync_show(UInt16 wd9a)
+		public void GetCurrentFreeSync_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				FreeSync_off.Background = Col_Sel.Foreground;
 				FreeSync_on.Background = Col_Sel.Background;
@@ -88,9 +88,9 @@ namespace QUALAFEN
 
 
 
-		public void GetCurrentPIP_PBP_ON_OFF_show(UInt16 wd9a)
+		public void GetCurrentPIP_PBP_ON_OFF_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				PIP_PBP_ON_off.Background = Col_Sel.Foreground;
 				PIP_PBP_ON_on.Background = Col_Sel.Background;
@@ -131,13 +131,13 @@ namespace QUALAFEN
 				
 				// 1 means PIP and 2 means PBP. Any other non-zero value enables the controls but
 				// highlights neither mode button.
-				if (wd9a == 1)
+				if (value == 1)
 				{
 					PBP_OnOff.Background = Col_Sel.Background;
 					PIP_OnOff.Background = Col_Sel.Foreground;
 					PIP_OnOff.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
 				}
-				else if (wd9a == 2)
+				else if (value == 2)
 				{
 					PIP_OnOff.Background = Col_Sel.Background;
 					PBP_OnOff.Background = Col_Sel.Foreground;
@@ -204,12 +204,12 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentPBPSouce_show(UInt16 wd9a)
+		public void GetCurrentPBPSouce_show(UInt16 value)
 		{
 		                       
 			if(Soc_Model[0] =='M')
 			{
-				switch (wd9a)
+				switch (value)
 				{
 					case 00:
 						PBPSource.SelectedIndex = 0;
@@ -227,7 +227,7 @@ namespace QUALAFEN
 			}
 			else
 			{
-				switch (wd9a)
+				switch (value)
 				{
 					case 00:
 						PBPSource.SelectedIndex = 0;
@@ -250,14 +250,14 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentPBPDisplaySW_show(UInt16 wd9a)
+		public void GetCurrentPBPDisplaySW_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				DisplaySW.Background = Col_Sel.Background;
 				DisplaySW.Foreground = new SolidColorBrush(Color.FromArgb((byte)255, (byte)(125), (byte)125, (byte)125));
 			}
-			else if (wd9a == 1)
+			else if (value == 1)
 			{
 				DisplaySW.Background = Col_Sel.Foreground;
 				DisplaySW.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -272,13 +272,13 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentPBPAudioSW_show(UInt16 wd9a)
+		public void GetCurrentPBPAudioSW_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				AudioSW.Background = Col_Sel.Background;
 			}
-			else if (wd9a == 1)
+			else if (value == 1)
 			{
 				AudioSW.Background = Col_Sel.Foreground;
 			}
@@ -292,11 +292,11 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentPIPSize_show(UInt16 wd9a)
+		public void GetCurrentPIPSize_show(UInt16 value)
 		{
 			// The device order is the reverse of the combo order. For example, device 0 selects
 			// index 2 and device 2 selects index 0. Values above 2 change nothing.
-			switch (wd9a)
+			switch (value)
 			{
 				case 0:
 					PIP_Size.SelectedIndex = 2;
@@ -318,9 +318,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentPIPLocation_show(UInt16 wd9a)
+		public void GetCurrentPIPLocation_show(UInt16 value)
 		{
-			PIP_Location.SelectedIndex = wd9a;
+			PIP_Location.SelectedIndex = value;
 		}
 
 		public UInt16 GetCurrentPIPLocation()
@@ -331,9 +331,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 		
-		public void GetCurrentDASHOn_show(UInt16 wd9a)
+		public void GetCurrentDASHOn_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				DASH_On_off.Background = Col_Sel.Foreground;
 				DASH_On_on.Background = Col_Sel.Background;
@@ -394,9 +394,9 @@ namespace QUALAFEN
 
 		
 		
-		public void GetCurrentDASHLocation_show(UInt16 wd9a)
+		public void GetCurrentDASHLocation_show(UInt16 value)
 		{
-			DASH_Location.SelectedIndex=wd9a;
+			DASH_Location.SelectedIndex=value;
 		}
 
 		public UInt16 GetCurrentDASHLocation()
@@ -407,9 +407,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentRefreshOn_show(UInt16 wd9a)
+		public void GetCurrentRefreshOn_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				Refresh_On_off.Background = Col_Sel.Foreground;
 				Refresh_On_on.Background = Col_Sel.Background;
@@ -438,9 +438,9 @@ namespace QUALAFEN
 			return value;
 		}
 
-		public void GetCurrentCounter_UP_Dwon_show(UInt16 wd9a)
+		public void GetCurrentCounter_UP_Dwon_show(UInt16 value)
 		{
-			if (wd9a == 1)
+			if (value == 1)
 			{
 				CountUp.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
 				CountUp.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -449,7 +449,7 @@ namespace QUALAFEN
 				up_label.Foreground = Col_Sel.Foreground;
 				down_label.Foreground = new SolidColorBrush(Color.FromArgb((byte)255, (byte)(125), (byte)125, (byte)125));
 			}
-			else if (wd9a == 2)
+			else if (value == 2)
 			{
 				CountDown.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
 				CountDown.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -475,9 +475,9 @@ namespace QUALAFEN
 			return value;
 		}
 
-		public void GetCurrentGameTimer_On_show(UInt16 wd9a)
+		public void GetCurrentGameTimer_On_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				GameTimer_On_off.Background = Col_Sel.Foreground;
 				GameTimer_On_on.Background = Col_Sel.Background;
@@ -501,7 +501,7 @@ namespace QUALAFEN
 				GameTimer_On_on.Background = Col_Sel.Foreground;
 				GameTimer_On_off.Background = Col_Sel.Background;
 				timer_label.Foreground = Col_Sel.Foreground;
-				if (wd9a == 1)
+				if (value == 1)
 				{
 					CountUp.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
 					CountUp.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -510,7 +510,7 @@ namespace QUALAFEN
 					up_label.Foreground = Col_Sel.Foreground;
 					down_label.Foreground = new SolidColorBrush(Color.FromArgb((byte)255, (byte)(125), (byte)125, (byte)125));
 				}
-				else if (wd9a == 2)
+				else if (value == 2)
 				{
 					CountDown.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
 					CountDown.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -539,9 +539,9 @@ namespace QUALAFEN
 			return value;
 		}
 
-		public void GetCurrentCounter_OnOff_show(UInt16 wd9a)
+		public void GetCurrentCounter_OnOff_show(UInt16 value)
 		{
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				Counter_OnOff_off.Background = Col_Sel.Foreground;
 				Counter_OnOff_on.Background = Col_Sel.Background;
@@ -576,28 +576,28 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentSelteviaLocation_show(UInt16 wd9a)
+		public void GetCurrentSelteviaLocation_show(UInt16 value)
 		{
 			UInt16 Index = 0;
 			// The low byte holds the index within a category and the high byte holds the category.
 			// For example, 0x0102 is category 1, index 2, which gives combo index 5.
-			Index = (UInt16)(wd9a & 0xFF);
+			Index = (UInt16)(value & 0xFF);
 
 			UInt16 Category = 0;
-			Category = (UInt16)((wd9a & 0xFF00) >> 8);
+			Category = (UInt16)((value & 0xFF00) >> 8);
 
 			if (Category == 0)
 			{
 				// For category 0 the high byte is zero, so the whole value equals the low byte.
-				SelteviaLocation.SelectedIndex = (wd9a);
+				SelteviaLocation.SelectedIndex = (value);
 			}
 			else if (Category == 1)
 			{
-				wd9a = Index;
+				value = Index;
 				// Category-1 entries follow the three category-0 entries in the combo list, so
 				// they are offset by 3. Other categories leave the selection unchanged.
-				wd9a = (UInt16)(wd9a + 3);
-				SelteviaLocation.SelectedIndex = (wd9a);
+				value = (UInt16)(value + 3);
+				SelteviaLocation.SelectedIndex = (value);
 			}
 
 
@@ -611,9 +611,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentBrightnessInput_show(UInt16 wd9a)
+		public void GetCurrentBrightnessInput_show(UInt16 value)
 		{
-			switch (wd9a)
+			switch (value)
 			{
 				case 0:
 					DP.Background = Col_Sel.Foreground;
@@ -642,21 +642,21 @@ namespace QUALAFEN
 			}
 		}
 
-		public void GetCurrentAudioInput_show(UInt16 wd9a)
+		public void GetCurrentAudioInput_show(UInt16 value)
 		{
 			// Only the matching button is highlighted. The other audio input buttons are not
 			// reset, so an earlier highlight stays unless something else clears it.
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				hdmi_DP.Background = Col_Sel.Foreground;
 				hdmi_DP.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
 			}
-			else if (wd9a == 1)
+			else if (value == 1)
 			{
 				usb.Background = Col_Sel.Foreground;
 				usb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
 			}
-			else if (wd9a == 2)
+			else if (value == 2)
 			{
 				auto_dt.Background = Col_Sel.Foreground;
 				auto_dt.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -671,27 +671,27 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 	   
-		public void GetCurrentTrans_show(UInt16 wd9a)
+		public void GetCurrentTrans_show(UInt16 value)
 		{
-			if (wd9a == 1)
+			if (value == 1)
 			{
 				// Only 1 to 5 are passed through. Trans has cases only up to 4, so a value of 5
 				// clears every selection and highlights nothing, and a value of 0 is never shown.
 				Trans(1);
 			}
-			else if (wd9a == 2)
+			else if (value == 2)
 			{
 				Trans(2);
 			}
-			else if (wd9a == 3)
+			else if (value == 3)
 			{
 				Trans(3);
 			}
-			else if (wd9a == 4)
+			else if (value == 4)
 			{
 				Trans(4);
 			}
-			else if (wd9a == 5)
+			else if (value == 5)
 			{
 				Trans(5);
 			}
@@ -705,11 +705,11 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 		
-		public void GetCurrentLEDIndicator_show(UInt16 wd9a)
+		public void GetCurrentLEDIndicator_show(UInt16 value)
 		{
 			// Device 0 maps to medium and 1 maps to off. Any value other than 0 or 1 is treated as
 			// high.
-			if (wd9a == 0)
+			if (value == 0)
 			{
 				led_medium.Background = Col_Sel.Foreground;
 				led_medium.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -718,7 +718,7 @@ namespace QUALAFEN
 				led_high.Background = Col_Sel.Background;
 				led_high.Foreground = new SolidColorBrush(Color.FromArgb((byte)255, (byte)(125), (byte)125, (byte)125));
 			}
-			else if (wd9a == 1)
+			else if (value == 1)
 			{
 				led_off.Background = Col_Sel.Foreground;
 				led_off.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -746,19 +746,19 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentQuickSWUp_show(UInt16 wd9a)
+		public void GetCurrentQuickSWUp_show(UInt16 value)
 		{
 		    // On these two models the profile list lacks one entry after index 2, so device values
 		    // above 2 shift down by one. For example, device 4 becomes index 3.
 		    if (Monitor_Model == "GBT2800" || Monitor_Model == "GBT3204")
 				{
-					if(wd9a > 2)
+					if(value > 2)
 					{
-						wd9a--;
+						value--;
 					}
 				}
 
-            up_priofile.SelectedIndex=wd9a;
+            up_priofile.SelectedIndex=value;
 		}
 
 		public UInt16 GetCurrentQuickSWUp()
@@ -769,17 +769,17 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentQuickSWDown_show(UInt16 wd9a)
+		public void GetCurrentQuickSWDown_show(UInt16 value)
 		{
 		    if (Monitor_Model == "GBT2800" || Monitor_Model == "GBT3204")
 				{
-					if(wd9a > 2)
+					if(value > 2)
 					{
-						wd9a--;
+						value--;
 					}
 				}
 
-            down_priofile.SelectedIndex=wd9a;
+            down_priofile.SelectedIndex=value;
 		}
 
 		public UInt16 GetCurrentQuickSWDown()
@@ -790,16 +790,16 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentQuickSWRight_show(UInt16 wd9a)
+		public void GetCurrentQuickSWRight_show(UInt16 value)
 		{
 		   if (Monitor_Model == "GBT2800" || Monitor_Model == "GBT3204")
 				{
-					if(wd9a > 2)
+					if(value > 2)
 					{
-						wd9a--;
+						value--;
 					}
 				}
-            right_priofile.SelectedIndex=wd9a;
+            right_priofile.SelectedIndex=value;
 		}
 
 		public UInt16 GetCurrentQuickSWRight()
@@ -810,16 +810,16 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentQuickSWLeft_show(UInt16 wd9a)
+		public void GetCurrentQuickSWLeft_show(UInt16 value)
 		{
 		   if (Monitor_Model == "GBT2800" || Monitor_Model == "GBT3204")
 				{
-					if(wd9a > 2)
+					if(value > 2)
 					{
-						wd9a--;
+						value--;
 					}
 				}
-            left_priofile.SelectedIndex=wd9a;
+            left_priofile.SelectedIndex=value;
 		}
 
 		public UInt16 GetCurrentQuickSWLeft()
@@ -830,9 +830,9 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 
-		public void GetCurrentOSDDisplayTime_show(UInt16 wd9a)
+		public void GetCurrentOSDDisplayTime_show(UInt16 value)
 		{
-			switch (wd9a)
+			switch (value)
 			{
 				case 0:
 					// Each step is 5 seconds: value n shows (n+1)*5, so 0 shows 5 and 5 shows 30.
@@ -883,11 +883,11 @@ namespace QUALAFEN
 			return GetOSD(1, cmd);
 		}
 		
-		public void GetCurrentFirmwareVer_show(UInt16 wd9a)
+		public void GetCurrentFirmwareVer_show(UInt16 value)
 		{
 			// The version is zero-padded to at least two digits. For example, 7 shows as "F07" and
 			// 123 shows as "F123".
-			string STR = string.Format("{0:00}", wd9a);
+			string STR = string.Format("{0:00}", value);
 			FirmwareVer.Content = "F" + STR;
 		}
 
@@ -915,14 +915,14 @@ namespace QUALAFEN
 			return GetOSD(2, cmd);
 		}
 		
-		public void GetCurrentGameTimer_show(UInt16 wd9a)
+		public void GetCurrentGameTimer_show(UInt16 value)
 		{
 			byte TEMP_Min;
 			byte TEMP_Sec;
 			// The high byte is minutes and the low byte is seconds. For example, 0x051E gives 5
 			// minutes and 30 seconds.
-			TEMP_Sec = (byte)(wd9a & 0xFF);
-			TEMP_Min = (byte)((wd9a & 0xFF00)>>8);
+			TEMP_Sec = (byte)(value & 0xFF);
+			TEMP_Min = (byte)((value & 0xFF00)>>8);
 			Minute.SelectedIndex = TEMP_Min;
 			// minrtn takes the high byte (the minutes).
 			minrtn = TEMP_Min;

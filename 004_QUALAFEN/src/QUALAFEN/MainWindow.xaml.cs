@@ -699,13 +699,13 @@ namespace QUALAFEN {
 
         //##############################################################################
         public string ENCKey() {
-            string x1 = "";
+            string value = "";
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine;
             string subkey = @"Software\Norrano\AppCenter\Apinfo\OSDSidekick";
             try {
                 rk = rk.OpenSubKey(subkey);
                 if (rk != null) {
-                    x1 = (string)rk.GetValue("ENC", "");
+                    value = (string)rk.GetValue("ENC", "");
                 }
             } catch (Exception v) {
 
@@ -714,19 +714,19 @@ namespace QUALAFEN {
                     rk.Close();
             }
 
-            return x1;
+            return value;
         }
 
 
         //##############################################################################
         public string NCLevelKey() {
-            string x1 = "";
+            string value = "";
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine;
             string subkey = @"Software\Norrano\AppCenter\Apinfo\OSDSidekick";
             try {
                 rk = rk.OpenSubKey(subkey);
                 if (rk != null) {
-                    x1 = (string)rk.GetValue("NC", "");
+                    value = (string)rk.GetValue("NC", "");
                 }
             } catch (Exception v) {
 
@@ -735,17 +735,17 @@ namespace QUALAFEN {
                     rk.Close();
             }
 
-            return x1;
+            return value;
         }
         //##############################################################################
         public string DSPKey() {
-            string x1 = "";
+            string value = "";
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine;
             string subkey = @"Software\Norrano\AppCenter\Apinfo\OSDSidekick";
             try {
                 rk = rk.OpenSubKey(subkey);
                 if (rk != null) {
-                    x1 = (string)rk.GetValue("DSP", "");
+                    value = (string)rk.GetValue("DSP", "");
                 }
             } catch (Exception v) {
 
@@ -754,7 +754,7 @@ namespace QUALAFEN {
                     rk.Close();
             }
 
-            return x1;
+            return value;
         }
 
 
@@ -1045,8 +1045,8 @@ namespace QUALAFEN {
         //**********************************************
 
         //Show Current Brightness
-        public void GetCurrentBrightness_show(ushort wd9a) {
-            Brightness_Slider.Value = wd9a;
+        public void GetCurrentBrightness_show(ushort value) {
+            Brightness_Slider.Value = value;
         }
 
         //Get Current Brightness
@@ -1060,8 +1060,8 @@ namespace QUALAFEN {
 
         //**********************************************
         //Show Current contrast
-        public void GetCurrentContrast_show(ushort wd9a) {
-            Contrast_Slider.Value = wd9a;
+        public void GetCurrentContrast_show(ushort value) {
+            Contrast_Slider.Value = value;
         }
 
         //Get Current contrast
@@ -1075,8 +1075,8 @@ namespace QUALAFEN {
         }
         //**********************************************
         //Show Current Sharpness
-        public void GetCurrentSharpness_show(ushort wd9a) {
-            Sharpness_Slider.Value = wd9a;
+        public void GetCurrentSharpness_show(ushort value) {
+            Sharpness_Slider.Value = value;
         }
 
         //Get Current Sharpness
@@ -1091,8 +1091,8 @@ namespace QUALAFEN {
 
         //**********************************************
         //Show Current SuperResolution
-        public void GetCurrentSuperResolution_show(ushort wd9a) {
-            SuperResolution_Slider.Value = wd9a;
+        public void GetCurrentSuperResolution_show(ushort value) {
+            SuperResolution_Slider.Value = value;
         }
 
         //Get Current SuperResolution
@@ -1109,8 +1109,8 @@ namespace QUALAFEN {
         }
         //**********************************************
         //Show Current LowBlueLight
-        public void GetCurrentLowBlueLight_show(ushort wd9a) {
-            LowBlueLight_Slider.Value = wd9a;
+        public void GetCurrentLowBlueLight_show(ushort value) {
+            LowBlueLight_Slider.Value = value;
         }
 
         //Get Current LowBlueLight
@@ -1125,9 +1125,9 @@ namespace QUALAFEN {
         }
         //**********************************************
         //Show Current BlackEQ
-        public void GetCurrentBlackEQ_show(ushort wd9a) {
+        public void GetCurrentBlackEQ_show(ushort value) {
 
-            BlackeQ_Slider.Value = wd9a;
+            BlackeQ_Slider.Value = value;
         }
 
         //Get Current BlackEQ
@@ -1143,10 +1143,10 @@ namespace QUALAFEN {
 
         //**********************************************
         //Show Current Color Temperature
-        public void GetCurrentColorTemperature_show(ushort wd9a) {
+        public void GetCurrentColorTemperature_show(ushort value) {
             // The raw reply is used directly as a list index, so the device value must match the
             // order of the items in the list.
-            Color_temp.SelectedIndex = wd9a;
+            Color_temp.SelectedIndex = value;
         }
         //Get Current ColorTemperature
         public ushort GetCurrentColorTemperature() {
@@ -1160,8 +1160,8 @@ namespace QUALAFEN {
         }
         //**********************************************
         //Show Current Gamma
-        public void GetCurrentGamma_show(byte wd9a) {
-            Gamma.SelectedIndex = wd9a;
+        public void GetCurrentGamma_show(byte value) {
+            Gamma.SelectedIndex = value;
         }
 
         //Get Current Gamma
@@ -1180,9 +1180,9 @@ namespace QUALAFEN {
         }
         //**********************************************
         //Show Current ColorVibrance
-        public void GetCurrentColorVibrance_show(ushort wd9a) {
+        public void GetCurrentColorVibrance_show(ushort value) {
 
-            Color_Slider.Value = wd9a;
+            Color_Slider.Value = value;
         }
 
         //Get Current ColorVibrance
@@ -1197,10 +1197,10 @@ namespace QUALAFEN {
 
         //**********************************************
         //Show Current DyacOn
-        public void GetCurrentDyacOn_show(ushort wd9a) {
+        public void GetCurrentDyacOn_show(ushort value) {
             // While the setting is non-zero, the brightness slider is disabled and a cover is
             // shown over it. The value 0 restores both.
-            if (wd9a == 0) {
+            if (value == 0) {
                 DyAC_OnOff_off.Background = Col_Sel.Foreground;
                 DyAC_OnOff_off.Opacity = 1;
 
