@@ -334,9 +334,7 @@ namespace QUALAFEN {
                     SetOSD(3, ary);
 
 
-                    ushort k1 = GetOSD(2, ary);
-
-                    A_MonitorDev.Soc_num = k1;
+                    A_MonitorDev.Soc_num = GetOSD(2, ary);
 
                     string szOut = A_MonitorDev.Soc_model.ToString();
                     // Only the part before the first underscore is shown as the model name. A
@@ -365,9 +363,7 @@ namespace QUALAFEN {
                     ary[2] = value;
                     SetOSD(3, ary);
 
-                    ushort k1 = GetOSD(2, ary);
-
-                    A_MonitorDev.Soc_num = k1;
+                    A_MonitorDev.Soc_num = GetOSD(2, ary);
 
                     string szOut = A_MonitorDev.Soc_model.ToString();
                     int iRemoved = szOut.IndexOf("_");
@@ -394,9 +390,7 @@ namespace QUALAFEN {
                     // byte, which GetOSD ignores because count is 2, so value is not used here.
                     ary[2] = 5;
 
-                    ushort k1 = GetOSD(2, ary);
-
-                    A_MonitorDev.Soc_num = k1;
+                    A_MonitorDev.Soc_num = GetOSD(2, ary);
                     string szOut = A_MonitorDev.Soc_model.ToString();
                     int iRemoved = szOut.IndexOf("_");
 
@@ -1054,8 +1048,7 @@ namespace QUALAFEN {
             byte[] ary = new byte[3];
             ary[0] = (byte)0x10;
 
-            ushort cMD_ID = GetOSD(1, ary);
-            return (ushort)cMD_ID;
+            return GetOSD(1, ary);
         }
 
         //**********************************************
@@ -1069,9 +1062,7 @@ namespace QUALAFEN {
             byte[] ary = new byte[3];
             ary[0] = (byte)0x12;
 
-            ushort cMD_ID = GetOSD(1, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(1, ary);
         }
         //**********************************************
         //Show Current Sharpness
@@ -1084,9 +1075,7 @@ namespace QUALAFEN {
             byte[] ary = new byte[3];
             ary[0] = (byte)0x87;
 
-            ushort cMD_ID = GetOSD(1, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(1, ary);
         }
 
         //**********************************************
@@ -1103,9 +1092,7 @@ namespace QUALAFEN {
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x0d;
 
-            ushort cMD_ID = GetOSD(2, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
         //**********************************************
         //Show Current LowBlueLight
@@ -1119,9 +1106,7 @@ namespace QUALAFEN {
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x0b;
 
-            ushort cMD_ID = GetOSD(2, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
         //**********************************************
         //Show Current BlackEQ
@@ -1136,9 +1121,7 @@ namespace QUALAFEN {
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x02;
 
-            ushort cMD_ID = GetOSD(2, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
 
         //**********************************************
@@ -1154,9 +1137,7 @@ namespace QUALAFEN {
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x03;
 
-            ushort cMD_ID = GetOSD(2, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
         //**********************************************
         //Show Current Gamma
@@ -1190,9 +1171,7 @@ namespace QUALAFEN {
             byte[] ary = new byte[3];
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x08;
-            ushort cMD_ID = GetOSD(2, ary);
-
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
 
         //**********************************************
@@ -1226,8 +1205,7 @@ namespace QUALAFEN {
             ary[0] = (byte)0xe0;
             ary[1] = (byte)0x0a;
 
-            ushort cMD_ID = GetOSD(2, ary);
-            return (ushort)cMD_ID;
+            return GetOSD(2, ary);
         }
 
         //**********************************************
