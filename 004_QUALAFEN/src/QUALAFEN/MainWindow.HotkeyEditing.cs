@@ -16,10 +16,10 @@ namespace QUALAFEN
 			bool flag = this.Current_Press > 6;
 			if (flag)
 			{
-				string text = this.Lang_Obj.Get_Lang_Resource("Cant_reset");
-				string text2 = this.Lang_Obj.Get_Lang_Resource("OK");
-				string text3 = this.Lang_Obj.Get_Lang_Resource("Cancel");
-				bool flag2 = this.CusMsgBox(text, IconType.WARNING, BtnType.BTN_OK, text2, text3, "-1");
+				string msg = this.Lang_Obj.Get_Lang_Resource("Cant_reset");
+				string ok = this.Lang_Obj.Get_Lang_Resource("OK");
+				string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
+				bool flag2 = this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
 				if (flag2)
 				{
 					return;
@@ -27,7 +27,7 @@ namespace QUALAFEN
 			}
 			// The first byte stays fixed. Each branch sets the second byte to 44 and the third
 			// byte to the mode value before the array is sent.
-			byte[] array = new byte[]
+			byte[] cmd = new byte[]
 			{
 				224,
 				0,
@@ -44,11 +44,11 @@ namespace QUALAFEN
 				// The 300 ms pauses space the reset, the SetOSD write and the read-back apart, so
 				// each step reaches the monitor before the next one starts.
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
+				cmd[1] = 44;
 				// The mode value sent is not the press index: presses 0 to 3 send 1 to 4, press 4
 				// (Standard) sends 0, press 5 (sRGB) sends 5 and press 6 sends 6, as in PictureIndex.
-				array[2] = 1;
-				this.SetOSD(3, array);
+				cmd[2] = 1;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				return;
@@ -58,9 +58,9 @@ namespace QUALAFEN
 			{
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
-				array[2] = 2;
-				this.SetOSD(3, array);
+				cmd[1] = 44;
+				cmd[2] = 2;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				return;
@@ -70,9 +70,9 @@ namespace QUALAFEN
 			{
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
-				array[2] = 3;
-				this.SetOSD(3, array);
+				cmd[1] = 44;
+				cmd[2] = 3;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				return;
@@ -82,9 +82,9 @@ namespace QUALAFEN
 			{
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
-				array[2] = 4;
-				this.SetOSD(3, array);
+				cmd[1] = 44;
+				cmd[2] = 4;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				return;
@@ -94,9 +94,9 @@ namespace QUALAFEN
 			{
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
-				array[2] = 0;
-				this.SetOSD(3, array);
+				cmd[1] = 44;
+				cmd[2] = 0;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				return;
@@ -106,9 +106,9 @@ namespace QUALAFEN
 			{
 				this.PictureReset();
 				global::System.Threading.Thread.Sleep(300);
-				array[1] = 44;
-				array[2] = 5;
-				this.SetOSD(3, array);
+				cmd[1] = 44;
+				cmd[2] = 5;
+				this.SetOSD(3, cmd);
 				global::System.Threading.Thread.Sleep(300);
 				this.GetResetPictureMode();
 				this.sRGB_select = 1;
@@ -121,9 +121,9 @@ namespace QUALAFEN
 			}
 			this.PictureReset();
 			global::System.Threading.Thread.Sleep(300);
-			array[1] = 44;
-			array[2] = 6;
-			this.SetOSD(3, array);
+			cmd[1] = 44;
+			cmd[2] = 6;
+			this.SetOSD(3, cmd);
 			global::System.Threading.Thread.Sleep(300);
 			this.GetResetPictureMode();
 		}
@@ -152,11 +152,11 @@ namespace QUALAFEN
 			bool flag = this.HotKeyList.Items.Count <= 0;
 			if (!flag)
 			{
-				int num = this.HotKeyList.Items.Count - 1;
+				int last_index = this.HotKeyList.Items.Count - 1;
 				global::System.Xml.XmlDataDocument xmlDataDocument = new global::System.Xml.XmlDataDocument();
 				xmlDataDocument.Load(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "hotkey.xml"));
 				global::System.Xml.XmlNode documentElement = xmlDataDocument.DocumentElement;
-				global::System.Xml.XmlElement xmlElement = xmlDataDocument.CreateElement(string.Empty, "h" + num.ToString(), string.Empty);
+				global::System.Xml.XmlElement xmlElement = xmlDataDocument.CreateElement(string.Empty, "h" + last_index.ToString(), string.Empty);
 				// The child order title, title2, left_tag, alt, shift, ctrl, key, vk_key is the
 				// same one hot_key_del_from_xml writes. DisplayHotKeyNodes_Sub_current reads the
 				// children by name, so it does not depend on this order.
@@ -334,9 +334,9 @@ namespace QUALAFEN
 		private void hot_key_add(object sender, global::System.Windows.Input.MouseButtonEventArgs e)
 		{
 			this.left_hotk_add_down = 1;
-			int num = 0;
-			int num2 = 0;
-			uint num3 = 0U;
+			int row = 0;
+			int note_index = 0;
+			uint modifiers = 0U;
 			uint vk_key = 0U;
 			string have_alt = "0";
 			string have_ctrl = "0";
@@ -355,43 +355,43 @@ namespace QUALAFEN
 				bool flag2 = hotKey_item.Hot_key == "";
 				if (flag2)
 				{
-					string text = this.Lang_Obj.Get_Lang_Resource("Data_Error");
-					string text2 = this.Lang_Obj.Get_Lang_Resource("OK");
-					string text3 = this.Lang_Obj.Get_Lang_Resource("Cancel");
-					this.CusMsgBox(text, IconType.WARNING, BtnType.BTN_OK, text2, text3, "-1");
+					string msg = this.Lang_Obj.Get_Lang_Resource("Data_Error");
+					string ok = this.Lang_Obj.Get_Lang_Resource("OK");
+					string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
+					this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
 				}
 				else
 				{
 					// Checks for a conflict: another row with the same key and the same three
 					// modifier brushes. Brushes are compared by reference, so the toggle handlers
 					// must assign exactly Col_Sel.Foreground or Col_Sel.Background.
-					num = 0;
-					while (num < this.HotKeyList.Items.Count)
+					row = 0;
+					while (row < this.HotKeyList.Items.Count)
 					{
 						MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
-						hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
-						bool flag3 = hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && num != this.HotKeyList_Select;
+						hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
+						bool flag3 = hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && row != this.HotKeyList_Select;
 						if (flag3)
 						{
-							string text4 = this.Lang_Obj.Get_Lang_Resource("Hotkey_conflict");
-							string text5 = this.Lang_Obj.Get_Lang_Resource("OK");
-							string text6 = this.Lang_Obj.Get_Lang_Resource("Cancel");
-							this.CusMsgBox(text4, IconType.WARNING, BtnType.BTN_OK, text5, text6, "-1");
+							string msg = this.Lang_Obj.Get_Lang_Resource("Hotkey_conflict");
+							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
+							string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
 							return;
 						}
-						num++;
+						row++;
 					}
-					num = 0;
+					row = 0;
 					// Finds the first row whose two titles match the selected row. That row is the
 					// one saved, which need not be the selected row itself.
-					while (num < this.HotKeyList.Items.Count)
+					while (row < this.HotKeyList.Items.Count)
 					{
 						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
-						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
+						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
 						bool flag5 = !(hotKey_item3.function_Title == function_Title) || !(hotKey_item3.function_Title2 == function_Title2);
 						if (flag5)
 						{
-							num++;
+							row++;
 							continue;
 						}
 						// A row with no modifier flag set, or with an empty key, ends the loop and
@@ -407,34 +407,34 @@ namespace QUALAFEN
 							break;
 						}
 						vk_key = hotKey_item3.vk_key;
-						num3 = 0U;
+						modifiers = 0U;
 						// The modifier mask uses alt = 1, ctrl = 2 and shift = 4, the values
 						// RegisterHotKey uses. For example, alt plus shift gives 5.
 						bool flag8 = hotKey_item3.alt_color == this.Col_Sel.Foreground;
 						if (flag8)
 						{
-							num3 = 1U;
+							modifiers = 1U;
 							have_alt = "1";
 						}
 						bool flag9 = hotKey_item3.shift_color == this.Col_Sel.Foreground;
 						if (flag9)
 						{
-							num3 |= 4U;
+							modifiers |= 4U;
 							have_shift = "1";
 						}
 						bool flag10 = hotKey_item3.control_color == this.Col_Sel.Foreground;
 						if (flag10)
 						{
-							num3 |= 2U;
+							modifiers |= 2U;
 							have_ctrl = "1";
 						}
 						bool flag11 = have_alt == "0" && have_shift == "0" && have_ctrl == "0";
 						if (flag11)
 						{
-							string text7 = this.Lang_Obj.Get_Lang_Resource("Data_Error");
-							string text8 = this.Lang_Obj.Get_Lang_Resource("OK");
-							string text9 = this.Lang_Obj.Get_Lang_Resource("Cancel");
-							bool flag12 = this.CusMsgBox(text7, IconType.WARNING, BtnType.BTN_OK, text8, text9, "-1");
+							string msg = this.Lang_Obj.Get_Lang_Resource("Data_Error");
+							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
+							string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							bool flag12 = this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
 							if (flag12)
 							{
 								base.Close();
@@ -449,21 +449,21 @@ namespace QUALAFEN
 							// with the same titles is updated field by field; otherwise a new
 							// record is appended.
 							this.LoadHotKeyXML_current();
-							int num4 = 0;
-							num2 = 0;
-							while (num2 < this.HotKeyProfile_current.Count)
+							int found = 0;
+							note_index = 0;
+							while (note_index < this.HotKeyProfile_current.Count)
 							{
 								MainWindow.HotKeyNote hotKeyNote = default(MainWindow.HotKeyNote);
-								hotKeyNote = this.HotKeyProfile_current[num2];
+								hotKeyNote = this.HotKeyProfile_current[note_index];
 								bool flag13 = hotKeyNote.title == hotKey_item3.function_Title && hotKeyNote.title2 == hotKey_item3.function_Title2;
 								if (flag13)
 								{
-									num4 = 1;
+									found = 1;
 									break;
 								}
-								num2++;
+								note_index++;
 							}
-							bool flag14 = num4 == 1;
+							bool flag14 = found == 1;
 							if (flag14)
 							{
 								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "alt", hotKey_item3.alt);
@@ -478,14 +478,14 @@ namespace QUALAFEN
 							}
 							// Registration happens after the file is written, so the saved record
 							// is already there when the key goes live.
-							this.Register_HotKey_add(hotKey_item3.left_Hot_key_tag, num3, vk_key, 3U);
-							string text10 = this.Lang_Obj.Get_Lang_Resource("Saved");
-							string text11 = this.Lang_Obj.Get_Lang_Resource("OK");
-							string text12 = this.Lang_Obj.Get_Lang_Resource("Cancel");
+							this.Register_HotKey_add(hotKey_item3.left_Hot_key_tag, modifiers, vk_key, 3U);
+							string msg = this.Lang_Obj.Get_Lang_Resource("Saved");
+							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
+							string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
 							// If the "Saved" box returns false, the loop ends without clearing
 							// before_modify_item, the right-side selection or the disabled left
 							// entries.
-							bool flag15 = !this.CusMsgBox(text10, IconType.WARNING, BtnType.BTN_OK, text11, text12, "-1");
+							bool flag15 = !this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
 							if (flag15)
 							{
 								break;
@@ -506,7 +506,7 @@ namespace QUALAFEN
 		/// </summary>
 		public void hot_key_del_from_xml(string remove_tag)
 		{
-			int num = global::System.Convert.ToInt32(remove_tag);
+			int remove_index = global::System.Convert.ToInt32(remove_tag);
 			bool flag = this.HotKeyList.Items.Count <= 0;
 			if (!flag)
 			{
@@ -743,10 +743,10 @@ namespace QUALAFEN
 		{
 			this.right_hotk_del_down = 1;
 			global::System.Windows.Controls.Image image = sender as global::System.Windows.Controls.Image;
-			string text = this.HotKeyList_Select.ToString();
-			int num = global::System.Convert.ToInt32(text);
-			int num2 = 0;
-			bool flag = text == image.Tag.ToString();
+			string select_index = this.HotKeyList_Select.ToString();
+			int deleted_row = global::System.Convert.ToInt32(select_index);
+			int org_index = 0;
+			bool flag = select_index == image.Tag.ToString();
 			if (flag)
 			{
 				this.Enable_Left_ListView();
@@ -754,11 +754,11 @@ namespace QUALAFEN
 				MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 				int tag = global::System.Convert.ToInt32(image.Tag);
 				hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[tag];
-				num2 = 0;
-				while (num2 < this.Left_HotKey_item_org.Count)
+				org_index = 0;
+				while (org_index < this.Left_HotKey_item_org.Count)
 				{
 					MainWindow.Left_HotKey_item left_HotKey_item = new MainWindow.Left_HotKey_item();
-					left_HotKey_item = this.Left_HotKey_item_org[num2];
+					left_HotKey_item = this.Left_HotKey_item_org[org_index];
 					bool flag2 = left_HotKey_item.left_function_Title == hotKey_item.function_Title && left_HotKey_item.left_function_Title2 == hotKey_item.function_Title2;
 					if (flag2)
 					{
@@ -767,13 +767,13 @@ namespace QUALAFEN
 						// overwritten with the left list index just below. The order matters:
 						// doing it the other way round would unregister the wrong id.
 						MainWindow.UnregisterHotKey(this._windowHandle, this.tag_map_id(index));
-						hotKey_item.left_Hot_key_tag = num2.ToString();
+						hotKey_item.left_Hot_key_tag = org_index.ToString();
 						left_HotKey_item.left_function_Title_color = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
 						left_HotKey_item.left_border_color = null;
 						left_HotKey_item.left_fun_title_enable = true;
 						this.HotKeyList_Select = -1;
 					}
-					num2++;
+					org_index++;
 				}
 				// The left list is rebuilt from Left_HotKey_item_org, keeping only entries that
 				// are enabled.
@@ -790,7 +790,7 @@ namespace QUALAFEN
 				}
 				this.left_HotKeyListView.Items.Refresh();
 				MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
-				hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[num];
+				hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[deleted_row];
 				uint vk_key = 0U;
 				uint have_cmd = 0U;
 				// Both zero values are passed here together with the final argument 1.
@@ -800,14 +800,14 @@ namespace QUALAFEN
 				// and 4 into slots 2 and 3 with tags 2 and 3.
 				for (int j = 0; j < this.HotKeyList.Items.Count; j++)
 				{
-					bool flag3 = j > num;
+					bool flag3 = j > deleted_row;
 					if (flag3)
 					{
 						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
 						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[j];
-						int num3 = global::System.Convert.ToInt32(hotKey_item3.Hot_key_tag);
-						num3--;
-						hotKey_item3.Hot_key_tag = num3.ToString();
+						int hot_key_tag = global::System.Convert.ToInt32(hotKey_item3.Hot_key_tag);
+						hot_key_tag--;
+						hotKey_item3.Hot_key_tag = hot_key_tag.ToString();
 						this.HotKeyList.Items[j - 1] = hotKey_item3;
 					}
 				}
@@ -815,7 +815,7 @@ namespace QUALAFEN
 				this.HotKeyList.Items.Refresh();
 				// The file is rewritten only after the list has been renumbered, so the record
 				// names match the new row order.
-				this.hot_key_del_from_xml(text);
+				this.hot_key_del_from_xml(select_index);
 				this.ClearRightBoardSelect();
 			}
 		}
@@ -827,8 +827,8 @@ namespace QUALAFEN
 		{
 			this.left_alt_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
-			string strB = this.HotKeyList_Select.ToString();
-			bool flag = strB == label.Tag.ToString();
+			string select_index = this.HotKeyList_Select.ToString();
+			bool flag = select_index == label.Tag.ToString();
 			if (flag)
 			{
 				bool flag2 = label.Background != this.Col_Sel.Foreground;
@@ -900,8 +900,8 @@ namespace QUALAFEN
 		{
 			this.left_shift_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
-			string strB = this.HotKeyList_Select.ToString();
-			bool flag = strB == label.Tag.ToString();
+			string select_index = this.HotKeyList_Select.ToString();
+			bool flag = select_index == label.Tag.ToString();
 			if (flag)
 			{
 				bool flag2 = label.Background != this.Col_Sel.Foreground;
@@ -967,8 +967,8 @@ namespace QUALAFEN
 		{
 			this.left_ctrl_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
-			string strB = this.HotKeyList_Select.ToString();
-			bool flag = strB == label.Tag.ToString();
+			string select_index = this.HotKeyList_Select.ToString();
+			bool flag = select_index == label.Tag.ToString();
 			if (flag)
 			{
 				bool flag2 = label.Background != this.Col_Sel.Foreground;
@@ -1032,8 +1032,8 @@ namespace QUALAFEN
 		private void alt_ctrl_shift_MouseEnter(object sender, global::System.Windows.Input.MouseEventArgs e)
 		{
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
-			string strB = this.HotKeyList_Select.ToString();
-			bool flag = strB == label.Tag.ToString();
+			string select_index = this.HotKeyList_Select.ToString();
+			bool flag = select_index == label.Tag.ToString();
 			if (flag)
 			{
 				this.Cursor = global::System.Windows.Input.Cursors.Hand;
