@@ -13,14 +13,12 @@ namespace QUALAFEN
 		{
 			// For any value above 6 the warning is shown, and the method then ends without a reset
 			// whichever button is pressed, because no branch below matches.
-			bool flag = this.Current_Press > 6;
-			if (flag)
+			if (this.Current_Press > 6)
 			{
 				string msg = this.Lang_Obj.Get_Lang_Resource("Cant_reset");
 				string ok = this.Lang_Obj.Get_Lang_Resource("OK");
 				string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
-				bool flag2 = this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
-				if (flag2)
+				if (this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1"))
 				{
 					return;
 				}
@@ -149,8 +147,7 @@ namespace QUALAFEN
 		/// </summary>
 		public void HotKeyAddItem2XML(string title, string title2, string left_tag, string have_alt, string have_shift, string have_ctrl, string key_val, uint vk_key)
 		{
-			bool flag = this.HotKeyList.Items.Count <= 0;
-			if (!flag)
+			if (this.HotKeyList.Items.Count > 0)
 			{
 				int last_index = this.HotKeyList.Items.Count - 1;
 				global::System.Xml.XmlDataDocument xmlDataDocument = new global::System.Xml.XmlDataDocument();
@@ -267,8 +264,7 @@ namespace QUALAFEN
 		/// </summary>
 		private void DisplayHotKeyNodes_current(global::System.Xml.XmlNode node)
 		{
-			bool flag = node.NodeType == global::System.Xml.XmlNodeType.Text;
-			if (flag)
+			if (node.NodeType == global::System.Xml.XmlNodeType.Text)
 			{
 				global::System.Console.WriteLine("Type = [" + node.NodeType.ToString() + "] Value = " + node.Value);
 			}
@@ -276,8 +272,7 @@ namespace QUALAFEN
 			{
 				global::System.Console.WriteLine("Type = [" + node.NodeType.ToString() + "] Name = " + node.Name);
 			}
-			bool flag2 = node.Attributes != null;
-			if (flag2)
+			if (node.Attributes != null)
 			{
 				global::System.Xml.XmlAttributeCollection attributes = node.Attributes;
 				foreach (global::System.Xml.XmlAttribute xmlAttribute in attributes)
@@ -315,8 +310,7 @@ namespace QUALAFEN
 				// so that HotKeyAddItem2XML can load it. A file that loads but holds an entry that
 				// fails, such as a non-numeric value, is left as it is. HotKeyProfile_current
 				// keeps any notes added before the failure.
-				bool flag = !global::System.IO.File.Exists(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "HotKey.xml")) || thrown is global::System.Xml.XmlException;
-				if (flag)
+				if (!global::System.IO.File.Exists(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "HotKey.xml")) || thrown is global::System.Xml.XmlException)
 				{
 					using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
 					{
@@ -348,12 +342,10 @@ namespace QUALAFEN
 			hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
 			string function_Title = hotKey_item.function_Title;
 			string function_Title2 = hotKey_item.function_Title2;
-			bool flag = select_index == image.Tag.ToString();
-			if (flag)
+			if (select_index == image.Tag.ToString())
 			{
 				// A row with no key is rejected before any conflict check or save.
-				bool flag2 = hotKey_item.Hot_key == "";
-				if (flag2)
+				if (hotKey_item.Hot_key == "")
 				{
 					string msg = this.Lang_Obj.Get_Lang_Resource("Data_Error");
 					string ok = this.Lang_Obj.Get_Lang_Resource("OK");
@@ -370,8 +362,7 @@ namespace QUALAFEN
 					{
 						MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
 						hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
-						bool flag3 = hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && row != this.HotKeyList_Select;
-						if (flag3)
+						if (hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && row != this.HotKeyList_Select)
 						{
 							string msg = this.Lang_Obj.Get_Lang_Resource("Hotkey_conflict");
 							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
@@ -388,21 +379,18 @@ namespace QUALAFEN
 					{
 						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
 						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
-						bool flag5 = !(hotKey_item3.function_Title == function_Title) || !(hotKey_item3.function_Title2 == function_Title2);
-						if (flag5)
+						if (!(hotKey_item3.function_Title == function_Title) || !(hotKey_item3.function_Title2 == function_Title2))
 						{
 							row++;
 							continue;
 						}
 						// A row with no modifier flag set, or with an empty key, ends the loop and
 						// nothing is saved.
-						bool flag6 = hotKey_item3.alt == "0" && hotKey_item3.shift == "0" && hotKey_item3.control == "0";
-						if (flag6)
+						if (hotKey_item3.alt == "0" && hotKey_item3.shift == "0" && hotKey_item3.control == "0")
 						{
 							break;
 						}
-						bool flag7 = hotKey_item3.Hot_key == "";
-						if (flag7)
+						if (hotKey_item3.Hot_key == "")
 						{
 							break;
 						}
@@ -410,32 +398,27 @@ namespace QUALAFEN
 						modifiers = 0U;
 						// The modifier mask uses alt = 1, ctrl = 2 and shift = 4, the values
 						// RegisterHotKey uses. For example, alt plus shift gives 5.
-						bool flag8 = hotKey_item3.alt_color == this.Col_Sel.Foreground;
-						if (flag8)
+						if (hotKey_item3.alt_color == this.Col_Sel.Foreground)
 						{
 							modifiers = 1U;
 							have_alt = "1";
 						}
-						bool flag9 = hotKey_item3.shift_color == this.Col_Sel.Foreground;
-						if (flag9)
+						if (hotKey_item3.shift_color == this.Col_Sel.Foreground)
 						{
 							modifiers |= 4U;
 							have_shift = "1";
 						}
-						bool flag10 = hotKey_item3.control_color == this.Col_Sel.Foreground;
-						if (flag10)
+						if (hotKey_item3.control_color == this.Col_Sel.Foreground)
 						{
 							modifiers |= 2U;
 							have_ctrl = "1";
 						}
-						bool flag11 = have_alt == "0" && have_shift == "0" && have_ctrl == "0";
-						if (flag11)
+						if (have_alt == "0" && have_shift == "0" && have_ctrl == "0")
 						{
 							string msg = this.Lang_Obj.Get_Lang_Resource("Data_Error");
 							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
 							string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
-							bool flag12 = this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
-							if (flag12)
+							if (this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1"))
 							{
 								base.Close();
 								break;
@@ -455,16 +438,14 @@ namespace QUALAFEN
 							{
 								MainWindow.HotKeyNote hotKeyNote = default(MainWindow.HotKeyNote);
 								hotKeyNote = this.HotKeyProfile_current[note_index];
-								bool flag13 = hotKeyNote.title == hotKey_item3.function_Title && hotKeyNote.title2 == hotKey_item3.function_Title2;
-								if (flag13)
+								if (hotKeyNote.title == hotKey_item3.function_Title && hotKeyNote.title2 == hotKey_item3.function_Title2)
 								{
 									found = 1;
 									break;
 								}
 								note_index++;
 							}
-							bool flag14 = found == 1;
-							if (flag14)
+							if (found == 1)
 							{
 								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "alt", hotKey_item3.alt);
 								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "shift", hotKey_item3.shift);
@@ -485,8 +466,7 @@ namespace QUALAFEN
 							// If the "Saved" box returns false, the loop ends without clearing
 							// before_modify_item, the right-side selection or the disabled left
 							// entries.
-							bool flag15 = !this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1");
-							if (flag15)
+							if (!this.CusMsgBox(msg, IconType.WARNING, BtnType.BTN_OK, ok, cancel, "-1"))
 							{
 								break;
 							}
@@ -507,8 +487,7 @@ namespace QUALAFEN
 		public void hot_key_del_from_xml(string remove_tag)
 		{
 			int remove_index = global::System.Convert.ToInt32(remove_tag);
-			bool flag = this.HotKeyList.Items.Count <= 0;
-			if (!flag)
+			if (this.HotKeyList.Items.Count > 0)
 			{
 				using (global::System.Xml.XmlWriter xmlWriter = global::System.Xml.XmlWriter.Create("HotKey.xml"))
 				{
@@ -746,8 +725,7 @@ namespace QUALAFEN
 			string select_index = this.HotKeyList_Select.ToString();
 			int deleted_row = global::System.Convert.ToInt32(select_index);
 			int org_index = 0;
-			bool flag = select_index == image.Tag.ToString();
-			if (flag)
+			if (select_index == image.Tag.ToString())
 			{
 				this.Enable_Left_ListView();
 				this.create_hotkey = 0;
@@ -759,8 +737,7 @@ namespace QUALAFEN
 				{
 					MainWindow.Left_HotKey_item left_HotKey_item = new MainWindow.Left_HotKey_item();
 					left_HotKey_item = this.Left_HotKey_item_org[org_index];
-					bool flag2 = left_HotKey_item.left_function_Title == hotKey_item.function_Title && left_HotKey_item.left_function_Title2 == hotKey_item.function_Title2;
-					if (flag2)
+					if (left_HotKey_item.left_function_Title == hotKey_item.function_Title && left_HotKey_item.left_function_Title2 == hotKey_item.function_Title2)
 					{
 						int index = global::System.Convert.ToInt32(hotKey_item.left_Hot_key_tag);
 						// The hotkey is unregistered using the stored left tag before that tag is
@@ -782,8 +759,7 @@ namespace QUALAFEN
 				{
 					MainWindow.Left_HotKey_item left_HotKey_item2 = new MainWindow.Left_HotKey_item();
 					left_HotKey_item2 = this.Left_HotKey_item_org[i];
-					bool left_fun_title_enable = left_HotKey_item2.left_fun_title_enable;
-					if (left_fun_title_enable)
+					if (left_HotKey_item2.left_fun_title_enable)
 					{
 						this.left_HotKeyListView.Items.Add(left_HotKey_item2);
 					}
@@ -800,8 +776,7 @@ namespace QUALAFEN
 				// and 4 into slots 2 and 3 with tags 2 and 3.
 				for (int j = 0; j < this.HotKeyList.Items.Count; j++)
 				{
-					bool flag3 = j > deleted_row;
-					if (flag3)
+					if (j > deleted_row)
 					{
 						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
 						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[j];
@@ -828,11 +803,9 @@ namespace QUALAFEN
 			this.left_alt_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
 			string select_index = this.HotKeyList_Select.ToString();
-			bool flag = select_index == label.Tag.ToString();
-			if (flag)
+			if (select_index == label.Tag.ToString())
 			{
-				bool flag2 = label.Background != this.Col_Sel.Foreground;
-				if (flag2)
+				if (label.Background != this.Col_Sel.Foreground)
 				{
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
@@ -845,13 +818,11 @@ namespace QUALAFEN
 					label2.Foreground = white;
 					hotKey_item.alt_color_fore = brush;
 					hotKey_item.alt = "1";
-					bool flag3 = !hotKey_item.hot_key_add_enable;
-					if (flag3)
+					if (!hotKey_item.hot_key_add_enable)
 					{
 						hotKey_item.hot_key_add_enable = true;
 					}
-					bool flag4 = hotKey_item.hot_key_add_enable;
-					if (flag4)
+					if (hotKey_item.hot_key_add_enable)
 					{
 						// Marks the row as changed by showing the confirm image. The item is
 						// written back into Items and refreshed so that the list view shows it.
@@ -875,13 +846,11 @@ namespace QUALAFEN
 					label3.Foreground = solidColorBrush;
 					hotKey_item2.alt_color_fore = brush2;
 					hotKey_item2.alt = "0";
-					bool flag5 = !hotKey_item2.hot_key_add_enable;
-					if (flag5)
+					if (!hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.hot_key_add_enable = true;
 					}
-					bool flag6 = hotKey_item2.hot_key_add_enable;
-					if (flag6)
+					if (hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
 						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
@@ -901,11 +870,9 @@ namespace QUALAFEN
 			this.left_shift_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
 			string select_index = this.HotKeyList_Select.ToString();
-			bool flag = select_index == label.Tag.ToString();
-			if (flag)
+			if (select_index == label.Tag.ToString())
 			{
-				bool flag2 = label.Background != this.Col_Sel.Foreground;
-				if (flag2)
+				if (label.Background != this.Col_Sel.Foreground)
 				{
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
@@ -916,13 +883,11 @@ namespace QUALAFEN
 					label2.Foreground = white;
 					hotKey_item.shift_color_fore = brush;
 					hotKey_item.shift = "1";
-					bool flag3 = !hotKey_item.hot_key_add_enable;
-					if (flag3)
+					if (!hotKey_item.hot_key_add_enable)
 					{
 						hotKey_item.hot_key_add_enable = true;
 					}
-					bool flag4 = hotKey_item.hot_key_add_enable;
-					if (flag4)
+					if (hotKey_item.hot_key_add_enable)
 					{
 						hotKey_item.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
 						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
@@ -942,13 +907,11 @@ namespace QUALAFEN
 					label3.Foreground = solidColorBrush;
 					hotKey_item2.shift_color_fore = brush2;
 					hotKey_item2.shift = "0";
-					bool flag5 = !hotKey_item2.hot_key_add_enable;
-					if (flag5)
+					if (!hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.hot_key_add_enable = true;
 					}
-					bool flag6 = hotKey_item2.hot_key_add_enable;
-					if (flag6)
+					if (hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
 						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
@@ -968,11 +931,9 @@ namespace QUALAFEN
 			this.left_ctrl_down = 1;
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
 			string select_index = this.HotKeyList_Select.ToString();
-			bool flag = select_index == label.Tag.ToString();
-			if (flag)
+			if (select_index == label.Tag.ToString())
 			{
-				bool flag2 = label.Background != this.Col_Sel.Foreground;
-				if (flag2)
+				if (label.Background != this.Col_Sel.Foreground)
 				{
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
@@ -983,13 +944,11 @@ namespace QUALAFEN
 					label2.Foreground = white;
 					hotKey_item.control_color_fore = brush;
 					hotKey_item.control = "1";
-					bool flag3 = !hotKey_item.hot_key_add_enable;
-					if (flag3)
+					if (!hotKey_item.hot_key_add_enable)
 					{
 						hotKey_item.hot_key_add_enable = true;
 					}
-					bool flag4 = hotKey_item.hot_key_add_enable;
-					if (flag4)
+					if (hotKey_item.hot_key_add_enable)
 					{
 						hotKey_item.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
 						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item;
@@ -1009,13 +968,11 @@ namespace QUALAFEN
 					label3.Foreground = solidColorBrush;
 					hotKey_item2.control_color_fore = brush2;
 					hotKey_item2.control = "0";
-					bool flag5 = !hotKey_item2.hot_key_add_enable;
-					if (flag5)
+					if (!hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.hot_key_add_enable = true;
 					}
-					bool flag6 = hotKey_item2.hot_key_add_enable;
-					if (flag6)
+					if (hotKey_item2.hot_key_add_enable)
 					{
 						hotKey_item2.modify_ok = new global::System.Windows.Media.Imaging.BitmapImage(new global::System.Uri("pack://application:,,,/Images/confirm.png"));
 						this.HotKeyList.Items[this.HotKeyList_Select] = hotKey_item2;
@@ -1033,8 +990,7 @@ namespace QUALAFEN
 		{
 			global::System.Windows.Controls.Label label = sender as global::System.Windows.Controls.Label;
 			string select_index = this.HotKeyList_Select.ToString();
-			bool flag = select_index == label.Tag.ToString();
-			if (flag)
+			if (select_index == label.Tag.ToString())
 			{
 				this.Cursor = global::System.Windows.Input.Cursors.Hand;
 			}
