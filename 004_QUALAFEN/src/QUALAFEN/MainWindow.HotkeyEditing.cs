@@ -575,10 +575,9 @@ namespace QUALAFEN
 		private int tag_map_id(int index)
 		{
 			int result = 8000;
-			int num = index;
-			if (num <= 23)
+			if (index <= 23)
 			{
-				switch (num)
+				switch (index)
 				{
 				case 0:
 					result = 8000;
@@ -654,9 +653,9 @@ namespace QUALAFEN
 					break;
 				}
 			}
-			else if (num <= 33)
+			else if (index <= 33)
 			{
-				switch (num)
+				switch (index)
 				{
 				case 24:
 					result = 8021;
@@ -690,9 +689,9 @@ namespace QUALAFEN
 					break;
 				}
 			}
-			else if (num != 37)
+			else if (index != 37)
 			{
-				switch (num)
+				switch (index)
 				{
 				case 34:
 					result = 8030;
@@ -812,11 +811,7 @@ namespace QUALAFEN
 					// The same brush instance goes to both the label and the item, keeping the
 					// reference comparisons in hot_key_add valid.
 					hotKey_item.alt_color = label.Background = this.Col_Sel.Foreground;
-					global::System.Windows.Controls.Label label2 = label;
-					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
-					global::System.Windows.Media.Brush brush = white;
-					label2.Foreground = white;
-					hotKey_item.alt_color_fore = brush;
+					hotKey_item.alt_color_fore = label.Foreground = global::System.Windows.Media.Brushes.White;
 					hotKey_item.alt = "1";
 					if (!hotKey_item.hot_key_add_enable)
 					{
@@ -840,11 +835,7 @@ namespace QUALAFEN
 					// Turning Alt off stores Col_Sel.Background and the grey foreground, and sets
 					// the flag to "0".
 					hotKey_item2.alt_color = label.Background = this.Col_Sel.Background;
-					global::System.Windows.Controls.Label label3 = label;
-					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
-					global::System.Windows.Media.Brush brush2 = solidColorBrush;
-					label3.Foreground = solidColorBrush;
-					hotKey_item2.alt_color_fore = brush2;
+					hotKey_item2.alt_color_fore = label.Foreground = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
 					hotKey_item2.alt = "0";
 					if (!hotKey_item2.hot_key_add_enable)
 					{
@@ -877,11 +868,7 @@ namespace QUALAFEN
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
 					hotKey_item.shift_color = label.Background = this.Col_Sel.Foreground;
-					global::System.Windows.Controls.Label label2 = label;
-					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
-					global::System.Windows.Media.Brush brush = white;
-					label2.Foreground = white;
-					hotKey_item.shift_color_fore = brush;
+					hotKey_item.shift_color_fore = label.Foreground = global::System.Windows.Media.Brushes.White;
 					hotKey_item.shift = "1";
 					if (!hotKey_item.hot_key_add_enable)
 					{
@@ -901,11 +888,7 @@ namespace QUALAFEN
 					MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
 					hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
 					hotKey_item2.shift_color = label.Background = this.Col_Sel.Background;
-					global::System.Windows.Controls.Label label3 = label;
-					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
-					global::System.Windows.Media.Brush brush2 = solidColorBrush;
-					label3.Foreground = solidColorBrush;
-					hotKey_item2.shift_color_fore = brush2;
+					hotKey_item2.shift_color_fore = label.Foreground = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
 					hotKey_item2.shift = "0";
 					if (!hotKey_item2.hot_key_add_enable)
 					{
@@ -938,11 +921,7 @@ namespace QUALAFEN
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
 					hotKey_item.control_color = label.Background = this.Col_Sel.Foreground;
-					global::System.Windows.Controls.Label label2 = label;
-					global::System.Windows.Media.SolidColorBrush white = global::System.Windows.Media.Brushes.White;
-					global::System.Windows.Media.Brush brush = white;
-					label2.Foreground = white;
-					hotKey_item.control_color_fore = brush;
+					hotKey_item.control_color_fore = label.Foreground = global::System.Windows.Media.Brushes.White;
 					hotKey_item.control = "1";
 					if (!hotKey_item.hot_key_add_enable)
 					{
@@ -962,11 +941,7 @@ namespace QUALAFEN
 					MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
 					hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[this.HotKeyList_Select];
 					hotKey_item2.control_color = label.Background = this.Col_Sel.Background;
-					global::System.Windows.Controls.Label label3 = label;
-					global::System.Windows.Media.SolidColorBrush solidColorBrush = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
-					global::System.Windows.Media.Brush brush2 = solidColorBrush;
-					label3.Foreground = solidColorBrush;
-					hotKey_item2.control_color_fore = brush2;
+					hotKey_item2.control_color_fore = label.Foreground = new global::System.Windows.Media.SolidColorBrush(global::System.Windows.Media.Color.FromArgb(byte.MaxValue, 125, 125, 125));
 					hotKey_item2.control = "0";
 					if (!hotKey_item2.hot_key_add_enable)
 					{
