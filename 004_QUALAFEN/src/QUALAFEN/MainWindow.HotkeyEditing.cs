@@ -153,45 +153,45 @@ namespace QUALAFEN
 				global::System.Xml.XmlDataDocument xmlDataDocument = new global::System.Xml.XmlDataDocument();
 				xmlDataDocument.Load(global::System.IO.Path.Combine(global::System.Environment.CurrentDirectory, "hotkey.xml"));
 				global::System.Xml.XmlNode documentElement = xmlDataDocument.DocumentElement;
-				global::System.Xml.XmlElement xmlElement = xmlDataDocument.CreateElement(string.Empty, "h" + last_index.ToString(), string.Empty);
+				global::System.Xml.XmlElement record = xmlDataDocument.CreateElement(string.Empty, "h" + last_index.ToString(), string.Empty);
 				// The child order title, title2, left_tag, alt, shift, ctrl, key, vk_key is the
 				// same one hot_key_del_from_xml writes. DisplayHotKeyNodes_Sub_current reads the
 				// children by name, so it does not depend on this order.
-				global::System.Xml.XmlElement xmlElement2 = xmlDataDocument.CreateElement(string.Empty, "title", string.Empty);
-				global::System.Xml.XmlText newChild = xmlDataDocument.CreateTextNode(title);
-				xmlElement2.AppendChild(newChild);
-				xmlElement.AppendChild(xmlElement2);
-				global::System.Xml.XmlElement xmlElement3 = xmlDataDocument.CreateElement(string.Empty, "title2", string.Empty);
-				global::System.Xml.XmlText newChild2 = xmlDataDocument.CreateTextNode(title2);
-				xmlElement3.AppendChild(newChild2);
-				xmlElement.AppendChild(xmlElement3);
-				global::System.Xml.XmlElement xmlElement4 = xmlDataDocument.CreateElement(string.Empty, "left_tag", string.Empty);
-				global::System.Xml.XmlText newChild3 = xmlDataDocument.CreateTextNode(left_tag);
-				xmlElement4.AppendChild(newChild3);
-				xmlElement.AppendChild(xmlElement4);
-				global::System.Xml.XmlElement xmlElement5 = xmlDataDocument.CreateElement(string.Empty, "alt", string.Empty);
-				global::System.Xml.XmlText newChild4 = xmlDataDocument.CreateTextNode(have_alt);
-				xmlElement5.AppendChild(newChild4);
-				xmlElement.AppendChild(xmlElement5);
-				global::System.Xml.XmlElement xmlElement6 = xmlDataDocument.CreateElement(string.Empty, "shift", string.Empty);
-				global::System.Xml.XmlText newChild5 = xmlDataDocument.CreateTextNode(have_shift);
-				xmlElement6.AppendChild(newChild5);
-				xmlElement.AppendChild(xmlElement6);
-				global::System.Xml.XmlElement xmlElement7 = xmlDataDocument.CreateElement(string.Empty, "ctrl", string.Empty);
-				global::System.Xml.XmlText newChild6 = xmlDataDocument.CreateTextNode(have_ctrl);
-				xmlElement7.AppendChild(newChild6);
-				xmlElement.AppendChild(xmlElement7);
-				global::System.Xml.XmlElement xmlElement8 = xmlDataDocument.CreateElement(string.Empty, "key", string.Empty);
-				global::System.Xml.XmlText newChild7 = xmlDataDocument.CreateTextNode(key_val);
-				xmlElement8.AppendChild(newChild7);
-				xmlElement.AppendChild(xmlElement8);
-				global::System.Xml.XmlElement xmlElement9 = xmlDataDocument.CreateElement(string.Empty, "vk_key", string.Empty);
+				global::System.Xml.XmlElement title_element = xmlDataDocument.CreateElement(string.Empty, "title", string.Empty);
+				global::System.Xml.XmlText title_text = xmlDataDocument.CreateTextNode(title);
+				title_element.AppendChild(title_text);
+				record.AppendChild(title_element);
+				global::System.Xml.XmlElement title2_element = xmlDataDocument.CreateElement(string.Empty, "title2", string.Empty);
+				global::System.Xml.XmlText title2_text = xmlDataDocument.CreateTextNode(title2);
+				title2_element.AppendChild(title2_text);
+				record.AppendChild(title2_element);
+				global::System.Xml.XmlElement left_tag_element = xmlDataDocument.CreateElement(string.Empty, "left_tag", string.Empty);
+				global::System.Xml.XmlText left_tag_text = xmlDataDocument.CreateTextNode(left_tag);
+				left_tag_element.AppendChild(left_tag_text);
+				record.AppendChild(left_tag_element);
+				global::System.Xml.XmlElement alt_element = xmlDataDocument.CreateElement(string.Empty, "alt", string.Empty);
+				global::System.Xml.XmlText alt_text = xmlDataDocument.CreateTextNode(have_alt);
+				alt_element.AppendChild(alt_text);
+				record.AppendChild(alt_element);
+				global::System.Xml.XmlElement shift_element = xmlDataDocument.CreateElement(string.Empty, "shift", string.Empty);
+				global::System.Xml.XmlText shift_text = xmlDataDocument.CreateTextNode(have_shift);
+				shift_element.AppendChild(shift_text);
+				record.AppendChild(shift_element);
+				global::System.Xml.XmlElement ctrl_element = xmlDataDocument.CreateElement(string.Empty, "ctrl", string.Empty);
+				global::System.Xml.XmlText ctrl_text = xmlDataDocument.CreateTextNode(have_ctrl);
+				ctrl_element.AppendChild(ctrl_text);
+				record.AppendChild(ctrl_element);
+				global::System.Xml.XmlElement key_element = xmlDataDocument.CreateElement(string.Empty, "key", string.Empty);
+				global::System.Xml.XmlText key_text = xmlDataDocument.CreateTextNode(key_val);
+				key_element.AppendChild(key_text);
+				record.AppendChild(key_element);
+				global::System.Xml.XmlElement vk_key_element = xmlDataDocument.CreateElement(string.Empty, "vk_key", string.Empty);
 				// vk_key is stored as decimal text, and the reader parses it back with
 				// Convert.ToUInt32.
-				global::System.Xml.XmlText newChild8 = xmlDataDocument.CreateTextNode(vk_key.ToString());
-				xmlElement9.AppendChild(newChild8);
-				xmlElement.AppendChild(xmlElement9);
-				documentElement.AppendChild(xmlElement);
+				global::System.Xml.XmlText vk_key_text = xmlDataDocument.CreateTextNode(vk_key.ToString());
+				vk_key_element.AppendChild(vk_key_text);
+				record.AppendChild(vk_key_element);
+				documentElement.AppendChild(record);
 				xmlDataDocument.Save("hotkey.xml");
 			}
 		}
@@ -281,9 +281,9 @@ namespace QUALAFEN
 				}
 			}
 			global::System.Xml.XmlNodeList childNodes = node.ChildNodes;
-			foreach (global::System.Xml.XmlNode node2 in childNodes)
+			foreach (global::System.Xml.XmlNode child in childNodes)
 			{
-				this.DisplayHotKeyNodes_Sub_current(node2);
+				this.DisplayHotKeyNodes_Sub_current(child);
 			}
 			// The list view is refreshed only after every record has been parsed, so a record that
 			// fails to parse stops the refresh for all of them.
@@ -360,9 +360,9 @@ namespace QUALAFEN
 					row = 0;
 					while (row < this.HotKeyList.Items.Count)
 					{
-						MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
-						hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
-						if (hotKey_item2.Hot_key == hotKey_item.Hot_key && hotKey_item2.alt_color == hotKey_item.alt_color && hotKey_item2.shift_color == hotKey_item.shift_color && hotKey_item2.control_color == hotKey_item.control_color && row != this.HotKeyList_Select)
+						MainWindow.HotKey_item other_item = new MainWindow.HotKey_item();
+						other_item = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
+						if (other_item.Hot_key == hotKey_item.Hot_key && other_item.alt_color == hotKey_item.alt_color && other_item.shift_color == hotKey_item.shift_color && other_item.control_color == hotKey_item.control_color && row != this.HotKeyList_Select)
 						{
 							string msg = this.Lang_Obj.Get_Lang_Resource("Hotkey_conflict");
 							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
@@ -377,38 +377,38 @@ namespace QUALAFEN
 					// one saved, which need not be the selected row itself.
 					while (row < this.HotKeyList.Items.Count)
 					{
-						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
-						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
-						if (!(hotKey_item3.function_Title == function_Title) || !(hotKey_item3.function_Title2 == function_Title2))
+						MainWindow.HotKey_item saved_item = new MainWindow.HotKey_item();
+						saved_item = (MainWindow.HotKey_item)this.HotKeyList.Items[row];
+						if (!(saved_item.function_Title == function_Title) || !(saved_item.function_Title2 == function_Title2))
 						{
 							row++;
 							continue;
 						}
 						// A row with no modifier flag set, or with an empty key, ends the loop and
 						// nothing is saved.
-						if (hotKey_item3.alt == "0" && hotKey_item3.shift == "0" && hotKey_item3.control == "0")
+						if (saved_item.alt == "0" && saved_item.shift == "0" && saved_item.control == "0")
 						{
 							break;
 						}
-						if (hotKey_item3.Hot_key == "")
+						if (saved_item.Hot_key == "")
 						{
 							break;
 						}
-						vk_key = hotKey_item3.vk_key;
+						vk_key = saved_item.vk_key;
 						modifiers = 0U;
 						// The modifier mask uses alt = 1, ctrl = 2 and shift = 4, the values
 						// RegisterHotKey uses. For example, alt plus shift gives 5.
-						if (hotKey_item3.alt_color == this.Col_Sel.Foreground)
+						if (saved_item.alt_color == this.Col_Sel.Foreground)
 						{
 							modifiers = 1U;
 							have_alt = "1";
 						}
-						if (hotKey_item3.shift_color == this.Col_Sel.Foreground)
+						if (saved_item.shift_color == this.Col_Sel.Foreground)
 						{
 							modifiers |= 4U;
 							have_shift = "1";
 						}
-						if (hotKey_item3.control_color == this.Col_Sel.Foreground)
+						if (saved_item.control_color == this.Col_Sel.Foreground)
 						{
 							modifiers |= 2U;
 							have_ctrl = "1";
@@ -438,7 +438,7 @@ namespace QUALAFEN
 							{
 								MainWindow.HotKeyNote hotKeyNote = default(MainWindow.HotKeyNote);
 								hotKeyNote = this.HotKeyProfile_current[note_index];
-								if (hotKeyNote.title == hotKey_item3.function_Title && hotKeyNote.title2 == hotKey_item3.function_Title2)
+								if (hotKeyNote.title == saved_item.function_Title && hotKeyNote.title2 == saved_item.function_Title2)
 								{
 									found = 1;
 									break;
@@ -447,19 +447,19 @@ namespace QUALAFEN
 							}
 							if (found == 1)
 							{
-								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "alt", hotKey_item3.alt);
-								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "shift", hotKey_item3.shift);
-								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "ctrl", hotKey_item3.control);
-								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "key", hotKey_item3.Hot_key);
-								this.RealtimeSaveHotKey(hotKey_item3.Hot_key_tag, "vk_key", hotKey_item3.vk_key.ToString());
+								this.RealtimeSaveHotKey(saved_item.Hot_key_tag, "alt", saved_item.alt);
+								this.RealtimeSaveHotKey(saved_item.Hot_key_tag, "shift", saved_item.shift);
+								this.RealtimeSaveHotKey(saved_item.Hot_key_tag, "ctrl", saved_item.control);
+								this.RealtimeSaveHotKey(saved_item.Hot_key_tag, "key", saved_item.Hot_key);
+								this.RealtimeSaveHotKey(saved_item.Hot_key_tag, "vk_key", saved_item.vk_key.ToString());
 							}
 							else
 							{
-								this.HotKeyAddItem2XML(hotKey_item3.function_Title, hotKey_item3.function_Title2, hotKey_item3.left_Hot_key_tag, have_alt, have_shift, have_ctrl, hotKey_item3.Hot_key, hotKey_item3.vk_key);
+								this.HotKeyAddItem2XML(saved_item.function_Title, saved_item.function_Title2, saved_item.left_Hot_key_tag, have_alt, have_shift, have_ctrl, saved_item.Hot_key, saved_item.vk_key);
 							}
 							// Registration happens after the file is written, so the saved record
 							// is already there when the key goes live.
-							this.Register_HotKey_add(hotKey_item3.left_Hot_key_tag, modifiers, vk_key, 3U);
+							this.Register_HotKey_add(saved_item.left_Hot_key_tag, modifiers, vk_key, 3U);
 							string msg = this.Lang_Obj.Get_Lang_Resource("Saved");
 							string ok = this.Lang_Obj.Get_Lang_Resource("OK");
 							string cancel = this.Lang_Obj.Get_Lang_Resource("Cancel");
@@ -504,40 +504,40 @@ namespace QUALAFEN
 				{
 					MainWindow.HotKey_item hotKey_item = new MainWindow.HotKey_item();
 					hotKey_item = (MainWindow.HotKey_item)this.HotKeyList.Items[i];
-					global::System.Xml.XmlElement xmlElement = xmlDocument.CreateElement(string.Empty, "h" + i.ToString(), string.Empty);
-					global::System.Xml.XmlElement xmlElement2 = xmlDocument.CreateElement(string.Empty, "title", string.Empty);
-					global::System.Xml.XmlText newChild = xmlDocument.CreateTextNode(hotKey_item.function_Title);
-					xmlElement2.AppendChild(newChild);
-					xmlElement.AppendChild(xmlElement2);
-					global::System.Xml.XmlElement xmlElement3 = xmlDocument.CreateElement(string.Empty, "title2", string.Empty);
-					global::System.Xml.XmlText newChild2 = xmlDocument.CreateTextNode(hotKey_item.function_Title2);
-					xmlElement3.AppendChild(newChild2);
-					xmlElement.AppendChild(xmlElement3);
-					global::System.Xml.XmlElement xmlElement4 = xmlDocument.CreateElement(string.Empty, "left_tag", string.Empty);
-					global::System.Xml.XmlText newChild3 = xmlDocument.CreateTextNode(hotKey_item.left_Hot_key_tag);
-					xmlElement4.AppendChild(newChild3);
-					xmlElement.AppendChild(xmlElement4);
-					global::System.Xml.XmlElement xmlElement5 = xmlDocument.CreateElement(string.Empty, "alt", string.Empty);
-					global::System.Xml.XmlText newChild4 = xmlDocument.CreateTextNode(hotKey_item.alt);
-					xmlElement5.AppendChild(newChild4);
-					xmlElement.AppendChild(xmlElement5);
-					global::System.Xml.XmlElement xmlElement6 = xmlDocument.CreateElement(string.Empty, "shift", string.Empty);
-					global::System.Xml.XmlText newChild5 = xmlDocument.CreateTextNode(hotKey_item.shift);
-					xmlElement6.AppendChild(newChild5);
-					xmlElement.AppendChild(xmlElement6);
-					global::System.Xml.XmlElement xmlElement7 = xmlDocument.CreateElement(string.Empty, "ctrl", string.Empty);
-					global::System.Xml.XmlText newChild6 = xmlDocument.CreateTextNode(hotKey_item.control);
-					xmlElement7.AppendChild(newChild6);
-					xmlElement.AppendChild(xmlElement7);
-					global::System.Xml.XmlElement xmlElement8 = xmlDocument.CreateElement(string.Empty, "key", string.Empty);
-					global::System.Xml.XmlText newChild7 = xmlDocument.CreateTextNode(hotKey_item.Hot_key);
-					xmlElement8.AppendChild(newChild7);
-					xmlElement.AppendChild(xmlElement8);
-					global::System.Xml.XmlElement xmlElement9 = xmlDocument.CreateElement(string.Empty, "vk_key", string.Empty);
-					global::System.Xml.XmlText newChild8 = xmlDocument.CreateTextNode(hotKey_item.vk_key.ToString());
-					xmlElement9.AppendChild(newChild8);
-					xmlElement.AppendChild(xmlElement9);
-					documentElement.AppendChild(xmlElement);
+					global::System.Xml.XmlElement record = xmlDocument.CreateElement(string.Empty, "h" + i.ToString(), string.Empty);
+					global::System.Xml.XmlElement title_element = xmlDocument.CreateElement(string.Empty, "title", string.Empty);
+					global::System.Xml.XmlText title_text = xmlDocument.CreateTextNode(hotKey_item.function_Title);
+					title_element.AppendChild(title_text);
+					record.AppendChild(title_element);
+					global::System.Xml.XmlElement title2_element = xmlDocument.CreateElement(string.Empty, "title2", string.Empty);
+					global::System.Xml.XmlText title2_text = xmlDocument.CreateTextNode(hotKey_item.function_Title2);
+					title2_element.AppendChild(title2_text);
+					record.AppendChild(title2_element);
+					global::System.Xml.XmlElement left_tag_element = xmlDocument.CreateElement(string.Empty, "left_tag", string.Empty);
+					global::System.Xml.XmlText left_tag_text = xmlDocument.CreateTextNode(hotKey_item.left_Hot_key_tag);
+					left_tag_element.AppendChild(left_tag_text);
+					record.AppendChild(left_tag_element);
+					global::System.Xml.XmlElement alt_element = xmlDocument.CreateElement(string.Empty, "alt", string.Empty);
+					global::System.Xml.XmlText alt_text = xmlDocument.CreateTextNode(hotKey_item.alt);
+					alt_element.AppendChild(alt_text);
+					record.AppendChild(alt_element);
+					global::System.Xml.XmlElement shift_element = xmlDocument.CreateElement(string.Empty, "shift", string.Empty);
+					global::System.Xml.XmlText shift_text = xmlDocument.CreateTextNode(hotKey_item.shift);
+					shift_element.AppendChild(shift_text);
+					record.AppendChild(shift_element);
+					global::System.Xml.XmlElement ctrl_element = xmlDocument.CreateElement(string.Empty, "ctrl", string.Empty);
+					global::System.Xml.XmlText ctrl_text = xmlDocument.CreateTextNode(hotKey_item.control);
+					ctrl_element.AppendChild(ctrl_text);
+					record.AppendChild(ctrl_element);
+					global::System.Xml.XmlElement key_element = xmlDocument.CreateElement(string.Empty, "key", string.Empty);
+					global::System.Xml.XmlText key_text = xmlDocument.CreateTextNode(hotKey_item.Hot_key);
+					key_element.AppendChild(key_text);
+					record.AppendChild(key_element);
+					global::System.Xml.XmlElement vk_key_element = xmlDocument.CreateElement(string.Empty, "vk_key", string.Empty);
+					global::System.Xml.XmlText vk_key_text = xmlDocument.CreateTextNode(hotKey_item.vk_key.ToString());
+					vk_key_element.AppendChild(vk_key_text);
+					record.AppendChild(vk_key_element);
+					documentElement.AppendChild(record);
 				}
 				xmlDocument.Save("Hotkey.xml");
 			}
@@ -764,12 +764,12 @@ namespace QUALAFEN
 					}
 				}
 				this.left_HotKeyListView.Items.Refresh();
-				MainWindow.HotKey_item hotKey_item2 = new MainWindow.HotKey_item();
-				hotKey_item2 = (MainWindow.HotKey_item)this.HotKeyList.Items[deleted_row];
+				MainWindow.HotKey_item deleted_item = new MainWindow.HotKey_item();
+				deleted_item = (MainWindow.HotKey_item)this.HotKeyList.Items[deleted_row];
+				uint mod_key = 0U;
 				uint vk_key = 0U;
-				uint have_cmd = 0U;
 				// Both zero values are passed here together with the final argument 1.
-				this.Register_HotKey_add(hotKey_item2.left_Hot_key_tag, vk_key, have_cmd, 1U);
+				this.Register_HotKey_add(deleted_item.left_Hot_key_tag, mod_key, vk_key, 1U);
 				// Rows after the deleted one move up one place and their Hot_key_tag goes down by
 				// one. The last row is then removed. For example, deleting row 2 of 5 moves rows 3
 				// and 4 into slots 2 and 3 with tags 2 and 3.
@@ -777,12 +777,12 @@ namespace QUALAFEN
 				{
 					if (j > deleted_row)
 					{
-						MainWindow.HotKey_item hotKey_item3 = new MainWindow.HotKey_item();
-						hotKey_item3 = (MainWindow.HotKey_item)this.HotKeyList.Items[j];
-						int hot_key_tag = global::System.Convert.ToInt32(hotKey_item3.Hot_key_tag);
+						MainWindow.HotKey_item moved_item = new MainWindow.HotKey_item();
+						moved_item = (MainWindow.HotKey_item)this.HotKeyList.Items[j];
+						int hot_key_tag = global::System.Convert.ToInt32(moved_item.Hot_key_tag);
 						hot_key_tag--;
-						hotKey_item3.Hot_key_tag = hot_key_tag.ToString();
-						this.HotKeyList.Items[j - 1] = hotKey_item3;
+						moved_item.Hot_key_tag = hot_key_tag.ToString();
+						this.HotKeyList.Items[j - 1] = moved_item;
 					}
 				}
 				this.HotKeyList.Items.Remove(this.HotKeyList.Items[this.HotKeyList.Items.Count - 1]);
