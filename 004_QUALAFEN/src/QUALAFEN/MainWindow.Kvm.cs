@@ -338,8 +338,7 @@ namespace QUALAFEN
             buf[0] = 0xe0;
             buf[1] = 0x6b;
 
-            UInt16 val = GetOSD(0x2, buf);
-            return val;
+            return GetOSD(0x2, buf);
         }
 
 
@@ -349,9 +348,7 @@ namespace QUALAFEN
             buf[0] = 0xe0;
             buf[1] = 0x6c;
 
-            UInt16 val = GetOSD(0x2, buf);
-
-            return val;
+            return GetOSD(0x2, buf);
         }
 
         public void SetB_Input(byte value)
@@ -380,8 +377,7 @@ namespace QUALAFEN
             buf[0] = 0xe0;
             buf[1] = 0x6a;
 
-            UInt16 val = GetOSD(0x2, buf);
-            return val;
+            return GetOSD(0x2, buf);
         }
 
         public UInt16 GetCurrentBC()
@@ -390,9 +386,7 @@ namespace QUALAFEN
             buf[0] = 0xe0;
             buf[1] = 0x69;
 
-            UInt16 val = GetOSD(0x2, buf);
-
-            return val;
+            return GetOSD(0x2, buf);
         }
 
         /// <summary>

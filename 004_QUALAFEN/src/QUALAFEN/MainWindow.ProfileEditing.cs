@@ -525,8 +525,7 @@ namespace QUALAFEN
             try
             {
                 Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(full_path);
-                ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                return imageSource;
+                return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }
             catch (FileNotFoundException)
             {

@@ -454,9 +454,7 @@ namespace QUALAFEN {
                 }
                 bTmp1[index] = 0;
 
-                string dll_info = System.Text.Encoding.ASCII.GetString(bTmp1, 0, index);
-
-                return dll_info;
+                return System.Text.Encoding.ASCII.GetString(bTmp1, 0, index);
             } catch {
 
             }
@@ -513,9 +511,7 @@ namespace QUALAFEN {
                 }
                 bTmp1[index] = 0;
 
-                string dll_info = System.Text.Encoding.ASCII.GetString(bTmp1, 0, index);
-
-                return dll_info;
+                return System.Text.Encoding.ASCII.GetString(bTmp1, 0, index);
             } catch {
 
             }
@@ -597,9 +593,7 @@ namespace QUALAFEN {
                 }
                 bTmp2[index] = 0;
 
-                string dll_info = System.Text.Encoding.ASCII.GetString(bTmp2, 0, index);
-
-                return dll_info;
+                return System.Text.Encoding.ASCII.GetString(bTmp2, 0, index);
             } catch {
 
             }
