@@ -640,7 +640,7 @@ namespace QUALAFEN
         private void AP_LiveUpdate_Click(object sender, RoutedEventArgs e)
         {
             // The automatic update (no sender) runs once the version check found a newer build.
-            if ((object)sender == null && VerLCur != 1)
+            if (sender == null && VerLCur != 1)
                 return;
             if (SoftwareBuild.ToString() == LastSoftwareBuild.ToString())
             {
@@ -658,7 +658,7 @@ namespace QUALAFEN
                 Button btn = sender as Button;
                 // btn = null, Check user_ctrl
                 String tagtemp = "0";
-                if ((object)btn == null)
+                if (btn == null)
                 { tagtemp = "1"; }
 
 

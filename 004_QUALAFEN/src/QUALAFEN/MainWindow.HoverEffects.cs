@@ -461,7 +461,7 @@ namespace QUALAFEN
             for (int i = 0; i < Left_HotKey_item_org.Count; i++)
             {
                 Left_HotKey_item tmp_ = new Left_HotKey_item();
-                tmp_ = (Left_HotKey_item)Left_HotKey_item_org[i];
+                tmp_ = Left_HotKey_item_org[i];
 
                 if (tmp_.left_fun_title_enable == true)
                 {
@@ -548,7 +548,7 @@ namespace QUALAFEN
         {
             // This is a reference comparison with the cached click image. A selected crosshair
             // keeps its clicked look while the pointer is over it.
-            if ((object)Cross1_img.Source == cross1_click_bk_img)
+            if (Cross1_img.Source == cross1_click_bk_img)
             {
                 return;
             }
@@ -561,7 +561,7 @@ namespace QUALAFEN
         {
             // The image is reverted only from hover, so leaving a clicked crosshair keeps it
             // selected.
-            if ((object)Cross1_img.Source == cross1_hover_bk_img)
+            if (Cross1_img.Source == cross1_hover_bk_img)
             {
                 Cross1_img.Source = cross1_default_bk_img;
             }
@@ -588,7 +588,7 @@ namespace QUALAFEN
 
         private void Cross2_img_MouseEnter(object sender, MouseEventArgs e)
         {
-            if ((object)Cross2_img.Source == cross2_click_bk_img)
+            if (Cross2_img.Source == cross2_click_bk_img)
             {
                 return;
             }
@@ -597,7 +597,7 @@ namespace QUALAFEN
 
         private void Cross2_img_MouseLeave(object sender, MouseEventArgs e)
         {
-            if ((object)Cross2_img.Source == cross2_hover_bk_img)
+            if (Cross2_img.Source == cross2_hover_bk_img)
             {
                 Cross2_img.Source = cross2_default_bk_img;
             }
@@ -618,7 +618,7 @@ namespace QUALAFEN
 
         private void Cross3_img_MouseEnter(object sender, MouseEventArgs e)
         {
-            if ((object)Cross3_img.Source == cross3_click_bk_img)
+            if (Cross3_img.Source == cross3_click_bk_img)
             {
                 return;
             }
@@ -627,7 +627,7 @@ namespace QUALAFEN
 
         private void Cross3_img_MouseLeave(object sender, MouseEventArgs e)
         {
-            if ((object)Cross3_img.Source == cross3_hover_bk_img)
+            if (Cross3_img.Source == cross3_hover_bk_img)
             {
                 Cross3_img.Source = cross3_default_bk_img;
             }

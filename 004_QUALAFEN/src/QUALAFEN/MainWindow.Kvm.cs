@@ -602,7 +602,7 @@ namespace QUALAFEN
                             {
                                 usb = G_Check_Device(0x2109, 0x8886);
                             }
-                            this.dev = (IntPtr)usb[0];
+                            this.dev = usb[0];
                         }
                         VIA_RealTek = 0;
                         Thread.Sleep(300);
@@ -629,7 +629,7 @@ namespace QUALAFEN
                             {
                                 usb = G_Check_Device(0x2109, 0x8886);
                             }
-                            this.dev = (IntPtr)usb[0];
+                            this.dev = usb[0];
                         }
                         VIA_RealTek = 0;
                         timerK.Interval = new TimeSpan(0, 0, 0, 1);

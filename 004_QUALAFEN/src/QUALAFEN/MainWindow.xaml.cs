@@ -848,7 +848,7 @@ namespace QUALAFEN {
                     } else {
 
 
-                        G_usb_control_msg(dev, 0x40, 0xB2, 0, 0x0, ptr1, (int)count + 4, 1000);
+                        G_usb_control_msg(dev, 0x40, 0xB2, 0, 0x0, ptr1, count + 4, 1000);
                         Thread.Sleep(50);
                         // The same unmanaged buffer is cleared and reused for the read, so the
                         // reply overwrites the request in place.
