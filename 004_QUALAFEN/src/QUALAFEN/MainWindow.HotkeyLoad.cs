@@ -59,53 +59,53 @@ namespace QUALAFEN
                     (hnote.shift != ""))
                     )
                 {
-                    HotKey_item aa = new HotKey_item();
-                    aa.function_Title = hnote.title;
-                    aa.function_Title2 = hnote.title2;
-                    aa.function_Title_color = Col_Sel.Foreground;
+                    HotKey_item item = new HotKey_item();
+                    item.function_Title = hnote.title;
+                    item.function_Title2 = hnote.title2;
+                    item.function_Title_color = Col_Sel.Foreground;
 
-                    if (hnote.alt == "1") { aa.alt_color = Col_Sel.Foreground; aa.alt_color_fore = System.Windows.Media.Brushes.White; aa.alt = "1"; }
-                    else { aa.alt_color = Col_Sel.Background; aa.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); aa.alt = "0"; }
+                    if (hnote.alt == "1") { item.alt_color = Col_Sel.Foreground; item.alt_color_fore = System.Windows.Media.Brushes.White; item.alt = "1"; }
+                    else { item.alt_color = Col_Sel.Background; item.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); item.alt = "0"; }
 
-                    if (hnote.ctrl == "1") { aa.control_color = Col_Sel.Foreground; aa.control_color_fore = System.Windows.Media.Brushes.White; aa.control = "1"; }
-                    else { aa.control_color = Col_Sel.Background; aa.control_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); aa.control = "0"; }
+                    if (hnote.ctrl == "1") { item.control_color = Col_Sel.Foreground; item.control_color_fore = System.Windows.Media.Brushes.White; item.control = "1"; }
+                    else { item.control_color = Col_Sel.Background; item.control_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); item.control = "0"; }
 
-                    if (hnote.shift == "1") { aa.shift_color = Col_Sel.Foreground; aa.shift_color_fore = System.Windows.Media.Brushes.White; aa.shift = "1"; }
-                    else { aa.shift_color = Col_Sel.Background; aa.shift_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); aa.shift = "0"; }
+                    if (hnote.shift == "1") { item.shift_color = Col_Sel.Foreground; item.shift_color_fore = System.Windows.Media.Brushes.White; item.shift = "1"; }
+                    else { item.shift_color = Col_Sel.Background; item.shift_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); item.shift = "0"; }
 
-                    aa.Hot_key = hnote.key;
-                    aa.kk = ConvertString2key(hnote.key);
-                    aa.vk_key = hnote.vk_key;
+                    item.Hot_key = hnote.key;
+                    item.kk = ConvertString2key(hnote.key);
+                    item.vk_key = hnote.vk_key;
 
-                    aa.Hot_key_color_fore = System.Windows.Media.Brushes.White;
-                    aa.Hot_key_color = Col_Sel.Background;
-                    aa.Hot_key_tag = (i).ToString();
+                    item.Hot_key_color_fore = System.Windows.Media.Brushes.White;
+                    item.Hot_key_color = Col_Sel.Background;
+                    item.Hot_key_tag = (i).ToString();
 
-                    aa.fun_title_enable = true;
-                    aa.hot_key_del_enable = false;
-                    aa.hot_key_add_enable = false;
-                    aa.modify_ok = new BitmapImage(new Uri("pack://application:,,,/Images/Cross_Edit.png", UriKind.RelativeOrAbsolute));
-                    aa.hot_enable = true;
-                    aa.alt_enable = true;
-                    aa.ctrl_enable = true;
-                    aa.shift_enable = true;
-                    aa.hot_key_cover_enable = true;
-                    aa.left_Hot_key_tag = hnote.left_tag;
-                    HotKeyList.Items.Add(aa);
+                    item.fun_title_enable = true;
+                    item.hot_key_del_enable = false;
+                    item.hot_key_add_enable = false;
+                    item.modify_ok = new BitmapImage(new Uri("pack://application:,,,/Images/Cross_Edit.png", UriKind.RelativeOrAbsolute));
+                    item.hot_enable = true;
+                    item.alt_enable = true;
+                    item.ctrl_enable = true;
+                    item.shift_enable = true;
+                    item.hot_key_cover_enable = true;
+                    item.left_Hot_key_tag = hnote.left_tag;
+                    HotKeyList.Items.Add(item);
                     HotKeyList.Items.Refresh();
 
                     // The registration mask is rebuilt from the row colours, not from the "1"/"0"
                     // strings. A modifier counts as pressed only when its colour is
                     // Col_Sel.Foreground. The flags are alt 0x0001, control 0x0002 and shift
                     // 0x0004, so Alt+Shift gives 0x0005 and Ctrl+Alt+Shift gives 0x0007.
-                    vk_key = aa.vk_key;
+                    vk_key = item.vk_key;
                     Mod_key = 0;
-                    if (aa.alt_color == Col_Sel.Foreground) Mod_key = 0x0001;//MOD_ALT
-                    if (aa.shift_color == Col_Sel.Foreground) Mod_key |= 0x0004;//MOD_SHIFT
-                    if (aa.control_color == Col_Sel.Foreground) Mod_key |= 0x0002;//MOD_CONTROL
+                    if (item.alt_color == Col_Sel.Foreground) Mod_key = 0x0001;//MOD_ALT
+                    if (item.shift_color == Col_Sel.Foreground) Mod_key |= 0x0004;//MOD_SHIFT
+                    if (item.control_color == Col_Sel.Foreground) Mod_key |= 0x0002;//MOD_CONTROL
                     // The hotkey is registered under the left-panel tag of the function, not under
                     // Hot_key_tag. Hot_key_tag is only the row's index in HotKeyProfile.
-                    Register_HotKey_add(aa.left_Hot_key_tag, Mod_key, vk_key, 0);
+                    Register_HotKey_add(item.left_Hot_key_tag, Mod_key, vk_key, 0);
 
                     // A function that already has a saved hotkey is marked disabled in
                     // Left_HotKey_item_org. Only the first item whose two titles both match is
@@ -115,7 +115,7 @@ namespace QUALAFEN
                         Left_HotKey_item t = new Left_HotKey_item();
                         t = Left_HotKey_item_org[j];
 
-                        if ((t.left_function_Title == aa.function_Title) && (t.left_function_Title2 == aa.function_Title2))
+                        if ((t.left_function_Title == item.function_Title) && (t.left_function_Title2 == item.function_Title2))
                         {
                             t.left_border_color = null;
                             t.left_fun_title_enable = false;
@@ -162,54 +162,54 @@ namespace QUALAFEN
                     (hnote.shift != ""))
                     )
                 {
-                    HotKey_item aa = new HotKey_item();
-                    aa.function_Title = hnote.title;
-                    aa.function_Title2 = hnote.title2;
-                    aa.vk_key = hnote.vk_key;
-                    aa.function_Title_color = Col_Sel.Foreground;
+                    HotKey_item item = new HotKey_item();
+                    item.function_Title = hnote.title;
+                    item.function_Title2 = hnote.title2;
+                    item.vk_key = hnote.vk_key;
+                    item.function_Title_color = Col_Sel.Foreground;
 
-                    if (hnote.alt == "1") { aa.alt_color = Col_Sel.Foreground; aa.alt_color_fore = System.Windows.Media.Brushes.White; aa.alt = "1"; }
-                    else { aa.alt_color = Col_Sel.Background; aa.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); aa.alt = "0"; }
+                    if (hnote.alt == "1") { item.alt_color = Col_Sel.Foreground; item.alt_color_fore = System.Windows.Media.Brushes.White; item.alt = "1"; }
+                    else { item.alt_color = Col_Sel.Background; item.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125)); item.alt = "0"; }
 
-                    if (hnote.ctrl == "1") { aa.control_color = Col_Sel.Foreground; aa.control_color_fore = System.Windows.Media.Brushes.White; aa.control = "1"; }
-                    else { aa.control_color = Col_Sel.Background; aa.control_color_fore = new SolidColorBrush(Color.FromArgb(255, 125, 125, 125)); aa.control = "0"; }
+                    if (hnote.ctrl == "1") { item.control_color = Col_Sel.Foreground; item.control_color_fore = System.Windows.Media.Brushes.White; item.control = "1"; }
+                    else { item.control_color = Col_Sel.Background; item.control_color_fore = new SolidColorBrush(Color.FromArgb(255, 125, 125, 125)); item.control = "0"; }
 
-                    if (hnote.shift == "1") { aa.shift_color = Col_Sel.Foreground; aa.shift_color_fore = System.Windows.Media.Brushes.White; aa.shift = "1"; }
-                    else { aa.shift_color = Col_Sel.Background; aa.shift_color_fore = new SolidColorBrush(Color.FromArgb(255, 125, 125, 125)); aa.shift = "0"; }
+                    if (hnote.shift == "1") { item.shift_color = Col_Sel.Foreground; item.shift_color_fore = System.Windows.Media.Brushes.White; item.shift = "1"; }
+                    else { item.shift_color = Col_Sel.Background; item.shift_color_fore = new SolidColorBrush(Color.FromArgb(255, 125, 125, 125)); item.shift = "0"; }
 
-                    aa.Hot_key = hnote.key;
-                    aa.kk = ConvertString2key(hnote.key);
+                    item.Hot_key = hnote.key;
+                    item.kk = ConvertString2key(hnote.key);
 
-                    aa.Hot_key_color_fore = System.Windows.Media.Brushes.White;
-                    aa.Hot_key_color = Col_Sel.Background;
-                    aa.Hot_key_tag = (i).ToString();
-                    aa.left_Hot_key_tag = hnote.left_tag.ToString();
+                    item.Hot_key_color_fore = System.Windows.Media.Brushes.White;
+                    item.Hot_key_color = Col_Sel.Background;
+                    item.Hot_key_tag = (i).ToString();
+                    item.left_Hot_key_tag = hnote.left_tag.ToString();
 
-                    aa.fun_title_enable = true;
-                    aa.hot_key_del_enable = false;
-                    aa.hot_key_add_enable = false;
+                    item.fun_title_enable = true;
+                    item.hot_key_del_enable = false;
+                    item.hot_key_add_enable = false;
 
 
-                    aa.hot_enable = true;
-                    aa.alt_enable = true;
-                    aa.ctrl_enable = true;
-                    aa.shift_enable = true;
+                    item.hot_enable = true;
+                    item.alt_enable = true;
+                    item.ctrl_enable = true;
+                    item.shift_enable = true;
 
                     // The modifier mask is built the same way as in the display version: alt
                     // 0x0001, control 0x0002, shift 0x0004.
-                    vk_key = Convert.ToUInt32(aa.vk_key);
+                    vk_key = Convert.ToUInt32(item.vk_key);
                     Mod_key = 0;
-                    if (aa.alt_color == Col_Sel.Foreground) Mod_key = 0x0001;//MOD_ALT
-                    if (aa.shift_color == Col_Sel.Foreground) Mod_key |= 0x0004;//MOD_SHIFT
-                    if (aa.control_color == Col_Sel.Foreground) Mod_key |= 0x0002;//MOD_CONTROL
-                    Register_HotKey_add(aa.left_Hot_key_tag, Mod_key, vk_key, 0);
+                    if (item.alt_color == Col_Sel.Foreground) Mod_key = 0x0001;//MOD_ALT
+                    if (item.shift_color == Col_Sel.Foreground) Mod_key |= 0x0004;//MOD_SHIFT
+                    if (item.control_color == Col_Sel.Foreground) Mod_key |= 0x0002;//MOD_CONTROL
+                    Register_HotKey_add(item.left_Hot_key_tag, Mod_key, vk_key, 0);
 
                     for (j = 0; j < left_HotKeyListView.Items.Count; j++)
                     {
                         Left_HotKey_item t = new Left_HotKey_item();
                         t = (Left_HotKey_item)left_HotKeyListView.Items[j];
 
-                        if ((t.left_function_Title == aa.function_Title) && (t.left_function_Title2 == aa.function_Title2))
+                        if ((t.left_function_Title == item.function_Title) && (t.left_function_Title2 == item.function_Title2))
                         {
                             t.left_border_color = null;
                             break;
@@ -727,11 +727,11 @@ namespace QUALAFEN
                 if (!CheckXHDListConflict())
                 {
                     FillCurrentPage();
-                    GamingPage aa = new GamingPage();
-                    aa = CurrentPage;
+                    GamingPage page = new GamingPage();
+                    page = CurrentPage;
                     // The page goes into the in-memory list before it is written. If Save2Xml then
                     // fails, the list still holds the page.
-                    GamingProfile.Add(aa);
+                    GamingProfile.Add(page);
                     Save2Xml();
                 }
                 else
@@ -765,56 +765,56 @@ namespace QUALAFEN
                     // This relies on the element suffix N being equal to the row's index in
                     // XHDList. Every child looked up below must exist in that element.
                     node_name = "body/user_" + Modify_Index.ToString();
-                    XmlNode aa;
-                    aa = doc_page.SelectSingleNode(node_name + "/PageTitle");
-                    aa.InnerText = CurrentPage.PageTitle;
+                    XmlNode node;
+                    node = doc_page.SelectSingleNode(node_name + "/PageTitle");
+                    node.InnerText = CurrentPage.PageTitle;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/Brightness");
-                    aa.InnerText = CurrentPage.Brightness;
+                    node = doc_page.SelectSingleNode(node_name + "/Brightness");
+                    node.InnerText = CurrentPage.Brightness;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/Contrast");
-                    aa.InnerText = CurrentPage.Contrast;
+                    node = doc_page.SelectSingleNode(node_name + "/Contrast");
+                    node.InnerText = CurrentPage.Contrast;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/Sharpness");
-                    aa.InnerText = CurrentPage.Sharpness;
+                    node = doc_page.SelectSingleNode(node_name + "/Sharpness");
+                    node.InnerText = CurrentPage.Sharpness;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/BlackEQ");
-                    aa.InnerText = CurrentPage.BlackEQ;
+                    node = doc_page.SelectSingleNode(node_name + "/BlackEQ");
+                    node.InnerText = CurrentPage.BlackEQ;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/ColorVibrance");
-                    aa.InnerText = CurrentPage.ColorVibrance;
+                    node = doc_page.SelectSingleNode(node_name + "/ColorVibrance");
+                    node.InnerText = CurrentPage.ColorVibrance;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/LowBlueLight");
-                    aa.InnerText = CurrentPage.LowBlueLight;
+                    node = doc_page.SelectSingleNode(node_name + "/LowBlueLight");
+                    node.InnerText = CurrentPage.LowBlueLight;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/Gamma");
-                    aa.InnerText = CurrentPage.Gamma;
-                    aa = doc_page.SelectSingleNode(node_name + "/ColorTemperature");
-                    aa.InnerText = CurrentPage.ColorTemp;
+                    node = doc_page.SelectSingleNode(node_name + "/Gamma");
+                    node.InnerText = CurrentPage.Gamma;
+                    node = doc_page.SelectSingleNode(node_name + "/ColorTemperature");
+                    node.InnerText = CurrentPage.ColorTemp;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/OverDrive");
-                    aa.InnerText = CurrentPage.Overdrive;
-                    aa = doc_page.SelectSingleNode(node_name + "/Dyac");
-                    aa.InnerText = CurrentPage.Dyac;
-                    aa = doc_page.SelectSingleNode(node_name + "/FreeSync");
-                    aa.InnerText = CurrentPage.FreeSync;
-                    aa = doc_page.SelectSingleNode(node_name + "/Minute");
-                    aa.InnerText = CurrentPage.Minute;
+                    node = doc_page.SelectSingleNode(node_name + "/OverDrive");
+                    node.InnerText = CurrentPage.Overdrive;
+                    node = doc_page.SelectSingleNode(node_name + "/Dyac");
+                    node.InnerText = CurrentPage.Dyac;
+                    node = doc_page.SelectSingleNode(node_name + "/FreeSync");
+                    node.InnerText = CurrentPage.FreeSync;
+                    node = doc_page.SelectSingleNode(node_name + "/Minute");
+                    node.InnerText = CurrentPage.Minute;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/Second");
-                    aa.InnerText = CurrentPage.Second;
+                    node = doc_page.SelectSingleNode(node_name + "/Second");
+                    node.InnerText = CurrentPage.Second;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/tag");
-                    aa.InnerText = CurrentPage.tag;
+                    node = doc_page.SelectSingleNode(node_name + "/tag");
+                    node.InnerText = CurrentPage.tag;
 
                     // Fields not rewritten here keep their saved value in the file: TxtVis.
-                    aa = doc_page.SelectSingleNode(node_name + "/LinkAP");
-                    aa.InnerText = CurrentPage.Link_AP_Name;
+                    node = doc_page.SelectSingleNode(node_name + "/LinkAP");
+                    node.InnerText = CurrentPage.Link_AP_Name;
 
-                    aa = doc_page.SelectSingleNode(node_name + "/SuperResolution");
-                    if (aa != null) aa.InnerText = CurrentPage.SuperResolution;
-                    aa = doc_page.SelectSingleNode(node_name + "/icon");
-                    if (aa != null) aa.InnerText = CurrentPage.icon;
+                    node = doc_page.SelectSingleNode(node_name + "/SuperResolution");
+                    if (node != null) node.InnerText = CurrentPage.SuperResolution;
+                    node = doc_page.SelectSingleNode(node_name + "/icon");
+                    if (node != null) node.InnerText = CurrentPage.icon;
 
                     doc_page.Save(gprofile_name);
                 }
