@@ -382,77 +382,77 @@ namespace QUALAFEN
 
             string hotkey_address = left_HotKeyList_Select.ToString();
 
-            Left_HotKey_item g_tmp = new Left_HotKey_item();
-            g_tmp = (Left_HotKey_item)left_HotKeyListView.Items[left_HotKeyList_Select];
-            string content = g_tmp.left_function_Title;
-            string content2 = g_tmp.left_function_Title2;
+            Left_HotKey_item left_item = new Left_HotKey_item();
+            left_item = (Left_HotKey_item)left_HotKeyListView.Items[left_HotKeyList_Select];
+            string content = left_item.left_function_Title;
+            string content2 = left_item.left_function_Title2;
 
             ClearRightBoardSelect();
  
 
             create_hotkey = 1;
-            HotKey_item tmp = new HotKey_item();
-            tmp.left_Hot_key_tag = g_tmp.left_Hot_key_tag;
-            tmp.function_Title = content;
-            tmp.function_Title2 = content2;
-            tmp.function_Title_color = Col_Sel.Foreground;
-            tmp.alt_color = Col_Sel.Background;
+            HotKey_item new_item = new HotKey_item();
+            new_item.left_Hot_key_tag = left_item.left_Hot_key_tag;
+            new_item.function_Title = content;
+            new_item.function_Title2 = content2;
+            new_item.function_Title_color = Col_Sel.Foreground;
+            new_item.alt_color = Col_Sel.Background;
             // Modifier and key fields start cleared ("0" or empty) and grey, waiting for the user
             // to assign them.
-            tmp.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
-            tmp.alt = "0";
-            tmp.shift_color = Col_Sel.Background;
-            tmp.shift_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
-            tmp.shift = "0";
-            tmp.control_color = Col_Sel.Background;
-            tmp.control_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
-            tmp.control = "0";
-            tmp.Hot_key = "";
-            tmp.Hot_key_color_fore = Col_Sel.Background;
-            tmp.Hot_key_color = Col_Sel.Background;
+            new_item.alt_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
+            new_item.alt = "0";
+            new_item.shift_color = Col_Sel.Background;
+            new_item.shift_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
+            new_item.shift = "0";
+            new_item.control_color = Col_Sel.Background;
+            new_item.control_color_fore = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 125, 125, 125));
+            new_item.control = "0";
+            new_item.Hot_key = "";
+            new_item.Hot_key_color_fore = Col_Sel.Background;
+            new_item.Hot_key_color = Col_Sel.Background;
             // The tag is the count before the add, so it equals the new item's index in
             // HotKeyList.
-            tmp.Hot_key_tag = HotKeyList.Items.Count.ToString();
-            tmp.fun_title_enable = true;
-            tmp.hot_key_del_enable = true;
-            tmp.hot_key_add_enable = false;
-            tmp.modify_ok = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/Cross_Edit.png"));
-            tmp.hot_enable = true;
-            tmp.alt_enable = true;
-            tmp.ctrl_enable = true;
-            tmp.shift_enable = true;
-            HotKeyList.Items.Add(tmp);
+            new_item.Hot_key_tag = HotKeyList.Items.Count.ToString();
+            new_item.fun_title_enable = true;
+            new_item.hot_key_del_enable = true;
+            new_item.hot_key_add_enable = false;
+            new_item.modify_ok = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/Cross_Edit.png"));
+            new_item.hot_enable = true;
+            new_item.alt_enable = true;
+            new_item.ctrl_enable = true;
+            new_item.shift_enable = true;
+            HotKeyList.Items.Add(new_item);
             // The new item is always last, so its index is Count - 1.
             HotKeyList_Select = HotKeyList.Items.Count - 1;
 
 
-            HotKey_item g_ = new HotKey_item();
-            g_ = (HotKey_item)HotKeyList.Items[HotKeyList_Select];
-            g_.border_color = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 255, 255));
-            g_.hot_key_del_enable = true;
-            g_.hot_key_add_enable = false;
-            g_.alt_enable = true;
-            g_.ctrl_enable = true;
-            g_.shift_enable = true;
-            g_.hot_enable = true;
+            HotKey_item selected_item = new HotKey_item();
+            selected_item = (HotKey_item)HotKeyList.Items[HotKeyList_Select];
+            selected_item.border_color = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 255, 255));
+            selected_item.hot_key_del_enable = true;
+            selected_item.hot_key_add_enable = false;
+            selected_item.alt_enable = true;
+            selected_item.ctrl_enable = true;
+            selected_item.shift_enable = true;
+            selected_item.hot_enable = true;
             // Hides the cover on the new row so it can be edited, while Disable_Right_ListView
             // below clears the cover flag on all other rows.
-            g_.Hot_key_cover = Visibility.Hidden;
-            HotKeyList.Items[HotKeyList_Select] = g_;
+            selected_item.Hot_key_cover = Visibility.Hidden;
+            HotKeyList.Items[HotKeyList_Select] = selected_item;
             HotKeyList.Items.Refresh();
 
 
             Disable_Right_ListView(HotKeyList_Select);
            
 
-            HotKeyList.ScrollIntoView(g_);
+            HotKeyList.ScrollIntoView(selected_item);
 
-            g_tmp.left_border_color = null;
+            left_item.left_border_color = null;
             // Marking the entry disabled is what makes the rebuild below drop it from the visible
             // left list.
-            g_tmp.left_fun_title_enable = false;
+            left_item.left_fun_title_enable = false;
 
-            left_HotKeyListView.Items[left_HotKeyList_Select] = g_tmp;
+            left_HotKeyListView.Items[left_HotKeyList_Select] = left_item;
             //Re-arrange
             left_HotKeyListView.Items.Clear();
 
@@ -460,12 +460,12 @@ namespace QUALAFEN
             // left_fun_title_enable is true are added, in their original order.
             for (int i = 0; i < Left_HotKey_item_org.Count; i++)
             {
-                Left_HotKey_item tmp_ = new Left_HotKey_item();
-                tmp_ = Left_HotKey_item_org[i];
+                Left_HotKey_item org_item = new Left_HotKey_item();
+                org_item = Left_HotKey_item_org[i];
 
-                if (tmp_.left_fun_title_enable == true)
+                if (org_item.left_fun_title_enable == true)
                 {
-                    left_HotKeyListView.Items.Add(tmp_);
+                    left_HotKeyListView.Items.Add(org_item);
                 }
             }
 
