@@ -2140,6 +2140,7 @@ namespace LedLib2.IT8297
         private uint Init_DLED_Effect(LED_Strip _strip, LMode_8297 _LMode, int _Brightness, myColorObj fgColor, myColorObj bgColor)
         {
             uint uRes = ERROR_SUCCESS;
+            RGBCalibration strip_cal = (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0;
             int LED_Count = 0;
             int s_size = 0;
             bool bFind = false;
@@ -2331,7 +2332,7 @@ namespace LedLib2.IT8297
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
                                     bri_Lv = (int)Char.GetNumericValue(c1);
-                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+                                    myColorObj fgColor2 = new myColorObj(fgColor.R, fgColor.G, fgColor.B, bri_Lv, strip_cal);
                                     Scene_Color.Add(fgColor2);
                                 }
                                 else
@@ -2343,7 +2344,7 @@ namespace LedLib2.IT8297
                                 if (c1 != '-' && (c1 >= '0' && c1 <= '9'))
                                 {
                                     bri_Lv = (int)Char.GetNumericValue(c1);
-                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, bri_Lv, (_strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+                                    myColorObj bgColor2 = new myColorObj(bgColor.R, bgColor.G, bgColor.B, bri_Lv, strip_cal);
                                     Scene_Color.Add(bgColor2);
                                 }
                                 else
@@ -3032,8 +3033,9 @@ namespace LedLib2.IT8297
         {
             uint uRes = ERROR_SUCCESS;
             //calibration
-            myColorObj D_fg = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
-            myColorObj D_bg = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0);
+            RGBCalibration strip_cal = (strip == LED_Strip.Strip_1) ? Cal_For_DStrip1 : Cal_For_DStrip0;
+            myColorObj D_fg = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, strip_cal);
+            myColorObj D_bg = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, strip_cal);
 
             switch (strip)
             {

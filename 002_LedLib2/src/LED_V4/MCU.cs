@@ -655,12 +655,8 @@ namespace LedLib2.LED_V4
                 InvkSMBCtrl.MCU_Rw(m_MCUAddr, HTCTL, LED_START, ref pNull, 0, 0);
                 m_bRunning = true;
 
-                // White-LED state is reapplied on a pool thread, and Start waits for those
-                // register writes to finish.
-                Task.Factory.StartNew(() =>
-                {
-                    RestoreWLedState();
-                }).Wait();
+                // White-LED state is reapplied before Start returns.
+                RestoreWLedState();
 
 
             }

@@ -2115,6 +2115,7 @@ namespace Norrano.ULightingEffects.IT8297
         private uint Init_DLED_Effect(LED_Strip _strip, LMode_8297 _LMode, int _Brightness, myColorObj fgColor, myColorObj bgColor)
         {
             uint uResult = 0;
+            RGBCalibration strip_cal = (_strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0;
             int iLedMax = 0,
                 iData = 0,
                 iTArr = 0;
@@ -2331,7 +2332,7 @@ namespace Norrano.ULightingEffects.IT8297
                             {
                                 iNum = (int)(Char.GetNumericValue(c1));
 
-                                var col = new myColorObj(fgColor.R, fgColor.G, fgColor.B, iNum, (_strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
+                                var col = new myColorObj(fgColor.R, fgColor.G, fgColor.B, iNum, strip_cal);
                                 colorlist.Add(col);
                             }
                             else
@@ -2345,7 +2346,7 @@ namespace Norrano.ULightingEffects.IT8297
                             {
                                 iNum = (int)(Char.GetNumericValue(c1));
 
-                                var col = new myColorObj(bgColor.R, bgColor.G, bgColor.B, iNum, (_strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
+                                var col = new myColorObj(bgColor.R, bgColor.G, bgColor.B, iNum, strip_cal);
                                 colorlist.Add(col);
                             }
                             else
@@ -3003,8 +3004,9 @@ namespace Norrano.ULightingEffects.IT8297
         private uint Set_Digital_LED_Strip(LED_Strip strip, LMode_8297 mode, Color fgColor, Color bgColor, int Brightness, int Speed, int Direction)
         {
             uint res = 0;
-            myColorObj fg_Color = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
-            myColorObj bg_Color = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, (strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0);
+            RGBCalibration strip_cal = (strip == LED_Strip.Strip_1) ? this.Cal_For_DStrip1 : this.Cal_For_DStrip0;
+            myColorObj fg_Color = new myColorObj(fgColor.R, fgColor.G, fgColor.B, Brightness, strip_cal);
+            myColorObj bg_Color = new myColorObj(bgColor.R, bgColor.G, bgColor.B, Brightness, strip_cal);
 
             switch (strip)
             {
