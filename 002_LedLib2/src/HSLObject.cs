@@ -54,13 +54,17 @@ namespace LedLib2
             double dbLight = 0;
             
             // Inside 220..240 lightness climbs by step2 each call, then falls by the same amount
-            // inside 241..260; light2 carries over between calls and is not reset by Init_Obj.
+            // inside 241..260. The rise takes one step more than the fall, so light2 goes back to
+            // its start outside the band, and each turn of the hue starts from the same lightness.
             if (bPatchBlue && (Hue > 219 && Hue < 241))
                 dbLight = light2 += step2;
             else if (bPatchBlue && (Hue > 240 && Hue < 261))
                 dbLight = light2 -= step2;
             else
+            {
                 dbLight = Lightness;
+                light2 = 0.5;
+            }
 
             System.Drawing.Color clr = ColorUtil.HSL2RGB(Hue, 1, dbLight);
 

@@ -41,13 +41,14 @@ namespace LedLib2
         public uint Disable_DLED_Strip(bool _bDisable)
         {
             uint uRes = ERROR_INVALID_OPERATION;
-            // When both the IT8295 and IT8297 flags are set, the IT8297 result is the one
-            // returned. When neither is set, ERROR_INVALID_OPERATION is returned.
+            // IT8297 has only the turn-off, so it takes part only when the strip is disabled; when
+            // both flags are set, its result is the one returned. When neither is set,
+            // ERROR_INVALID_OPERATION is returned.
             if (this.bUseIT8295 && mcu8295 != null)
             {
                 uRes = mcu8295.disable_digital_strip(_bDisable);
             }
-            if (this.bUseIT8297 && mcu8297 != null)
+            if (this.bUseIT8297 && mcu8297 != null && _bDisable)
             {
                 uRes = mcu8297.TurnOff_DStrip();
             }

@@ -473,6 +473,9 @@ namespace LedLib2.Tests
             Assert.Equal(new byte[] { 0xCC, 0x58, 0, 0, 6, 1, 2, 3, 4, 5, 6 }, frames[0].Take(11).ToArray());
             Assert.Equal(new byte[] { 0xCC, 0x59, 0, 0, 6, 1, 2, 3, 4, 5, 6 }, frames[1].Take(11).ToArray());
             Assert.Equal(new byte[] { 0xCC, 0x28, 0x60 }, dev.Written.Last().Take(3).ToArray());   // strips 5 and 6 off
+            int sent = dev.Written.Count;
+            led.Disable_DLED_Strip(false);
+            Assert.Equal(sent, dev.Written.Count);   // enabling does not blank them
         }
 
         [Fact]

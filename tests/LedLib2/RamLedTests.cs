@@ -216,6 +216,8 @@ namespace LedLib2.Tests
 
             Func<string[]> writes = () => { lock (mcu.Writes) return mcu.Writes.ToArray(); };
 
+            // a breath at the default speed level (6)
+            Assert.Equal(0u, ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Breath, 0x12, 0x34, 0x56, -1, -1));
             ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Static, 0x12, 0x34, 0x56, -1, -1);
             lock (mcu.Writes) mcu.Writes.Clear();
             ram.SetLedEffect(LedLib2.RAMLed.KingstonLedMode.Blink, -1, -1, -1, -1, 2);
@@ -339,6 +341,16 @@ namespace LedLib2.Tests
             for (int i = 0; i <= 103; i++) c = hsl.GetColor();   // 103 steps of 7 degrees: 721 = 1 degree
             hsl.Init_Obj(1, 9, 7);
             Assert.Equal(hsl.GetColor(), c);
+        }
+
+        [Fact]
+        public void HslBluePatchRisesAndFallsTheSameEachTurn()
+        {
+            HSLObject hsl = new HSLObject();
+            hsl.Init_Obj(0, 9, 1);
+            Func<Color[]> turn = () => Enumerable.Range(0, 360).Select(i => hsl.GetColor(true)).ToArray();
+            Color[] first = turn();
+            for (int i = 0; i < 60; i++) Assert.Equal(first, turn());
         }
     }
 }

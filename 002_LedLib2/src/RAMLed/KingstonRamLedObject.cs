@@ -150,10 +150,10 @@ namespace LedLib2.RAMLed
             {
                 curMode = m;
                 if (Brightness != -1) ksBrig_Lv = Brightness;
-                // BreathTiming has six entries, so sp_level must be 0 to 5; any other value throws
-                // here. Level 0 gives 1200 ms and level 5 gives 200 ms, so a higher level means a
-                // faster effect.
-                ksSpeed = BreathTiming[sp_level];
+                // BreathTiming has six entries for the levels 0 to 9 (the default is 6), so the
+                // levels past 5 take its last entry. Level 0 gives 1200 ms and level 5 gives 200
+                // ms, so a higher level means a faster effect.
+                ksSpeed = BreathTiming[Math.Min(sp_level, BreathTiming.Length - 1)];
 
                 // 在這個 Thread 實作軟體線呼吸燈
                 ksLedEffThd = new Thread(KsLedEffThread);
