@@ -36,16 +36,27 @@ namespace Tests.OSDSidekick
                     List<UpdateItemInfo> offered = JsonFunc.Deserialize<List<UpdateItemInfo>>(reports.Single().Ext_Desp["Update_List"]);
                     Assert.Equal(new[] { "F05", "F07" }, new[] { offered[0].Version, offered[0].NewVersion });
 
-                    // The host echoes the list back with the item selected.
+                    // The host echoes the list back with the item selected; the update ends with
+                    // its last report.
                     offered[0].isSelected = true;
-                    reports.Clear();
-                    osd.Set(193, 0, CMD_Action.Execute, JsonFunc.Serialize(offered));
-                    for (int i = 0; i < 300 && !reports.ToArray().Any(r => Status(r) == SetupStatus.Complete); i++)
+                    System.Func<SetupStatus[]> update = () =>
                     {
-                        Thread.Sleep(100);
-                    }
-                    Assert.Equal(new[] { SetupStatus.Download, SetupStatus.DownloadComplete, SetupStatus.Complete },
-                        reports.ToArray().Select(Status).Distinct().ToArray());
+                        reports.Clear();
+                        osd.Set(193, 0, CMD_Action.Execute, JsonFunc.Serialize(offered));
+                        for (int i = 0; i < 300 && !reports.ToArray().Any(r => Status(r) == SetupStatus.Complete || Status(r) == SetupStatus.Idle); i++)
+                        {
+                            Thread.Sleep(100);
+                        }
+                        return reports.ToArray().Select(Status).Distinct().ToArray();
+                    };
+
+                    // An image the monitor refuses (empty) is no completed update, and the update
+                    // can be tried again.
+                    web.Files["/base3/GCCDB/monitor/FO27Q3720240101.bin"] = new byte[0];
+                    Assert.Equal(new[] { SetupStatus.Download, SetupStatus.DownloadComplete, SetupStatus.Idle }, update());
+
+                    web.Files["/base3/GCCDB/monitor/FO27Q3720240101.bin"] = image;
+                    Assert.Equal(new[] { SetupStatus.Download, SetupStatus.DownloadComplete, SetupStatus.Complete }, update());
                     Assert.Equal(image, mon.Firmware);
                     Assert.Equal(100, mon.FlashProgress);
                 }

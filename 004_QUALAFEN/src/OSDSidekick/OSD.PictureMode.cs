@@ -457,10 +457,18 @@ namespace OSDSidekick
                 global_timer_cnt = 0;
                 Update_timer.Stop();
                 Update_timer.Tick -= report_event;
-                // Clears the update flag for monitor j only once the completion signal has
-                // arrived.
-                OSD_DDCCI.Change_Update_Flag(j, 0);
-                st = SetupStatus.Complete;
+                // Clears the update flag for monitor j only once the completion signal of a
+                // successful update has arrived. A failed update stays offered, so it can be tried
+                // again, and reports Idle, as the host's statuses hold no failure.
+                if (global_result == OSD_Interface.ERROR_SUCCESS)
+                {
+                    OSD_DDCCI.Change_Update_Flag(j, 0);
+                    st = SetupStatus.Complete;
+                }
+                else
+                {
+                    st = SetupStatus.Idle;
+                }
             }
             else
             {
@@ -572,8 +580,9 @@ namespace OSDSidekick
 
         public void After_UpdateProgress(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Signals completion to report_event whatever the update result was, so the next tick
-            // reports Complete.
+            // Signals completion to report_event, so the next tick reports the update's result; an
+            // update that threw counts as failed.
+            if (e.Error != null) global_result = OSD_Interface.ERROR_INVALID_OPERATION;
             global_timer_cnt = 100;
         }
 

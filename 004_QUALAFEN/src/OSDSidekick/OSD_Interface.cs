@@ -183,8 +183,8 @@ namespace OSDSidekick
             {
                 All_Monitor dev = MonitorDev[x];
                 // Before the list is rebuilt, the open hub handles are released according to the
-                // hub type. Types 0 and 3 close their VIA handle, type 1 releases the Realtek HID,
-                // and type 2 has no close step here.
+                // hub type. Type 0 closes its VIA handle and type 3 its MTK handle (both through the
+                // VIA library), type 1 releases the Realtek HID, and type 2 has no close step here.
                 if ((dev.via_or_realtek == 0) ||
                     (dev.via_or_realtek == 1) ||
                     (dev.via_or_realtek == 2) ||
@@ -193,8 +193,10 @@ namespace OSDSidekick
                     switch (dev.via_or_realtek)
                     {
                         case 0:
-                        case 3:
                             VIA_HUB.VIA_Close(dev.via_dev_handle);
+                            break;
+                        case 3:
+                            VIA_HUB.VIA_Close(dev.mtk_dev_handle);
                             break;
                         case 1:
                             RTK_HUB.RTK_HND_Release();
@@ -721,7 +723,7 @@ namespace OSDSidekick
                                 // The current mode is matched against the collected list, and its
                                 // position in that list, not the Windows mode index, becomes
                                 // Resolution_Index. It stays -1 if nothing matches.
-                                if (NativeMethods.EnumDisplaySettings(null, -1, ref current_dev_mode) != 0)
+                                if (NativeMethods.EnumDisplaySettings(d.DeviceName, -1, ref current_dev_mode) != 0)
                                 {
                                     for (int i = 0; i < mst_f1.Res_Freq.Count; i++)
                                     {
@@ -743,9 +745,9 @@ namespace OSDSidekick
                                 mst_f1.Resolution_Index = currentModelNum;
                                 mm.SELTEVIAMonitorFreq = mst_f1;
                                 mm.Resolution_Index = currentModelNum;
-                                // The current refresh rate is taken from the matched entry, so
-                                // this line relies on a match having been found.
-                                mm.Current_Freq = mst_f1.Res_Freq[currentModelNum].freq;
+                                // The current refresh rate is the current mode's, which is also
+                                // the matched entry's when there is one.
+                                mm.Current_Freq = current_dev_mode.dmDisplayFrequency;
                                 mm.m_handle = new Monitor_Handle();
                                 MonitorDev.Add(mm);
                                 // The returned name is always taken from MonitorDev[0], not from
