@@ -743,10 +743,10 @@ namespace QUALAFEN
                     // returns.
                     if (!CusMsgBox(t0, IconType.WARNING, BtnType.BTN_OK, t2, t3, "-1")) return;
 
-                    if (xhdlist_add_edit == 0)
+                    if ((xhdlist_add_edit == 0) && (XHDList.Items.Count > GamingProfile.Count - 6))
                     {
                         // The row being added is assumed to be the last one, and profile_index is
-                        // wound back to match.
+                        // wound back to match; a last row that has its profile was not just added.
                         XHDList.Items.Remove(XHDList.Items[XHDList.Items.Count - 1]);
                         XHDList.Items.Refresh();
                         profile_index--;

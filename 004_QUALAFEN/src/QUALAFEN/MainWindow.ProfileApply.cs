@@ -597,9 +597,8 @@ namespace QUALAFEN
             if (FOO2.press == "0" || FOO2.press == null)
             {
                 // The previous button is released before the new one is marked, so at most one
-                // item has press "1". Current_Press - 6 assumes the previous press was a user
-                // profile.
-                if (Current_Press != -1)
+                // item has press "1". Only a previously pressed user profile has a row to release.
+                if (Current_Press >= 6)
                 {
                     FOO = (KBBtnStyle_Sel)XHDList.Items[Current_Press - 6];
                     FOO.press = "0";

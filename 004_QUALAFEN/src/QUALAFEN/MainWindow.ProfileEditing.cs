@@ -605,9 +605,9 @@ namespace QUALAFEN
             Profile_img.IsEnabled = false;
             KB0_text.BorderThickness = new Thickness(0, 0, 0, 0);
             KBBtnStyle_Sel item_an = new KBBtnStyle_Sel();
-            // Cancelling with no profile pressed only closes the editor; otherwise the row's
+            // Cancelling with no user profile pressed only closes the editor; otherwise the row's
             // stored title is put back into the text box.
-            if (Current_Press == -1)
+            if (Current_Press < 6)
             {
                 return;
             }
@@ -694,7 +694,7 @@ namespace QUALAFEN
                     XHDList.Items[Modify_Index - 6] = XHD_k;
                     XHDList.Items.Refresh();
                     XHDList.UpdateLayout();
-                    Modify_Index = 0;
+                    Modify_Index = Current_Press;
                 }
             }
             else
@@ -702,9 +702,10 @@ namespace QUALAFEN
                 string str = Lang_Obj.Get_Lang_Resource("Profile_name_conflict");
                 string OK = Lang_Obj.Get_Lang_Resource("OK");
                 string Cancel = Lang_Obj.Get_Lang_Resource("Cancel");
-                // The last row is rolled back only in add mode (xhdlist_add_edit == 0). A rename
-                // conflict leaves the list unchanged.
-                if ((CusMsgBox(str, IconType.WARNING, BtnType.BTN_OK, OK, Cancel, "-1")) && (xhdlist_add_edit == 0))
+                // The last row is rolled back only in add mode (xhdlist_add_edit == 0), and only when
+                // it is a row without its profile (the add above puts both in at once, after this
+                // check). A rename conflict leaves the list unchanged.
+                if ((CusMsgBox(str, IconType.WARNING, BtnType.BTN_OK, OK, Cancel, "-1")) && (xhdlist_add_edit == 0) && (XHDList.Items.Count > GamingProfile.Count - 6))
                 {
                     XHDList.Items.Remove(XHDList.Items[XHDList.Items.Count - 1]);
                     XHDList.Items.Refresh();

@@ -673,10 +673,14 @@ namespace QUALAFEN
 	   
 		public void GetCurrentTrans_show(UInt16 value)
 		{
-			if (value == 1)
+			// Set_Trans writes the option index 0 to 4, so 0 to 5 are passed through. Trans has
+			// cases only up to 4, so a value of 5 clears every selection and highlights nothing.
+			if (value == 0)
 			{
-				// Only 1 to 5 are passed through. Trans has cases only up to 4, so a value of 5
-				// clears every selection and highlights nothing, and a value of 0 is never shown.
+				Trans(0);
+			}
+			else if (value == 1)
+			{
 				Trans(1);
 			}
 			else if (value == 2)

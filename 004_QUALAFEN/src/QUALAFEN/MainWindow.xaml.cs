@@ -191,7 +191,7 @@ namespace QUALAFEN {
                                     A_MonitorDev.Resolution_Index = current_resolution_index;
 
 
-                                    A_MonitorDev.Current_Freq = DispFreq.Res_Freq[current_resolution_index].freq;
+                                    A_MonitorDev.Current_Freq = curr_resolution.dmDisplayFrequency;
 
 
                                     MonitorDev.Add(A_MonitorDev);
@@ -529,9 +529,12 @@ namespace QUALAFEN {
             byte[] bTmp1 = new byte[50];
 
             int onoff = 1;
+            int tries = 0;
             IntPtr Readptr = Marshal.AllocHGlobal(50);
             try {
-                while (onoff == 1) {
+                // At most three write/read pairs, as in GetOSD, so an unplugged bridge does not hold
+                // the caller.
+                while ((onoff == 1) && (tries++ < 3)) {
 
 
                     ary[0] = (byte)0x51;
@@ -766,10 +769,11 @@ namespace QUALAFEN {
                 if (dev_realtek != -1) {
                     byte[] bTmp = new byte[12];
                     int onoff = 1;
+                    int tries = 0;
                     // Repeats the write/read pair until the reply has a non-zero first byte and
-                    // byte 3 is not 0x50. There is no retry limit, so this only returns once the
-                    // device gives such a reply.
-                    while (onoff == 1) {
+                    // byte 3 is not 0x50, at most three times, so an unplugged device does not
+                    // hold the caller; the last reply read is then used.
+                    while ((onoff == 1) && (tries++ < 3)) {
                         ary1[0] = (byte)0x51;
                         // The length byte is 0x81 plus the payload length. With count 2 it is
                         // 0x83, which matches the fixed frame the SoC model queries send.
